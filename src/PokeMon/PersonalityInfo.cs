@@ -1,0 +1,14 @@
+using SLua;
+
+namespace PokeMon
+{
+	/// <summary>
+	/// Row type with no fields of its own; LoadTables fills it from gexing.json.
+	/// </summary>
+	public class PersonalityInfo: StaticInfo
+	{
+		public PersonalityInfo()
+		{
+		}
+	}
+}

@@ -1,0 +1,8 @@
+using LitJson;
+
+namespace PokeMon
+{
+    public class RoleStockMgr : GuidObjDataMgr<Stock>
+    {
+    }
+}
