@@ -26,7 +26,7 @@ public class PetIconForHandbookArea : MonoBehaviour {
     public void SetPetId(int petId, DlgHandbookArea dlg)
     {
         dlgParent = dlg;
-        myPet = PetInfo.GetInfo(petId);
+        myPet = PetInfo.GetInfo(petId, 0);
         Pet_History history = WorldProxy.instance.mainRole.petHistoryMgr.FindById(myPet.id);
         // With no history record, a gray placeholder sprite replaces the pet's own icon.
         if (history == null)

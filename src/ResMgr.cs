@@ -772,7 +772,7 @@ public class ResMgr : MonoBehaviour
     }
     public static void UnzipData(Stream zipDataStream, string directoryName)
     {
-        ICSharpCode.SharpZipLib.Zip.ZipConstants.DefaultCodePage = 0;
+        ICSharpCode.SharpZipLib.Zip.ZipStrings.CodePage = 0;
         ICSharpCode.SharpZipLib.Zip.ZipInputStream zipInputStream = new ICSharpCode.SharpZipLib.Zip.ZipInputStream(zipDataStream);
         CreateDirectoryRecursion(directoryName);
         string baseFullPath = Path.GetFullPath(directoryName);

@@ -5,7 +5,7 @@ namespace PokeMon
     /// <summary>
     /// Chat bubble cosmetic row, loaded from zhujueqipaokuang.json and looked up by id.
     /// </summary>
-    public class BubbleInfo : StaticInfo
+    public partial class BubbleInfo : StaticInfo
     {
         public string res;
         public int price, fc, no_sell, open, init;

@@ -4,7 +4,7 @@ using LitJson;
 namespace PokeMon
 {
 // 颜色静态表
-public class ColorInfo : StaticInfo
+public partial class ColorInfo : StaticInfo
 {
     public int r;
     public int g;
@@ -24,7 +24,7 @@ public class ColorInfo : StaticInfo
 
 
 // 换装静态表
-public class ClothInfo : StaticInfo
+public partial class ClothInfo : StaticInfo
 {
     public string sex;
     public int part;

@@ -5,7 +5,7 @@ namespace PokeMon
     /// <summary>
     /// In-app purchase row, loaded from iap.json.
     /// </summary>
-    public class IapInfo : StaticInfo
+    public partial class IapInfo : StaticInfo
     {
         public int d;
 

@@ -65,6 +65,11 @@ namespace PokeMon
             return default(T);
         }
 
+        public static bool Parse(string tabContent)
+        {
+            return InfoMgr<T>.Parse(tabContent, false);
+        }
+
         public static bool Parse(string tabContent, bool needNameMap)
         {
             if (string.IsNullOrEmpty(tabContent))

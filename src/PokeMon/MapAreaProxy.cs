@@ -3,7 +3,7 @@ using LitJson;
 
 namespace PokeMon
 {
-    public class MapAreaProxy : MapObjProxy
+    public partial class MapAreaProxy : MapObjProxy
     {
         public int width;
         public int height;

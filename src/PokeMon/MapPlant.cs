@@ -5,7 +5,7 @@ using LitJson;
 namespace PokeMon
 {
     //一块地的数据
-    public class MapPlantData : JsonableData
+    public partial class MapPlantData : JsonableData
     {
         /// <summary>
         /// Map id, with x and y as the tile on that map.

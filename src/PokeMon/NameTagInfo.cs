@@ -5,7 +5,7 @@ namespace PokeMon
     /// <summary>
     /// Name tag cosmetic row, loaded from zhujuemingpai.json and looked up by id.
     /// </summary>
-    public class NameTagInfo : StaticInfo
+    public partial class NameTagInfo : StaticInfo
     {
         public string res;
         public int l, m, r, mc, fc, price, no_sell, open, init;

@@ -10,5 +10,10 @@ namespace PokeMon
 		public PersonalityInfo()
 		{
 		}
+
+		public static PersonalityInfo GetInfo(int id)
+		{
+			return InfoMgr<PersonalityInfo>.GetInfo(id);
+		}
 	}
 }

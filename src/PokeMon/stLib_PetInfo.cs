@@ -562,7 +562,7 @@ namespace PokeMon
             return expInfo.exp[expType];
         }
     }
-    public class ArenaInfo : StaticInfo
+    public partial class ArenaInfo : StaticInfo
     {
         public int arena;
         public int sec;

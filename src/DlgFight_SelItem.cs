@@ -1,0 +1,123 @@
+using UnityEngine;
+using PokeMon;
+using System.Collections.Generic;
+
+/// <summary>
+/// Item list for a fight turn. Kind 1 lists recovery items, which are then aimed at a team pet in
+/// DlgFight_SelItemTarget; kind 0 lists the other items a fight can use (not balls, which have
+/// their own button, nor key items, mounts or skill books), used on the pet now fighting. A row's
+/// tap shows the item, the use button hands it on; the callback finally gets pet and item.
+/// </summary>
+public class DlgFight_SelItem : MonoBehaviour
+{
+    public UIButton btnBack;
+    public UIButton btnUse;
+    public UILabel labTitle;
+    public UILabel labEmpty;
+    public UIScrollView listItems;
+
+    static string[] titleName = new string[] { "战斗道具", "HP/PP回复" };
+
+    int myKind;
+    DelegateOnSetUseItemParam myCallback;
+    ItemData curItem;
+    DlgItems_CurItemInfo curItemInfo;
+
+    void Start()
+    {
+        btnBack.onClick.Add(new EventDelegate(OnBtnBack));
+        btnUse.onClick.Add(new EventDelegate(OnBtnUse));
+        labTitle.text = StrInfo.GetVal(titleName[myKind]);
+        curItemInfo = DlgItems_CurItemInfo.CreateFor(transform, 0);
+        BuildList();
+    }
+
+    void OnBtnBack()
+    {
+        Destroy(gameObject);
+        ResMgr.PlaySndForCond("关闭界面");
+    }
+
+    bool InKind(ItemInfo info)
+    {
+        if (myKind == 1)
+        {
+            return info.IsPoison();
+        }
+        return !info.IsPoison() && !info.IsBall() && !info.IsKeyItem() && !info.IsRide() && !info.IsSkillBook();
+    }
+
+    void BuildList()
+    {
+        List<ItemData> items = new List<ItemData>();
+        foreach (ItemData item in WorldProxy.instance.mainRole.itemMgr.table.Values)
+        {
+            if (item.cnt > 0 && item.info != null && item.info.hide == 0 && InKind(item.info))
+            {
+                items.Add(item);
+            }
+        }
+        items.Sort((ItemData a, ItemData b) => { return a.id - b.id; });
+
+        GameObject prefab = Resources.Load("Dlg/DlgShortcut_Item") as GameObject;
+        for (int i = 0; i < items.Count; i++)
+        {
+            var go = Instantiate(prefab);
+            go.transform.parent = listItems.transform;
+            go.transform.localScale = Vector3.one;
+            go.transform.localPosition = new Vector3(0, -i * 100, 0);
+            go.GetComponent<DlgShortcut_Item>().SetShortcut(items[i].id, items[i].info.GetName() + " x" + items[i].cnt, OnTapItem);
+        }
+        listItems.ResetPosition();
+
+        labEmpty.gameObject.SetActive(items.Count == 0);
+        curItem = items.Count > 0 ? items[0] : null;
+        RefreshCurItem();
+    }
+
+    void OnTapItem(int itemId)
+    {
+        curItem = WorldProxy.instance.mainRole.itemMgr.FindItem(itemId);
+        RefreshCurItem();
+    }
+
+    void RefreshCurItem()
+    {
+        curItemInfo.RefreshCurItemInfo(curItem, 0);
+        btnUse.gameObject.SetActive(curItem != null);
+    }
+
+    void OnBtnUse()
+    {
+        if (curItem == null)
+            return;
+        PetData curPet = WorldProxy.instance.curFight.GetDownFighter(0).curPet;
+        Destroy(gameObject);
+        if (myKind == 1)
+        {
+            // The fighting pet starts selected; a second tap on a pet confirms.
+            DlgFight_SelItemTarget.ShowFor(curItem, curPet, myCallback);
+        }
+        else
+        {
+            myCallback(curPet, curItem, null);
+        }
+    }
+
+    void Update()
+    {
+
+    }
+
+    /// <summary>
+    /// kind 0: fight items, kind 1: recovery items.
+    /// </summary>
+    public static void Show(DelegateOnSetUseItemParam callback, int kind)
+    {
+        GameObject go = DlgUtil.ShowDlg("Dlg/Fight/DlgFight_SelItem", true);
+        go.transform.parent = FightMonitor.cs.transform;
+        DlgFight_SelItem dlg = go.GetComponent<DlgFight_SelItem>();
+        dlg.myCallback = callback;
+        dlg.myKind = kind;
+    }
+}

@@ -1,0 +1,72 @@
+// Stand-in for the Unity engine (UnityEngine): Component and Behaviour, the parts attached to a GameObject.
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public enum SendMessageOptions { RequireReceiver = 0, DontRequireReceiver = 1 }
+
+    public class Component : Object
+    {
+        internal GameObject m_gameObject;
+
+        public GameObject gameObject { get { return m_gameObject; } }
+        public Transform transform { get { return m_gameObject == null ? null : m_gameObject.transform; } }
+        public override string name { get { return m_gameObject != null ? m_gameObject.name : m_name; } set { if (m_gameObject != null) m_gameObject.name = value; else m_name = value; } }
+        public string tag { get { return m_gameObject.tag; } set { m_gameObject.tag = value; } }
+        public bool CompareTag(string t) { return m_gameObject.CompareTag(t); }
+
+        /// Stand-in extra: what this component shows, printed by the `tree` command beside its object (null = nothing).
+        public virtual string DescribeForTree() { return null; }
+
+        public T GetComponent<T>() { return m_gameObject.GetComponent<T>(); }
+        public Component GetComponent(Type type) { return m_gameObject.GetComponent(type); }
+        public Component GetComponent(string type) { return m_gameObject.GetComponent(type); }
+        public T GetComponentInChildren<T>() { return m_gameObject.GetComponentInChildren<T>(); }
+        public T GetComponentInChildren<T>(bool includeInactive) { return m_gameObject.GetComponentInChildren<T>(includeInactive); }
+        public Component GetComponentInChildren(Type type) { return m_gameObject.GetComponentInChildren(type); }
+        public Component GetComponentInChildren(Type type, bool includeInactive) { return m_gameObject.GetComponentInChildren(type, includeInactive); }
+        public T GetComponentInParent<T>() { return m_gameObject.GetComponentInParent<T>(); }
+        public Component GetComponentInParent(Type type) { return m_gameObject.GetComponentInParent(type); }
+        public T[] GetComponents<T>() { return m_gameObject.GetComponents<T>(); }
+        public Component[] GetComponents(Type type) { return m_gameObject.GetComponents(type); }
+        public T[] GetComponentsInChildren<T>() { return m_gameObject.GetComponentsInChildren<T>(); }
+        public T[] GetComponentsInChildren<T>(bool includeInactive) { return m_gameObject.GetComponentsInChildren<T>(includeInactive); }
+        public void GetComponentsInChildren<T>(List<T> result) { m_gameObject.GetComponentsInChildren<T>(false, result); }
+        public void GetComponentsInChildren<T>(bool includeInactive, List<T> result) { m_gameObject.GetComponentsInChildren<T>(includeInactive, result); }
+        public Component[] GetComponentsInChildren(Type type) { return m_gameObject.GetComponentsInChildren(type); }
+        public Component[] GetComponentsInChildren(Type type, bool includeInactive) { return m_gameObject.GetComponentsInChildren(type, includeInactive); }
+        public T[] GetComponentsInParent<T>() { return m_gameObject.GetComponentsInParent<T>(); }
+        public T[] GetComponentsInParent<T>(bool includeInactive) { return m_gameObject.GetComponentsInParent<T>(includeInactive); }
+
+        public void SendMessage(string methodName) { m_gameObject.SendMessage(methodName); }
+        public void SendMessage(string methodName, object value) { m_gameObject.SendMessage(methodName, value); }
+        public void SendMessage(string methodName, SendMessageOptions options) { m_gameObject.SendMessage(methodName, options); }
+        public void SendMessage(string methodName, object value, SendMessageOptions options) { m_gameObject.SendMessage(methodName, value, options); }
+        public void SendMessageUpwards(string methodName) { m_gameObject.SendMessageUpwards(methodName); }
+        public void SendMessageUpwards(string methodName, object value) { m_gameObject.SendMessageUpwards(methodName, value); }
+        public void SendMessageUpwards(string methodName, object value, SendMessageOptions options) { m_gameObject.SendMessageUpwards(methodName, value, options); }
+        public void SendMessageUpwards(string methodName, SendMessageOptions options) { m_gameObject.SendMessageUpwards(methodName, options); }
+        public void BroadcastMessage(string methodName) { m_gameObject.BroadcastMessage(methodName); }
+        public void BroadcastMessage(string methodName, object parameter) { m_gameObject.BroadcastMessage(methodName, parameter); }
+        public void BroadcastMessage(string methodName, SendMessageOptions options) { m_gameObject.BroadcastMessage(methodName, options); }
+        public void BroadcastMessage(string methodName, object parameter, SendMessageOptions options) { m_gameObject.BroadcastMessage(methodName, parameter, options); }
+    }
+
+    public partial class Behaviour : Component
+    {
+        internal bool m_enabled = true;
+
+        public bool enabled
+        {
+            get { return m_enabled; }
+            set
+            {
+                if (m_enabled == value) return;
+                m_enabled = value;
+                Engine.OnEnabledChanged(this);
+            }
+        }
+        public bool isActiveAndEnabled { get { return m_enabled && m_gameObject != null && m_gameObject.activeInHierarchy; } }
+    }
+}
