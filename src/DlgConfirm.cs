@@ -7,6 +7,9 @@ using UnityEngine;
 /// </summary>
 public class DlgConfirm : MonoBehaviour
 {
+	// The response numbers OnBtnOK/OnBtnCancel pass.
+	public enum Resp { yes = 0, no = 1 }
+
 	// Use this for initialization
 	private void Start()
 	{
@@ -60,14 +63,14 @@ public class DlgConfirm : MonoBehaviour
 		}
 	}
 
-	public static void Show(string msg, PokeMon.DelegateObjParam confirmCallback, object param)
+	public static void Show(string msg, PokeMon.DelegateObjParam confirmCallback, object param = null)
 	{
 		GameObject go = DlgUtil.ShowDlg("Dlg/DlgConfirm", true);
 		DlgConfirm dlg = go.GetComponent<DlgConfirm>();
 		dlg.Init(msg, confirmCallback, param);
 	}
 
-	public static void Show(string msg, OnDlgConfirmReturn confirmCallback, object param)
+	public static void Show(string msg, OnDlgConfirmReturn confirmCallback, object param = null)
 	{
 		GameObject go = DlgUtil.ShowDlg("Dlg/DlgConfirm", true);
 		DlgConfirm dlg = go.GetComponent<DlgConfirm>();

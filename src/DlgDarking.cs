@@ -17,6 +17,7 @@ public class DlgDarking : MonoBehaviour
     const float fadeTime = 0.3f;
 
     float darkTime = 0;
+    bool bClosing = false;
 
     void Awake()
     {
@@ -48,6 +49,9 @@ public class DlgDarking : MonoBehaviour
             sprBlack.alpha = Mathf.Max(0f, sprBlack.alpha - Time.deltaTime / fadeTime);
             if (sprBlack.alpha <= 0f)
             {
+                // Destroy takes effect at the end of the frame; a BeginDark later in this frame
+                // makes a new cover instead of reviving this one.
+                bClosing = true;
                 Destroy(gameObject);
             }
         }
@@ -55,7 +59,7 @@ public class DlgDarking : MonoBehaviour
 
     public static void BeginDark(float seconds)
     {
-        if (cs == null)
+        if (cs == null || cs.bClosing)
         {
             GameObject go = DlgUtil.ShowDlg("Dlg/DlgDarking", false);
             go.GetComponent<DlgDarking>().sprBlack.alpha = 0f;

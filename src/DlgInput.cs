@@ -3,7 +3,7 @@ using UnityEngine;
 /// <summary>
 /// retVal holds the trimmed input string, or an empty string on cancel.
 /// </summary>
-public delegate void InputDlgCallback( object param, object retVal );
+public delegate void InputDlgCallback( object param, string retVal );
 
 public class DlgInput : MonoBehaviour
 {
@@ -54,7 +54,7 @@ public class DlgInput : MonoBehaviour
 		DoCallback();
 	}
 
-	public static void Show( string msg, InputDlgCallback callback, object callbackParam )
+	public static void Show( string msg, InputDlgCallback callback, object callbackParam = null )
 	{
 		GameObject dlg = DlgUtil.ShowDlg( "Dlg/DlgInput", true );
 		DlgInput script = dlg.GetComponent<DlgInput>();

@@ -12,7 +12,6 @@ public class DlgItems_CurItemInfo : MonoBehaviour
     public UILabel labItemName;
     public UILabel labItemCnt;
     public UILabel labItemDesc;
-    public GameObject goCurrency;
     public UISprite sprCurrency;
     public UILabel labCurrency;
 
@@ -28,7 +27,8 @@ public class DlgItems_CurItemInfo : MonoBehaviour
 
     public void RefreshCurItemInfo(ItemData item, int currencyType)
     {
-        goCurrency.SetActive(mode == 3);
+        sprCurrency.gameObject.SetActive(mode == 3);
+        labCurrency.gameObject.SetActive(mode == 3);
         if (mode == 3)
         {
             ItemInfo currency = ItemInfo.GetInfo(currencyType);

@@ -49,7 +49,7 @@ public class DlgMsg : MonoBehaviour {
 		this.callback = func;
 	}
 
-	public static GameObject Show(string message, float secondsAutoClose, DlgMsgCallback callback)
+	public static GameObject Show(string message, float secondsAutoClose, DlgMsgCallback callback = null)
 	{
 		GameObject go = DlgUtil.ShowDlg ("Dlg/DlgMsg", true);
 		DlgMsg dlg = go.GetComponent<DlgMsg> ();

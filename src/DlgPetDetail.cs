@@ -2,7 +2,7 @@ using System;
 using UnityEngine;
 using PokeMon;
 
-public delegate void DelegateOnChoosePet(object pet, object param);
+public delegate void DelegateOnChoosePet(PetData pet, object param);
 
 public class DlgPetDetail : MonitorBase {
 	public PetData curPet;

@@ -43,7 +43,7 @@ public class TieZhiInBox : MonoBehaviour {
 		TieZhiInBox.SetTieZhi(key, cnt, sprTieZhi, sprFrame, labCnt);
 	}
 
-	public static TieZhiInBox Create(Transform tParent, int id, int cnt) {
+	public static TieZhiInBox Create(Transform tParent, int id, int cnt = 0) {
 		GameObject go = Instantiate(Resources.Load("Dlg/Prefab/TieZhiInBox")) as GameObject;
 		go.transform.parent = tParent;
 		go.transform.localScale = Vector3.one;

@@ -25,19 +25,6 @@ using System.Text;
 
 namespace UnityEngine
 {
-    public class AssetBundleCreateRequest : AsyncOperation
-    {
-        internal AssetBundle m_bundle;
-        public AssetBundle assetBundle { get { return m_bundle; } }
-    }
-
-    public class AssetBundleRequest : AsyncOperation
-    {
-        internal Object[] m_assets = new Object[0];
-        public Object asset { get { return m_assets.Length > 0 ? m_assets[0] : null; } }
-        public Object[] allAssets { get { return m_assets; } }
-    }
-
     public class AssetBundle : Object
     {
         class Entry { public string path; public string content; }
@@ -52,21 +39,7 @@ namespace UnityEngine
             ab.m_name = Path.GetFileName(path);
             return ab;
         }
-        public static AssetBundle LoadFromFile(string path, uint crc) { return LoadFromFile(path); }
         public static AssetBundle LoadFromMemory(byte[] binary) { return binary == null ? null : Parse(Encoding.UTF8.GetString(binary)); }
-        public static AssetBundleCreateRequest LoadFromFileAsync(string path)
-        {
-            AssetBundleCreateRequest r = new AssetBundleCreateRequest { m_bundle = LoadFromFile(path) };
-            r.Complete();
-            return r;
-        }
-        public static AssetBundleCreateRequest LoadFromMemoryAsync(byte[] binary)
-        {
-            AssetBundleCreateRequest r = new AssetBundleCreateRequest { m_bundle = LoadFromMemory(binary) };
-            r.Complete();
-            return r;
-        }
-
         static AssetBundle Parse(string text)
         {
             AssetBundle ab = new AssetBundle();
@@ -104,8 +77,6 @@ namespace UnityEngine
         static string Strip(string p) { int dot = p.LastIndexOf('.'); return dot > p.LastIndexOf('/') && dot >= 0 ? p.Substring(0, dot) : p; }
         static string Ext(Entry e) { return Path.GetExtension(e.path).ToLowerInvariant(); }
 
-        public string[] GetAllAssetNames() { return m_entries.ConvertAll(e => e.path.ToLowerInvariant()).ToArray(); }
-        public bool Contains(string name) { return Find(name) != null; }
 
         public Object LoadAsset(string name) { return LoadAsset(name, typeof(Object)); }
         public T LoadAsset<T>(string name) where T : Object { return (T)LoadAsset(name, typeof(T)); }
@@ -142,19 +113,8 @@ namespace UnityEngine
             return o;
         }
 
-        public AssetBundleRequest LoadAssetAsync(string name) { return LoadAssetAsync(name, typeof(Object)); }
-        public AssetBundleRequest LoadAssetAsync<T>(string name) where T : Object { return LoadAssetAsync(name, typeof(T)); }
-        public AssetBundleRequest LoadAssetAsync(string name, Type type)
-        {
-            Object o = LoadAsset(name, type);
-            AssetBundleRequest r = new AssetBundleRequest { m_assets = o == null ? new Object[0] : new[] { o } };
-            r.Complete();
-            return r;
-        }
-
         /// A sprite sheet's sprites (other assets: the asset itself).
         public T[] LoadAssetWithSubAssets<T>(string name) where T : Object { return Array.ConvertAll(LoadAssetWithSubAssets(name, typeof(T)), x => (T)x); }
-        public Object[] LoadAssetWithSubAssets(string name) { return LoadAssetWithSubAssets(name, typeof(Object)); }
         public Object[] LoadAssetWithSubAssets(string name, Type type)
         {
             Entry e = Find(name);
@@ -170,7 +130,9 @@ namespace UnityEngine
                 if (type == typeof(Object) || type == typeof(Sprite)) foreach (Sprite s in Resources.Sheet(e.content.Split('\n'))) r.Add(s);
                 return r;
             }
-            Object o = Load(e, type);
+            bool prefab = Ext(e) == ".prefab";
+            bool fits = type == typeof(Object) || (prefab ? type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type) : type == typeof(TextAsset));
+            Object o = fits ? Load(e, type) : null;
             if (o != null && type.IsInstanceOfType(o)) r.Add(o);
             return r;
         }
@@ -189,7 +151,6 @@ namespace UnityEngine
             if (unloadAllLoadedObjects) foreach (Object o in m_loaded.Values) if (o is GameObject) Engine.DestroyNow(o);
             m_loaded.Clear();
         }
-        public static void UnloadAllAssetBundles(bool unloadAllObjects) { }
     }
 
     public class AssetBundleManifest : Object
@@ -216,11 +177,6 @@ namespace UnityEngine
             }
             return result.ToArray();
         }
-        public Hash128 GetAssetBundleHash(string assetBundleName) { return new Hash128(); }
     }
 
-    public struct Hash128
-    {
-        public override string ToString() { return "00000000000000000000000000000000"; }
-    }
 }

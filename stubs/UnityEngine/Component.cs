@@ -26,8 +26,6 @@ namespace UnityEngine
         public T GetComponentInChildren<T>(bool includeInactive) { return m_gameObject.GetComponentInChildren<T>(includeInactive); }
         public Component GetComponentInChildren(Type type) { return m_gameObject.GetComponentInChildren(type); }
         public Component GetComponentInChildren(Type type, bool includeInactive) { return m_gameObject.GetComponentInChildren(type, includeInactive); }
-        public T GetComponentInParent<T>() { return m_gameObject.GetComponentInParent<T>(); }
-        public Component GetComponentInParent(Type type) { return m_gameObject.GetComponentInParent(type); }
         public T[] GetComponents<T>() { return m_gameObject.GetComponents<T>(); }
         public Component[] GetComponents(Type type) { return m_gameObject.GetComponents(type); }
         public T[] GetComponentsInChildren<T>() { return m_gameObject.GetComponentsInChildren<T>(); }
@@ -36,17 +34,11 @@ namespace UnityEngine
         public void GetComponentsInChildren<T>(bool includeInactive, List<T> result) { m_gameObject.GetComponentsInChildren<T>(includeInactive, result); }
         public Component[] GetComponentsInChildren(Type type) { return m_gameObject.GetComponentsInChildren(type); }
         public Component[] GetComponentsInChildren(Type type, bool includeInactive) { return m_gameObject.GetComponentsInChildren(type, includeInactive); }
-        public T[] GetComponentsInParent<T>() { return m_gameObject.GetComponentsInParent<T>(); }
-        public T[] GetComponentsInParent<T>(bool includeInactive) { return m_gameObject.GetComponentsInParent<T>(includeInactive); }
 
         public void SendMessage(string methodName) { m_gameObject.SendMessage(methodName); }
         public void SendMessage(string methodName, object value) { m_gameObject.SendMessage(methodName, value); }
         public void SendMessage(string methodName, SendMessageOptions options) { m_gameObject.SendMessage(methodName, options); }
         public void SendMessage(string methodName, object value, SendMessageOptions options) { m_gameObject.SendMessage(methodName, value, options); }
-        public void SendMessageUpwards(string methodName) { m_gameObject.SendMessageUpwards(methodName); }
-        public void SendMessageUpwards(string methodName, object value) { m_gameObject.SendMessageUpwards(methodName, value); }
-        public void SendMessageUpwards(string methodName, object value, SendMessageOptions options) { m_gameObject.SendMessageUpwards(methodName, value, options); }
-        public void SendMessageUpwards(string methodName, SendMessageOptions options) { m_gameObject.SendMessageUpwards(methodName, options); }
         public void BroadcastMessage(string methodName) { m_gameObject.BroadcastMessage(methodName); }
         public void BroadcastMessage(string methodName, object parameter) { m_gameObject.BroadcastMessage(methodName, parameter); }
         public void BroadcastMessage(string methodName, SendMessageOptions options) { m_gameObject.BroadcastMessage(methodName, options); }

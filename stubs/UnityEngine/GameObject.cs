@@ -4,7 +4,6 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public enum PrimitiveType { Sphere, Capsule, Cylinder, Cube, Plane, Quad }
 
     public sealed class GameObject : Object
     {
@@ -14,7 +13,6 @@ namespace UnityEngine
         internal bool m_template;          // a prefab loaded from Resources / a bundle (or a clone being wired): not in the scene, runs nothing
         string m_tag = "Untagged";
         public int layer;
-        public bool isStatic;
 
         public GameObject() : this("New Game Object") { }
         public GameObject(string name) : this(name, null) { }
@@ -62,12 +60,6 @@ namespace UnityEngine
             m_activeSelf = value;
             if (was != activeInHierarchy) Engine.OnActiveChanged(this, !was);
         }
-        public void SetActiveRecursively(bool state)
-        {
-            SetActive(state);
-            foreach (Transform c in m_transform.m_children.ToArray()) c.m_gameObject.SetActiveRecursively(state);
-        }
-
         // ---- components ----
         public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
         public Component AddComponent(Type componentType)
@@ -116,26 +108,6 @@ namespace UnityEngine
         public Component[] GetComponentsInChildren(Type type) { return GetComponentsInChildren(type, false); }
         public Component[] GetComponentsInChildren(Type type, bool includeInactive) { List<Component> l = new List<Component>(); Collect(type, true, includeInactive, false, l); return l.ToArray(); }
 
-        public T GetComponentInParent<T>() { return (T)(object)GetComponentInParent(typeof(T)); }
-        public Component GetComponentInParent(Type type)
-        {
-            for (Transform t = m_transform; t != null; t = t.m_parent)
-            {
-                if (!t.m_gameObject.activeInHierarchy) continue;
-                Component c = t.m_gameObject.GetComponent(type);
-                if (c != null) return c;
-            }
-            return null;
-        }
-        public T[] GetComponentsInParent<T>() { return GetComponentsInParent<T>(false); }
-        public T[] GetComponentsInParent<T>(bool includeInactive)
-        {
-            List<T> l = new List<T>();
-            for (Transform t = m_transform; t != null; t = t.m_parent)
-                if (includeInactive || t.m_gameObject.activeInHierarchy) t.m_gameObject.Collect(typeof(T), false, true, false, l);
-            return l.ToArray();
-        }
-
         internal void Collect<T>(Type type, bool children, bool includeInactive, bool firstOnly, List<T> into)
         {
             if (!includeInactive && !activeInHierarchy) return;
@@ -159,16 +131,6 @@ namespace UnityEngine
             if (!any && options == SendMessageOptions.RequireReceiver)
                 Debug.LogError("SendMessage " + methodName + " has no receiver!");
         }
-        public void SendMessageUpwards(string methodName) { SendMessageUpwards(methodName, null, SendMessageOptions.RequireReceiver); }
-        public void SendMessageUpwards(string methodName, object value) { SendMessageUpwards(methodName, value, SendMessageOptions.RequireReceiver); }
-        public void SendMessageUpwards(string methodName, SendMessageOptions options) { SendMessageUpwards(methodName, null, options); }
-        public void SendMessageUpwards(string methodName, object value, SendMessageOptions options)
-        {
-            bool any = false;
-            for (Transform t = m_transform; t != null; t = t.m_parent) any |= Engine.SendToObject(t.m_gameObject, methodName, value);
-            if (!any && options == SendMessageOptions.RequireReceiver)
-                Debug.LogError("SendMessage " + methodName + " has no receiver!");
-        }
         public void BroadcastMessage(string methodName) { BroadcastMessage(methodName, null, SendMessageOptions.RequireReceiver); }
         public void BroadcastMessage(string methodName, object parameter) { BroadcastMessage(methodName, parameter, SendMessageOptions.RequireReceiver); }
         public void BroadcastMessage(string methodName, SendMessageOptions options) { BroadcastMessage(methodName, null, options); }
@@ -189,25 +151,5 @@ namespace UnityEngine
         // ---- finding ----
         /// Finds an active object by its exact name (dialog names contain '/'), else by a '/' path of names.
         public static GameObject Find(string name) { return Engine.FindActive(name); }
-        public static GameObject FindWithTag(string tag) { return FindGameObjectWithTag(tag); }
-        public static GameObject FindGameObjectWithTag(string tag)
-        {
-            foreach (GameObject go in Engine.Objects()) if (go.inScene && go.activeInHierarchy && go.m_tag == tag) return go;
-            return null;
-        }
-        public static GameObject[] FindGameObjectsWithTag(string tag)
-        {
-            List<GameObject> l = new List<GameObject>();
-            foreach (GameObject go in Engine.Objects()) if (go.inScene && go.activeInHierarchy && go.m_tag == tag) l.Add(go);
-            return l.ToArray();
-        }
-
-        public static GameObject CreatePrimitive(PrimitiveType type)
-        {
-            GameObject go = new GameObject(type.ToString());
-            go.AddComponent<MeshFilter>();
-            go.AddComponent<MeshRenderer>();
-            return go;
-        }
     }
 }

@@ -22,21 +22,11 @@ namespace UnityEngine
         public static float Distance(Vector2 a, Vector2 b) { return (a - b).magnitude; }
         public static float Dot(Vector2 a, Vector2 b) { return a.x * b.x + a.y * b.y; }
         public static Vector2 Lerp(Vector2 a, Vector2 b, float t) { t = Mathf.Clamp01(t); return new Vector2(a.x + (b.x - a.x) * t, a.y + (b.y - a.y) * t); }
-        public static Vector2 LerpUnclamped(Vector2 a, Vector2 b, float t) { return new Vector2(a.x + (b.x - a.x) * t, a.y + (b.y - a.y) * t); }
         public static Vector2 MoveTowards(Vector2 current, Vector2 target, float maxDistanceDelta)
         {
             Vector2 d = target - current; float m = d.magnitude;
             if (m <= maxDistanceDelta || m == 0f) return target;
             return current + d / m * maxDistanceDelta;
-        }
-        public static Vector2 Scale(Vector2 a, Vector2 b) { return new Vector2(a.x * b.x, a.y * b.y); }
-        public static Vector2 Min(Vector2 a, Vector2 b) { return new Vector2(Math.Min(a.x, b.x), Math.Min(a.y, b.y)); }
-        public static Vector2 Max(Vector2 a, Vector2 b) { return new Vector2(Math.Max(a.x, b.x), Math.Max(a.y, b.y)); }
-        public static float Angle(Vector2 from, Vector2 to)
-        {
-            float d = (float)Math.Sqrt(from.sqrMagnitude * to.sqrMagnitude);
-            if (d < 1e-15f) return 0f;
-            return (float)Math.Acos(Mathf.Clamp(Dot(from, to) / d, -1f, 1f)) * Mathf.Rad2Deg;
         }
         public static Vector2 operator +(Vector2 a, Vector2 b) { return new Vector2(a.x + b.x, a.y + b.y); }
         public static Vector2 operator -(Vector2 a, Vector2 b) { return new Vector2(a.x - b.x, a.y - b.y); }
@@ -80,11 +70,9 @@ namespace UnityEngine
         public static float Magnitude(Vector3 v) { return v.magnitude; }
         public static float Distance(Vector3 a, Vector3 b) { return (a - b).magnitude; }
         public static float Dot(Vector3 a, Vector3 b) { return a.x * b.x + a.y * b.y + a.z * b.z; }
-        public static Vector3 Cross(Vector3 a, Vector3 b) { return new Vector3(a.y * b.z - a.z * b.y, a.z * b.x - a.x * b.z, a.x * b.y - a.y * b.x); }
         public static Vector3 Scale(Vector3 a, Vector3 b) { return new Vector3(a.x * b.x, a.y * b.y, a.z * b.z); }
         public static Vector3 Lerp(Vector3 a, Vector3 b, float t) { return LerpUnclamped(a, b, Mathf.Clamp01(t)); }
         public static Vector3 LerpUnclamped(Vector3 a, Vector3 b, float t) { return new Vector3(a.x + (b.x - a.x) * t, a.y + (b.y - a.y) * t, a.z + (b.z - a.z) * t); }
-        public static Vector3 Slerp(Vector3 a, Vector3 b, float t) { return Lerp(a, b, t); }
         public static Vector3 MoveTowards(Vector3 current, Vector3 target, float maxDistanceDelta)
         {
             Vector3 d = target - current; float m = d.magnitude;
@@ -93,21 +81,6 @@ namespace UnityEngine
         }
         public static Vector3 Min(Vector3 a, Vector3 b) { return new Vector3(Math.Min(a.x, b.x), Math.Min(a.y, b.y), Math.Min(a.z, b.z)); }
         public static Vector3 Max(Vector3 a, Vector3 b) { return new Vector3(Math.Max(a.x, b.x), Math.Max(a.y, b.y), Math.Max(a.z, b.z)); }
-        public static Vector3 Project(Vector3 v, Vector3 n) { float s = Dot(n, n); return s < 1e-15f ? zero : n * Dot(v, n) / s; }
-        public static Vector3 ClampMagnitude(Vector3 v, float max) { return v.sqrMagnitude > max * max ? v.normalized * max : v; }
-        public static float Angle(Vector3 from, Vector3 to)
-        {
-            float d = (float)Math.Sqrt(from.sqrMagnitude * to.sqrMagnitude);
-            if (d < 1e-15f) return 0f;
-            return (float)Math.Acos(Mathf.Clamp(Dot(from, to) / d, -1f, 1f)) * Mathf.Rad2Deg;
-        }
-        public static Vector3 SmoothDamp(Vector3 current, Vector3 target, ref Vector3 currentVelocity, float smoothTime)
-        {
-            float vx = currentVelocity.x, vy = currentVelocity.y, vz = currentVelocity.z;
-            Vector3 r = new Vector3(Mathf.SmoothDamp(current.x, target.x, ref vx, smoothTime), Mathf.SmoothDamp(current.y, target.y, ref vy, smoothTime), Mathf.SmoothDamp(current.z, target.z, ref vz, smoothTime));
-            currentVelocity = new Vector3(vx, vy, vz);
-            return r;
-        }
         public static Vector3 operator +(Vector3 a, Vector3 b) { return new Vector3(a.x + b.x, a.y + b.y, a.z + b.z); }
         public static Vector3 operator -(Vector3 a, Vector3 b) { return new Vector3(a.x - b.x, a.y - b.y, a.z - b.z); }
         public static Vector3 operator -(Vector3 a) { return new Vector3(-a.x, -a.y, -a.z); }
@@ -138,7 +111,6 @@ namespace UnityEngine
         public static Vector4 one { get { return new Vector4(1, 1, 1, 1); } }
         public float magnitude { get { return (float)Math.Sqrt(x * x + y * y + z * z + w * w); } }
         public void Set(float nx, float ny, float nz, float nw) { x = nx; y = ny; z = nz; w = nw; }
-        public static Vector4 Lerp(Vector4 a, Vector4 b, float t) { t = Mathf.Clamp01(t); return a + (b - a) * t; }
         public static Vector4 operator +(Vector4 a, Vector4 b) { return new Vector4(a.x + b.x, a.y + b.y, a.z + b.z, a.w + b.w); }
         public static Vector4 operator -(Vector4 a, Vector4 b) { return new Vector4(a.x - b.x, a.y - b.y, a.z - b.z, a.w - b.w); }
         public static Vector4 operator *(Vector4 a, float d) { return new Vector4(a.x * d, a.y * d, a.z * d, a.w * d); }
@@ -219,162 +191,10 @@ namespace UnityEngine
             set { this = Euler(value); }
         }
         static float Norm(float a) { a %= 360f; if (a < 0f) a += 360f; return a; }
-        public static Quaternion FromToRotation(Vector3 from, Vector3 to)
-        {
-            Vector3 a = from.normalized, b = to.normalized;
-            float d = Vector3.Dot(a, b);
-            if (d < -0.999999f)
-            {
-                Vector3 axis = Vector3.Cross(Vector3.right, a);
-                if (axis.sqrMagnitude < 1e-6f) axis = Vector3.Cross(Vector3.up, a);
-                return AngleAxis(180f, axis);
-            }
-            Vector3 c = Vector3.Cross(a, b);
-            return Normalize(new Quaternion(c.x, c.y, c.z, 1f + d));
-        }
-        public static Quaternion LookRotation(Vector3 forward) { return LookRotation(forward, Vector3.up); }
-        public static Quaternion LookRotation(Vector3 forward, Vector3 upwards)
-        {
-            Vector3 f = forward.normalized;
-            if (f.sqrMagnitude < 1e-10f) return identity;
-            Vector3 r = Vector3.Cross(upwards, f).normalized;
-            if (r.sqrMagnitude < 1e-10f) return FromToRotation(Vector3.forward, f);
-            Vector3 u = Vector3.Cross(f, r);
-            float m00 = r.x, m01 = u.x, m02 = f.x, m10 = r.y, m11 = u.y, m12 = f.y, m20 = r.z, m21 = u.z, m22 = f.z;
-            float tr = m00 + m11 + m22;
-            Quaternion q;
-            if (tr > 0f) { float s = (float)Math.Sqrt(tr + 1f) * 2f; q = new Quaternion((m21 - m12) / s, (m02 - m20) / s, (m10 - m01) / s, 0.25f * s); }
-            else if (m00 > m11 && m00 > m22) { float s = (float)Math.Sqrt(1f + m00 - m11 - m22) * 2f; q = new Quaternion(0.25f * s, (m01 + m10) / s, (m02 + m20) / s, (m21 - m12) / s); }
-            else if (m11 > m22) { float s = (float)Math.Sqrt(1f + m11 - m00 - m22) * 2f; q = new Quaternion((m01 + m10) / s, 0.25f * s, (m12 + m21) / s, (m02 - m20) / s); }
-            else { float s = (float)Math.Sqrt(1f + m22 - m00 - m11) * 2f; q = new Quaternion((m02 + m20) / s, (m12 + m21) / s, 0.25f * s, (m10 - m01) / s); }
-            return Normalize(q);
-        }
-        public static Quaternion Normalize(Quaternion q)
-        {
-            float m = (float)Math.Sqrt(Dot(q, q));
-            return m < 1e-10f ? identity : new Quaternion(q.x / m, q.y / m, q.z / m, q.w / m);
-        }
-        public static Quaternion Slerp(Quaternion a, Quaternion b, float t) { return SlerpUnclamped(a, b, Mathf.Clamp01(t)); }
-        public static Quaternion SlerpUnclamped(Quaternion a, Quaternion b, float t)
-        {
-            float d = Dot(a, b);
-            if (d < 0f) { b = new Quaternion(-b.x, -b.y, -b.z, -b.w); d = -d; }
-            if (d > 0.9995f) return Lerp(a, b, t);
-            float th = (float)Math.Acos(d), s = (float)Math.Sin(th);
-            float wa = (float)Math.Sin((1f - t) * th) / s, wb = (float)Math.Sin(t * th) / s;
-            return new Quaternion(a.x * wa + b.x * wb, a.y * wa + b.y * wb, a.z * wa + b.z * wb, a.w * wa + b.w * wb);
-        }
-        public static Quaternion Lerp(Quaternion a, Quaternion b, float t)
-        {
-            t = Mathf.Clamp01(t);
-            if (Dot(a, b) < 0f) b = new Quaternion(-b.x, -b.y, -b.z, -b.w);
-            return Normalize(new Quaternion(a.x + (b.x - a.x) * t, a.y + (b.y - a.y) * t, a.z + (b.z - a.z) * t, a.w + (b.w - a.w) * t));
-        }
-        public static Quaternion RotateTowards(Quaternion from, Quaternion to, float maxDegreesDelta)
-        {
-            float angle = Angle(from, to);
-            return angle == 0f ? to : SlerpUnclamped(from, to, Math.Min(1f, maxDegreesDelta / angle));
-        }
-        public static float Angle(Quaternion a, Quaternion b)
-        {
-            float d = Math.Min(Math.Abs(Dot(a, b)), 1f);
-            return d > 0.999999f ? 0f : (float)Math.Acos(d) * 2f * Mathf.Rad2Deg;
-        }
         public bool Equals(Quaternion o) { return x == o.x && y == o.y && z == o.z && w == o.w; }
         public override bool Equals(object o) { return o is Quaternion && Equals((Quaternion)o); }
         public override int GetHashCode() { return x.GetHashCode() ^ (y.GetHashCode() << 2) ^ (z.GetHashCode() >> 2) ^ (w.GetHashCode() >> 1); }
         public override string ToString() { return string.Format("({0:F1}, {1:F1}, {2:F1}, {3:F1})", x, y, z, w); }
-    }
-
-    public struct Matrix4x4
-    {
-        public float m00, m01, m02, m03, m10, m11, m12, m13, m20, m21, m22, m23, m30, m31, m32, m33;
-        public float this[int row, int col]
-        {
-            get { return Get(row + col * 4); }
-            set { Set(row + col * 4, value); }
-        }
-        float Get(int i)
-        {
-            switch (i)
-            {
-                case 0: return m00; case 1: return m10; case 2: return m20; case 3: return m30;
-                case 4: return m01; case 5: return m11; case 6: return m21; case 7: return m31;
-                case 8: return m02; case 9: return m12; case 10: return m22; case 11: return m32;
-                case 12: return m03; case 13: return m13; case 14: return m23; default: return m33;
-            }
-        }
-        void Set(int i, float v)
-        {
-            switch (i)
-            {
-                case 0: m00 = v; break; case 1: m10 = v; break; case 2: m20 = v; break; case 3: m30 = v; break;
-                case 4: m01 = v; break; case 5: m11 = v; break; case 6: m21 = v; break; case 7: m31 = v; break;
-                case 8: m02 = v; break; case 9: m12 = v; break; case 10: m22 = v; break; case 11: m32 = v; break;
-                case 12: m03 = v; break; case 13: m13 = v; break; case 14: m23 = v; break; default: m33 = v; break;
-            }
-        }
-        public static Matrix4x4 identity { get { Matrix4x4 m = new Matrix4x4(); m.m00 = m.m11 = m.m22 = m.m33 = 1f; return m; } }
-        public static Matrix4x4 zero { get { return new Matrix4x4(); } }
-        public static Matrix4x4 TRS(Vector3 pos, Quaternion q, Vector3 s)
-        {
-            Vector3 c0 = q * new Vector3(s.x, 0, 0), c1 = q * new Vector3(0, s.y, 0), c2 = q * new Vector3(0, 0, s.z);
-            Matrix4x4 m = identity;
-            m.m00 = c0.x; m.m10 = c0.y; m.m20 = c0.z;
-            m.m01 = c1.x; m.m11 = c1.y; m.m21 = c1.z;
-            m.m02 = c2.x; m.m12 = c2.y; m.m22 = c2.z;
-            m.m03 = pos.x; m.m13 = pos.y; m.m23 = pos.z;
-            return m;
-        }
-        public static Matrix4x4 operator *(Matrix4x4 a, Matrix4x4 b)
-        {
-            Matrix4x4 r = new Matrix4x4();
-            for (int i = 0; i < 4; i++)
-                for (int j = 0; j < 4; j++)
-                {
-                    float s = 0f;
-                    for (int k = 0; k < 4; k++) s += a[i, k] * b[k, j];
-                    r[i, j] = s;
-                }
-            return r;
-        }
-        public Vector3 MultiplyPoint(Vector3 p)
-        {
-            float w = m30 * p.x + m31 * p.y + m32 * p.z + m33;
-            Vector3 r = MultiplyPoint3x4(p);
-            return w == 0f || w == 1f ? r : r / w;
-        }
-        public Vector3 MultiplyPoint3x4(Vector3 p)
-        {
-            return new Vector3(m00 * p.x + m01 * p.y + m02 * p.z + m03, m10 * p.x + m11 * p.y + m12 * p.z + m13, m20 * p.x + m21 * p.y + m22 * p.z + m23);
-        }
-        public Vector3 MultiplyVector(Vector3 v)
-        {
-            return new Vector3(m00 * v.x + m01 * v.y + m02 * v.z, m10 * v.x + m11 * v.y + m12 * v.z, m20 * v.x + m21 * v.y + m22 * v.z);
-        }
-        public Matrix4x4 inverse
-        {
-            get
-            {
-                // Gauss-Jordan elimination
-                float[,] a = new float[4, 8];
-                for (int i = 0; i < 4; i++) { for (int j = 0; j < 4; j++) a[i, j] = this[i, j]; a[i, i + 4] = 1f; }
-                for (int c = 0; c < 4; c++)
-                {
-                    int p = c;
-                    for (int r = c + 1; r < 4; r++) if (Math.Abs(a[r, c]) > Math.Abs(a[p, c])) p = r;
-                    if (Math.Abs(a[p, c]) < 1e-12f) return zero;
-                    for (int j = 0; j < 8; j++) { float t = a[c, j]; a[c, j] = a[p, j]; a[p, j] = t; }
-                    float d = a[c, c];
-                    for (int j = 0; j < 8; j++) a[c, j] /= d;
-                    for (int r = 0; r < 4; r++)
-                        if (r != c) { float f = a[r, c]; for (int j = 0; j < 8; j++) a[r, j] -= f * a[c, j]; }
-                }
-                Matrix4x4 m = new Matrix4x4();
-                for (int i = 0; i < 4; i++) for (int j = 0; j < 4; j++) m[i, j] = a[i, j + 4];
-                return m;
-            }
-        }
     }
 
     public struct Color : IEquatable<Color>
@@ -398,7 +218,6 @@ namespace UnityEngine
             get { return i == 0 ? r : i == 1 ? g : i == 2 ? b : a; }
             set { if (i == 0) r = value; else if (i == 1) g = value; else if (i == 2) b = value; else a = value; }
         }
-        public float grayscale { get { return 0.299f * r + 0.587f * g + 0.114f * b; } }
         public static Color Lerp(Color x, Color y, float t) { t = Mathf.Clamp01(t); return new Color(x.r + (y.r - x.r) * t, x.g + (y.g - x.g) * t, x.b + (y.b - x.b) * t, x.a + (y.a - x.a) * t); }
         public static Color operator +(Color x, Color y) { return new Color(x.r + y.r, x.g + y.g, x.b + y.b, x.a + y.a); }
         public static Color operator -(Color x, Color y) { return new Color(x.r - y.r, x.g - y.g, x.b - y.b, x.a - y.a); }
@@ -455,17 +274,6 @@ namespace UnityEngine
         public override string ToString() { return string.Format("(x:{0:F2}, y:{1:F2}, width:{2:F2}, height:{3:F2})", x, y, width, height); }
     }
 
-    public struct Bounds
-    {
-        public Vector3 center, extents;
-        public Bounds(Vector3 center, Vector3 size) { this.center = center; extents = size * 0.5f; }
-        public Vector3 size { get { return extents * 2f; } set { extents = value * 0.5f; } }
-        public Vector3 min { get { return center - extents; } }
-        public Vector3 max { get { return center + extents; } }
-        public bool Contains(Vector3 p) { Vector3 a = min, b = max; return p.x >= a.x && p.x <= b.x && p.y >= a.y && p.y <= b.y && p.z >= a.z && p.z <= b.z; }
-        public void Encapsulate(Vector3 p) { Vector3 a = Vector3.Min(min, p), b = Vector3.Max(max, p); center = (a + b) * 0.5f; extents = (b - a) * 0.5f; }
-    }
-
     public static class Mathf
     {
         public const float PI = 3.14159274f;
@@ -510,43 +318,19 @@ namespace UnityEngine
         public static float Clamp01(float value) { return value < 0f ? 0f : value > 1f ? 1f : value; }
         public static float Lerp(float a, float b, float t) { return a + (b - a) * Clamp01(t); }
         public static float LerpUnclamped(float a, float b, float t) { return a + (b - a) * t; }
-        public static float LerpAngle(float a, float b, float t) { float d = Repeat(b - a, 360f); if (d > 180f) d -= 360f; return a + d * Clamp01(t); }
-        public static float InverseLerp(float a, float b, float value) { return a != b ? Clamp01((value - a) / (b - a)) : 0f; }
         public static float MoveTowards(float current, float target, float maxDelta) { return Math.Abs(target - current) <= maxDelta ? target : current + Sign(target - current) * maxDelta; }
         public static float Repeat(float t, float length) { return Clamp(t - Floor(t / length) * length, 0f, length); }
         public static float PingPong(float t, float length) { t = Repeat(t, length * 2f); return length - Math.Abs(t - length); }
-        public static float DeltaAngle(float current, float target) { float d = Repeat(target - current, 360f); if (d > 180f) d -= 360f; return d; }
         public static bool Approximately(float a, float b) { return Math.Abs(b - a) < Math.Max(1E-06f * Math.Max(Math.Abs(a), Math.Abs(b)), 1.17549435E-38f * 8f); }
-        public static float SmoothStep(float from, float to, float t) { t = Clamp01(t); t = -2f * t * t * t + 3f * t * t; return to * t + from * (1f - t); }
-        public static float SmoothDamp(float current, float target, ref float currentVelocity, float smoothTime)
-        {
-            smoothTime = Math.Max(0.0001f, smoothTime);
-            float omega = 2f / smoothTime, x = omega * Time.deltaTime;
-            float exp = 1f / (1f + x + 0.48f * x * x + 0.235f * x * x * x);
-            float change = current - target;
-            float temp = (currentVelocity + omega * change) * Time.deltaTime;
-            currentVelocity = (currentVelocity - omega * temp) * exp;
-            float output = target + (change + temp) * exp;
-            if (target - current > 0f == output > target) { output = target; currentVelocity = (output - target) / Time.deltaTime; }
-            return output;
-        }
-        public static bool IsPowerOfTwo(int value) { return value > 0 && (value & (value - 1)) == 0; }
-        public static int NextPowerOfTwo(int value) { int p = 1; while (p < value) p <<= 1; return p; }
-        public static int ClosestPowerOfTwo(int value) { int p = NextPowerOfTwo(value); return p - value > value - p / 2 ? p / 2 : p; }
     }
 
     public static class Random
     {
         static System.Random s_rng = new System.Random();
-        public static int seed { set { s_rng = new System.Random(value); } }
-        public static void InitState(int s) { s_rng = new System.Random(s); }
         /// Inclusive min, exclusive max (max returned as min when max <= min).
         public static int Range(int min, int max) { return max <= min ? min : s_rng.Next(min, max); }
         /// Inclusive min and max.
         public static float Range(float min, float max) { return min + (float)s_rng.NextDouble() * (max - min); }
         public static float value { get { return (float)s_rng.NextDouble(); } }
-        public static Vector2 insideUnitCircle { get { float a = Range(0f, Mathf.PI * 2f), r = Mathf.Sqrt(value); return new Vector2(Mathf.Cos(a) * r, Mathf.Sin(a) * r); } }
-        public static Vector3 insideUnitSphere { get { Vector3 v; do { v = new Vector3(Range(-1f, 1f), Range(-1f, 1f), Range(-1f, 1f)); } while (v.sqrMagnitude > 1f); return v; } }
-        public static Quaternion rotation { get { return Quaternion.Euler(Range(0f, 360f), Range(0f, 360f), Range(0f, 360f)); } }
     }
 }

@@ -6,36 +6,24 @@ using System.Text;
 
 namespace UnityEngine
 {
-    /// Game time: a fixed step of 1/30 s per frame (advanced by GameLoop.Step).
+    /// Game time: a fixed step of 1/30 s per frame (advanced by GameLoop.Step); timeScale scales time and deltaTime.
     public static class Time
     {
         public const float step = 1f / 30f;
-        internal static float s_time, s_unscaledTime, s_realtime;
-        internal static int s_frameCount;
+        static float s_time, s_realtime;
+        static int s_frameCount;
         public static float timeScale = 1f;
-        public static float fixedDeltaTime = 0.02f;
-        public static float maximumDeltaTime = 0.333f;
         public static float time { get { return s_time; } }
-        public static float timeSinceLevelLoad { get { return s_time; } }
-        public static float unscaledTime { get { return s_unscaledTime; } }
         public static float deltaTime { get { return step * timeScale; } }
-        public static float unscaledDeltaTime { get { return step; } }
-        public static float smoothDeltaTime { get { return deltaTime; } }
         public static float realtimeSinceStartup { get { return s_realtime; } }
         public static int frameCount { get { return s_frameCount; } }
-        internal static void Advance()
-        {
-            s_time += deltaTime; s_unscaledTime += step; s_realtime += step; s_frameCount++;
-        }
-        internal static void Reset() { s_time = s_unscaledTime = s_realtime = 0f; s_frameCount = 0; timeScale = 1f; }
+        internal static void Advance() { s_time += deltaTime; s_realtime += step; s_frameCount++; }
+        internal static void Reset() { s_time = s_realtime = 0f; s_frameCount = 0; timeScale = 1f; }
     }
-
-    public enum LogType { Error = 0, Assert = 1, Warning = 2, Log = 3, Exception = 4 }
 
     /// Log lines go to the standard error stream (the console's standard output is the game screen).
     public static class Debug
     {
-        public static bool isDebugBuild = true;
         /// Stand-in extra: where log lines go (null: the standard error stream).
         public static TextWriter writer;
 
@@ -45,22 +33,9 @@ namespace UnityEngine
             lock (w) w.WriteLine(kind + (message == null ? "Null" : message.ToString()));
         }
         public static void Log(object message) { Write("", message); }
-        public static void Log(object message, Object context) { Write("", message); }
-        public static void LogFormat(string format, params object[] args) { Write("", string.Format(format, args)); }
         public static void LogWarning(object message) { Write("Warning: ", message); }
-        public static void LogWarning(object message, Object context) { Write("Warning: ", message); }
-        public static void LogWarningFormat(string format, params object[] args) { Write("Warning: ", string.Format(format, args)); }
         public static void LogError(object message) { Write("Error: ", message); }
-        public static void LogError(object message, Object context) { Write("Error: ", message); }
-        public static void LogErrorFormat(string format, params object[] args) { Write("Error: ", string.Format(format, args)); }
         public static void LogException(Exception exception) { Write("Exception: ", exception); }
-        public static void LogException(Exception exception, Object context) { Write("Exception: ", exception); }
-        public static void Assert(bool condition) { if (!condition) Write("Assertion failed", ""); }
-        public static void Assert(bool condition, object message) { if (!condition) Write("Assertion failed: ", message); }
-        public static void DrawLine(Vector3 start, Vector3 end) { }
-        public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
-        public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration) { }
-        public static void Break() { }
     }
 
     public enum KeyCode
@@ -83,48 +58,21 @@ namespace UnityEngine
         Mouse0 = 323, Mouse1, Mouse2, Mouse3, Mouse4, Mouse5, Mouse6
     }
 
-    public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
-    public struct Touch
-    {
-        public int fingerId;
-        public Vector2 position;
-        public Vector2 deltaPosition;
-        public TouchPhase phase;
-        public int tapCount;
-    }
-
     /// Keys pressed with the console's `key NAME` command are down for one frame; there is no mouse or touch.
     public static class Input
     {
         static HashSet<KeyCode> s_down = new HashSet<KeyCode>(), s_pending = new HashSet<KeyCode>();
         public static Vector3 mousePosition = Vector3.zero;
-        public static bool multiTouchEnabled = true;
         public static int touchCount { get { return 0; } }
-        public static Touch[] touches { get { return new Touch[0]; } }
-        public static Touch GetTouch(int index) { throw new ArgumentOutOfRangeException("index"); }
         public static bool anyKey { get { return s_down.Count > 0; } }
         public static bool anyKeyDown { get { return s_down.Count > 0; } }
-        public static string inputString { get { return ""; } }
 
         public static bool GetKeyDown(KeyCode key) { return s_down.Contains(key); }
         public static bool GetKey(KeyCode key) { return s_down.Contains(key); }
         public static bool GetKeyUp(KeyCode key) { return false; }
-        public static bool GetKeyDown(string name) { return GetKeyDown(Parse(name)); }
-        public static bool GetKey(string name) { return GetKey(Parse(name)); }
-        public static bool GetKeyUp(string name) { return false; }
-        public static bool GetMouseButtonDown(int button) { return s_down.Contains(KeyCode.Mouse0 + button); }
-        public static bool GetMouseButton(int button) { return s_down.Contains(KeyCode.Mouse0 + button); }
+        public static bool GetMouseButtonDown(int button) { return false; }
+        public static bool GetMouseButton(int button) { return false; }
         public static bool GetMouseButtonUp(int button) { return false; }
-        public static float GetAxis(string axisName) { return 0f; }
-        public static float GetAxisRaw(string axisName) { return 0f; }
-        public static bool GetButtonDown(string buttonName) { return false; }
-        public static bool GetButton(string buttonName) { return false; }
-
-        static KeyCode Parse(string name)
-        {
-            KeyCode k;
-            return Enum.TryParse(name, true, out k) ? k : KeyCode.None;
-        }
 
         /// Stand-in extra: presses a key for the next frame.
         internal static void Press(KeyCode key) { s_pending.Add(key); }
@@ -134,29 +82,17 @@ namespace UnityEngine
 
     public sealed class SleepTimeout { public const int NeverSleep = -1; public const int SystemSetting = -2; }
 
-    public enum ScreenOrientation { Unknown = 0, Portrait = 1, PortraitUpsideDown = 2, LandscapeLeft = 3, LandscapeRight = 4, AutoRotation = 5, Landscape = 3 }
-
-    public struct Resolution { public int width, height, refreshRate; }
-
     public static class Screen
     {
         public static int width = 720;
         public static int height = 1280;
-        public static float dpi = 320f;
         public static int sleepTimeout = SleepTimeout.SystemSetting;
-        public static bool fullScreen;
-        public static ScreenOrientation orientation = ScreenOrientation.Portrait;
-        public static bool autorotateToPortrait, autorotateToPortraitUpsideDown, autorotateToLandscapeLeft, autorotateToLandscapeRight;
-        public static Resolution currentResolution { get { return new Resolution { width = width, height = height, refreshRate = 30 }; } }
-        public static void SetResolution(int w, int h, bool full) { width = w; height = h; fullScreen = full; }
     }
 
     public enum RuntimePlatform
     {
-        OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13, LinuxEditor = 16, WebGLPlayer = 17
+        OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13
     }
-    public enum NetworkReachability { NotReachable = 0, ReachableViaCarrierDataNetwork = 1, ReachableViaLocalAreaNetwork = 2 }
-    public enum SystemLanguage { Chinese = 6, English = 10, Japanese = 22, Korean = 23, ChineseSimplified = 40, ChineseTraditional = 41, Unknown = 42 }
 
     public static class Application
     {
@@ -176,28 +112,14 @@ namespace UnityEngine
             }
             set { s_persistentDataPath = value == null ? null : Path.GetFullPath(value); }
         }
-        public static string dataPath { get { return AppContext.BaseDirectory.TrimEnd('/', '\\'); } }
-        public static string streamingAssetsPath { get { return Path.Combine(AppContext.BaseDirectory, "StreamingAssets"); } }
-        public static string temporaryCachePath { get { string p = Path.Combine(persistentDataPath, "cache"); Directory.CreateDirectory(p); return p; } }
         public static RuntimePlatform platform = RuntimePlatform.LinuxPlayer;
         public static bool isEditor { get { return false; } }
-        public static bool isPlaying { get { return true; } }
-        public static bool isMobilePlatform { get { return false; } }
-        public static bool runInBackground = true;
-        public static int targetFrameRate = 30;
-        public static string version = "1.0";
-        public static string productName = "Game";
-        public static string identifier = "game";
-        public static string bundleIdentifier { get { return identifier; } }
-        public static string unityVersion { get { return "5.6.0f3"; } }
-        public static SystemLanguage systemLanguage = SystemLanguage.ChineseSimplified;
-        public static NetworkReachability internetReachability { get { return NetworkReachability.ReachableViaLocalAreaNetwork; } }
         public static void Quit() { GameLoop.quitRequested = true; }
-        public static void OpenURL(string url) { Debug.Log("OpenURL " + url); }
     }
 
     public static class SystemInfo
     {
+        /// Made once and kept in the player preferences.
         public static string deviceUniqueIdentifier
         {
             get
@@ -208,10 +130,6 @@ namespace UnityEngine
             }
         }
         public static string deviceName { get { return Environment.MachineName; } }
-        public static string deviceModel { get { return "PC"; } }
-        public static string operatingSystem { get { return Environment.OSVersion.ToString(); } }
-        public static int systemMemorySize { get { return 4096; } }
-        public static int processorCount { get { return Environment.ProcessorCount; } }
     }
 
     /// Player preferences, kept in `PlayerPrefs.txt` under Application.persistentDataPath (one `key<TAB>type<TAB>value` a line).
@@ -288,15 +206,11 @@ namespace UnityEngine
         internal static void Reset() { s_values = null; s_loadedFrom = null; }
     }
 
-    // ---- attributes (no effect here) ----
+    // ---- attributes (no effect here, except RequireComponent: AddComponent adds the required types first) ----
     [AttributeUsage(AttributeTargets.Field)] public sealed class HideInInspector : Attribute { }
-    [AttributeUsage(AttributeTargets.Field, AllowMultiple = true)] public class PropertyAttribute : Attribute { }
-    public sealed class HeaderAttribute : PropertyAttribute { public readonly string header; public HeaderAttribute(string header) { this.header = header; } }
-    public sealed class RangeAttribute : PropertyAttribute { public readonly float min, max; public RangeAttribute(float min, float max) { this.min = min; this.max = max; } }
-    public sealed class TooltipAttribute : PropertyAttribute { public readonly string tooltip; public TooltipAttribute(string tooltip) { this.tooltip = tooltip; } }
-    public sealed class SpaceAttribute : PropertyAttribute { public readonly float height; public SpaceAttribute() { height = 8f; } public SpaceAttribute(float height) { this.height = height; } }
-    public sealed class MultilineAttribute : PropertyAttribute { public MultilineAttribute() { } public MultilineAttribute(int lines) { } }
-    public sealed class TextAreaAttribute : PropertyAttribute { public TextAreaAttribute() { } public TextAreaAttribute(int minLines, int maxLines) { } }
+    [AttributeUsage(AttributeTargets.Field)] public sealed class HeaderAttribute : Attribute { public readonly string header; public HeaderAttribute(string header) { this.header = header; } }
+    [AttributeUsage(AttributeTargets.Field)] public sealed class RangeAttribute : Attribute { public readonly float min, max; public RangeAttribute(float min, float max) { this.min = min; this.max = max; } }
+    [AttributeUsage(AttributeTargets.Field)] public sealed class TooltipAttribute : Attribute { public readonly string tooltip; public TooltipAttribute(string tooltip) { this.tooltip = tooltip; } }
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
     public sealed class RequireComponent : Attribute
     {
@@ -305,11 +219,6 @@ namespace UnityEngine
         public RequireComponent(Type requiredComponent, Type requiredComponent2) { m_Type0 = requiredComponent; m_Type1 = requiredComponent2; }
         public RequireComponent(Type requiredComponent, Type requiredComponent2, Type requiredComponent3) { m_Type0 = requiredComponent; m_Type1 = requiredComponent2; m_Type2 = requiredComponent3; }
     }
-    [AttributeUsage(AttributeTargets.Class)] public sealed class AddComponentMenu : Attribute { public AddComponentMenu(string menuName) { } public AddComponentMenu(string menuName, int order) { } }
+    [AttributeUsage(AttributeTargets.Class)] public sealed class AddComponentMenu : Attribute { public AddComponentMenu(string menuName) { } }
     [AttributeUsage(AttributeTargets.Class)] public sealed class ExecuteInEditMode : Attribute { }
-    [AttributeUsage(AttributeTargets.Class)] public sealed class DisallowMultipleComponent : Attribute { }
-    [AttributeUsage(AttributeTargets.Method)] public sealed class ContextMenu : Attribute { public ContextMenu(string itemName) { } }
-    [AttributeUsage(AttributeTargets.Class)] public sealed class CreateAssetMenuAttribute : Attribute { public string fileName, menuName; public int order; }
-    [AttributeUsage(AttributeTargets.Field)] public sealed class FormerlySerializedAsAttribute : Attribute { public FormerlySerializedAsAttribute(string oldName) { } }
-    [AttributeUsage(AttributeTargets.Method)] public sealed class RuntimeInitializeOnLoadMethodAttribute : Attribute { }
 }

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public enum HideFlags { None = 0, HideInHierarchy = 1, HideInInspector = 2, DontSaveInEditor = 4, NotEditable = 8, DontSaveInBuild = 16, DontUnloadUnusedAsset = 32, DontSave = 52, HideAndDontSave = 61 }
 
     public partial class Object
     {
@@ -12,7 +11,6 @@ namespace UnityEngine
         internal int m_id = s_nextId++;
         internal bool m_destroyed;
         internal string m_name = "";
-        public HideFlags hideFlags;
 
         public virtual string name { get { return m_name; } set { m_name = value; } }
 
@@ -80,9 +78,4 @@ namespace UnityEngine
         public static Object[] FindObjectsOfType(Type type) { return new List<Object>(Engine.FindAll(type, false)).ToArray(); }
     }
 
-    public class ScriptableObject : Object
-    {
-        public static T CreateInstance<T>() where T : ScriptableObject { return (T)CreateInstance(typeof(T)); }
-        public static ScriptableObject CreateInstance(Type type) { return (ScriptableObject)Activator.CreateInstance(type, true); }
-    }
 }

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public enum Space { World = 0, Self = 1 }
 
     public class Transform : Component, IEnumerable
     {
@@ -13,7 +12,6 @@ namespace UnityEngine
         Vector3 m_localPosition = Vector3.zero;
         Quaternion m_localRotation = Quaternion.identity;
         Vector3 m_localScale = Vector3.one;
-        public bool hasChanged;
 
         internal Transform() { }
 
@@ -49,20 +47,16 @@ namespace UnityEngine
             l.Remove(this);
             l.Insert(Mathf.Clamp(index, 0, l.Count), this);
         }
-        public void SetAsFirstSibling() { SetSiblingIndex(0); }
-        public void SetAsLastSibling() { if (m_parent != null) SetSiblingIndex(m_parent.m_children.Count); }
-        public bool IsChildOf(Transform p) { for (Transform t = this; t != null; t = t.m_parent) if (t == (object)p) return true; return false; }
 
         /// A child by name, or by a '/' path of names (inactive children included).
         public Transform Find(string n) { return Engine.FindPath(this, n, true); }
-        public Transform FindChild(string n) { return Find(n); }
 
         public IEnumerator GetEnumerator() { return m_children.ToArray().GetEnumerator(); }
 
         // ---- local values ----
-        public Vector3 localPosition { get { return m_localPosition; } set { m_localPosition = value; hasChanged = true; } }
-        public Quaternion localRotation { get { return m_localRotation; } set { m_localRotation = value; hasChanged = true; } }
-        public Vector3 localScale { get { return m_localScale; } set { m_localScale = value; hasChanged = true; } }
+        public Vector3 localPosition { get { return m_localPosition; } set { m_localPosition = value; } }
+        public Quaternion localRotation { get { return m_localRotation; } set { m_localRotation = value; } }
+        public Vector3 localScale { get { return m_localScale; } set { m_localScale = value; } }
         public Vector3 localEulerAngles { get { return m_localRotation.eulerAngles; } set { localRotation = Quaternion.Euler(value); } }
 
         // ---- world values ----
@@ -81,67 +75,19 @@ namespace UnityEngine
         {
             get { return m_parent == null ? m_localScale : Vector3.Scale(m_parent.lossyScale, m_localScale); }
         }
-        public Vector3 right { get { return rotation * Vector3.right; } set { rotation = Quaternion.FromToRotation(Vector3.right, value); } }
-        public Vector3 up { get { return rotation * Vector3.up; } set { rotation = Quaternion.FromToRotation(Vector3.up, value); } }
-        public Vector3 forward { get { return rotation * Vector3.forward; } set { rotation = Quaternion.LookRotation(value); } }
 
         public Vector3 TransformPoint(Vector3 p)
         {
             Vector3 local = m_localPosition + m_localRotation * Vector3.Scale(m_localScale, p);
             return m_parent == null ? local : m_parent.TransformPoint(local);
         }
-        public Vector3 TransformPoint(float x, float y, float z) { return TransformPoint(new Vector3(x, y, z)); }
         public Vector3 InverseTransformPoint(Vector3 p)
         {
             Vector3 inParent = m_parent == null ? p : m_parent.InverseTransformPoint(p);
             Vector3 v = Quaternion.Inverse(m_localRotation) * (inParent - m_localPosition);
             return new Vector3(Div(v.x, m_localScale.x), Div(v.y, m_localScale.y), Div(v.z, m_localScale.z));
         }
-        public Vector3 InverseTransformPoint(float x, float y, float z) { return InverseTransformPoint(new Vector3(x, y, z)); }
-        public Vector3 TransformDirection(Vector3 d) { return rotation * d; }
-        public Vector3 InverseTransformDirection(Vector3 d) { return Quaternion.Inverse(rotation) * d; }
-        public Vector3 TransformVector(Vector3 v) { return TransformPoint(v) - TransformPoint(Vector3.zero); }
-        public Vector3 InverseTransformVector(Vector3 v) { return InverseTransformPoint(v) - InverseTransformPoint(Vector3.zero); }
 
-        public Matrix4x4 localToWorldMatrix
-        {
-            get { Matrix4x4 m = Matrix4x4.TRS(m_localPosition, m_localRotation, m_localScale); return m_parent == null ? m : m_parent.localToWorldMatrix * m; }
-        }
-        public Matrix4x4 worldToLocalMatrix { get { return localToWorldMatrix.inverse; } }
-
-        public void Translate(Vector3 translation) { Translate(translation, Space.Self); }
-        public void Translate(Vector3 translation, Space relativeTo)
-        {
-            if (relativeTo == Space.World) position += translation; else position += TransformDirection(translation);
-        }
-        public void Translate(float x, float y, float z) { Translate(new Vector3(x, y, z)); }
-        public void Translate(Vector3 translation, Transform relativeTo)
-        {
-            position += relativeTo == null ? translation : relativeTo.TransformDirection(translation);
-        }
-        public void Rotate(Vector3 eulers) { Rotate(eulers, Space.Self); }
-        public void Rotate(Vector3 eulers, Space relativeTo)
-        {
-            Quaternion q = Quaternion.Euler(eulers);
-            if (relativeTo == Space.Self) localRotation = m_localRotation * q;
-            else rotation = q * rotation;
-        }
-        public void Rotate(float x, float y, float z) { Rotate(new Vector3(x, y, z)); }
-        public void Rotate(Vector3 axis, float angle) { Rotate(axis, angle, Space.Self); }
-        public void Rotate(Vector3 axis, float angle, Space relativeTo)
-        {
-            Quaternion q = Quaternion.AngleAxis(angle, axis);
-            if (relativeTo == Space.Self) localRotation = m_localRotation * q; else rotation = q * rotation;
-        }
-        public void RotateAround(Vector3 point, Vector3 axis, float angle)
-        {
-            Quaternion q = Quaternion.AngleAxis(angle, axis);
-            position = point + q * (position - point);
-            rotation = q * rotation;
-        }
-        public void LookAt(Transform target) { LookAt(target.position, Vector3.up); }
-        public void LookAt(Vector3 worldPosition) { LookAt(worldPosition, Vector3.up); }
-        public void LookAt(Vector3 worldPosition, Vector3 worldUp) { rotation = Quaternion.LookRotation(worldPosition - position, worldUp); }
 
         internal void CopyLocal(Transform from)
         {
@@ -149,13 +95,4 @@ namespace UnityEngine
         }
     }
 
-    public class RectTransform : Transform
-    {
-        public Vector2 anchoredPosition;
-        public Vector2 sizeDelta;
-        public Vector2 anchorMin;
-        public Vector2 anchorMax;
-        public Vector2 pivot = new Vector2(0.5f, 0.5f);
-        public Rect rect { get { return new Rect(-sizeDelta.x * pivot.x, -sizeDelta.y * pivot.y, sizeDelta.x, sizeDelta.y); } }
-    }
 }

@@ -40,7 +40,6 @@ namespace UnityEngine
         public string url, method = "GET";
         public byte[] body;
         public string contentType;
-        public Dictionary<string, string> headers = new Dictionary<string, string>();
         public string saveTo;                  // stream the body to this file
         public int timeoutSeconds;
         public CancellationTokenSource cancel = new CancellationTokenSource();
@@ -79,8 +78,6 @@ namespace UnityEngine
                     req.Content = new ByteArrayContent(body);
                     if (contentType != null) req.Content.Headers.TryAddWithoutValidation("Content-Type", contentType);
                 }
-                foreach (KeyValuePair<string, string> h in headers)
-                    if (!req.Headers.TryAddWithoutValidation(h.Key, h.Value) && req.Content != null) req.Content.Headers.TryAddWithoutValidation(h.Key, h.Value);
                 using (HttpResponseMessage resp = await s_client.SendAsync(req, HttpCompletionOption.ResponseHeadersRead, cancel.Token))
                 {
                     responseCode = (long)resp.StatusCode;
@@ -143,7 +140,6 @@ namespace UnityEngine
         string m_boundary = "----StandInBoundary" + Guid.NewGuid().ToString("N");
 
         public void AddField(string fieldName, string value) { m_fields.Add(new KeyValuePair<string, string>(fieldName, value ?? "")); }
-        public void AddField(string fieldName, string value, Encoding e) { AddField(fieldName, value); }
         public void AddField(string fieldName, int i) { AddField(fieldName, i.ToString()); }
         public void AddBinaryData(string fieldName, byte[] contents) { AddBinaryData(fieldName, contents, "file.dat", "application/octet-stream"); }
         public void AddBinaryData(string fieldName, byte[] contents, string fileName) { AddBinaryData(fieldName, contents, fileName, "application/octet-stream"); }
@@ -152,10 +148,6 @@ namespace UnityEngine
             m_files.Add(Tuple.Create(fieldName, contents, fileName ?? "file.dat", mimeType ?? "application/octet-stream"));
         }
 
-        public Dictionary<string, string> headers
-        {
-            get { return new Dictionary<string, string> { { "Content-Type", contentType } }; }
-        }
         internal string contentType
         {
             get { return m_files.Count > 0 ? "multipart/form-data; boundary=\"" + m_boundary + "\"" : "application/x-www-form-urlencoded"; }
@@ -197,15 +189,12 @@ namespace UnityEngine
         bool m_done;
         string m_url;
 
-        public WWW(string url) : this(url, null, null, null) { }
-        public WWW(string url, WWWForm form) : this(url, form.data, form.contentType, null) { }
-        public WWW(string url, byte[] postData) : this(url, postData, "application/x-www-form-urlencoded", null) { }
-        public WWW(string url, byte[] postData, Dictionary<string, string> headers) : this(url, postData, null, headers) { }
-        WWW(string url, byte[] postData, string contentType, Dictionary<string, string> headers)
+        public WWW(string url) : this(url, null, null) { }
+        public WWW(string url, WWWForm form) : this(url, form.data, form.contentType) { }
+        WWW(string url, byte[] postData, string contentType)
         {
             m_url = url;
             m_job = new HttpJob { url = url, method = postData == null ? "GET" : "POST", body = postData, contentType = contentType };
-            if (headers != null) foreach (KeyValuePair<string, string> h in headers) { if (h.Key.Equals("Content-Type", StringComparison.OrdinalIgnoreCase)) m_job.contentType = h.Value; else m_job.headers[h.Key] = h.Value; }
             m_job.onDone = () => m_done = true;
             m_job.Start();
         }
@@ -214,8 +203,6 @@ namespace UnityEngine
         public string url { get { return m_url; } }
         public bool isDone { get { return m_done; } }
         public float progress { get { return m_done ? 1f : m_job.total > 0 ? (float)Interlocked.Read(ref m_job.received) / m_job.total : 0f; } }
-        public float uploadProgress { get { return m_done ? 1f : 0f; } }
-        public int bytesDownloaded { get { return (int)Interlocked.Read(ref m_job.received); } }
         public string error { get { return m_done ? m_job.error : null; } }
         public byte[] bytes { get { return m_done && m_job.data != null ? m_job.data : new byte[0]; } }
         public string text
@@ -227,20 +214,11 @@ namespace UnityEngine
                 return Encoding.UTF8.GetString(b, skip, b.Length - skip);
             }
         }
-        public Dictionary<string, string> responseHeaders { get { return m_done ? m_job.responseHeaders : new Dictionary<string, string>(); } }
         public Texture2D texture { get { Texture2D t = new Texture2D(2, 2); t.LoadImage(bytes); return t; } }
-        public Texture2D textureNonReadable { get { return texture; } }
         public AssetBundle assetBundle { get { return AssetBundle.LoadFromMemory(bytes); } }
-        public AudioClip GetAudioClip() { return new AudioClip { m_name = m_url }; }
-        public AudioClip GetAudioClip(bool threeD) { return GetAudioClip(); }
-        public void LoadImageIntoTexture(Texture2D tex) { tex.LoadImage(bytes); }
         public void Dispose() { if (!m_job.finished) m_job.cancel.Cancel(); }
 
         public static string EscapeURL(string s) { return Uri.EscapeDataString(s ?? "").Replace("%20", "+"); }
-        public static string EscapeURL(string s, Encoding e) { return EscapeURL(s); }
-        public static string UnEscapeURL(string s) { return Uri.UnescapeDataString((s ?? "").Replace('+', ' ')); }
-        public static string UnEscapeURL(string s, Encoding e) { return UnEscapeURL(s); }
-        public static WWW LoadFromCacheOrDownload(string url, int version) { return new WWW(url); }
     }
 }
 
@@ -273,11 +251,6 @@ namespace UnityEngine.Networking
         public virtual void Dispose() { }
     }
 
-    public sealed class DownloadHandlerBuffer : DownloadHandler
-    {
-        public static string GetContent(UnityWebRequest www) { return www.downloadHandler.text; }
-    }
-
     /// Streams the body straight into a file.
     public sealed class DownloadHandlerFile : DownloadHandler
     {
@@ -295,78 +268,26 @@ namespace UnityEngine.Networking
         }
     }
 
-    public class UploadHandler : IDisposable
-    {
-        internal byte[] m_data;
-        public string contentType;
-        public byte[] data { get { return m_data; } }
-        public void Dispose() { }
-    }
-    public sealed class UploadHandlerRaw : UploadHandler
-    {
-        public UploadHandlerRaw(byte[] data) { m_data = data; }
-    }
-
+    /// A request; the body goes to its download handler (a file with DownloadHandlerFile). No body is sent (the game only GETs).
     public class UnityWebRequest : IDisposable
     {
-        public const string kHttpVerbGET = "GET", kHttpVerbHEAD = "HEAD", kHttpVerbPOST = "POST", kHttpVerbPUT = "PUT", kHttpVerbCREATE = "CREATE", kHttpVerbDELETE = "DELETE";
+        public const string kHttpVerbGET = "GET", kHttpVerbHEAD = "HEAD", kHttpVerbPOST = "POST", kHttpVerbPUT = "PUT", kHttpVerbDELETE = "DELETE";
 
         public string url;
         public string method = kHttpVerbGET;
         public DownloadHandler downloadHandler;
-        public UploadHandler uploadHandler;
         public int timeout;
-        public bool chunkedTransfer, useHttpContinue = true, disposeDownloadHandlerOnDispose = true, disposeUploadHandlerOnDispose = true;
-        public int redirectLimit = 32;
-        Dictionary<string, string> m_headers = new Dictionary<string, string>();
         HttpJob m_job;
         bool m_done;
         UnityWebRequestAsyncOperation m_op;
 
-        public UnityWebRequest() { }
         public UnityWebRequest(string url) { this.url = url; }
-        public UnityWebRequest(Uri uri) { url = uri.ToString(); }
-        public UnityWebRequest(string url, string method) { this.url = url; this.method = method; }
-        public UnityWebRequest(string url, string method, DownloadHandler downloadHandler, UploadHandler uploadHandler)
-        {
-            this.url = url; this.method = method; this.downloadHandler = downloadHandler; this.uploadHandler = uploadHandler;
-        }
-
-        public static UnityWebRequest Get(string uri) { return new UnityWebRequest(uri, kHttpVerbGET, new DownloadHandlerBuffer(), null); }
-        public static UnityWebRequest Head(string uri) { return new UnityWebRequest(uri, kHttpVerbHEAD); }
-        public static UnityWebRequest Delete(string uri) { return new UnityWebRequest(uri, kHttpVerbDELETE); }
-        public static UnityWebRequest Put(string uri, byte[] bodyData) { return new UnityWebRequest(uri, kHttpVerbPUT, new DownloadHandlerBuffer(), new UploadHandlerRaw(bodyData)); }
-        public static UnityWebRequest Put(string uri, string bodyData) { return Put(uri, Encoding.UTF8.GetBytes(bodyData)); }
-        public static UnityWebRequest Post(string uri, WWWForm formData)
-        {
-            return new UnityWebRequest(uri, kHttpVerbPOST, new DownloadHandlerBuffer(), new UploadHandlerRaw(formData.data) { contentType = formData.contentType });
-        }
-        public static UnityWebRequest Post(string uri, string postData)
-        {
-            return new UnityWebRequest(uri, kHttpVerbPOST, new DownloadHandlerBuffer(), new UploadHandlerRaw(Encoding.UTF8.GetBytes(WWW.EscapeURL(postData))) { contentType = "application/x-www-form-urlencoded" });
-        }
-        public static UnityWebRequest Post(string uri, Dictionary<string, string> formFields)
-        {
-            WWWForm f = new WWWForm();
-            foreach (KeyValuePair<string, string> p in formFields) f.AddField(p.Key, p.Value);
-            return Post(uri, f);
-        }
-
-        public void SetRequestHeader(string name, string value) { m_headers[name] = value; }
-        public string GetRequestHeader(string name) { string v; return m_headers.TryGetValue(name, out v) ? v : null; }
-        public string GetResponseHeader(string name) { string v; return m_done && m_job.responseHeaders.TryGetValue(name.ToUpperInvariant(), out v) ? v : null; }
-        public Dictionary<string, string> GetResponseHeaders() { return m_done ? m_job.responseHeaders : null; }
 
         public UnityWebRequestAsyncOperation SendWebRequest()
         {
             if (m_op != null) return m_op;
             m_op = new UnityWebRequestAsyncOperation { webRequest = this };
             m_job = new HttpJob { url = url, method = method, timeoutSeconds = timeout };
-            if (uploadHandler != null) { m_job.body = uploadHandler.data; m_job.contentType = uploadHandler.contentType; }
-            foreach (KeyValuePair<string, string> h in m_headers)
-            {
-                if (h.Key.Equals("Content-Type", StringComparison.OrdinalIgnoreCase)) m_job.contentType = h.Value; else m_job.headers[h.Key] = h.Value;
-            }
             if (downloadHandler != null) m_job.saveTo = downloadHandler.saveTo;
             m_job.onDone = () =>
             {
@@ -377,9 +298,8 @@ namespace UnityEngine.Networking
             m_job.Start();
             return m_op;
         }
-        public AsyncOperation Send() { return SendWebRequest(); }
         public void Abort() { if (m_job != null && !m_job.finished) m_job.cancel.Cancel(); }
-        public void Dispose() { if (downloadHandler != null && disposeDownloadHandlerOnDispose) downloadHandler.Dispose(); }
+        public void Dispose() { if (downloadHandler != null) downloadHandler.Dispose(); }
 
         public bool isDone { get { return m_done; } }
         public bool isNetworkError { get { return m_done && m_job.error != null && m_job.responseCode == 0; } }
@@ -390,12 +310,5 @@ namespace UnityEngine.Networking
         {
             get { if (m_job == null) return -1f; if (m_done) return 1f; return m_job.total > 0 ? (float)Interlocked.Read(ref m_job.received) / m_job.total : 0f; }
         }
-        public ulong downloadedBytes { get { return m_job == null ? 0UL : (ulong)Interlocked.Read(ref m_job.received); } }
-        public float uploadProgress { get { return m_done ? 1f : 0f; } }
-        public ulong uploadedBytes { get { return m_job != null && m_job.body != null && m_done ? (ulong)m_job.body.Length : 0UL; } }
-        public bool isModifiable { get { return m_op == null; } }
-
-        public static string EscapeURL(string s) { return WWW.EscapeURL(s); }
-        public static string UnEscapeURL(string s) { return WWW.UnEscapeURL(s); }
     }
 }
