@@ -40,6 +40,10 @@ public static class Program
 	/// </summary>
 	public static void BuildScene()
 	{
+		// WorldHost makes the WorldProxy that GameStart.Start hands the channel client to, so it
+		// starts first.
+		new GameObject("WorldHost").AddComponent<WorldHost>();
+
 		GameObject goRes = new GameObject("ResMgr");
 		goRes.SetActive(false);
 		goRes.AddComponent<AudioSource>();
@@ -59,8 +63,6 @@ public static class Program
 		GameObject goVer = new GameObject("labVer");
 		goVer.transform.parent = goStart.transform;
 		goStart.AddComponent<GameStart>().labVer = goVer.AddComponent<UILabel>();
-
-		new GameObject("WorldHost").AddComponent<WorldHost>();
 
 		goRes.SetActive(true);
 		goStart.SetActive(true);
