@@ -31,6 +31,8 @@ public class DlgHandbookArea : MonoBehaviour
         for (int i = 0; i < myRegion.handbook.Count; i++)
         {
             GameObject go = Instantiate(prefab) as GameObject;
+            // Each icon is named after its pet id, so an icon can be told from the others.
+            go.name = myRegion.handbook[i].id.ToString();
             go.transform.parent = listPets.transform;
             go.transform.localScale = Vector3.one;
             // Five columns 120 apart centred on x=0, rows 120 apart going down from y=0.

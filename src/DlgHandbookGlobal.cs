@@ -28,6 +28,8 @@ public class DlgHandbookGlobal : MonoBehaviour
         for (int i = 0; i < PetInfo.handbookGlobal.Count; i++)
         {
             GameObject go = Instantiate(prefab) as GameObject;
+            // Each cell is named after its pet id, so a cell can be told from the others.
+            go.name = PetInfo.handbookGlobal[i].id.ToString();
             go.transform.parent = listPets.transform;
             go.transform.localScale = Vector3.one;
             // Four columns 150 apart centred on x=0, rows 150 apart going down from y=0.

@@ -110,6 +110,8 @@ public class DlgHandbookSearch : MonoBehaviour
         for (int i = 0; i < searchTitle.Length; i++)
         {
             GameObject go = Instantiate(prefab) as GameObject;
+            // Rows are named after their criterion index.
+            go.name = i.ToString();
             go.transform.parent = goSearchItems.transform;
             go.transform.localScale = Vector3.one;
             // Rows run down 90 units apart from y=0.
@@ -151,6 +153,8 @@ public class DlgHandbookSearch : MonoBehaviour
         for (int i = 0; i < result.Count; i++)
         {
             GameObject go = Instantiate(prefab) as GameObject;
+            // Each result is named after its pet id.
+            go.name = result[i].id.ToString();
             go.transform.parent = listResult.transform;
             go.transform.localScale = Vector3.one;
             go.transform.localPosition = new Vector3(0, -i * 100, 0);

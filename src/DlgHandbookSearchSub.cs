@@ -23,6 +23,8 @@ public class DlgHandbookSearchSub : MonoBehaviour
         for (int i = 0; i < opts.Length; i++)
         {
             GameObject go = Instantiate(prefab) as GameObject;
+            // Rows are named after their option index.
+            go.name = i.ToString();
             go.transform.parent = listOpts.transform;
             go.transform.localScale = Vector3.one;
             // Rows run down 80 units apart from y=0.

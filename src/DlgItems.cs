@@ -162,6 +162,8 @@ public class DlgItems : MonitorBase
         for (int i = 0; i < items.Count; i++)
         {
             var go = Instantiate(prefab);
+            // Each row is named after its item id, so a row can be told from the others.
+            go.name = items[i].id.ToString();
             go.transform.parent = listItems.transform;
             go.transform.localScale = Vector3.one;
             // Rows run down 100 units apart from y=0.

@@ -39,6 +39,8 @@ public class DlgItems_SelPet : MonoBehaviour
             if (!petMgr.bag.ContainsKey(s))
                 continue;
             GameObject go = Instantiate(prefab) as GameObject;
+            // Each row is named after its pet's guid, so a row can be told from the others.
+            go.name = petMgr.bag[s].guid;
             go.transform.parent = goPetsParent.transform;
             go.transform.localScale = Vector3.one;
             // Rows run down 120 units apart from y=300.

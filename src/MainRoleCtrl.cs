@@ -41,6 +41,7 @@ public class MainRoleCtrl : LuaBehaviour
 			var jd = new JsonData ();
 			jd ["role"] = role.id.ToJsonData ();
 			WorldProxy.instance.SendDataToServer ("TapRole", jd);
+			UIMenuForRole.Show (role.id);
 		}
 	}
 

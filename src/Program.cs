@@ -54,9 +54,14 @@ public static class Program
 		GameObject goLogo = new GameObject("TextureLogo");
 		goLogo.AddComponent<UITexture>();
 		goLogo.transform.parent = goUiRoot.transform;
+		GameObject goMap = BuildMap(goUiRoot, goLogo);
+		GameObject goUiMap = BuildUIMap(goUiRoot);
 		GameObject goDlg = new GameObject("Dlg");
 		goDlg.transform.parent = goUiRoot.transform;
 		goDlg.AddComponent<DlgUtil>();
+		Child(goUiRoot, "fightSeParent");
+		GameObject goKeys = new GameObject("KeyInputMgr");
+		goKeys.AddComponent<KeyInputMgr>();
 
 		GameObject goStart = new GameObject("GameStart");
 		goStart.SetActive(false);
@@ -65,6 +70,104 @@ public static class Program
 		goStart.AddComponent<GameStart>().labVer = goVer.AddComponent<UILabel>();
 
 		goRes.SetActive(true);
+		goMap.SetActive(true);
+		goUiMap.SetActive(true);
 		goStart.SetActive(true);
+	}
+
+	static GameObject Child(GameObject parent, string name)
+	{
+		GameObject go = new GameObject(name);
+		go.transform.parent = parent.transform;
+		return go;
+	}
+
+	/// <summary>
+	/// The map view: MapMonitor moves its own object as the map root (MainRoleCtrl takes the main
+	/// role's grandparent as the root); the map and the main role hang under mapParent.
+	/// </summary>
+	static GameObject BuildMap(GameObject goUiRoot, GameObject goLogo)
+	{
+		GameObject goMap = Child(goUiRoot, "MapMonitor");
+		goMap.SetActive(false);
+		MapMonitor mm = goMap.AddComponent<MapMonitor>();
+		mm.goLogo = goLogo;
+		mm.mapParent = Child(goMap, "mapParent");
+		mm.goUILayer = Child(goMap, "goUILayer");
+		mm.goViewMask = Child(goMap, "goViewMask");
+		return goMap;
+	}
+
+	/// <summary>
+	/// The map's overlay: goContainer is the whole-screen tap catcher (tap to walk) and holds the
+	/// main ball, the notice line, the move stick, the action buttons for what the role faces
+	/// and the dark-map button; UIMap hides it all while no map is shown.
+	/// </summary>
+	static GameObject BuildUIMap(GameObject goUiRoot)
+	{
+		GameObject goUiMap = Child(goUiRoot, "UIMap");
+		goUiMap.SetActive(false);
+		UIMap uiMap = goUiMap.AddComponent<UIMap>();
+		GameObject goCont = Child(goUiMap, "goContainer");
+		goCont.AddComponent<UIWidget>();
+		goCont.AddComponent<UIButton>();
+		goCont.AddComponent<MapTapAt>();
+		uiMap.goContainer = goCont;
+
+		GameObject goBall = Child(goCont, "mainBall");
+		goBall.AddComponent<UISprite>().spriteName = "mainball";
+		goBall.AddComponent<UIButton>();
+		goBall.AddComponent<UIMainBall>();
+		uiMap.mainBall = goBall;
+
+		GameObject goNotice = Child(goCont, "notice");
+		UINotice notice = goNotice.AddComponent<UINotice>();
+		notice.sprBg = Child(goNotice, "sprBg").AddComponent<UISprite>();
+		notice.labNotice = Child(goNotice, "labNotice").AddComponent<UILabel>();
+		notice.btnChat = Child(goNotice, "btnChat").AddComponent<UIButton>();
+		uiMap.notice = goNotice;
+
+		// The stick: direction buttons named by their number first (0 up, 1 right, 2 down,
+		// 3 left), pressed and released through their event triggers.
+		GameObject goMove = Child(goCont, "PanelMoveCtrl");
+		goMove.AddComponent<UIPanel>();
+		UIMoveCtrl moveCtrl = goMove.AddComponent<UIMoveCtrl>();
+		GameObject goStick = Child(goMove, "container");
+		moveCtrl.container = goStick.AddComponent<UIWidget>();
+		moveCtrl.ta = goStick.AddComponent<TweenAlpha>();
+		string[] dirNames = { "0Up", "1Right", "2Down", "3Left" };
+		moveCtrl.btnDir = new UISprite[dirNames.Length];
+		for (int i = 0; i < dirNames.Length; i++)
+		{
+			GameObject goDir = Child(goStick, dirNames[i]);
+			moveCtrl.btnDir[i] = goDir.AddComponent<UISprite>();
+			UIEventTrigger trigger = goDir.AddComponent<UIEventTrigger>();
+			trigger.onPress.Add(new EventDelegate(moveCtrl.OnPressDir));
+			trigger.onRelease.Add(new EventDelegate(moveCtrl.OnReleaseDir));
+		}
+		moveCtrl.btnCenter = Child(goStick, "btnCenter").AddComponent<UIButton>();
+		uiMap.goMoveCtrl = goMove;
+
+		// Buttons for what the main role faces (talk, pick, fish...), shown by UIMapInteractive.
+		GameObject goOp = Child(goCont, "goNpcOperation");
+		UIMapInteractive interactive = goOp.AddComponent<UIMapInteractive>();
+		interactive.sprBg = Child(goOp, "sprBg").AddComponent<UISprite>();
+		interactive.tp = goOp.AddComponent<TweenPosition>();
+		interactive.btns = new UIButton[3];
+		for (int i = 0; i < interactive.btns.Length; i++)
+		{
+			GameObject goBtn = Child(goOp, "btn" + i);
+			goBtn.AddComponent<UISprite>();
+			interactive.btns[i] = goBtn.AddComponent<UIButton>();
+			Child(goBtn, "lab").AddComponent<UILabel>();
+			goBtn.SetActive(false);
+		}
+		uiMap.goNpcOperation = goOp;
+
+		GameObject goRight = Child(goCont, "goRightTop");
+		UIMapDark dark = goRight.AddComponent<UIMapDark>();
+		dark.btnDark = Child(goRight, "btnDark").AddComponent<UIButton>();
+		uiMap.goRightTop = goRight;
+		return goUiMap;
 	}
 }

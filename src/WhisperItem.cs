@@ -97,6 +97,8 @@ public class WhisperItem : MonitorBase {
 
 	public static void Create(UIScrollView list, WhisperData wd) {
 		GameObject go = (GameObject)Instantiate(Resources.Load("Dlg/Prefab/WhisperItem"));
+		// DlgChat.OnChatPrivate finds the row by this name to refresh it.
+		go.name = "WhisperItem" + wd.id;
 		go.transform.parent = list.transform;
 		go.transform.localScale = Vector3.one;
 		go.transform.localPosition = new Vector3(0, list.panel.height/2 + 68 - list.transform.childCount*136);

@@ -273,6 +273,7 @@ public class WorldHost : LuaBehaviour
 			{
 				luaOnJson.call(luaTab, this, oneEvent.json);
 			}
+			StoryLua.CallLua("OnJson", this, oneEvent.json);
 		}
 		else if (oneEvent.eventName == "DoLua")
 		{
@@ -354,6 +355,7 @@ public class WorldHost : LuaBehaviour
 			{
 				luaOnProp.call(luaTab, this, prop, val);
 			}
+			StoryLua.CallLua("OnProp", this, prop, val);
 		}
 		else if (oneEvent.eventName == "ShowUI")
 		{

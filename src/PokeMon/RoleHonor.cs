@@ -120,15 +120,17 @@ namespace PokeMon
     }
 
     /// <summary>
-    /// The role's standing with one fame (id is the FameInfo id): val points, from 0 up. The
-    /// points place it in one of the eight states of FameInfo.fameStateName.
+    /// The role's standing with one fame (id is the FameInfo id): val points, which may go below
+    /// 0. The points place it in one of the eight states of FameInfo.fameStateName; 0 points (also
+    /// a role with no record yet, which FameItem shows as a new Fame) is 中立.
     /// </summary>
     public class Fame : RoleObjData
     {
         /// <summary>
-        /// Points at which each state starts; the last state has no end.
+        /// Points at which each state starts; the first state also takes anything lower, the last
+        /// has no end.
         /// </summary>
-        public static int[] stateStart = new int[] { 0, 100, 300, 600, 1000, 1500, 2100, 2800 };
+        public static int[] stateStart = new int[] { -42000, -6000, -3000, 0, 3000, 9000, 21000, 42000 };
 
         public int val;
 

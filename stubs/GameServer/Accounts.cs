@@ -199,6 +199,9 @@ namespace GameServer
             return jd.ToJson();
         }
 
+        /// <summary>Servers 1..ServerCount in the list; each is served by this program's one game channel.</summary>
+        public const int ServerCount = 2;
+
         // GameStart.DoGetServerList: user_serial, pt, os -> ServerListMgr
         string ServerList(Dictionary<string, string> form)
         {
@@ -211,11 +214,14 @@ namespace GameServer
             jd["update_url"] = server.UpdateUrl;
             JsonData list = new JsonData();
             list.SetJsonType(JsonType.Array);
-            JsonData one = new JsonData();
-            one["name"] = "1服";
-            one["id"] = "1";
-            one["state"] = "正常";
-            list.Add(one);
+            for (int id = ServerCount; id >= 1; id--)    // newest first
+            {
+                JsonData one = new JsonData();
+                one["name"] = id + "服";
+                one["id"] = id.ToString();
+                one["state"] = "正常";
+                list.Add(one);
+            }
             jd["server_list"] = list;
             return jd.ToJson();
         }
@@ -237,11 +243,12 @@ namespace GameServer
             {
                 return Res(ErrLoginExpired);
             }
-            if (GetInt(form, "user_server") != 1)
+            int serverId = GetInt(form, "user_server");
+            if (serverId < 1 || serverId > ServerCount)
             {
                 return Res(ErrNoServer);
             }
-            a.server = 1;
+            a.server = serverId;
             a.game_key = Guid.NewGuid().ToString("N");
             Save();
             JsonData jd = new JsonData();

@@ -18,6 +18,13 @@ namespace GameServer
             public TcpClient tcp;
             public NetworkStream stream;
             public int serial;
+            public List<string> enterMap = new List<string>();   // the role's EnterMap, sent once the map is loaded
+        }
+
+        class Role
+        {
+            public string name;
+            public int sex;
         }
 
         readonly Server server;
@@ -25,9 +32,50 @@ namespace GameServer
         readonly List<TcpListener> listeners = new List<TcpListener>();
         public const int ChannelCount = 2;
 
+        readonly Dictionary<int, Role> roles;
+
         public Channel(Server server)
         {
             this.server = server;
+            roles = LoadRoles();
+        }
+
+        string RolesFile
+        {
+            get { return Path.Combine(server.DataDir, "roles.json"); }
+        }
+
+        /// <summary>The roles made so far (InitRole), by account serial, kept in DataDir/roles.json.</summary>
+        Dictionary<int, Role> LoadRoles()
+        {
+            Dictionary<int, Role> all = new Dictionary<int, Role>();
+            if (File.Exists(RolesFile))
+            {
+                JsonData jd = JsonMapper.ToObject(File.ReadAllText(RolesFile));
+                foreach (string key in jd.Keys)
+                {
+                    Role r = new Role();
+                    r.name = (string)jd[key]["name"];
+                    r.sex = (int)jd[key]["sex"];
+                    all[int.Parse(key)] = r;
+                }
+            }
+            return all;
+        }
+
+        void SaveRoles()
+        {
+            JsonData jd = new JsonData();
+            jd.SetJsonType(JsonType.Object);
+            foreach (KeyValuePair<int, Role> kv in roles)
+            {
+                JsonData one = new JsonData();
+                one["name"] = kv.Value.name;
+                one["sex"] = kv.Value.sex;
+                jd[kv.Key.ToString()] = one;
+            }
+            Directory.CreateDirectory(server.DataDir);
+            File.WriteAllText(RolesFile, jd.ToJson());
         }
 
         public int ClientCount
@@ -95,6 +143,18 @@ namespace GameServer
                     c.tcp.Close();
                 }
                 clients.Clear();
+            }
+        }
+
+        /// <summary>Closes every game client's connection; the channels keep listening.</summary>
+        public void CloseClients()
+        {
+            lock (clients)
+            {
+                foreach (Client c in clients)
+                {
+                    c.tcp.Close();
+                }
             }
         }
 
@@ -242,7 +302,44 @@ namespace GameServer
             {
                 case "EnterGame":
                     c.serial = (int)pkt["serial"];
-                    SendRole(c);
+                    Role made;
+                    lock (roles)
+                    {
+                        roles.TryGetValue(c.serial, out made);
+                    }
+                    if (made == null)
+                    {
+                        JsonData init = new JsonData();
+                        init["proto"] = "InitRole";
+                        Answer(c, init);
+                    }
+                    else
+                    {
+                        SendRole(c, made);
+                    }
+                    break;
+                case "InitRole":
+                    Role r = new Role();
+                    r.name = (string)pkt["name"];
+                    r.sex = (int)pkt["sex"];
+                    lock (roles)
+                    {
+                        roles[c.serial] = r;
+                        SaveRoles();
+                    }
+                    SendRole(c, r);
+                    break;
+                case "MapLoaded":
+                    List<string> enter;
+                    lock (c)
+                    {
+                        enter = new List<string>(c.enterMap);
+                        c.enterMap.Clear();
+                    }
+                    foreach (string e in enter)
+                    {
+                        Send(c, e);
+                    }
                     break;
                 case "ModifyPassword":
                 case "ModifyTradeCode":
@@ -257,26 +354,41 @@ namespace GameServer
         }
 
         /// <summary>
-        /// Sends the role file's packets in order. In it, the string values "$serial" (int),
-        /// "$ticks" (long, DateTime.Now.Ticks), "$now" (int, local unix time as PokeMon.Timer counts)
-        /// and "$day" (int, yyyymmdd) become numbers; inside longer strings they and "$name" (the
-        /// account name) are replaced as text.
+        /// Sends the role file's packets in order, for the role the account made (InitRole); the
+        /// role's EnterMap waits for the game's MapLoaded. In the file, the string values "$serial"
+        /// (int), "$sex" (int, the role's), "$ticks" (long, DateTime.Now.Ticks), "$now" (int, local
+        /// unix time as PokeMon.Timer counts) and "$day" (int, yyyymmdd) become numbers; inside longer
+        /// strings they and "$name" (the role's name) are replaced as text.
         /// </summary>
-        void SendRole(Client c)
+        void SendRole(Client c, Role role)
         {
-            Account a = server.accounts.FindBySerial(c.serial);
-            string name = a != null ? a.acc : "player" + c.serial;
+            string name = role.name;
             JsonData packets = JsonMapper.ToObject(File.ReadAllText(server.RoleFile));
             DateTime now = DateTime.Now;
             Dictionary<string, JsonData> vals = new Dictionary<string, JsonData>();
             vals["$serial"] = new JsonData(c.serial);
+            vals["$sex"] = new JsonData(role.sex);
             vals["$ticks"] = new JsonData(now.Ticks);
             vals["$now"] = new JsonData((int)(now - new DateTime(1970, 1, 1)).TotalSeconds);
             vals["$day"] = new JsonData(now.Year * 10000 + now.Month * 100 + now.Day);
+            lock (c)
+            {
+                c.enterMap.Clear();
+            }
             for (int i = 0; i < packets.Count; i++)
             {
                 packets[i] = Fill(packets[i], vals, name);
-                Send(c, packets[i].ToJson());
+                if ((string)packets[i]["proto"] == "EnterMap")
+                {
+                    lock (c)
+                    {
+                        c.enterMap.Add(packets[i].ToJson());
+                    }
+                }
+                else
+                {
+                    Send(c, packets[i].ToJson());
+                }
             }
             server.Log("role " + c.serial + " (" + name + "): sent " + packets.Count + " packets");
         }

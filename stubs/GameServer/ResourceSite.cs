@@ -13,6 +13,7 @@ namespace GameServer
     /// Paths below update_url ("/res/"), as ResMgr builds them from remotePath = update_url + res_ver + "/" + os + "/":
     ///   RESVER/OS/filelist.json   {"files":[{"name":..., "md5":...}]} of gamedata/bundles/
     ///   RESVER/OS/NAME            the bundle gamedata/bundles/NAME (name lower case)
+    ///   RESVER/OS/NAME.zip        a zip holding that one file (filelist.json or a bundle), as Downloader's zip mode fetches it
     ///   RESVER/preload.txt        gamedata/preload.txt, else empty
     ///   RESVER/gamedataVER.zip    gamedata/ zipped (static_table/..., mapdata/..., every folder but bundles/ and activity/)
     ///   RESVER/activity/FILE      gamedata/activity/FILE
@@ -134,6 +135,22 @@ namespace GameServer
             return ms.ToArray();
         }
 
+        static byte[] ZipOne(string entryName, byte[] bytes)
+        {
+            MemoryStream ms = new MemoryStream();
+            using (ZipOutputStream zip = new ZipOutputStream(ms))
+            {
+                zip.IsStreamOwner = false;
+                zip.UseZip64 = UseZip64.Off;
+                ZipEntry e = new ZipEntry(entryName);
+                e.Size = bytes.Length;
+                zip.PutNextEntry(e);
+                zip.Write(bytes, 0, bytes.Length);
+                zip.CloseEntry();
+            }
+            return ms.ToArray();
+        }
+
         /// <summary>The file at path (below /res/), or null.</summary>
         public byte[] Get(string path, out string type)
         {
@@ -166,6 +183,13 @@ namespace GameServer
                 return null;
             }
             string name = rest.Substring(slash + 1);    // below the os folder; every os gets the same bundles
+            if (name.EndsWith(".zip"))
+            {
+                // Downloader's zip mode: NAME.zip holds the file NAME, unzipped beside where NAME goes.
+                byte[] inner = Get(path.Substring(0, path.Length - 4), out type);
+                type = "application/zip";
+                return inner == null ? null : ZipOne(Path.GetFileName(name.Substring(0, name.Length - 4)), inner);
+            }
             if (name == "filelist.json")
             {
                 type = "application/json; charset=utf-8";

@@ -111,6 +111,12 @@ namespace GameServer
 
         public int ClientCount { get { return channel.ClientCount; } }
 
+        /// <summary>Closes the game clients' channel connections, as a server dropping them does.</summary>
+        public void CloseConnections()
+        {
+            channel.CloseClients();
+        }
+
         /// <summary>Every packet received from game clients so far, as JSON text, oldest first.</summary>
         public List<string> Received
         {

@@ -58,10 +58,10 @@ namespace UnityEngine
         Mouse0 = 323, Mouse1, Mouse2, Mouse3, Mouse4, Mouse5, Mouse6
     }
 
-    /// Keys pressed with the console's `key NAME` command are down for one frame; there is no mouse or touch.
+    /// Keys pressed with the console's `key NAME` command are down for one frame and come up the next; there is no mouse or touch.
     public static class Input
     {
-        static HashSet<KeyCode> s_down = new HashSet<KeyCode>(), s_pending = new HashSet<KeyCode>();
+        static HashSet<KeyCode> s_down = new HashSet<KeyCode>(), s_pending = new HashSet<KeyCode>(), s_up = new HashSet<KeyCode>();
         public static Vector3 mousePosition = Vector3.zero;
         public static int touchCount { get { return 0; } }
         public static bool anyKey { get { return s_down.Count > 0; } }
@@ -69,15 +69,15 @@ namespace UnityEngine
 
         public static bool GetKeyDown(KeyCode key) { return s_down.Contains(key); }
         public static bool GetKey(KeyCode key) { return s_down.Contains(key); }
-        public static bool GetKeyUp(KeyCode key) { return false; }
+        public static bool GetKeyUp(KeyCode key) { return s_up.Contains(key); }
         public static bool GetMouseButtonDown(int button) { return false; }
         public static bool GetMouseButton(int button) { return false; }
         public static bool GetMouseButtonUp(int button) { return false; }
 
         /// Stand-in extra: presses a key for the next frame.
         internal static void Press(KeyCode key) { s_pending.Add(key); }
-        internal static void BeginFrame() { s_down.Clear(); s_down.UnionWith(s_pending); s_pending.Clear(); }
-        internal static void Reset() { s_down.Clear(); s_pending.Clear(); }
+        internal static void BeginFrame() { s_up.Clear(); s_up.UnionWith(s_down); s_up.ExceptWith(s_pending); s_down.Clear(); s_down.UnionWith(s_pending); s_pending.Clear(); }
+        internal static void Reset() { s_down.Clear(); s_pending.Clear(); s_up.Clear(); }
     }
 
     public sealed class SleepTimeout { public const int NeverSleep = -1; public const int SystemSetting = -2; }

@@ -16,9 +16,16 @@ namespace Game.Tests
 		public readonly GameServer.Server server;
 		public readonly string dataDir;
 
+		// The versions the program starts with: statics outlive GameLoop.Reset in the test process,
+		// and a data folder without ver_data.txt/ver_res.txt must start from these, as a new process does.
+		static readonly string startVerData = ResMgr.ver_data;
+		static readonly string startVerRes = ResMgr.ver_res;
+
 		public GameSession()
 		{
 			GameLoop.Reset();
+			ResMgr.ver_data = startVerData;
+			ResMgr.ver_res = startVerRes;
 			dataDir = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
 			Directory.CreateDirectory(dataDir);
 			server = new GameServer.Server { DataDir = Path.Combine(dataDir, "server"), Output = TextWriter.Null };

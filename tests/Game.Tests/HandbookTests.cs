@@ -1,0 +1,68 @@
+using PokeMon;
+using Xunit;
+
+namespace Game.Tests
+{
+	public class HandbookTests
+	{
+		const string HandbookQuestDone = "{\"proto\":\"Quest\",\"data\":{\"uid\":10001,\"id\":25,\"dt\":1700000000,\"prop\":\"{}\"}}";
+
+		[Fact]
+		public void RegionShowsSeenAndCaughtFromThePetHistory()
+		{
+			PetInfo.handbookGlobal.Clear();
+			using (GameSession game = new GameSession())
+			{
+				PetJobs.EnterWorld(game);
+				game.server.SendJson(HandbookQuestDone);
+				string screen = PetJobs.OpenFromMainMenu(game, "btn1", "Dlg/DlgHandbook");
+				// The role's history: 叶芽兽 and 火尾狐 caught, 飞羽雀 only seen.
+				Assert.Contains("labGetCnt  label \"2\"", screen);
+				Assert.Contains("labUngetCnt  label \"3\"", screen);
+				game.Do("click Dlg/DlgHandbook/listArea/10000");
+				screen = game.WaitFor("Dlg/DlgHandbookArea");
+				Assert.Contains("labCount  label \"2/6\"", screen);
+				Assert.Contains("        7  button enabled\n          sprIcon  sprite \"handbook_pet_sprint_icon\"", screen);
+				game.Do("click Dlg/DlgHandbookArea/listPets/4");
+				Assert.Contains("labSelName  label \"004  火尾狐\"", game.WaitFor("004  火尾狐"));
+				game.Do("click Dlg/DlgHandbookArea/listPets/4");
+				screen = game.WaitFor("Dlg/DlgHandbookDetail");
+				Assert.Contains("labDesc  label \"尾巴上的火焰表示它的心情。\"", screen);
+				// Down skips the never-met 水泡龟 and 草原虫 to the seen-only 飞羽雀, whose entry stays hidden.
+				game.Do("click Dlg/DlgHandbookDetail/panelDetail/btnDown");
+				screen = game.WaitFor("016  飞羽雀");
+				Assert.Contains("labHeight  label \"???.?m\"", screen);
+				Assert.Contains("btnLook  button disabled", screen);
+			}
+		}
+
+		[Fact]
+		public void SearchFindsMetPetsMatchingEveryOption()
+		{
+			PetInfo.handbookGlobal.Clear();
+			using (GameSession game = new GameSession())
+			{
+				PetJobs.EnterWorld(game);
+				game.server.SendJson(HandbookQuestDone);
+				PetJobs.OpenFromMainMenu(game, "btn1", "Dlg/DlgHandbook");
+				game.Do("click Dlg/DlgHandbook/btnGlobal");
+				game.WaitFor("Dlg/DlgHandbookGlobal");
+				game.Do("click Dlg/DlgHandbookGlobal/btnSearch");
+				game.WaitFor("Dlg/DlgHandbookSearch");
+				// Colour (criterion 2): the options are 不限 then the colours in table order; 绿色 is 1.
+				game.Do("click Dlg/DlgHandbookSearch/goSearchItems/2");
+				string screen = game.WaitFor("Dlg/DlgHandbookSearchSub");
+				Assert.Contains("labOpt  label \"绿色\"", screen);
+				game.Do("click Dlg/DlgHandbookSearchSub/listOpts/1");
+				game.WaitFor("labSelVal  label \"绿色\"");
+				game.Do("click Dlg/DlgHandbookSearch/btnSearch");
+				screen = game.WaitFor("labResultCnt  label \"1\"");
+				// 叶芽兽 and 草原虫 are green, but 草原虫 was never met.
+				Assert.Contains("labResultCnt  label \"1\"", screen);
+				Assert.Contains("labName  label \"叶芽兽\"", screen);
+				game.Do("click Dlg/DlgHandbookSearch/listResult/1");
+				Assert.Contains("001  叶芽兽", game.WaitFor("Dlg/DlgHandbookDetail"));
+			}
+		}
+	}
+}

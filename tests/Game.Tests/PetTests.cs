@@ -1,0 +1,240 @@
+using System;
+using System.Threading;
+using LitJson;
+using PokeMon;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+	/// <summary>
+	/// The way into the world for the pet, bag and handbook jobs: the role of stubs/GameServer/role.json
+	/// (pets 10001-1 叶芽兽 and 10001-2 火尾狐, both level 5, in the bag).
+	/// </summary>
+	static class PetJobs
+	{
+		public const string Pet1 = "10001-1";
+		public const string Pet2 = "10001-2";
+
+		public static void EnterWorld(GameSession game)
+		{
+			game.WaitFor("Dlg/DlgLogin");
+			game.Do("click Dlg/DlgLogin/btnReg");
+			game.WaitFor("Dlg/DlgReg");
+			game.Do("type Dlg/DlgReg/inputName trainer1");
+			game.Do("type Dlg/DlgReg/inputPass secret1");
+			game.Do("type Dlg/DlgReg/inputPass2 secret1");
+			game.Do("click Dlg/DlgReg/btnReg");
+			game.WaitFor("Dlg/DlgEnterGame");
+			game.Do("click Dlg/DlgEnterGame/btnEnter");
+			game.WaitFor("Dlg/DlgCreateRole");
+			game.Do("type Dlg/DlgCreateRole/inputName 小智");
+			game.Do("click Dlg/DlgCreateRole/btnOK");
+			game.WaitFor("mainBall");
+		}
+
+		public static string OpenFromMainMenu(GameSession game, string btn, string dlg)
+		{
+			game.Do("click UIMap/goContainer/mainBall");
+			game.WaitFor("Dlg/DlgMainMenu");
+			game.Do("click Dlg/DlgMainMenu/" + btn);
+			return game.WaitFor(dlg);
+		}
+
+		/// <summary>Runs frames until the game has sent a packet of that proto; returns it (null after ten seconds).</summary>
+		public static JsonData WaitForPacket(GameSession game, string proto)
+		{
+			for (int i = 0; i < 500; i++)
+			{
+				string p = game.server.WaitForPacket(proto, 0);
+				if (p != null)
+					return JsonMapper.ToObject(p);
+				GameLoop.Step();
+				Thread.Sleep(20);
+			}
+			return null;
+		}
+	}
+
+	public class PetTests
+	{
+		[Fact]
+		public void PetDetailShowsStatsComputedFromTheTables()
+		{
+			using (GameSession game = new GameSession())
+			{
+				PetJobs.EnterWorld(game);
+				string screen = PetJobs.OpenFromMainMenu(game, "btn0", "Dlg/DlgPetsInBag");
+				Assert.Contains("label \"火尾狐\"", screen);
+				game.Do("click Dlg/DlgPetsInBag/goPetsParent/p");
+				screen = game.WaitFor("Dlg/DlgPetDetail");
+				// 叶芽兽 Lv5, base 45/49/49/65/65/45, IVs 15, nature 坦率 (neutral).
+				Assert.Contains("labHp  label \"20/20\"", screen);
+				Assert.Contains("labAttack  label \"10\"", screen);
+				Assert.Contains("labSpecAttack  label \"12\"", screen);
+				Assert.Contains("labCharactor  label \"坦率\"", screen);
+				Assert.Contains("labSpecAttr  label \"茂盛\"", screen);
+				Assert.Contains("labSkillName  label \"撞击\"", screen);
+				game.Do("click Dlg/DlgPetsInBag/Dlg/DlgPetDetail/PetDetailInfo(Clone)/1");
+				Assert.Contains("labHp  label \"15\"", game.WaitFor("labHp  label \"15\""));
+				game.Do("click Dlg/DlgPetsInBag/Dlg/DlgPetDetail/btnMedal");
+				Assert.Contains("Dlg/DlgPetBadge", game.WaitFor("Dlg/DlgPetBadge"));
+			}
+		}
+
+		[Fact]
+		public void PetManagerPutsAPartyPetIntoTheShownBox()
+		{
+			using (GameSession game = new GameSession())
+			{
+				PetJobs.EnterWorld(game);
+				game.server.SendJson("{\"proto\":\"ShowUI\",\"ui\":\"DlgPetMgr\",\"param\":\"3\"}");
+				string screen = game.WaitFor("Dlg/DlgPetMgr");
+				Assert.Contains("labBox  label \"盒子3\"", screen);
+				game.Do("click Dlg/DlgPetMgr/btnSetPos");
+				JsonData req = PetJobs.WaitForPacket(game, "SetPetPos");
+				Assert.Equal(PetJobs.Pet1, (string)req["pet"]);
+				Assert.Equal(300, (int)req["pos"]);
+				screen = game.WaitFor("携带随行");
+				Assert.Contains("goBox\n        " + PetJobs.Pet1, screen);
+				game.Do("click Dlg/DlgPetMgr/btnBack");
+				Assert.Equal(3, (int)PetJobs.WaitForPacket(game, "PetMgrBox")["box"]);
+			}
+		}
+
+		[Fact]
+		public void ForgettingASkillSendsTheSkill()
+		{
+			using (GameSession game = new GameSession())
+			{
+				PetJobs.EnterWorld(game);
+				PetJobs.OpenFromMainMenu(game, "btn0", "Dlg/DlgPetsInBag");
+				game.Do("click Dlg/DlgPetsInBag/goPetsParent/p");
+				game.WaitFor("btnForget");
+				game.Do("click Dlg/DlgPetsInBag/Dlg/DlgPetDetail/PetSkills(Clone)/btnForget");
+				game.WaitFor("Dlg/DlgConfirm");
+				game.Do("click Dlg/DlgConfirm/btnOK");
+				JsonData req = PetJobs.WaitForPacket(game, "RemovePetSkill");
+				Assert.Equal(PetJobs.Pet1, (string)req["pet"]);
+				Assert.Equal(33, (int)req["skill"]);
+				Assert.DoesNotContain("撞击", game.WaitFor("叫声"));
+			}
+		}
+
+		[Fact]
+		public void LearningAFifthSkillAsksWhichToForget()
+		{
+			using (GameSession game = new GameSession())
+			{
+				PetJobs.EnterWorld(game);
+				// The server's answers: the pet now knows four skills, then an NPC offers 藤鞭.
+				game.server.SendJson("{\"proto\":\"PetData\",\"data\":{\"guid\":\"10001-1\",\"id\":1,\"idex\":0,\"sex\":1,\"sg\":0,\"uid\":10001,\"pos\":0,\"name\":\"\",\"lv\":7,\"xg\":7,\"size\":1,\"hp\":24,\"exp\":0,\"qm\":70,\"pv0\":15,\"up0\":0,\"pvf0\":0,\"pv1\":15,\"up1\":0,\"pvf1\":0,\"pv2\":15,\"up2\":0,\"pvf2\":0,\"pv3\":15,\"up3\":0,\"pvf3\":0,\"pv4\":15,\"up4\":0,\"pvf4\":0,\"pv5\":15,\"up5\":0,\"pvf5\":0,\"cx\":0,\"cxer\":\"\",\"tx\":0,\"item\":0,\"sk0\":33,\"pp0\":35,\"pm0\":35,\"sk1\":45,\"pp1\":40,\"pm1\":40,\"sk2\":15,\"pp2\":30,\"pm2\":30,\"sk3\":98,\"pp3\":30,\"pm3\":30,\"yc\":0,\"ct\":0,\"ball\":201001,\"bind\":0}}");
+				game.server.SendJson("{\"proto\":\"ShowPetLearnSkill\",\"msg\":\"要学习藤鞭吗？\",\"pet\":\"10001-1\",\"sk\":22}");
+				game.WaitFor("Dlg/DlgConfirm");
+				game.Do("click Dlg/DlgConfirm/btnOK");
+				string screen = game.WaitFor("Dlg/DlgSelSkillToForget");
+				Assert.Contains("藤鞭", screen);
+				game.Do("click Dlg/DlgSelSkillToForget/PetSkills(Clone)/skillContainer/SkillInPetDetail(Clone)");
+				screen = game.WaitFor("Dlg/DlgConfirmForgetSkill");
+				Assert.Contains("labName  label \"撞击\"", screen);
+				game.Do("click Dlg/DlgConfirmForgetSkill/btn0");
+				JsonData req = PetJobs.WaitForPacket(game, "PetLearnSkillInMap");
+				Assert.Equal(PetJobs.Pet1, (string)req["pet"]);
+				Assert.Equal(33, (int)req["del"]);
+			}
+		}
+
+		[Fact]
+		public void EvolutionPlaysAndReportsDone()
+		{
+			using (GameSession game = new GameSession())
+			{
+				PetJobs.EnterWorld(game);
+				game.server.SendJson("{\"proto\":\"PetEvo\",\"guid\":\"10001-1\",\"evo\":0,\"petId\":2,\"petIdex\":0}");
+				Assert.Contains("叶芽兽的样子有些奇怪", game.WaitFor("Dlg/DlgPetEvo"));
+				JsonData done = PetJobs.WaitForPacket(game, "PetEvoDone");
+				Assert.Equal(1, (int)done["res"]);
+				Assert.Equal(PetJobs.Pet1, (string)done["guid"]);
+			}
+		}
+
+		[Fact]
+		public void TeamChangesAreSentAsTheWholeTeam()
+		{
+			using (GameSession game = new GameSession())
+			{
+				PetJobs.EnterWorld(game);
+				game.server.SendJson("{\"proto\":\"ShowUI\",\"ui\":\"DlgTeamMgr\",\"param\":\"1\"}");
+				Assert.Contains("labTeamId  label \"队伍1\"", game.WaitFor("Dlg/DlgTeamMgr"));
+				game.Do("click Dlg/DlgTeamMgr/petsInTeam/" + PetJobs.Pet2);
+				game.Do("click Dlg/DlgTeamMgr/goSwap/btnSwapLeft");
+				JsonData req = PetJobs.WaitForPacket(game, "SetTeam");
+				Assert.Equal(PetJobs.Pet2, (string)req["pets"][0]);
+				Assert.Equal(PetJobs.Pet1, (string)req["pets"][1]);
+				game.server.ClearReceived();
+				game.Do("click Dlg/DlgTeamMgr/btnAdd");
+				req = PetJobs.WaitForPacket(game, "SetTeam");
+				Assert.Equal(1, req["pets"].Count);
+				Assert.Equal(PetJobs.Pet1, (string)req["pets"][0]);
+			}
+		}
+
+		static PetData Pet(int id, int lv, int xg, int pv, int up)
+		{
+			PetData pet = new PetData();
+			pet.id = id;
+			pet.lv = lv;
+			pet.xg = xg;
+			for (int i = 0; i < 6; i++)
+			{
+				pet.pv[i] = pv;
+				pet.up[i] = up;
+			}
+			return pet;
+		}
+
+		[Fact]
+		public void StatsFollowLevelIvsEffortAndNature()
+		{
+			GameTables.Load();
+			// 火尾狐 base 39/52/43/60/50/65.
+			Assert.Equal(19, Pet(4, 5, 7, 15, 0).GetHpMax());
+			Assert.Equal(146, Pet(4, 50, 7, 31, 252).GetHpMax());
+			Assert.Equal(104, Pet(4, 50, 7, 31, 252).GetAttack());
+			// Nature 2 raises attack by a tenth, nature 6 lowers it.
+			Assert.Equal(114, Pet(4, 50, 2, 31, 252).GetAttack());
+			Assert.Equal(93, Pet(4, 50, 6, 31, 252).GetAttack());
+		}
+
+		[Fact]
+		public void AttributeRatesMultiplyOverBothTypes()
+		{
+			GameTables.Load();
+			// 飞行 on 草 is 2; on the dual type 一般/飞行 it is 1.
+			SkillInfo gust = SkillInfo.GetInfo(16);
+			Assert.Equal(2.0, gust.ShuXingXiangKe(PetInfo.GetInfo(1, 0)));
+			Assert.Equal(1.0, gust.ShuXingXiangKe(PetInfo.GetInfo(16, 0)));
+		}
+
+		[Fact]
+		public void SkillBooksTeachOnlyWhatTheirTableAllows()
+		{
+			GameTables.Load();
+			Assert.True(SkillBookRule.BeValid(1, 0, 15));
+			Assert.False(SkillBookRule.BeValid(4, 0, 15));
+			Assert.False(SkillBookRule.BeValid(1, 0, 57));
+		}
+	}
+
+	/// <summary>The static tables of gamedata/, loaded once into the game's tables for the rule tests.</summary>
+	static class GameTables
+	{
+		public static void Load()
+		{
+			StaticTableLoader.gameDataPath = GameServer.Server.FindRoot() + "/gamedata/";
+			StaticTableLoader.contentLoader = StaticTableLoader.StaticTableFileLoader;
+			PetInfo.handbookGlobal.Clear();
+			StaticTableLoader.LoadTables(false);
+		}
+	}
+}
