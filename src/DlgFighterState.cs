@@ -42,11 +42,11 @@ public class DlgFighterState : MonoBehaviour {
     // name, which SetFighter writes.
     foreach(UILabel lab in labBuff)
     {
-      UIButton btn = lab.GetComponentInChildren<UIButton>();
+      UIButton btn = lab.GetComponentInChildren<UIButton>(true);
       btn.onClick.Add(new EventDelegate(OnBuffDetail));
     }
-    labItem.GetComponentInChildren<UIButton>().onClick.Add(new EventDelegate(OnBtnItemTip));
-    labSpecAttr.GetComponentInChildren<UIButton>().onClick.Add(new EventDelegate(OnBtnSpecAttrTip));
+    labItem.GetComponentInChildren<UIButton>(true).onClick.Add(new EventDelegate(OnBtnItemTip));
+    labSpecAttr.GetComponentInChildren<UIButton>(true).onClick.Add(new EventDelegate(OnBtnSpecAttrTip));
   } 
 
   // 显示道具

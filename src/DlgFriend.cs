@@ -66,6 +66,8 @@ public class DlgFriend : MonitorBase {
 
   void OnFriend(PokeMon.WorldEvent oneEvent)
   {
+    if (curPage == 0)
+      Refresh();
   }
 
   void OnRoleCard(PokeMon.WorldEvent oneEvent)

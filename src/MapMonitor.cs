@@ -119,7 +119,7 @@ public class MapMonitor : MonitorBase {
 
 
 
-	void OnLockRole(WorldEvent oneEvent) {
+	void OnLock(WorldEvent oneEvent) {
 		if(WorldProxy.instance.mainRole.lockByScript > 0) {
 			DlgUtil.HideDlg("Dlg/DlgMainMenu");
 			DlgUtil.HideDlg("Dlg/DlgOtherRole");

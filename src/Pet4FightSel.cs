@@ -80,7 +80,7 @@ public class Pet4FightSel : MonoBehaviour {
 					labInFight.enabled = true;
 				}
 				else {
-					btnChangePet.GetComponentInChildren<UILabel>().text = PokeMon.StrInfo.GetVal("调换");
+					btnChangePet.GetComponentInChildren<UILabel>(true).text = PokeMon.StrInfo.GetVal("调换");
 					labInFight.enabled = false;
 				}
 			}

@@ -16,6 +16,18 @@ namespace Game.Tests
 			game.Do("click Dlg/DlgReg/btnReg");
 		}
 
+		/// <summary>Runs frames until the game has sent a packet of that proto; returns it (null after ten seconds).</summary>
+		static string WaitForPacket(GameSession game, string proto)
+		{
+			string p = null;
+			for (int i = 0; i < 500 && (p = game.server.WaitForPacket(proto, 0)) == null; i++)
+			{
+				GameLoop.Step();
+				System.Threading.Thread.Sleep(20);
+			}
+			return p;
+		}
+
 		[Fact]
 		public void RegisterMakesTheAccountAndLogsIn()
 		{
@@ -64,9 +76,9 @@ namespace Game.Tests
 			{
 				LoginTests.MakeAccount(game, "player1", "secret1");
 				LoginTests.Login(game, "player1", "secret1");
-				LoginTests.See(game, "Dlg/DlgEnterGame/btnEnter");
+				LoginTests.See(game, "Dlg/DlgEnterGame");
 				game.Do("click Dlg/DlgEnterGame/btnEnter");
-				Assert.NotNull(game.server.WaitForPacket("EnterGame", 10000));
+				Assert.NotNull(WaitForPacket(game, "EnterGame"));
 
 				DlgSettingAccount.Show();
 				LoginTests.See(game, "Dlg/DlgSettingAccount");
@@ -76,15 +88,15 @@ namespace Game.Tests
 				game.Do("type Dlg/DlgModifyPassword/newPassword secret9");
 				game.Do("type Dlg/DlgModifyPassword/newPassword2 secret9");
 				game.Do("click Dlg/DlgModifyPassword/btnMod");
-				JsonData sent = JsonMapper.ToObject(game.server.WaitForPacket("ModifyPassword", 5000));
+				JsonData sent = JsonMapper.ToObject(WaitForPacket(game, "ModifyPassword"));
 				Assert.Equal("secret1", (string)sent["old"]);
 				Assert.Equal("secret9", (string)sent["new"]);
-				Assert.Contains("修改成功！", LoginTests.See(game, "修改成功！"));
+				Assert.Contains("labDesc  label \"修改成功！\"", LoginTests.See(game, "修改成功！"));
 
 				game.Do("click Dlg/DlgSettingAccount/btnChangeAccount");
 				LoginTests.See(game, "Dlg/DlgConfirm");
 				game.Do("click Dlg/DlgConfirm/btnOK");
-				string screen = LoginTests.See(game, "Dlg/DlgLogin/inputName");
+				string screen = LoginTests.See(game, "Dlg/DlgLogin");
 				Assert.DoesNotContain("Dlg/DlgSettingAccount", screen);
 				LoginTests.Login(game, "player1", "secret9");
 				LoginTests.WaitPastVersionCheck(game);

@@ -18,19 +18,19 @@ namespace Game.Tests
 		/// <summary>Registers, enters the game, makes the role and waits for the map; gives the role's serial.</summary>
 		static int EnterWorld(GameSession game)
 		{
-			game.WaitFor("Dlg/DlgLogin");
+			Screen(game, "Dlg/DlgLogin");
 			game.Do("click Dlg/DlgLogin/btnReg");
-			game.WaitFor("Dlg/DlgReg");
+			Screen(game, "Dlg/DlgReg");
 			game.Do("type Dlg/DlgReg/inputName fighter" + Guid.NewGuid().ToString("N").Substring(0, 6));
 			game.Do("type Dlg/DlgReg/inputPass secret1");
 			game.Do("type Dlg/DlgReg/inputPass2 secret1");
 			game.Do("click Dlg/DlgReg/btnReg");
-			game.WaitFor("Dlg/DlgEnterGame");
+			Screen(game, "Dlg/DlgEnterGame");
 			game.Do("click Dlg/DlgEnterGame/btnEnter");
-			game.WaitFor("Dlg/DlgCreateRole");
+			Screen(game, "Dlg/DlgCreateRole");
 			game.Do("type Dlg/DlgCreateRole/inputName Ash");
 			game.Do("click Dlg/DlgCreateRole/btnOK");
-			game.WaitFor("mainBall");
+			Screen(game, "MainRole");
 			return WorldProxy.instance.mainRole.id.serial;
 		}
 
@@ -60,11 +60,36 @@ namespace Game.Tests
 
 		static void WaitUntil(Func<bool> done)
 		{
-			for (int i = 0; i < 600 && !done(); i++)
+			for (int i = 0; i < 900 && !done(); i++)
 			{
 				GameLoop.Step();
-				Thread.Sleep(10);
+				Thread.Sleep(5);
 			}
+		}
+
+		/// <summary>Runs frames until the game has sent the packet (since the last ClearReceived); gives it.</summary>
+		static JsonData Sent(GameSession game, string proto)
+		{
+			string found = null;
+			WaitUntil(() => (found = game.server.Received.Find(p => p.Contains("\"proto\":\"" + proto + "\""))) != null);
+			Assert.NotNull(found);
+			return JsonMapper.ToObject(found);
+		}
+
+		/// <summary>
+		/// Runs frames until the screen shows the text, and two more (a dialog's Start wires its
+		/// buttons and makes its rows, whose own Start wires theirs); gives the screen.
+		/// </summary>
+		static string Screen(GameSession game, string text)
+		{
+			WaitUntil(() => GameLoop.Tree().Contains(text));
+			GameLoop.Step(2);
+			return GameLoop.Tree();
+		}
+
+		static bool CanOperate()
+		{
+			return GameObject.Find(Panel + "goCanNotOperate") == null;
 		}
 
 		/// <summary>Starts a fight from the map and waits until the player may act.</summary>
@@ -72,9 +97,21 @@ namespace Game.Tests
 		{
 			int serial = EnterWorld(game);
 			game.server.SendJson(FightStart(serial, type, props, hp2));
-			game.WaitFor("PanelFight");
-			WaitUntil(() => GameObject.Find(Panel + "goCanNotOperate") == null);
+			Screen(game, "Se/SE_BlackToFight");
+			Screen(game, "PanelFight");
+			WaitUntil(CanOperate);
+			game.server.ClearReceived();
 			return serial;
+		}
+
+		static string Node(string type, int ms, int where, int duration, string json = "{}")
+		{
+			return "{\"nt\":\"" + type + "\",\"ms\":" + ms + ",\"w\":" + where + ",\"d\":" + duration + ",\"j\":" + json + "}";
+		}
+
+		static string Nodes(params string[] groups)
+		{
+			return "{\"proto\":\"FightNodes\",\"nodes\":[" + string.Join(",", groups) + "]}";
 		}
 
 		[Fact]
@@ -84,9 +121,323 @@ namespace Game.Tests
 			{
 				StartFight(game);
 				string screen = GameLoop.Tree();
-				Console.Error.WriteLine(screen);
+				Assert.Contains("fighterRoot0", screen);
+				Assert.Contains("fighterRoot1", screen);
 				Assert.Contains("labName  label \"叶芽兽\"", screen);
+				Assert.Contains("labLevel  label \"Lv5\"", screen);
+				Assert.Contains("labHp  label \"20/20\"", screen);
+				Assert.Contains("labName  label \"飞羽雀\"", screen);
+				Assert.Contains("labLevel  label \"Lv3\"", screen);
+				Assert.Contains("sprBalls1  sprite \"fight_ball_normal\"", screen);
+				Assert.Contains("btnBall  button enabled", screen);
+				Assert.Same(WorldProxy.instance.curFight, FightMonitor.cs.fight);
 			}
+		}
+
+		[Fact]
+		public void ChosenSkillIsSentForTheRound()
+		{
+			using (GameSession game = new GameSession())
+			{
+				StartFight(game);
+				game.Do("click " + Panel + "btnFight");
+				Assert.Equal("F1", (string)Sent(game, "OnBtnFight")["fid"]);
+				game.server.SendJson("{\"proto\":\"BtnFightResp\",\"resp\":0,\"msg\":\"\"}");
+				Assert.Contains("labSkillName  label \"撞击\"", Screen(game, "Dlg/Fight/FightSelSkill"));
+				game.Do("click Dlg/Fight/FightSelSkill/PetSkills(Clone)/skillContainer/SkillInPetDetail(Clone)");
+				JsonData sel = Sent(game, "OnSelSkill");
+				Assert.Equal(33, (int)sel["sk"]);
+				Assert.Equal(0, (int)sel["pos"]);
+				Assert.DoesNotContain("FightSelSkill", GameLoop.Tree());
+			}
+		}
+
+		[Fact]
+		public void RoundNodesPlayInOrderAndLeaveTheHpTheyGive()
+		{
+			using (GameSession game = new GameSession())
+			{
+				StartFight(game);
+				game.server.SendJson("{\"proto\":\"FighterStateChanged\",\"num\":2}");
+				game.server.SendJson("{\"proto\":\"FightRoundBegin\",\"num\":1}");
+				WaitUntil(() => !CanOperate() && WorldProxy.instance.curFight.fightreports.Count > 0);
+				game.server.SendJson(Nodes("[" + string.Join(",",
+					Node("ShowActionDesc", 0, 0, 500, "{\"msg\":\"叶芽兽使用了\\n撞击\"}"),
+					Node("FlashFighter", 500, 1, 300),
+					Node("DeltaHp", 800, 1, 300, "{\"CurHp\":6}"),
+					Node("ShowActionDesc", 1100, 1, 500, "{\"msg\":\"飞羽雀使用了\\n撞击\"}"),
+					Node("DeltaHp", 1600, 0, 300, "{\"CurHp\":4}"),
+					Node("StatLevel", 1900, 1, 300, "{\"stat\":0,\"lv\":-1,\"delta\":-1}")) + "]",
+					"[" + Node("DeltaHp", 0, 1, 300, "{\"CurHp\":0}") + "," + Node("FighterLeave", 300, 1, 800) + "]"));
+				Assert.Contains("label \"飞羽雀使用了\\n撞击\"", Screen(game, "飞羽雀使用了"));
+				Assert.Equal("F1", (string)Sent(game, "FightNodesPlayed")["fight"]);
+				Assert.Equal(new[] { "第1回合", "    叶芽兽使用了撞击", "    飞羽雀使用了撞击" }, WorldProxy.instance.curFight.fightreports.ToArray());
+				FighterStateInfo mine = FightMonitor.cs.GetFighterStateAt(0);
+				Assert.Equal("4/20", mine.labHp.text);
+				Assert.Equal(0.2f, mine.barHp.value, 3);
+				Assert.Equal("fight_blood_red", ((UISprite)mine.barHp.foregroundWidget).spriteName);
+				FighterStateInfo wild = FightMonitor.cs.GetFighterStateAt(1);
+				Assert.Equal(0f, wild.barHp.value);
+				Assert.Equal(string.Empty, wild.labName.text);
+
+				// after the nodes: the pets' own values and the fight clock (shown in timed fights only)
+				PetData second = WorldProxy.instance.curFight.myFighter.team.pets[1];
+				game.server.SendJson("{\"proto\":\"FightRefreshPets\",\"pets\":[" + Pet(second.guid, 4, 5, 7, 10, 45) + "],\"buff\":[]}");
+				game.server.SendJson("{\"proto\":\"FighterTime\",\"pos\":0,\"sf\":125,\"sr\":30}");
+				WaitUntil(() => WorldProxy.instance.curFight.myFighter.secFight == 125);
+				Assert.Equal(7, second.hp);
+				Assert.Equal(string.Empty, mine.labTime.text);
+
+				game.server.SendJson("{\"proto\":\"FighterStateChanged\",\"num\":1}");
+				Assert.Contains("label \"叶芽兽该怎么办？\"", Screen(game, "该怎么办"));
+				Assert.True(CanOperate());
+				game.Do("click PanelFight/fighterRoot1/btnPetUnder");
+				Assert.Contains("spr  sprite \"fight_sprit_arrow_down\"", Screen(game, "Dlg/Fight/DlgFighterState"));
+				game.Do("click Dlg/Fight/DlgFighterState/btnBack");
+				game.Do("click PanelFight/fighterRoot0/btnPetUnder");
+				game.Do("click Dlg/Fight/DlgFighterState/labSpecAttr/btn");
+				Assert.Contains("labBuffName  label \"茂盛\"", Screen(game, "Dlg/Fight/DlgFighterBuffDetail"));
+				game.Do("click " + Panel + "btnReport");
+				Assert.Contains("fightreportline(Clone)  label \"    飞羽雀使用了撞击\"", Screen(game, "Dlg/Fight/DlgFightReport"));
+			}
+		}
+
+		[Fact]
+		public void ItemsAreUsedOnAPetAndABallCatchesTheWildPet()
+		{
+			using (GameSession game = new GameSession())
+			{
+				int serial = StartFight(game);
+				game.Do("click " + Panel + "btnPoison");
+				Assert.Contains("labText  label \"伤药 x3\"", Screen(game, "Dlg/Fight/DlgFight_SelItem"));
+				game.Do("click Dlg/Fight/DlgFight_SelItem/btnUse");
+				Screen(game, "Dlg/Fight/DlgFight_SelItemTarget");
+				game.Do("click Dlg/Fight/DlgFight_SelItemTarget/containerPets/PetAsItemTarget(Clone)");
+				JsonData act = Sent(game, "FightAction")["act"];
+				Assert.Equal(2, (int)act["a"]);
+				Assert.Equal(202001, (int)act["j"]["item"]);
+				Assert.Equal(serial + "-1", (string)act["j"]["pet"]);
+				Assert.False(CanOperate());
+
+				game.server.ClearReceived();
+				game.server.SendJson("{\"proto\":\"FighterStateChanged\",\"num\":1}");
+				WaitUntil(CanOperate);
+				game.Do("click " + Panel + "btnBall");
+				Assert.Contains("labItemName  label \"精灵球\"", Screen(game, "Dlg/Fight/DlgFight_UseItem"));
+				game.Do("click Dlg/Fight/DlgFight_UseItem/btnUse");
+				Assert.Equal(201001, (int)Sent(game, "FightAction")["act"]["j"]["item"]);
+				game.server.SendJson(Nodes("[" + Node("CatchPet", 0, 0, 10000, "{\"pet\":\"w1\",\"shake\":3,\"ball\":201001}") + "]"));
+				Screen(game, "throwball_201001(Clone)");
+				Screen(game, "catchok_201001(Clone)");
+				Sent(game, "FightNodesPlayed");
+				Assert.Contains("    捕获成功！", WorldProxy.instance.curFight.fightreports);
+			}
+		}
+
+		[Fact]
+		public void PetIsSwitchedThroughTheTeamScreens()
+		{
+			using (GameSession game = new GameSession())
+			{
+				int serial = StartFight(game);
+				game.Do("click " + Panel + "btnPet");
+				Sent(game, "OnBtnChangePet");
+				game.server.SendJson("{\"proto\":\"BtnChangePetResp\",\"resp\":0,\"msg\":\"\"}");
+				string screen = Screen(game, "Dlg/Fight/DlgFight_SelPet");
+				Assert.Contains("labInFight  label \"战斗中\"", screen);
+				Assert.Contains("labName  label \"火尾狐\"", screen);
+				game.Do("click Dlg/Fight/DlgFight_SelPet/goPetsParent/p");
+				Screen(game, "Dlg/Fight/DlgFight_SelPet2");
+				Assert.Null(GameObject.Find("Dlg/Fight/DlgFight_SelPet2/btnChangePet"));
+				game.Do("click Dlg/Fight/DlgFight_SelPet2/1");
+				game.Do("click Dlg/Fight/DlgFight_SelPet2/btnDetail");
+				Assert.Contains("labSpecAttr  label \"猛火\"", Screen(game, "panelDetail"));
+				game.Do("click Dlg/Fight/DlgFight_SelPet2/btnChangePet");
+				JsonData act = Sent(game, "FightAction")["act"];
+				Assert.Equal(1, (int)act["a"]);
+				Assert.Equal(serial + "-2", (string)act["j"]["pet"]);
+			}
+		}
+
+		[Fact]
+		public void FaintedPetIsRefusedAndAReplacementMustBeChosen()
+		{
+			using (GameSession game = new GameSession())
+			{
+				StartFight(game, 0, "{}", 0);
+				game.server.SendJson("{\"proto\":\"FighterStateChanged\",\"num\":3}");
+				Screen(game, "Dlg/Fight/DlgFight_SelPet");
+				game.Do("click Dlg/Fight/DlgFight_SelPet/btnBack");
+				Assert.Contains("label \"必须选择替换的精灵！\"", Screen(game, "必须选择"));
+				Assert.NotNull(GameObject.Find("Dlg/Fight/DlgFight_SelPet"));
+				game.Do("click Dlg/Fight/DlgFight_SelPet/goPetsParent/p");
+				Screen(game, "Dlg/Fight/DlgFight_SelPet2");
+				game.Do("click Dlg/Fight/DlgFight_SelPet2/1");
+				Assert.Contains("labCurHp  label \"0\"", GameLoop.Tree());
+				Assert.Null(GameObject.Find("Dlg/Fight/DlgFight_SelPet2/btnChangePet"));
+				Assert.Null(GameObject.Find("Dlg/Fight/DlgFight_SelPet2/btnHeal"));
+				UIFight.cs.OnChangePet(WorldProxy.instance.curFight.myFighter.team.pets[1], null);
+				GameLoop.Step(5);
+				Assert.DoesNotContain(game.server.Received, p => p.Contains("FightAction") || p.Contains("FighterChoosePet"));
+			}
+		}
+
+		[Fact]
+		public void RunAsksTheServerAndSurrenderSendsItsAction()
+		{
+			using (GameSession game = new GameSession())
+			{
+				int serial = StartFight(game);
+				game.Do("click " + Panel + "btnEscape");
+				Assert.Equal(0, (int)Sent(game, "OnBtnEscape")["pos"]);
+				game.server.SendJson("{\"proto\":\"BtnEscapeResp\",\"resp\":1,\"msg\":\"逃不掉了！\"}");
+				Screen(game, "逃不掉了！");
+				Assert.True(CanOperate());
+				game.server.SendJson("{\"proto\":\"FightEnd\",\"num\":1}");
+				WaitUntil(() => GameObject.Find("PanelFight") == null);
+
+				game.server.SendJson(FightStart(serial, 1, "{\"surrender\":\"1\"}"));
+				Screen(game, "PanelFight");
+				WaitUntil(CanOperate);
+				game.server.ClearReceived();
+				game.Do("click " + Panel + "btnEscape");
+				Assert.Contains("label \"要放弃对战，\\n直接投降吗？\"", Screen(game, "Dlg/Fight/DlgFight_Surrender"));
+				game.Do("click Dlg/Fight/DlgFight_Surrender/btnSurrender");
+				Assert.Equal(4, (int)Sent(game, "FightAction")["act"]["a"]);
+				Assert.Null(game.server.Received.Find(p => p.Contains("OnBtnEscape")));
+			}
+		}
+
+		[Fact]
+		public void WinShowsGainsAndLearningAndLossShowsTheLoseMessage()
+		{
+			using (GameSession game = new GameSession())
+			{
+				int serial = StartFight(game);
+				string learner = Pet(serial + "-1", 1, 6, 20, 33, 45).Replace("\"sk2\":0", "\"sk2\":10").Replace("\"sk3\":0", "\"sk3\":33");
+				game.server.SendJson(Nodes("[" + string.Join(",",
+					Node("DeltaExp", 0, 0, 500, "{\"exp\":4550}"),
+					Node("PetLevelUp", 500, 0, 1000, "{\"pet\":\"" + serial + "-1\",\"lv\":6}"),
+					Node("PetLearnSkill", 1500, 0, 99500, "{\"pet\":" + learner + ",\"sk\":16,\"lv\":6}")) + "]"));
+				Assert.Contains("labDelta0  label \"+2\"", Screen(game, "Dlg/Fight/DlgFighterLevelUp"));
+				Assert.Contains("学习新招式起风", Screen(game, "Dlg/Fight/DlgFight_ForgetOrNot"));
+				game.Do("click Dlg/Fight/DlgFight_ForgetOrNot/btnForget");
+				Screen(game, "Dlg/DlgSelSkillToForget");
+				game.Do("click Dlg/DlgSelSkillToForget/PetSkills(Clone)/skillContainer/SkillInPetDetail(Clone)");
+				game.Do("click Dlg/DlgConfirmForgetSkill/btn0");
+				JsonData learn = Sent(game, "PetLearnSkillInFight");
+				Assert.Equal(16, (int)learn["sk"]);
+				Assert.Equal(33, (int)learn["del"]);
+				Sent(game, "FightNodesPlayed");
+				game.server.SendJson("{\"proto\":\"FightEnd\",\"num\":0}");
+				Screen(game, "Dlg/DlgDarking");
+				WaitUntil(() => GameObject.Find("PanelFight") == null);
+				Assert.Null(WorldProxy.instance.curFight);
+				Assert.Contains("MainRole", GameLoop.Tree());
+
+				game.server.SendJson(FightStart(serial, 1, "{}"));
+				Screen(game, "PanelFight");
+				game.server.SendJson(Nodes("[" + Node("NpcTalk", 0, 1, 99500, "{\"Npc\":1020101,\"Section\":[\"你还差得远呢！\",\"下次再来吧。\"]}") + "]",
+					"[" + Node("BackToPC", 0, 0, 2000, "{\"msg\":\"Ash被送回了精灵中心\"}") + "]"));
+				Assert.Contains("labContent  label \"你还差得远呢！\"", Screen(game, "Dlg/DlgNpcTalkInFight"));
+				game.Do("click Dlg/DlgNpcTalkInFight/btn");
+				Screen(game, "下次再来吧。");
+				game.Do("click Dlg/DlgNpcTalkInFight/btn");
+				Assert.Contains("labMsg  label \"Ash被送回了精灵中心\"", Screen(game, "Dlg/Fight/dlgfightLose"));
+				game.server.SendJson("{\"proto\":\"FightEnd\",\"num\":1}");
+				WaitUntil(() => GameObject.Find("PanelFight") == null);
+				Assert.Null(WorldProxy.instance.curFight);
+			}
+		}
+
+		[Fact]
+		public void RecordReplaysThroughTheFightScreenAndEndsOnTheMap()
+		{
+			using (GameSession game = new GameSession())
+			{
+				int serial = EnterWorld(game);
+				JsonData start = JsonMapper.ToObject(FightStart(serial, 1, "{}"));
+				start["fighters"][0]["state"] = 0;
+				string nodes = Nodes("[" + Node("ShowActionDesc", 0, 0, 500, "{\"msg\":\"叶芽兽使用了\\n撞击\"}") + "," + Node("DeltaHp", 500, 1, 500, "{\"CurHp\":0}") + "]");
+				game.server.ClearReceived();
+				game.server.SendJson("{\"proto\":\"PlayFightRecord\",\"guid\":\"R1\",\"arena\":0,\"t\":0,\"pt\":0,\"c0\":0,\"c1\":0,\"win\":0,\"d0\":0,\"d1\":0,\"k0\":0,\"k1\":0,"
+					+ "\"side0\":{\"s\":" + serial + ",\"t\":1,\"n\":\"Ash\"},\"side1\":{\"s\":900001,\"t\":2,\"n\":\"wild\"},\"data\":[" + start.ToJson()
+					+ ",{\"proto\":\"FightRoundBegin\",\"num\":1}," + nodes + ",{\"proto\":\"FightEnd\",\"num\":0}]}");
+				Screen(game, "PanelFight");
+				Assert.NotNull(FightMonitor.record);
+				FightProxy replayed = FightMonitor.cs.fight;
+				Assert.Same(WorldProxy.instance.fightRecord.fight, replayed);
+				Assert.False(CanOperate());
+				Screen(game, "叶芽兽使用了");
+				WaitUntil(() => GameObject.Find("PanelFight") == null);
+				Assert.Equal(new[] { "第1回合", "    叶芽兽使用了撞击" }, replayed.fightreports.ToArray());
+				Assert.Equal(0, replayed.GetFighterAt(1).curPet.hp);
+				Assert.Null(FightMonitor.record);
+				Assert.Contains("MainRole", GameLoop.Tree());
+				Assert.DoesNotContain(game.server.Received, p => p.Contains("FightNodesPlayed"));
+			}
+		}
+
+		static FighterProxy Fighter(FightProxy fight, int pos, FighterType type, int serial, int secFight, int secRound)
+		{
+			FighterOwner owner = new FighterOwner();
+			owner.fighterType = type;
+			owner.id.serial = serial;
+			FighterProxy f = new FighterProxy();
+			f.SetFight(fight);
+			f.SetOwner(owner);
+			f.myPos = pos;
+			f.secFight = secFight;
+			f.secRound = secRound;
+			fight.fighters.Add(f);
+			return f;
+		}
+
+		[Fact]
+		public void WatchedSideIsTheRolesSideAndShowsBelow()
+		{
+			FightProxy fight = new FightProxy();
+			FighterProxy npc = Fighter(fight, 0, FighterType.Npc, 10001, 0, 0);
+			FighterProxy role = Fighter(fight, 1, FighterType.Role, 10001, 0, 0);
+			fight.CalcMonitorFightPos(10001);
+			Assert.Equal(1, fight.monitorFightSide);
+			Assert.Same(role, fight.GetDownFighter(0));
+			Assert.Same(npc, fight.GetUpFighter(0));
+
+			fight.CalcMonitorFightPos(555);
+			Assert.Equal(0, fight.monitorFightSide);
+			Assert.Same(npc, fight.GetDownFighter(0));
+		}
+
+		[Fact]
+		public void FighterTimesShowAsMinutesAndSeconds()
+		{
+			FightProxy fight = new FightProxy();
+			Fighter(fight, 0, FighterType.Role, 1, 125, 30);
+			Fighter(fight, 1, FighterType.Role, 2, 3599, 0);
+			Assert.Equal("02:05", fight.GetSideTimeStr(0));
+			Assert.Equal("00:30", fight.GetSideRoundTimeStr(0));
+			Assert.Equal("59:59", fight.GetSideTimeStr(1));
+			Assert.Equal("00:00", fight.GetSideRoundTimeStr(1));
+		}
+
+		[Fact]
+		public void NodesAreTimedAfterTheOnesBeforeAndLongNodesEndTheirGroup()
+		{
+			FVENodeMgr mgr = new FVENodeMgr();
+			FightVisualEffectNode a = mgr.AddNode(new FightVisualEffectNode { nodeType = "SE", duration = 300 });
+			FightVisualEffectNode b = mgr.AddNode(new FightVisualEffectNode { nodeType = "DeltaHp", duration = 500 });
+			mgr.AddDelay(200);
+			FightVisualEffectNode c = mgr.AddNode(new FightVisualEffectNode { nodeType = "NpcTalk", ms = 10, duration = 99500 });
+			FightVisualEffectNode d = mgr.AddNode(new FightVisualEffectNode { nodeType = "ShowActionDesc", duration = 100 });
+			Assert.Equal(new[] { 0, 300, 1010 }, new[] { a.ms, b.ms, c.ms });
+			Assert.Equal(0, d.ms);
+			Assert.Equal(2, mgr.Count);
+
+			FVENodeMgr back = new FVENodeMgr();
+			back.FromJsonData(mgr.ToJsonData());
+			Assert.Equal("NpcTalk", back.nodes[0][2].nodeType);
+			Assert.Equal(1010, back.nodes[0][2].ms);
 		}
 	}
 }

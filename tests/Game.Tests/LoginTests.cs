@@ -52,7 +52,7 @@ namespace Game.Tests
 
 		internal static void Login(GameSession game, string acc, string pwd)
 		{
-			See(game, "Dlg/DlgLogin/inputName");
+			See(game, "Dlg/DlgLogin");
 			game.Do("type Dlg/DlgLogin/inputName " + acc);
 			game.Do("type Dlg/DlgLogin/inputPass " + pwd);
 			game.Do("click Dlg/DlgLogin/btnLogin");

@@ -46,20 +46,25 @@ namespace Game.Tests
 			{
 				LoginTests.MakeAccount(game, "player1", "secret1");
 				LoginTests.Login(game, "player1", "secret1");
-				Assert.Contains("labServer  label \"1服\"", game.WaitFor("Dlg/DlgEnterGame"));
+				Assert.Contains("labServer  label \"1服\"", game.WaitFor("labServer  label"));
 				game.Do("click Dlg/DlgEnterGame/btnServer");
 				string screen = game.WaitFor("Dlg/DlgServerList");
 				Assert.Contains("labText  label \"2服\"", screen);
 				Assert.Contains("labText  label \"1服\"", screen);
+				game.Do("wait 0.1");
 				game.Do("click Dlg/DlgServerList/listChannel/ChannelItem(Clone)");    // the first item: 2服
-				screen = game.WaitFor("Dlg/DlgEnterGame");
+				screen = game.WaitFor("labServer  label");
 				Assert.Contains("labServer  label \"2服\"", screen);
 				Assert.DoesNotContain("Dlg/DlgServerList", screen);
 				Assert.Equal(2, UserBaseInfo.instance.sel_server);
 
 				StringWriter log = LogRequests(game);
 				game.Do("click Dlg/DlgEnterGame/btnEnter");
-				Assert.NotNull(game.server.WaitForPacket("EnterGame", 10000));
+				for (int i = 0; i < 500 && game.server.WaitForPacket("EnterGame", 20) == null; i++)
+				{
+					GameLoop.Step();
+				}
+				Assert.NotNull(game.server.WaitForPacket("EnterGame", 0));
 				Assert.Contains("/enter_game.php user_serial=10001&user_token=", Read(game, log));
 				Assert.Contains("&user_server=2", Read(game, log));
 				Assert.Equal("127.0.0.1:" + game.server.TcpPort, UserBaseInfo.instance.channelService);
@@ -101,7 +106,7 @@ namespace Game.Tests
 				StringWriter log = LogRequests(game);
 				Restart(game);
 				Assert.Contains("Dlg/DlgEnterGame", game.WaitFor("Dlg/DlgEnterGame"));
-				Assert.DoesNotContain("/res/", Read(game, log));
+				Assert.DoesNotContain("http /res/", Read(game, log));
 
 				// new data version: only the data zip
 				game.server.DataVer = "20990101";

@@ -19,19 +19,29 @@ namespace Game.Tests
 		/// <summary>Registers an account, enters the game, makes the role and waits for the map.</summary>
 		static string EnterWorld(GameSession game, string roleName)
 		{
-			game.WaitFor("Dlg/DlgLogin");
+			Shown(game, "Dlg/DlgLogin");
 			game.Do("click Dlg/DlgLogin/btnReg");
-			game.WaitFor("Dlg/DlgReg");
+			Shown(game, "Dlg/DlgReg");
 			game.Do("type Dlg/DlgReg/inputName walker" + Guid.NewGuid().ToString("N").Substring(0, 6));
 			game.Do("type Dlg/DlgReg/inputPass secret1");
 			game.Do("type Dlg/DlgReg/inputPass2 secret1");
 			game.Do("click Dlg/DlgReg/btnReg");
-			Assert.Contains("Dlg/DlgEnterGame", game.WaitFor("Dlg/DlgEnterGame"));
+			Assert.Contains("Dlg/DlgEnterGame", Shown(game, "Dlg/DlgEnterGame"));
 			game.Do("click Dlg/DlgEnterGame/btnEnter");
-			Assert.Contains("Dlg/DlgCreateRole", game.WaitFor("Dlg/DlgCreateRole"));
+			Assert.Contains("Dlg/DlgCreateRole", Shown(game, "Dlg/DlgCreateRole"));
 			game.Do("type Dlg/DlgCreateRole/inputName " + roleName);
 			game.Do("click Dlg/DlgCreateRole/btnOK");
-			return game.WaitFor("mainBall");
+			Assert.Contains("labTips", Shown(game, "Dlg/DlgLoadingMap"));
+			WaitUntil(() => !MapMonitor.cs.bLoading && GameLoop.Tree().Contains("mainBall"));
+			return GameLoop.Tree();
+		}
+
+		/// <summary>Waits for the text, then runs a frame so what just opened has started.</summary>
+		static string Shown(GameSession game, string text)
+		{
+			string screen = game.WaitFor(text);
+			GameLoop.Step();
+			return screen;
 		}
 
 		static JsonData LastMove(GameSession game)
@@ -62,11 +72,11 @@ namespace Game.Tests
 		{
 			using (GameSession game = new GameSession())
 			{
-				EnterWorld(game, "小智");
+				string screen = EnterWorld(game, "小智");
 				JsonData enter = JsonMapper.ToObject(game.server.WaitForPacket("EnterGame", 100));
 				Assert.Equal(UserBaseInfo.instance.game_key, (string)enter["game_key"]);
 				Assert.Contains("\"proto\":\"InitRole\"", game.server.WaitForPacket("InitRole", 100));
-				string screen = game.WaitFor("label \"小智\"");
+				Assert.Contains("label \"小智\"", screen);
 				Assert.Contains("MainRole", screen);
 				Assert.Contains("Npc1020101_1_", screen);
 				Assert.DoesNotContain("DlgLoadingMap", screen);
@@ -84,7 +94,7 @@ namespace Game.Tests
 			{
 				EnterWorld(game, "小智");
 				RoleProxy role = WorldProxy.instance.mainRole;
-				game.WaitFor("label \"小智\"");
+				Shown(game, "label \"小智\"");
 				Assert.Equal(new GridPos(10, 11), role.pos.grid);
 
 				game.Do("key LeftArrow");
@@ -116,9 +126,9 @@ namespace Game.Tests
 			using (GameSession game = new GameSession())
 			{
 				EnterWorld(game, "小智");
-				game.WaitFor("label \"小智\"");
+				Shown(game, "label \"小智\"");
 				game.server.SendJson(OtherRole);
-				string screen = game.WaitFor("label \"小霞\"");
+				string screen = Shown(game, "label \"小霞\"");
 				Assert.Contains("roleInMap(Clone)", screen);
 
 				game.server.SendJson("{\"proto\":\"EntityMove\",\"id\":{\"s\":20002,\"t\":1,\"n\":\"小霞\"},\"pos\":{\"m\":10201,\"i\":1,\"x\":12,\"y\":12,\"h\":3},\"move\":{\"x\":12,\"y\":13,\"a\":0,\"sp\":100,\"rd\":0,\"fc\":2}}");
@@ -127,7 +137,7 @@ namespace Game.Tests
 				Assert.Equal(new GridPos(12, 13), other.pos.grid);
 
 				game.Do("click roleInMap(Clone)/btnBox");
-				screen = game.WaitFor("Dlg/MenuForRole");
+				screen = Shown(game, "Dlg/MenuForRole");
 				Assert.Contains("who  label \"小霞\"", screen);
 				Assert.Contains("\"s\":20002", game.server.WaitForPacket("TapRole", 1000));
 				game.Do("click Dlg/MenuForRole/btnBgClose");
@@ -145,14 +155,14 @@ namespace Game.Tests
 			using (GameSession game = new GameSession())
 			{
 				EnterWorld(game, "小智");
-				game.WaitFor("label \"小智\"");
+				Shown(game, "label \"小智\"");
 				game.server.ClearReceived();
 				game.server.CloseConnections();
-				string screen = game.WaitFor("Dlg/DlgConfirm");
+				string screen = Shown(game, "Dlg/DlgConfirm");
 				Assert.DoesNotContain("MainRole", screen);
 				Assert.DoesNotContain("mainBall", screen);
 				game.Do("click Dlg/DlgConfirm/btnOK");
-				screen = game.WaitFor("label \"小智\"");
+				screen = Shown(game, "label \"小智\"");
 				Assert.Contains("mainBall", screen);
 				Assert.NotNull(game.server.WaitForPacket("EnterGame", 100));
 			}
@@ -164,11 +174,11 @@ namespace Game.Tests
 			using (GameSession game = new GameSession())
 			{
 				EnterWorld(game, "小智");
-				game.WaitFor("label \"小智\"");
+				Shown(game, "label \"小智\"");
 				game.server.CloseConnections();
-				game.WaitFor("Dlg/DlgConfirm");
+				Shown(game, "Dlg/DlgConfirm");
 				game.Do("click Dlg/DlgConfirm/btnCancel");
-				string screen = game.WaitFor("Dlg/DlgLogin");
+				string screen = Shown(game, "Dlg/DlgLogin");
 				Assert.DoesNotContain("Dlg/DlgConfirm", screen);
 				Assert.DoesNotContain("MainRole", screen);
 			}
@@ -180,18 +190,18 @@ namespace Game.Tests
 			using (GameSession game = new GameSession())
 			{
 				EnterWorld(game, "小智");
-				game.WaitFor("label \"小智\"");
+				Shown(game, "label \"小智\"");
 				DlgChannel.Show();
-				game.WaitFor("DlgChannel_Item(Clone)");
+				Shown(game, "DlgChannel_Item(Clone)");
 				GameObject list = GameObject.Find("Dlg/DlgChannel/listChannel");
 				WaitUntil(() => list.transform.childCount == 2);
 				list.transform.GetChild(1).gameObject.SendMessage("OnClick");
-				game.WaitFor("Dlg/DlgConfirm");
+				Shown(game, "Dlg/DlgConfirm");
 				game.server.ClearReceived();
 				game.Do("click Dlg/DlgConfirm/btnOK");
 				WaitUntil(() => game.server.WaitForPacket("MapLoaded", 0) != null);
 				Assert.NotNull(game.server.WaitForPacket("EnterGame", 0));
-				string screen = game.WaitFor("label \"小智\"");
+				string screen = Shown(game, "label \"小智\"");
 				Assert.DoesNotContain("Dlg/DlgConfirm", screen);
 				Assert.Equal((game.server.TcpPort + 1).ToString(), UserBaseInfo.instance.channelService.Substring(UserBaseInfo.instance.channelService.LastIndexOf(':') + 1));
 				Assert.Equal((game.server.TcpPort + 1) % 100, UserBaseInfo.instance.myChannel);
@@ -204,7 +214,7 @@ namespace Game.Tests
 			using (GameSession game = new GameSession())
 			{
 				EnterWorld(game, "小智");
-				game.WaitFor("label \"小智\"");
+				Shown(game, "label \"小智\"");
 				string[][] screens = {
 					new[] { "btn0", "Dlg/DlgPetsInBag" }, new[] { "btn2", "Dlg/DlgItems" }, new[] { "btn3", "Dlg/DlgSelfInfo" },
 					new[] { "btn5", "Dlg/DlgFriend" }, new[] { "btn9", "Dlg/DlgSetting" }, new[] { "btn11", "Dlg/DlgThankPlayer" },
@@ -213,9 +223,9 @@ namespace Game.Tests
 				foreach (string[] s in screens)
 				{
 					game.Do("click UIMap/goContainer/mainBall");
-					game.WaitFor("Dlg/DlgMainMenu");
+					Shown(game, "Dlg/DlgMainMenu");
 					game.Do("click Dlg/DlgMainMenu/" + s[0]);
-					Assert.Contains(s[1], game.WaitFor(s[1]));
+					Assert.Contains(s[1], Shown(game, s[1]));
 					DlgUtil.HideAllDlg();
 					game.Do("wait 0");
 				}
@@ -260,7 +270,7 @@ namespace Game.Tests
 		{
 			using (GameSession game = new GameSession())
 			{
-				game.WaitFor("Dlg/DlgLogin");
+				Shown(game, "Dlg/DlgLogin");
 				JsonData first = new JsonData();
 				first["msg"] = "first tip";
 				first["sec"] = 5;

@@ -1,0 +1,283 @@
+using System;
+using System.IO;
+using System.Threading;
+using LitJson;
+using PokeMon;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+	/// <summary>
+	/// Jobs on the map: each starts from the game's start, enters map 10201 through the world's
+	/// flow, and plays the server's part with the packet a person types at the server's console.
+	/// </summary>
+	public class MapJobTests
+	{
+		static void EnterMap(GameSession game)
+		{
+			LoginTests.See(game, "Dlg/DlgLogin");
+			game.Do("click Dlg/DlgLogin/btnReg");
+			LoginTests.See(game, "Dlg/DlgReg");
+			game.Do("type Dlg/DlgReg/inputName mapper" + Guid.NewGuid().ToString("N").Substring(0, 6));
+			game.Do("type Dlg/DlgReg/inputPass secret1");
+			game.Do("type Dlg/DlgReg/inputPass2 secret1");
+			game.Do("click Dlg/DlgReg/btnReg");
+			LoginTests.See(game, "Dlg/DlgEnterGame");
+			game.Do("click Dlg/DlgEnterGame/btnEnter");
+			LoginTests.See(game, "Dlg/DlgCreateRole");
+			game.Do("type Dlg/DlgCreateRole/inputName 小智");
+			game.Do("click Dlg/DlgCreateRole/btnOK");
+			game.WaitFor("label \"小智\"");
+			WaitUntil(() => MapMonitor.cs != null && !MapMonitor.cs.bLoading);
+		}
+
+		/// <summary>Sends the packet as the server's console does and waits for the text.</summary>
+		static string Answer(GameSession game, string json, string text)
+		{
+			game.server.SendJson(json);
+			return LoginTests.See(game, text);
+		}
+
+		static JsonData Sent(GameSession game, string proto)
+		{
+			string p = game.server.WaitForPacket(proto, 2000);
+			Assert.NotNull(p);
+			return JsonMapper.ToObject(p);
+		}
+
+		static void WaitUntil(Func<bool> done)
+		{
+			for (int i = 0; i < 500 && !done(); i++)
+			{
+				GameLoop.Step();
+				Thread.Sleep(20);
+			}
+		}
+
+		const string Talk = @"{""proto"":""ShowNpcTalk"",""data"":{""t"":101,""npc"":1,""a"":"""",""as"":0,""o"":[{""id"":1,""lab"":""好的"",""icon"":"""",""ex"":""go""}],""s"":[{""s"":1020101,""t"":0,""c"":""你好，{RoleName}！""},{""s"":1020101,""t"":0,""c"":""要去冒险吗？""}],""cb"":""cb1""}}";
+
+		[Fact]
+		public void TappedNpcTalksAndTheChosenOptionGoesBack()
+		{
+			using (GameSession game = new GameSession())
+			{
+				EnterMap(game);
+				game.Do("click Npc1020101_1_木村博士/btnBox");
+				Assert.Equal(1, (int)Sent(game, "TapNpc")["npc"]);
+
+				string screen = Answer(game, Talk, "Dlg/Dlgtalk");
+				Assert.Contains("labNpcName  label \"木村博士\"", screen);
+				Assert.Contains("你好，小智！", screen);
+				game.Do("click Dlg/Dlgtalk/btnContent");
+				Assert.Contains("labOpt  label \"好的\"", LoginTests.See(game, "好的"));
+				game.Do("click Dlg/Dlgtalk/listBig/NpcTalkOpt(Clone)/btnOpt");
+				JsonData done = Sent(game, "NpcTalkDone");
+				Assert.Equal(1, (int)done["s"]);
+				Assert.Equal("go", (string)done["op"]);
+				Assert.Equal("cb1", (string)done["tp"]);
+			}
+		}
+
+		[Fact]
+		public void HowManyToDoStopsAtStockAndMoneyAndNeverBelowOne()
+		{
+			using (GameSession game = new GameSession())
+			{
+				EnterMap(game);
+				// 3000 coins in the bag: 1000 each buys at most 3, though the shop has 5
+				int chosen = 0;
+				DlgHowManyToDo.ShowBuy(new ShopItemData { item_id = 202001, item_cnt = 5, price_id = 990001, price_cnt = 1000 }, n => chosen = n);
+				LoginTests.See(game, "Dlg/DlgHowManyToDo");
+				game.Do("click Dlg/DlgHowManyToDo/btnDec");
+				Assert.Contains("labCnt  label \"x1\"", GameLoop.Tree());
+				for (int i = 0; i < 5; i++)
+				{
+					game.Do("click Dlg/DlgHowManyToDo/btnAdd");
+				}
+				string screen = GameLoop.Tree();
+				Assert.Contains("labCnt  label \"x3\"", screen);
+				Assert.Contains("labTotalPrice  label \"3000\"", screen);
+				Assert.Contains("Dlg/DlgTips", screen);
+				game.Do("click Dlg/DlgHowManyToDo/btnOK");
+				Assert.Equal(3, chosen);
+			}
+		}
+
+		[Fact]
+		public void ServerOpensScreensAndGetsTheAnswers()
+		{
+			using (GameSession game = new GameSession())
+			{
+				EnterMap(game);
+				Answer(game, @"{""proto"":""ShowUI"",""ui"":""TipsAddItem"",""param"":""你获得了新的徽章！""}", "你获得了新的徽章！");
+				game.server.SendJson(@"{""proto"":""CloseUI"",""ui"":""TipsAddItem""}");
+				WaitUntil(() => !GameLoop.Tree().Contains("TipsAddItem"));
+				Assert.DoesNotContain("TipsAddItem", GameLoop.Tree());
+
+				Answer(game, @"{""proto"":""ShowConfirmDlg"",""msg"":""要治疗精灵吗？"",""todo"":7}", "要治疗精灵吗？");
+				game.Do("click Dlg/DlgConfirm/btnOK");
+				JsonData resp = Sent(game, "ConfirmResp");
+				Assert.Equal(0, (int)resp["resp"]);
+				Assert.Equal(7, (int)resp["todo"]);
+
+				Answer(game, @"{""proto"":""ShowInputDlg"",""title"":""给小镇起个名字"",""todo"":8}", "Dlg/DlgInput");
+				game.Do("type Dlg/DlgInput/inputCmd  新叶 ");
+				game.Do("click Dlg/DlgInput/btnOK");
+				Assert.Equal("新叶", (string)Sent(game, "InputDlgResp")["resp"]);
+
+				Answer(game, @"{""proto"":""Item&Npc"",""item"":204001,""npc"":1020101,""cnt"":2}", "从木村博士那里获得了橙橙果 x2！");
+				Assert.Contains("口袋", game.WaitFor("口袋"));
+
+				// with the confirm step, saying no answers resp 0 without a name
+				Answer(game, @"{""proto"":""RenamePet"",""confirm"":1,""t"":""起个名字"",""c"":1,""pet"":""p1""}", "Dlg/DlgConfirm");
+				game.Do("click Dlg/DlgConfirm/btnCancel");
+				Assert.Equal(0, (int)Sent(game, "RenamePet")["resp"]);
+				game.server.ClearReceived();
+				Answer(game, @"{""proto"":""RenamePet"",""confirm"":0,""t"":""起个名字"",""c"":0,""pet"":""p1""}", "Dlg/DlgRename");
+				Assert.DoesNotContain("btnCancel", GameLoop.Tree());
+				game.Do("type Dlg/DlgRename/input 小火");
+				game.Do("click Dlg/DlgRename/btnOK");
+				JsonData rename = Sent(game, "RenamePet");
+				Assert.Equal("小火", (string)rename["val"]);
+				Assert.Equal(1, (int)rename["resp"]);
+
+				game.Do("click UIMap/goContainer/mainBall");
+				LoginTests.See(game, "Dlg/DlgMainMenu");
+				game.server.SendJson(@"{""proto"":""Lock"",""num"":1}");
+				WaitUntil(() => !GameLoop.Tree().Contains("Dlg/DlgMainMenu"));
+				Assert.DoesNotContain("Dlg/DlgMainMenu", GameLoop.Tree());
+
+				Answer(game, @"{""proto"":""Notice"",""type"":0,""content"":""十分钟后维护"",""life"":1}", "十分钟后维护");
+				WaitUntil(() => !GameLoop.Tree().Contains("十分钟后维护"));
+				Assert.DoesNotContain("十分钟后维护", GameLoop.Tree());
+			}
+		}
+
+		[Fact]
+		public void StoryScriptRunsAloneAndHearsJsonAndProp()
+		{
+			using (GameSession game = new GameSession())
+			{
+				EnterMap(game);
+				const string DoLua = @"{""proto"":""DoLua"",""lua"":""story/welcome""}";
+				Answer(game, DoLua, "故事开始：小智");
+				game.server.SendJson(DoLua);
+				Answer(game, @"{""proto"":""Json"",""story"":""博士在等你""}", "博士在等你");
+				Assert.Single(WorldHost.cs.GetComponents<StoryLua>());
+
+				Answer(game, @"{""proto"":""Prop"",""prop"":""step"",""val"":""2""}", "step = 2");
+				Answer(game, @"{""proto"":""Json"",""story"":""end""}", "故事结束");
+				Assert.Null(StoryLua.cs);
+				Answer(game, DoLua, "故事开始");
+				Assert.NotNull(StoryLua.cs);
+			}
+		}
+
+		[Fact]
+		public void FishingPlantsAndPicksShowOnTheMap()
+		{
+			using (GameSession game = new GameSession())
+			{
+				EnterMap(game);
+				string screen = Answer(game, @"{""proto"":""Fishing"",""s"":" + WorldProxy.instance.mainRole.id.serial + @",""t"":1,""n"":""小智"",""tool"":236001}", "Dlg/DlgFishing");
+				Assert.Contains("sprFishingTool  sprite \"item_236001\"", screen);
+				game.server.SendJson(@"{""proto"":""Fishing"",""s"":" + WorldProxy.instance.mainRole.id.serial + @",""t"":1,""n"":""小智"",""tool"":0}");
+				WaitUntil(() => !GameLoop.Tree().Contains("DlgFishing"));
+				Assert.DoesNotContain("DlgFishing", GameLoop.Tree());
+
+				int planted = PokeMon.Timer.TimestampNow() - 3 * 3600;
+				Answer(game, @"{""proto"":""PlantData"",""m"":10201,""x"":11,""y"":13,""p"":223001,""t"":" + planted + @",""w"":0}", "berryInMap(Clone)");
+				Assert.Equal(4, WorldProxy.instance.mainRole.plantMgr.GetPlantAt(10201, 11, 13).GetState());
+
+				Assert.Contains("Pick2", GameLoop.Tree());
+				game.server.SendJson(@"{""proto"":""Map_Pick"",""data"":{""uid"":" + WorldProxy.instance.mainRole.id.serial + @",""id"":2,""dt"":0}}");
+				WaitUntil(() => !GameLoop.Tree().Contains("Pick2"));
+				Assert.DoesNotContain("Pick2", GameLoop.Tree());
+			}
+		}
+
+		[Fact]
+		public void WorldMapTellsOfThePlacesUnderTheTapAndFlyMovesTheRole()
+		{
+			using (GameSession game = new GameSession())
+			{
+				EnterMap(game);
+				game.server.SendJson(@"{""proto"":""ItemData"",""data"":{""uid"":" + WorldProxy.instance.mainRole.id.serial + @",""id"":231016,""dt"":0,""cnt"":1}}");
+				WaitUntil(() => WorldProxy.instance.mainRole.itemMgr.GetItemCount(231016) > 0);
+				game.Do("click UIMap/goContainer/mainBall");
+				LoginTests.See(game, "Dlg/DlgMainMenu");
+				game.Do("click Dlg/DlgMainMenu/btn6");
+				LoginTests.See(game, "btnMyPos");
+				game.Do("type Dlg/DlgWorld/dragObj 450 950");
+				game.Do("click Dlg/DlgWorld/dragObj");
+				string screen = LoginTests.See(game, "Dlg/DlgWorldMapIntro");
+				Assert.Contains("新叶镇  toggle on", screen);
+				Assert.Contains("被树林环绕的宁静小镇", screen);
+				game.Do("click Dlg/DlgWorldMapIntro/新叶道路");
+				Assert.Contains("常有野生精灵出没", GameLoop.Tree());
+
+				RoleProxy role = WorldProxy.instance.mainRole;
+				game.server.SendJson(@"{""proto"":""FlyToPos"",""id"":{""s"":" + role.id.serial + @",""t"":1,""n"":""小智""},""pos"":{""m"":10201,""i"":1,""x"":3,""y"":17,""h"":3},""move"":{""x"":3,""y"":17,""a"":1,""sp"":100,""rd"":0,""fc"":2}}");
+				WaitUntil(() => role.pos.grid == new GridPos(3, 17));
+				Assert.Equal(new GridPos(3, 17), role.pos.grid);
+			}
+		}
+
+		[Fact]
+		public void SoundSwitchesPersistAcrossARestart()
+		{
+			using (GameSession game = new GameSession())
+			{
+				EnterMap(game);
+				game.Do("click UIMap/goContainer/mainBall");
+				LoginTests.See(game, "Dlg/DlgMainMenu");
+				game.Do("click Dlg/DlgMainMenu/btn9");
+				LoginTests.See(game, "游戏设置");
+				game.Do("click Dlg/DlgSetting/list/DlgSetting_Btn(Clone)");
+				LoginTests.See(game, "Dlg/DlgSettingSnd");
+				game.Do("click Dlg/DlgSettingSnd/btnMusic");
+				game.Do("click Dlg/DlgSettingSnd/btnSnd");
+				string screen = GameLoop.Tree();
+				Assert.Contains("labMusic  label \"关\"", screen);
+				Assert.Contains("labSnd  label \"关\"", screen);
+				Assert.Contains("labClickMove  label \"开\"", screen);
+
+				GameLoop.Reset();
+				GameSetting.music = true;
+				GameSetting.snd = true;
+				Program.Start(new[] { "--server", game.server.BaseUrl, "--data", Path.Combine(game.dataDir, "client") });
+				GameLoop.Step(2);
+				Assert.False(GameSetting.music);
+				Assert.False(GameSetting.snd);
+				Assert.True(GameSetting.clickMove);
+			}
+		}
+
+		[Fact]
+		public void ShortcutBarRidesAndQuestLogCountsDown()
+		{
+			using (GameSession game = new GameSession())
+			{
+				EnterMap(game);
+				int serial = WorldProxy.instance.mainRole.id.serial;
+				game.server.SendJson(@"{""proto"":""PropMgr"",""data"":{""NoDual"":""0"",""shortcut"":""[561001]""}}");
+				int expire = PokeMon.Timer.TimestampNow() + 2;
+				game.server.SendJson(@"{""proto"":""Quest"",""data"":{""uid"":" + serial + @",""id"":100001,""dt"":1,""prop"":""{\""Prog\"":\""0/1\"",\""Expire\"":\""" + expire + @"\""}""}}");
+				WaitUntil(() => WorldProxy.instance.mainRole.shortcutItems.Count == 1 && WorldProxy.instance.mainRole.questMgr.GetCurQuests().Count == 1);
+
+				game.Do("click MainRole/btnBox");
+				Assert.Contains("labText  label \"自行车 开\"", LoginTests.See(game, "自行车"));
+				game.Do("click Dlg/DlgShortcut/listView/DlgShortcut_Item(Clone)");
+				Assert.Equal(561001, (int)Sent(game, "ChangeRide")["ride"]);
+
+				game.Do("click UIMap/goContainer/mainBall");
+				LoginTests.See(game, "Dlg/DlgMainMenu");
+				game.Do("click Dlg/DlgMainMenu/btn4");
+				string screen = game.WaitFor("剩余时间:");
+				Assert.Contains("labTitle  label \"店员的委托\"", screen);
+				Assert.Contains("超时", game.WaitFor("超时"));
+			}
+		}
+	}
+}
