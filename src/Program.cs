@@ -11,8 +11,11 @@ public static class Program
 {
 	public static void Main(string[] args)
 	{
+		// Standard output is the screen; what the game's own code prints goes beside the log.
+		System.IO.TextWriter screen = Console.Out;
+		Console.SetOut(Console.Error);
 		Start(args);
-		GameLoop.Run(Console.In, Console.Out);
+		GameLoop.Run(Console.In, screen);
 	}
 
 	/// <summary>
@@ -160,7 +163,6 @@ public static class Program
 			goBtn.AddComponent<UISprite>();
 			interactive.btns[i] = goBtn.AddComponent<UIButton>();
 			Child(goBtn, "lab").AddComponent<UILabel>();
-			goBtn.SetActive(false);
 		}
 		uiMap.goNpcOperation = goOp;
 

@@ -211,12 +211,13 @@ public class UIAtlas : MonoBehaviour
 {
 	public List<UISpriteData> spriteList = new List<UISpriteData>();
 
+	/// <summary>The listed entry of that name; the art of any other name is blank: a one-pixel sprite.</summary>
 	public UISpriteData GetSprite(string name)
 	{
 		if (string.IsNullOrEmpty(name)) return null;
 		foreach (UISpriteData sd in spriteList)
 			if (sd != null && sd.name == name) return sd;
-		return null;
+		return new UISpriteData { name = name, width = 1, height = 1 };
 	}
 }
 
@@ -225,7 +226,7 @@ public class UISprite : UIWidget
 {
 	public string spriteName;
 
-	UIAtlas mAtlas;
+	[SerializeField] UIAtlas mAtlas;
 
 	public UIAtlas atlas
 	{

@@ -258,38 +258,42 @@ namespace UnityEngine
             }
         }
 
-        internal static GameObject FindActive(string name)
+        /// With `numbered` (the console's paths), a name ending in `#N` is the Nth active object of that name.
+        internal static GameObject FindActive(string name, bool numbered = false)
         {
             if (name == null) return null;
             foreach (GameObject go in Objects())
                 if (go.m_name == name && go.inScene && go.activeInHierarchy) return go;
-            Transform t = FindPath(null, name, false);
+            Transform t = FindPath(null, name, false, numbered);
             return t == null ? null : t.m_gameObject;
         }
 
         /// Finds a path of names below `start` (or anywhere in the scene when start is null).
         /// A name may itself contain '/', so every split of the path is tried, longest name first.
-        internal static Transform FindPath(Transform start, string path, bool includeInactive)
+        internal static Transform FindPath(Transform start, string path, bool includeInactive, bool numbered = false)
         {
             if (path == null) return null;
             string[] segs = path.Trim('/').Split('/');
             List<Transform> candidates = new List<Transform>();
             if (start != null) candidates.AddRange(start.m_children);
             else foreach (GameObject go in Objects()) if (go.inScene) candidates.Add(go.m_transform);
-            return Resolve(candidates, segs, 0, includeInactive);
+            return Resolve(candidates, segs, 0, includeInactive, numbered);
         }
 
-        static Transform Resolve(List<Transform> candidates, string[] segs, int i, bool includeInactive)
+        static Transform Resolve(List<Transform> candidates, string[] segs, int i, bool includeInactive, bool numbered)
         {
             for (int j = segs.Length; j > i; j--)
             {
                 string n = string.Join("/", segs, i, j - i);
+                int nth = 0, seen = 0, hash = numbered ? n.LastIndexOf('#') : -1;
+                if (hash > 0 && int.TryParse(n.Substring(hash + 1), out nth)) n = n.Substring(0, hash);
                 foreach (Transform c in candidates)
                 {
                     if (c.m_gameObject.m_destroyed || c.m_gameObject.m_name != n) continue;
                     if (!includeInactive && !c.m_gameObject.activeInHierarchy) continue;
+                    if (nth > 0 && ++seen != nth) continue;
                     if (j == segs.Length) return c;
-                    Transform r = Resolve(c.m_children, segs, j, includeInactive);
+                    Transform r = Resolve(c.m_children, segs, j, includeInactive, numbered);
                     if (r != null) return r;
                 }
             }

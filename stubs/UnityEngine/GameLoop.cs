@@ -130,7 +130,7 @@ namespace UnityEngine
         static GameObject FindTarget(string path)
         {
             if (path == "") return null;
-            return Engine.FindActive(path);
+            return Engine.FindActive(path, true);
         }
 
         /// Runs frames at ~30 a second of real time (so web requests can finish) until `seconds` pass or stop() says so.

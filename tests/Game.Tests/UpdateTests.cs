@@ -19,7 +19,7 @@ namespace Game.Tests
 		{
 			GameLoop.Reset();
 			Program.Start(new[] { "--server", game.server.BaseUrl, "--data", Path.Combine(game.dataDir, "client") });
-			game.WaitFor("Dlg/DlgLogin/inputName");
+			game.WaitFor("inputName  input \"player1\"");
 			game.Do("click Dlg/DlgLogin/btnLogin");
 		}
 

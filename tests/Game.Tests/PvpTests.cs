@@ -1,0 +1,285 @@
+using System;
+
+using LitJson;
+using PokeMon;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+	/// <summary>
+	/// The PvP arena, from the main menu's PVP button (OnBtnPvp) and the server's ShowUI DlgPvp, with
+	/// the server's pvp, PvpQuestMgr, toplist, RecordList, MyRecordList and ShowPvpShop packets.
+	/// </summary>
+	public class PvpTests
+	{
+		const string Dlg = "Dlg/DlgPvp/";
+		const string Fight = Dlg + "pages2/";
+
+		/// <summary>The role's arena data as the server sends it in "pvp".</summary>
+		static string Pvp(int lv, int cup, string slot)
+		{
+			return "{\"proto\":\"pvp\",\"data\":{\"uid\":" + WorldProxy.instance.mainRoleSerial + ",\"lv\":" + lv + ",\"exp\":10,\"cup\":" + cup
+				+ ",\"star\":5,\"t_spec\":0,\"team\":1,\"win\":3,\"slot\":\"" + slot.Replace("\"", "\\\"") + "\"}}";
+		}
+
+		static string OpenArena(GameSession game)
+		{
+			PetJobs.EnterWorld(game);
+			game.Do("click UIMap/goContainer/mainBall");
+			PetJobs.Wait(game, "Dlg/DlgMainMenu");
+			game.Do("click Dlg/DlgMainMenu/btn7");
+			Assert.NotNull(PetJobs.WaitForPacket(game, "OnBtnPvp"));
+			game.server.SendJson("{\"proto\":\"ShowUI\",\"ui\":\"DlgPvp\"}");
+			PetJobs.Wait(game, "Dlg/DlgPvp");
+			// The arena's records and shop outlive a session in WorldProxy; a new program starts without them.
+			WorldProxy.instance.arenaRecordList.Clear();
+			WorldProxy.instance.myRecordList = null;
+			WorldProxy.instance.pvpShop = null;
+			GameLoop.Step(2);
+			return GameLoop.Tree();
+		}
+
+		static string Screen(GameSession game, string text)
+		{
+			PetJobs.Wait(game, text);
+			GameLoop.Step(2);
+			return GameLoop.Tree();
+		}
+
+		[Fact]
+		public void ArenaOpensOnTheFightPageAndFollowsThePvpPacket()
+		{
+			using (GameSession game = new GameSession())
+			{
+				string screen = OpenArena(game);
+				Assert.NotNull(PetJobs.WaitForPacket(game, "PvpMain"));
+				Assert.Contains("labLevel  label \"1\"", screen);
+				Assert.Contains("labExp  label \"0/40\"", screen);
+				Assert.Contains("labName  label \"小智\"", screen);
+				Assert.Contains("sprSection  sprite \"battle_sports1_0\"", screen);
+				// pvp: level 2, 320 cups (the 青铜 arena from 300).
+				game.server.SendJson(Pvp(2, 320, "[]"));
+				screen = Screen(game, "labCup  label \"320\"");
+				Assert.Contains("labLevel  label \"2\"", screen);
+				Assert.Contains("sprSection  sprite \"battle_sports2_0\"", screen);
+				Assert.Contains("labProg  label \"5/20\"", screen);
+				// The tabs switch pages; the activity page asks for the list.
+				game.Do("click " + Dlg + "3");
+				Assert.NotNull(PetJobs.WaitForPacket(game, "PvpActivityList"));
+				Assert.DoesNotContain("pages2", GameLoop.Tree());
+				game.Do("click " + Dlg + "btnBack");
+				GameLoop.Step(2);
+				Assert.DoesNotContain("Dlg/DlgPvp", GameLoop.Tree());
+			}
+		}
+
+		[Fact]
+		public void SearchIsCancelledThenMeetsAnOpponentAndEndsOnTheResult()
+		{
+			using (GameSession game = new GameSession())
+			{
+				OpenArena(game);
+				game.Do("click " + Fight + "btnFight");
+				Screen(game, "Dlg/DlgPvpSearch");
+				Assert.Equal(1, (int)PetJobs.WaitForPacket(game, "PvpSearch")["state"]);
+				game.server.ClearReceived();
+				game.Do("click Dlg/DlgPvpSearch/btnCancel");
+				Assert.Equal(0, (int)PetJobs.WaitForPacket(game, "PvpSearch")["state"]);
+				game.Do("click " + Fight + "btnFight");
+				Screen(game, "Dlg/DlgPvpSearch");
+				// FightStart of type 2 (PvP): the search closes, the two sides show, then the fight.
+				game.server.SendJson(FightTests.FightStart(WorldProxy.instance.mainRoleSerial, 2, "{}"));
+				string screen = Screen(game, "Dlg/DlgPvp_VS");
+				Assert.DoesNotContain("Dlg/DlgPvpSearch", screen);
+				Assert.Contains("label \"Ash\"", screen);
+				Assert.Contains("label \"wild\"", screen);
+				Screen(game, "PanelFight");
+				// FightEnd waits for PvpRes, which shows the result with its awards.
+				game.server.SendJson("{\"proto\":\"FightEnd\",\"num\":0}");
+				game.server.SendJson("{\"proto\":\"PvpRes\",\"0\":{\"win\":1,\"cup\":30,\"bp\":10,\"box\":101},\"1\":{\"win\":0}}");
+				screen = Screen(game, "DlgPvp_Res_Award(Clone)");
+				Assert.Contains("sprite \"chest_fightgrade_win\"", screen);
+				Assert.Contains("sprite \"chest_fightgrade_lose\"", screen);
+				game.Do("click Dlg/DlgPvp_Res/btnBack");
+				Assert.NotNull(PetJobs.WaitForPacket(game, "PvpResDone"));
+				// ShowPvpLvUp: level 3 gives the box of pvpexp's row 3.
+				game.server.SendJson("{\"proto\":\"ShowPvpLvUp\",\"lv\":3}");
+				screen = Screen(game, "Dlg/DlgPvpLevelUp");
+				Assert.Contains("labLvNew  label \"Lv.3\"", screen);
+				Assert.Contains("sprBox  sprite \"chest1\"", screen);
+				game.Do("click Dlg/DlgPvpLevelUp/btnBg");
+				Assert.Equal(3, (int)PetJobs.WaitForPacket(game, "OpenPvpLvUpBox")["lv"]);
+			}
+		}
+
+		[Fact]
+		public void TeamPageSetsTheCurrentTeamAndOpensTheTeamManager()
+		{
+			using (GameSession game = new GameSession())
+			{
+				OpenArena(game);
+				game.Do("click " + Dlg + "1");
+				string screen = Screen(game, "PrefabPvpTeam(Clone)");
+				Assert.Contains("PetIconInPvpTeam(Clone)", screen);
+				// No team yet: the page makes team 1 the PvP team; the middle of the other four is team 3.
+				Assert.Equal(1, (int)PetJobs.WaitForPacket(game, "PvpSetTeam")["team"]);
+				game.server.ClearReceived();
+				game.Do("click " + Dlg + "pages1/btnSetCurTeam");
+				Assert.Equal(3, (int)PetJobs.WaitForPacket(game, "PvpSetTeam")["team"]);
+				Assert.Equal(3, WorldProxy.instance.mainRole.pvpData.team);
+				game.Do("click " + Dlg + "pages1/btnSet");
+				Screen(game, "Dlg/DlgTeamMgr");
+			}
+		}
+
+		[Fact]
+		public void LockedBoxShowsItsDetailAndAReadyBoxOpens()
+		{
+			using (GameSession game = new GameSession())
+			{
+				OpenArena(game);
+				game.server.SendJson(Pvp(1, 0, "[{\"b\":101,\"t\":0}]"));
+				Screen(game, "labBoxLv  label \"木宝箱\"");
+				game.Do("click " + Fight + "goSlots/DlgPvp_BoxSlot(Clone)/btnSlot");
+				string screen = Screen(game, "Dlg/DlgPvp_BoxDetail");
+				Assert.Contains("btnUnlock  button", screen);
+				game.Do("click Dlg/DlgPvp_BoxDetail/btnBg");
+				int past = Timer.TimestampNow() - 1;
+				game.server.SendJson(Pvp(1, 0, "[{\"b\":101,\"t\":" + past + "}]"));
+				Screen(game, "labOpen  label");
+				game.Do("click " + Fight + "goSlots/DlgPvp_BoxSlot(Clone)/btnSlot");
+				Assert.Equal(0, (int)PetJobs.WaitForPacket(game, "OpenBox")["slot"]);
+				game.server.SendJson("{\"proto\":\"BoxAward\",\"box\":101,\"bp\":8,\"tz\":[101,2]}");
+				Screen(game, "Dlg/DlgBoxAward");
+			}
+		}
+
+		[Fact]
+		public void BoxOpensWhenItsTimeIsUpAndCostsOnePerSixSecondsLeft()
+		{
+			SlotData slot = new SlotData { box = 101, t_open = Timer.TimestampNow() + 3600 };
+			Assert.True(slot.BeUnlocking());
+			Assert.False(slot.CanOpen());
+			Assert.InRange(slot.OpenCost(), 600, 601);
+			slot.t_open = Timer.TimestampNow();
+			Assert.True(slot.CanOpen());
+			Assert.Equal(0, slot.OpenCost());
+			Assert.Equal(int.MaxValue, new SlotData().SecondsToOpen());
+		}
+
+		/// <summary>
+		/// A recorded PvP fight of arena 1 (six pets a side, so every pet cell shows): the fight
+		/// start, a round and its end, as PlayFightRecord carries them.
+		/// </summary>
+		static string Record(string guid)
+		{
+			int serial = WorldProxy.instance.mainRoleSerial;
+			string start = FightTests.FightStart(serial, 2, "{}").Replace("\"state\":1", "\"state\":0");
+			string six0 = "", six1 = "";
+			for (int i = 1; i <= 6; i++)
+			{
+				six0 += (i > 1 ? "," : "") + FightTests.Pet(serial + "-" + i, 1, 5, 20, 33, 45);
+				six1 += (i > 1 ? "," : "") + FightTests.Pet("w" + i, 16, 3, 20, 33, 0);
+			}
+			JsonData js = JsonMapper.ToObject(start);
+			js["fighters"][0]["team"] = JsonMapper.ToObject("[" + six0 + "]");
+			js["fighters"][1]["team"] = JsonMapper.ToObject("[" + six1 + "]");
+			return "{\"guid\":\"" + guid + "\",\"arena\":1,\"t\":0,\"pt\":0,\"c0\":100,\"c1\":90,\"win\":0,\"d0\":0,\"d1\":0,\"k0\":0,\"k1\":0,"
+				+ "\"side0\":{\"s\":" + serial + ",\"t\":1,\"n\":\"Ash\"},\"side1\":{\"s\":900001,\"t\":2,\"n\":\"wild\"},"
+				+ "\"data\":[" + js.ToJson() + ",{\"proto\":\"FightRoundBegin\",\"num\":1},{\"proto\":\"FightEnd\",\"num\":0}]}";
+		}
+
+		[Fact]
+		public void ArenaRecordsAreKeptOncePerGuidAndReplayThroughTheFight()
+		{
+			using (GameSession game = new GameSession())
+			{
+				OpenArena(game);
+				game.Do("click " + Fight + "btnVideo");
+				Screen(game, "Dlg/DlgPvp_TV");
+				Assert.Equal(1, (int)PetJobs.WaitForPacket(game, "PvpLoadRecord")["arena"]);
+				// RecordList twice with the same record: the arena keeps it once.
+				string list = "{\"proto\":\"RecordList\",\"arena\":1,\"data\":[" + Record("R1") + "]}";
+				game.server.SendJson(list);
+				game.server.SendJson(list);
+				string screen = Screen(game, "labPlayTimes");
+				Assert.Single(WorldProxy.instance.arenaRecordList[1]);
+				Assert.Contains("label \"wild\"", screen);
+				game.Do("click Dlg/DlgPvp_TV/list/R1/btnView");
+				Assert.Equal("R1", (string)PetJobs.WaitForPacket(game, "ViewRecord")["guid"]);
+				Screen(game, "PanelFight");
+				// My records: MyRecordList after PvpMyRecord.
+				game.Do("click Dlg/DlgPvp_TV/btnClose");
+				game.Do("click " + Fight + "btnMyVideo");
+				Assert.Equal(5, (int)PetJobs.WaitForPacket(game, "PvpMyRecord")["cnt"]);
+				game.server.SendJson("{\"proto\":\"MyRecordList\",\"data\":[" + Record("R2") + "]}");
+				Screen(game, "MyFightRecordItem(Clone)");
+			}
+		}
+
+		[Fact]
+		public void QuestsShopTopListAndRulesOpenFromTheFightPage()
+		{
+			using (GameSession game = new GameSession())
+			{
+				OpenArena(game);
+				// Rank thresholds: 299 cups are still the first arena, 300 the second.
+				Assert.Equal(1, ArenaInfo.GetByCups(299).arena);
+				Assert.Equal(2, ArenaInfo.GetByCups(300).arena);
+				// Quests: PvpQuestMgr with a battle quest (type 1) and the super box quest (type 2).
+				game.server.SendJson("{\"proto\":\"PvpQuestMgr\",\"data\":[{\"uid\":10001,\"id\":1,\"dt\":1},{\"uid\":10001,\"id\":2,\"dt\":5}]}");
+				GameLoop.Step(5);
+				game.Do("click " + Fight + "btnTask");
+				string screen = Screen(game, "PvpQuest_Item(Clone)");
+				Assert.Contains("PvpQuest_DailyGift(Clone)", screen);
+				Assert.Contains("labSuperBoxProg  label \"5/5\"", screen);
+				game.Do("click Dlg/DlgPvp_Quest/btnSuperBox");
+				Assert.Equal(2, (int)PetJobs.WaitForPacket(game, "PvpQuest_Complete")["qid"]);
+				game.Do("click Dlg/DlgPvp_Quest/btnBack");
+				// Top list: toplist for now and for last season.
+				game.Do("click " + Fight + "btnToplist");
+				Screen(game, "Dlg/DlgPvp_toplist");
+				Assert.NotNull(PetJobs.WaitForPacket(game, "PvpLoadToplist"));
+				game.server.SendJson("{\"proto\":\"toplist\",\"cur\":1,\"data\":{\"season\":1,\"list\":[{\"uid\":20002,\"rank\":1,\"cup\":900,\"name\":\"小霞\",\"gname\":\"\",\"lrank\":0}]}}");
+				game.server.SendJson("{\"proto\":\"toplist\",\"cur\":0,\"data\":{\"season\":0,\"list\":[{\"uid\":20003,\"rank\":1,\"cup\":800,\"name\":\"小刚\",\"gname\":\"\",\"lrank\":0}]}}");
+				screen = Screen(game, "PvpToplistItem(Clone)");
+				Assert.Contains("label \"小霞\"", screen);
+				Assert.Contains("label \"1.小刚\"", screen);
+				game.Do("click Dlg/DlgPvp_toplist/btnClose");
+				// Rules: the rules text, and the arenas (tap the arena picture).
+				game.Do("click " + Fight + "btnRule");
+				Screen(game, "Dlg/DlgPvpRuleInfo");
+				game.Do("click Dlg/DlgPvpRuleInfo/btnClose");
+				game.Do("click " + Fight + "texField");
+				screen = Screen(game, "DlgPvpRule_Item(Clone)");
+				Assert.Contains("label \"青铜竞技场\"", screen);
+			}
+		}
+
+		[Fact]
+		public void ShopIsAskedForAgainOnlyFiveMinutesAfterItCame()
+		{
+			using (GameSession game = new GameSession())
+			{
+				OpenArena(game);
+				game.Do("click " + Dlg + "0");
+				Assert.NotNull(PetJobs.WaitForPacket(game, "PvpShop"));
+				game.server.SendJson("{\"proto\":\"ShowPvpShop\",\"tRefresh\":0,\"items\":[{\"si\":201001,\"sc\":5,\"tp\":1,\"pc\":20}]}");
+				Screen(game, "DlgPvpShop_Item(Clone)");
+				game.Do("click " + Dlg + "pages0/tParent/DlgPvpShop_Item(Clone)");
+				Screen(game, "Dlg/DlgConfirm");
+				game.Do("click Dlg/DlgConfirm/btnOK");
+				Assert.Equal(0, (int)PetJobs.WaitForPacket(game, "PvpShopBuy")["idx"]);
+				// Back on the shop within five minutes: no new request.
+				game.server.ClearReceived();
+				WorldProxy.instance.LoadPvpShop();
+				GameLoop.Step(5);
+				Assert.Null(game.server.WaitForPacket("PvpShop", 200));
+				WorldProxy.instance.pvpShop.tRefresh -= 300;
+				WorldProxy.instance.LoadPvpShop();
+				Assert.NotNull(PetJobs.WaitForPacket(game, "PvpShop"));
+			}
+		}
+	}
+}
