@@ -179,12 +179,20 @@ namespace MMONetworkFrame
             }
         }
 
+        /// <summary>
+        /// The receive thread and a Shutdown can both report the same loss; the game hears it once.
+        /// </summary>
         void OnConnectionLost(Connection c)
         {
             JsonData json = new JsonData();
             json["proto"] = "Disconnect";
             lock (recvQueue)
             {
+                if (c != conn)
+                {
+                    return;
+                }
+                conn = null;
                 recvQueue.Enqueue(json);
             }
         }

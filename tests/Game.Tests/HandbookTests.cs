@@ -7,6 +7,16 @@ namespace Game.Tests
 	{
 		const string HandbookQuestDone = "{\"proto\":\"Quest\",\"data\":{\"uid\":10001,\"id\":25,\"dt\":1700000000,\"prop\":\"{}\"}}";
 
+		/// <summary>The server finishes the handbook quest; runs frames until the role has it.</summary>
+		static void GiveHandbook(GameSession game)
+		{
+			game.server.SendJson(HandbookQuestDone);
+			for (int i = 0; i < 500 && !WorldProxy.instance.mainRole.questMgr.QuestDone((int)QuestState.FIND_HANDBOOK); i++)
+			{
+				game.Do("wait 0.05");
+			}
+		}
+
 		[Fact]
 		public void RegionShowsSeenAndCaughtFromThePetHistory()
 		{
@@ -14,7 +24,7 @@ namespace Game.Tests
 			using (GameSession game = new GameSession())
 			{
 				PetJobs.EnterWorld(game);
-				game.server.SendJson(HandbookQuestDone);
+				GiveHandbook(game);
 				string screen = PetJobs.OpenFromMainMenu(game, "btn1", "Dlg/DlgHandbook");
 				// The role's history: 叶芽兽 and 火尾狐 caught, 飞羽雀 only seen.
 				Assert.Contains("labGetCnt  label \"2\"", screen);
@@ -43,7 +53,7 @@ namespace Game.Tests
 			using (GameSession game = new GameSession())
 			{
 				PetJobs.EnterWorld(game);
-				game.server.SendJson(HandbookQuestDone);
+				GiveHandbook(game);
 				PetJobs.OpenFromMainMenu(game, "btn1", "Dlg/DlgHandbook");
 				game.Do("click Dlg/DlgHandbook/btnGlobal");
 				PetJobs.Wait(game, "Dlg/DlgHandbookGlobal");

@@ -229,7 +229,11 @@ namespace Game.Tests
 				Assert.Equal(2, ArenaInfo.GetByCups(300).arena);
 				// Quests: PvpQuestMgr with a battle quest (type 1) and the super box quest (type 2).
 				game.server.SendJson("{\"proto\":\"PvpQuestMgr\",\"data\":[{\"uid\":10001,\"id\":1,\"dt\":1},{\"uid\":10001,\"id\":2,\"dt\":5}]}");
-				GameLoop.Step(5);
+				for (int i = 0; i < 500 && WorldProxy.instance.mainRole.pvpQuestMgr.GetQuestByType(2) == null; i++)
+				{
+					GameLoop.Step();
+					System.Threading.Thread.Sleep(20);
+				}
 				game.Do("click " + Fight + "btnTask");
 				string screen = Screen(game, "PvpQuest_Item(Clone)");
 				Assert.Contains("PvpQuest_DailyGift(Clone)", screen);
