@@ -18,19 +18,7 @@ namespace Game.Tests
 		/// <summary>Registers, enters the game, makes the role and waits for the map; gives the role's serial.</summary>
 		static int EnterWorld(GameSession game)
 		{
-			Screen(game, "Dlg/DlgLogin");
-			game.Do("click Dlg/DlgLogin/btnReg");
-			Screen(game, "Dlg/DlgReg");
-			game.Do("type Dlg/DlgReg/inputName fighter" + Guid.NewGuid().ToString("N").Substring(0, 6));
-			game.Do("type Dlg/DlgReg/inputPass secret1");
-			game.Do("type Dlg/DlgReg/inputPass2 secret1");
-			game.Do("click Dlg/DlgReg/btnReg");
-			Screen(game, "Dlg/DlgEnterGame");
-			game.Do("click Dlg/DlgEnterGame/btnEnter");
-			Screen(game, "Dlg/DlgCreateRole");
-			game.Do("type Dlg/DlgCreateRole/inputName Ash");
-			game.Do("click Dlg/DlgCreateRole/btnOK");
-			Screen(game, "MainRole");
+			game.EnterWorld("Ash");
 			return WorldProxy.instance.mainRole.id.serial;
 		}
 

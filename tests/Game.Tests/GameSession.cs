@@ -42,6 +42,45 @@ namespace Game.Tests
 		}
 
 		/// <summary>
+		/// Waits for the text, then runs one frame more so that what just appeared has started (its
+		/// buttons wired) before the next click; returns the screen.
+		/// </summary>
+		public string See(string text)
+		{
+			WaitFor(text);
+			GameLoop.Step();
+			return GameLoop.Tree();
+		}
+
+		/// <summary>
+		/// Registers a new account, enters the game, makes a role of that name and runs frames until
+		/// its map has loaded; returns the screen.
+		/// </summary>
+		public string EnterWorld(string roleName)
+		{
+			See("Dlg/DlgLogin");
+			Do("click Dlg/DlgLogin/btnReg");
+			See("Dlg/DlgReg");
+			Do("type Dlg/DlgReg/inputName player" + Guid.NewGuid().ToString("N").Substring(0, 6));
+			Do("type Dlg/DlgReg/inputPass secret1");
+			Do("type Dlg/DlgReg/inputPass2 secret1");
+			Do("click Dlg/DlgReg/btnReg");
+			See("Dlg/DlgEnterGame");
+			Do("click Dlg/DlgEnterGame/btnEnter");
+			See("Dlg/DlgCreateRole");
+			Do("type Dlg/DlgCreateRole/inputName " + roleName);
+			Do("click Dlg/DlgCreateRole/btnOK");
+			string screen = WaitFor("mainBall");
+			for (int i = 0; i < 500 && (MapMonitor.cs == null || MapMonitor.cs.bLoading || screen.Contains("Dlg/DlgLoadingMap")); i++)
+			{
+				GameLoop.Step();
+				Thread.Sleep(20);
+				screen = GameLoop.Tree();
+			}
+			return See("mainBall");
+		}
+
+		/// <summary>
 		/// Runs frames, with a little real time for the web and channel work, until the screen
 		/// shows the text or ten seconds have passed; returns the screen.
 		/// </summary>

@@ -16,20 +16,7 @@ namespace Game.Tests
 	{
 		static void EnterMap(GameSession game)
 		{
-			LoginTests.See(game, "Dlg/DlgLogin");
-			game.Do("click Dlg/DlgLogin/btnReg");
-			LoginTests.See(game, "Dlg/DlgReg");
-			game.Do("type Dlg/DlgReg/inputName mapper" + Guid.NewGuid().ToString("N").Substring(0, 6));
-			game.Do("type Dlg/DlgReg/inputPass secret1");
-			game.Do("type Dlg/DlgReg/inputPass2 secret1");
-			game.Do("click Dlg/DlgReg/btnReg");
-			LoginTests.See(game, "Dlg/DlgEnterGame");
-			game.Do("click Dlg/DlgEnterGame/btnEnter");
-			LoginTests.See(game, "Dlg/DlgCreateRole");
-			game.Do("type Dlg/DlgCreateRole/inputName 小智");
-			game.Do("click Dlg/DlgCreateRole/btnOK");
-			game.WaitFor("label \"小智\"");
-			WaitUntil(() => MapMonitor.cs != null && !MapMonitor.cs.bLoading);
+			game.EnterWorld("小智");
 		}
 
 		/// <summary>Sends the packet as the server's console does and waits for the text.</summary>

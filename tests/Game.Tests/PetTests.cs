@@ -18,25 +18,7 @@ namespace Game.Tests
 
 		public static void EnterWorld(GameSession game)
 		{
-			PetJobs.Wait(game, "Dlg/DlgLogin");
-			game.Do("click Dlg/DlgLogin/btnReg");
-			PetJobs.Wait(game, "Dlg/DlgReg");
-			game.Do("type Dlg/DlgReg/inputName trainer1");
-			game.Do("type Dlg/DlgReg/inputPass secret1");
-			game.Do("type Dlg/DlgReg/inputPass2 secret1");
-			game.Do("click Dlg/DlgReg/btnReg");
-			PetJobs.Wait(game, "Dlg/DlgEnterGame");
-			game.Do("click Dlg/DlgEnterGame/btnEnter");
-			PetJobs.Wait(game, "Dlg/DlgCreateRole");
-			game.Do("type Dlg/DlgCreateRole/inputName 小智");
-			game.Do("click Dlg/DlgCreateRole/btnOK");
-			Wait(game, "mainBall");
-			// The map finishes loading behind the loading screen.
-			for (int i = 0; i < 500 && GameLoop.Tree().Contains("Dlg/DlgLoadingMap"); i++)
-			{
-				GameLoop.Step();
-				Thread.Sleep(20);
-			}
+			game.EnterWorld("小智");
 		}
 
 		public static string OpenFromMainMenu(GameSession game, string btn, string dlg)

@@ -17,19 +17,7 @@ namespace Game.Tests
 		/// <summary>Registers, enters the map with a new role, and opens self info from the main menu.</summary>
 		static string OpenSelfInfo(GameSession game)
 		{
-			Shown(game, "Dlg/DlgLogin");
-			game.Do("click Dlg/DlgLogin/btnReg");
-			Shown(game, "Dlg/DlgReg");
-			game.Do("type Dlg/DlgReg/inputName prof" + Guid.NewGuid().ToString("N").Substring(0, 6));
-			game.Do("type Dlg/DlgReg/inputPass secret1");
-			game.Do("type Dlg/DlgReg/inputPass2 secret1");
-			game.Do("click Dlg/DlgReg/btnReg");
-			Shown(game, "Dlg/DlgEnterGame");
-			game.Do("click Dlg/DlgEnterGame/btnEnter");
-			Shown(game, "Dlg/DlgCreateRole");
-			game.Do("type Dlg/DlgCreateRole/inputName Ash");
-			game.Do("click Dlg/DlgCreateRole/btnOK");
-			Shown(game, "mainBall");
+			game.EnterWorld("Ash");
 			game.Do("click UIMap/goContainer/mainBall");
 			Shown(game, "Dlg/DlgMainMenu");
 			game.Do("click Dlg/DlgMainMenu/btn3");

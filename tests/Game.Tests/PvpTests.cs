@@ -285,5 +285,97 @@ namespace Game.Tests
 				Assert.NotNull(PetJobs.WaitForPacket(game, "PvpShop"));
 			}
 		}
+			[Fact]
+		public void ActivityListShowsARowWhoseInfoJoinsAndWhoseProgressTakesTheAward()
+		{
+			using (GameSession game = new GameSession())
+			{
+				OpenArena(game);
+				game.Do("click " + Dlg + "3");
+				Assert.NotNull(PetJobs.WaitForPacket(game, "PvpActivityList"));
+				// PvpActivityList: "info" carries the activity table (pvphuodong's form) as a string.
+				JsonData list = new JsonData();
+				list["proto"] = "PvpActivityList";
+				list["info"] = System.IO.File.ReadAllText(System.IO.Path.Combine(AppContext.BaseDirectory, "..", "..", "..", "..", "..", "gamedata", "static_table", "pvphuodong.json"));
+				game.server.SendJson(list.ToJson());
+				string screen = Screen(game, "PrefabPvpActivity(Clone)");
+				Assert.Contains("label \"新叶杯\"", screen);
+				// Not joined yet: the row opens the rules (the code names the dialogs in lower case), whose join is free.
+				game.Do("click " + Dlg + "pages3/list/PrefabPvpActivity(Clone)");
+				screen = Screen(game, "dlg/dlgpvp_activityInfo");
+				Assert.Contains("label \"免费\"", screen);
+				game.Do("click dlg/dlgpvp_activityInfo/btnJoin");
+				Assert.Equal(1, (int)PetJobs.WaitForPacket(game, "PvpActivityJoin")["act"]);
+				// RoleActivityData: joined, two wins; the row now opens the progress, whose award to take is win 1.
+				game.server.SendJson("{\"proto\":\"RoleActivityData\",\"data\":{\"uid\":" + WorldProxy.instance.mainRoleSerial
+					+ ",\"id\":1,\"dt\":1,\"win\":2,\"lose\":1,\"reset\":0,\"award\":0,\"final\":0}}");
+				Screen(game, "labWinTimes  label \"2\"");
+				game.Do("click " + Dlg + "pages3/list/PrefabPvpActivity(Clone)");
+				Assert.Contains("label \"胜场：2/6\"", Screen(game, "dlg/dlgpvp_activityprog"));
+				game.Do("click dlg/dlgpvp_activityprog/btnGetNow");
+				Assert.Equal(1, (int)PetJobs.WaitForPacket(game, "ActivityGetAward")["win"]);
+			}
+		}
+
+		[Fact]
+		public void BoxDetailUnlocksALockedBoxAndOpensAnUnlockingOneForMoney()
+		{
+			using (GameSession game = new GameSession())
+			{
+				OpenArena(game);
+				game.server.SendJson(Pvp(1, 0, "[{\"b\":101,\"t\":0}]"));
+				Screen(game, "labBoxLv  label \"木宝箱\"");
+				game.Do("click " + Fight + "goSlots/DlgPvp_BoxSlot(Clone)/btnSlot");
+				Screen(game, "Dlg/DlgPvp_BoxDetail");
+				game.Do("click Dlg/DlgPvp_BoxDetail/goUnlock/btnUnlock");
+				Assert.Equal(0, (int)PetJobs.WaitForPacket(game, "UnlockBox")["slot"]);
+				// pvp: the box unlocks for another minute, so opening it now costs 10.
+				game.server.SendJson(Pvp(1, 0, "[{\"b\":101,\"t\":" + (Timer.TimestampNow() + 60) + "}]"));
+				Screen(game, "labOpen");
+				game.Do("click " + Fight + "goSlots/DlgPvp_BoxSlot(Clone)/btnSlot");
+				string screen = Screen(game, "Dlg/DlgPvp_BoxDetail");
+				Assert.Contains("btnOpenNow  button", screen);
+				game.Do("click Dlg/DlgPvp_BoxDetail/goOpenNow/btnOpenNow");
+				Screen(game, "Dlg/DlgConfirm");
+				game.Do("click Dlg/DlgConfirm/btnOK");
+				Assert.Equal(1, (int)PetJobs.WaitForPacket(game, "OpenBox")["gem"]);
+			}
+		}
+
+		[Fact]
+		public void SpecialBoxIsAskedForOnlyWithTwentyStars()
+		{
+			using (GameSession game = new GameSession())
+			{
+				OpenArena(game);
+				game.Do("click " + Fight + "btnSpecBox");
+				GameLoop.Step(2);
+				Assert.Null(game.server.WaitForPacket("PvpOpenSpecBox", 200));
+				// pvp with 20 stars: the same tap sends PvpOpenSpecBox.
+				game.server.SendJson(Pvp(1, 0, "[]").Replace("\"star\":5", "\"star\":20"));
+				Screen(game, "labProg  label \"20/20\"");
+				game.Do("click " + Fight + "btnSpecBox");
+				Assert.NotNull(PetJobs.WaitForPacket(game, "PvpOpenSpecBox"));
+			}
+		}
+
+		[Fact]
+		public void ArenaDetailShowsAnArenasPointsAndStickersAndCloses()
+		{
+			using (GameSession game = new GameSession())
+			{
+				OpenArena(game);
+				game.Do("click " + Fight + "texField");
+				Screen(game, "DlgPvpRule_Item(Clone)");
+				game.Do("click Dlg/DlgPvpRule/listView/DlgPvpRule_Item(Clone)/btnInfo");
+				string screen = Screen(game, "Dlg/DlgPvpArenaDetail");
+				// Arena 1 (pvpduanwei): its battle points and the stickers it unlocks.
+				Assert.Contains("labBp  label \"10\"", screen);
+				Assert.Contains("sprTieZhi  sprite \"001_1\"", screen);
+				game.Do("click Dlg/DlgPvpArenaDetail/btnClose");
+				GameLoop.Step(2);
+				Assert.DoesNotContain("Dlg/DlgPvpArenaDetail", GameLoop.Tree());
+			}
+		}
 	}
 }

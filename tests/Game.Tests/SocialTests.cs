@@ -19,20 +19,7 @@ namespace Game.Tests
 
 		static string EnterWorld(GameSession game)
 		{
-			Shown(game, "Dlg/DlgLogin");
-			game.Do("click Dlg/DlgLogin/btnReg");
-			Shown(game, "Dlg/DlgReg");
-			game.Do("type Dlg/DlgReg/inputName social" + Guid.NewGuid().ToString("N").Substring(0, 6));
-			game.Do("type Dlg/DlgReg/inputPass secret1");
-			game.Do("type Dlg/DlgReg/inputPass2 secret1");
-			game.Do("click Dlg/DlgReg/btnReg");
-			Shown(game, "Dlg/DlgEnterGame");
-			game.Do("click Dlg/DlgEnterGame/btnEnter");
-			Shown(game, "Dlg/DlgCreateRole");
-			game.Do("type Dlg/DlgCreateRole/inputName 小智");
-			game.Do("click Dlg/DlgCreateRole/btnOK");
-			Shown(game, "Dlg/DlgLoadingMap");
-			WaitUntil(() => !MapMonitor.cs.bLoading && GameLoop.Tree().Contains("mainBall"));
+			game.EnterWorld("小智");
 			game.server.ClearReceived();
 			return GameLoop.Tree();
 		}
