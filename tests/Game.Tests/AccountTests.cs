@@ -9,31 +9,20 @@ namespace Game.Tests
 		void FillReg(GameSession game, string acc, string pwd, string pwd2)
 		{
 			game.Do("click Dlg/DlgLogin/btnReg");
-			LoginTests.See(game, "Dlg/DlgReg");
+			game.See("Dlg/DlgReg");
 			game.Do("type Dlg/DlgReg/inputName " + acc);
 			game.Do("type Dlg/DlgReg/inputPass " + pwd);
 			game.Do("type Dlg/DlgReg/inputPass2 " + pwd2);
 			game.Do("click Dlg/DlgReg/btnReg");
 		}
 
-		/// <summary>Runs frames until the game has sent a packet of that proto; returns it (null after ten seconds).</summary>
-		static string WaitForPacket(GameSession game, string proto)
-		{
-			string p = null;
-			for (int i = 0; i < 500 && (p = game.server.WaitForPacket(proto, 0)) == null; i++)
-			{
-				GameLoop.Step();
-				System.Threading.Thread.Sleep(20);
-			}
-			return p;
-		}
 
 		[Fact]
 		public void RegisterMakesTheAccountAndLogsIn()
 		{
 			using (GameSession game = new GameSession())
 			{
-				LoginTests.See(game, "Dlg/DlgLogin");
+				game.See("Dlg/DlgLogin");
 				FillReg(game, "newplayer", "secret1", "secret1");
 				string screen = LoginTests.WaitPastVersionCheck(game);
 				Assert.DoesNotContain("Dlg/DlgReg", screen);
@@ -42,12 +31,12 @@ namespace Game.Tests
 				// the account now exists: registering it again is refused with the server's answer
 				GameLoop.Reset();
 				Program.Start(new[] { "--server", game.server.BaseUrl, "--data", System.IO.Path.Combine(game.dataDir, "client") });
-				LoginTests.See(game, "Dlg/DlgLogin");
+				game.See("Dlg/DlgLogin");
 				FillReg(game, "newplayer", "other1", "other1");
-				screen = LoginTests.See(game, "Dlg/DlgMsg");
+				screen = game.See("Dlg/DlgMsg");
 				Assert.Contains("账号已存在！", screen);
 				game.Do("click Dlg/DlgMsg/btnOK");
-				Assert.Contains("Dlg/DlgLogin", LoginTests.See(game, "Dlg/DlgLogin"));
+				Assert.Contains("Dlg/DlgLogin", game.See("Dlg/DlgLogin"));
 			}
 		}
 
@@ -56,9 +45,9 @@ namespace Game.Tests
 		{
 			using (GameSession game = new GameSession())
 			{
-				LoginTests.See(game, "Dlg/DlgLogin");
+				game.See("Dlg/DlgLogin");
 				FillReg(game, "newplayer", "secret1", "secret2");
-				string screen = LoginTests.See(game, "Dlg/DlgMsg");
+				string screen = game.See("Dlg/DlgMsg");
 				Assert.Contains("两次输入的密码不一致！", screen);
 				Assert.Contains("Dlg/DlgReg", screen);
 				Assert.DoesNotContain("DlgBusy", screen);
@@ -76,27 +65,27 @@ namespace Game.Tests
 			{
 				LoginTests.MakeAccount(game, "player1", "secret1");
 				LoginTests.Login(game, "player1", "secret1");
-				LoginTests.See(game, "Dlg/DlgEnterGame");
+				game.See("Dlg/DlgEnterGame");
 				game.Do("click Dlg/DlgEnterGame/btnEnter");
-				Assert.NotNull(WaitForPacket(game, "EnterGame"));
+				Assert.NotNull(game.WaitForSent("EnterGame"));
 
 				DlgSettingAccount.Show();
-				LoginTests.See(game, "Dlg/DlgSettingAccount");
+				game.See("Dlg/DlgSettingAccount");
 				game.Do("click Dlg/DlgSettingAccount/btnModifyPassword");
-				LoginTests.See(game, "Dlg/DlgModifyPassword");
+				game.See("Dlg/DlgModifyPassword");
 				game.Do("type Dlg/DlgModifyPassword/oldPassword secret1");
 				game.Do("type Dlg/DlgModifyPassword/newPassword secret9");
 				game.Do("type Dlg/DlgModifyPassword/newPassword2 secret9");
 				game.Do("click Dlg/DlgModifyPassword/btnMod");
-				JsonData sent = JsonMapper.ToObject(WaitForPacket(game, "ModifyPassword"));
+				JsonData sent = JsonMapper.ToObject(game.WaitForSent("ModifyPassword"));
 				Assert.Equal("secret1", (string)sent["old"]);
 				Assert.Equal("secret9", (string)sent["new"]);
-				Assert.Contains("labDesc  label \"修改成功！\"", LoginTests.See(game, "修改成功！"));
+				Assert.Contains("labDesc  label \"修改成功！\"", game.See("修改成功！"));
 
 				game.Do("click Dlg/DlgSettingAccount/btnChangeAccount");
-				LoginTests.See(game, "Dlg/DlgConfirm");
+				game.See("Dlg/DlgConfirm");
 				game.Do("click Dlg/DlgConfirm/btnOK");
-				string screen = LoginTests.See(game, "Dlg/DlgLogin");
+				string screen = game.See("Dlg/DlgLogin");
 				Assert.DoesNotContain("Dlg/DlgSettingAccount", screen);
 				LoginTests.Login(game, "player1", "secret9");
 				LoginTests.WaitPastVersionCheck(game);

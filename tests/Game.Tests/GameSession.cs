@@ -70,13 +70,8 @@ namespace Game.Tests
 			See("Dlg/DlgCreateRole");
 			Do("type Dlg/DlgCreateRole/inputName " + roleName);
 			Do("click Dlg/DlgCreateRole/btnOK");
-			string screen = WaitFor("mainBall");
-			for (int i = 0; i < 500 && (MapMonitor.cs == null || MapMonitor.cs.bLoading || screen.Contains("Dlg/DlgLoadingMap")); i++)
-			{
-				GameLoop.Step();
-				Thread.Sleep(20);
-				screen = GameLoop.Tree();
-			}
+			WaitFor("mainBall");
+			WaitUntil(() => MapMonitor.cs != null && !MapMonitor.cs.bLoading && !GameLoop.Tree().Contains("Dlg/DlgLoadingMap"));
 			return See("mainBall");
 		}
 
@@ -86,14 +81,32 @@ namespace Game.Tests
 		/// </summary>
 		public string WaitFor(string text)
 		{
-			string screen = GameLoop.Tree();
-			for (int i = 0; i < 500 && !screen.Contains(text); i++)
+			WaitUntil(() => GameLoop.Tree().Contains(text));
+			return GameLoop.Tree();
+		}
+
+		/// <summary>
+		/// Runs frames, with a little real time for the web and channel work, until the condition
+		/// holds or ten seconds have passed.
+		/// </summary>
+		public static void WaitUntil(Func<bool> done)
+		{
+			for (int i = 0; i < 500 && !done(); i++)
 			{
 				GameLoop.Step();
 				Thread.Sleep(20);
-				screen = GameLoop.Tree();
 			}
-			return screen;
+		}
+
+		/// <summary>
+		/// Runs frames until the game has sent a packet of that proto; returns it (null after ten
+		/// seconds).
+		/// </summary>
+		public string WaitForSent(string proto)
+		{
+			string p = null;
+			WaitUntil(() => (p = server.WaitForPacket(proto, 0)) != null);
+			return p;
 		}
 
 		public void Dispose()

@@ -30,17 +30,17 @@ namespace Game.Tests
 				Assert.Contains("labGetCnt  label \"2\"", screen);
 				Assert.Contains("labUngetCnt  label \"3\"", screen);
 				game.Do("click Dlg/DlgHandbook/listArea/10000");
-				screen = PetJobs.Wait(game, "Dlg/DlgHandbookArea");
+				screen = game.See("Dlg/DlgHandbookArea");
 				Assert.Contains("labCount  label \"2/6\"", screen);
 				Assert.Contains("        7  button enabled\n          sprIcon  sprite \"handbook_pet_sprint_icon\"", screen);
 				game.Do("click Dlg/DlgHandbookArea/listPets/4");
-				Assert.Contains("labSelName  label \"004  火尾狐\"", PetJobs.Wait(game, "004  火尾狐"));
+				Assert.Contains("labSelName  label \"004  火尾狐\"", game.See("004  火尾狐"));
 				game.Do("click Dlg/DlgHandbookArea/listPets/4");
-				screen = PetJobs.Wait(game, "Dlg/DlgHandbookDetail");
+				screen = game.See("Dlg/DlgHandbookDetail");
 				Assert.Contains("labDesc  label \"尾巴上的火焰表示它的心情。\"", screen);
 				// Down skips the never-met 水泡龟 and 草原虫 to the seen-only 飞羽雀, whose entry stays hidden.
 				game.Do("click Dlg/DlgHandbookDetail/panelDetail/btnDown");
-				screen = PetJobs.Wait(game, "016  飞羽雀");
+				screen = game.See("016  飞羽雀");
 				Assert.Contains("labHeight  label \"???.?m\"", screen);
 				Assert.Contains("btnLook  button disabled", screen);
 			}
@@ -56,22 +56,22 @@ namespace Game.Tests
 				GiveHandbook(game);
 				PetJobs.OpenFromMainMenu(game, "btn1", "Dlg/DlgHandbook");
 				game.Do("click Dlg/DlgHandbook/btnGlobal");
-				PetJobs.Wait(game, "Dlg/DlgHandbookGlobal");
+				game.See("Dlg/DlgHandbookGlobal");
 				game.Do("click Dlg/DlgHandbookGlobal/btnSearch");
-				PetJobs.Wait(game, "Dlg/DlgHandbookSearch");
+				game.See("Dlg/DlgHandbookSearch");
 				// Colour (criterion 2): the options are 不限 then the colours in table order; 绿色 is 1.
 				game.Do("click Dlg/DlgHandbookSearch/goSearchItems/2");
-				string screen = PetJobs.Wait(game, "Dlg/DlgHandbookSearchSub");
+				string screen = game.See("Dlg/DlgHandbookSearchSub");
 				Assert.Contains("labOpt  label \"绿色\"", screen);
 				game.Do("click Dlg/DlgHandbookSearchSub/listOpts/1");
-				PetJobs.Wait(game, "labSelVal  label \"绿色\"");
+				game.See("labSelVal  label \"绿色\"");
 				game.Do("click Dlg/DlgHandbookSearch/btnSearch");
-				screen = PetJobs.Wait(game, "labResultCnt  label \"1\"");
+				screen = game.See("labResultCnt  label \"1\"");
 				// 叶芽兽 and 草原虫 are green, but 草原虫 was never met.
 				Assert.Contains("labResultCnt  label \"1\"", screen);
 				Assert.Contains("labName  label \"叶芽兽\"", screen);
 				game.Do("click Dlg/DlgHandbookSearch/listResult/1");
-				Assert.Contains("001  叶芽兽", PetJobs.Wait(game, "Dlg/DlgHandbookDetail"));
+				Assert.Contains("001  叶芽兽", game.See("Dlg/DlgHandbookDetail"));
 			}
 		}
 	}

@@ -10,17 +10,6 @@ namespace Game.Tests
 {
 	public class LoginTests
 	{
-		/// <summary>
-		/// Waits for the text, then runs one frame more so that what just opened has started (its
-		/// buttons are wired); returns the screen.
-		/// </summary>
-		internal static string See(GameSession game, string text)
-		{
-			game.WaitFor(text);
-			GameLoop.Step();
-			return GameLoop.Tree();
-		}
-
 		/// <summary>Makes an account on the server stand-in the way DlgReg's request does (reg=1).</summary>
 		internal static void MakeAccount(GameSession game, string acc, string pwd)
 		{
@@ -52,7 +41,7 @@ namespace Game.Tests
 
 		internal static void Login(GameSession game, string acc, string pwd)
 		{
-			See(game, "Dlg/DlgLogin");
+			game.See("Dlg/DlgLogin");
 			game.Do("type Dlg/DlgLogin/inputName " + acc);
 			game.Do("type Dlg/DlgLogin/inputPass " + pwd);
 			game.Do("click Dlg/DlgLogin/btnLogin");
@@ -71,7 +60,7 @@ namespace Game.Tests
 
 				GameLoop.Reset();
 				Program.Start(new[] { "--server", game.server.BaseUrl, "--data", Path.Combine(game.dataDir, "client") });
-				screen = See(game, "inputName  input \"player1\"");
+				screen = game.See("inputName  input \"player1\"");
 				Assert.Contains("inputName  input \"player1\"", screen);
 				game.Do("click Dlg/DlgLogin/btnLogin");
 				WaitPastVersionCheck(game);
@@ -85,11 +74,11 @@ namespace Game.Tests
 			{
 				MakeAccount(game, "player1", "secret1");
 				Login(game, "player1", "secret2");
-				string screen = See(game, "Dlg/DlgMsg");
+				string screen = game.See("Dlg/DlgMsg");
 				Assert.Contains("密码错误！", screen);
 				Assert.DoesNotContain("Dlg/DlgLogin", screen);
 				game.Do("click Dlg/DlgMsg/btnOK");
-				screen = See(game, "Dlg/DlgLogin");
+				screen = game.See("Dlg/DlgLogin");
 				Assert.DoesNotContain("Dlg/DlgMsg", screen);
 				Assert.Contains("inputName", screen);
 			}
@@ -100,13 +89,13 @@ namespace Game.Tests
 		{
 			using (GameSession game = new GameSession())
 			{
-				string screen = See(game, "Dlg/DlgLogin");
+				string screen = game.See("Dlg/DlgLogin");
 				Assert.Contains("inputName", screen);
 				Assert.Contains("btnReg", screen);
 				game.Do("type Dlg/DlgLogin/inputName abc");
 				game.Do("type Dlg/DlgLogin/inputPass secret");
 				game.Do("click Dlg/DlgLogin/btnLogin");
-				screen = See(game, "Dlg/DlgMsg");
+				screen = game.See("Dlg/DlgMsg");
 				Assert.Contains("账号错误", screen);
 				Assert.Contains("Dlg/DlgLogin", screen);
 
@@ -114,7 +103,7 @@ namespace Game.Tests
 				game.Do("type Dlg/DlgLogin/inputName abcd");
 				game.Do("type Dlg/DlgLogin/inputPass abc");
 				game.Do("click Dlg/DlgLogin/btnLogin");
-				screen = See(game, "Dlg/DlgMsg");
+				screen = game.See("Dlg/DlgMsg");
 				Assert.Contains("密码错误！", screen);
 				Assert.Contains("Dlg/DlgLogin", screen);
 				Assert.DoesNotContain("DlgBusy", screen);
@@ -129,7 +118,7 @@ namespace Game.Tests
 				game.server.GameVer = "0.1.4";
 				MakeAccount(game, "player1", "secret1");
 				Login(game, "player1", "secret1");
-				string screen = See(game, "Dlg/DlgMsg");
+				string screen = game.See("Dlg/DlgMsg");
 				Assert.Contains("客户端版本过低", screen);
 				Assert.False(GameLoop.quitRequested);
 				game.Do("click Dlg/DlgMsg/btnOK");
@@ -142,14 +131,14 @@ namespace Game.Tests
 		{
 			using (GameSession game = new GameSession())
 			{
-				string screen = See(game, "当前服务器 afk3");
+				string screen = game.See("当前服务器 afk3");
 				Assert.DoesNotContain("btnSelPt", screen);
 				game.Do("type Dlg/DlgLogin/inputName devtester1");
 				game.Do("submit Dlg/DlgLogin/inputName");
 				game.Do("click Dlg/DlgLogin/btnSelPt");
-				See(game, "Dlg/DlgSelectPlatform");
+				game.See("Dlg/DlgSelectPlatform");
 				game.Do("click Dlg/DlgSelectPlatform/beta");
-				screen = See(game, "当前服务器 beta");
+				screen = game.See("当前服务器 beta");
 				Assert.Contains("当前服务器 beta", screen);
 				Assert.DoesNotContain("Dlg/DlgSelectPlatform", screen);
 				GameStart.pt = "afk3";
@@ -161,16 +150,16 @@ namespace Game.Tests
 		{
 			using (GameSession game = new GameSession())
 			{
-				See(game, "Dlg/DlgLogin");
+				game.See("Dlg/DlgLogin");
 				game.Do("key Escape");
-				string screen = See(game, "Dlg/DlgConfirm");
+				string screen = game.See("Dlg/DlgConfirm");
 				Assert.Contains("确定要退出吗？", screen);
 				game.Do("click Dlg/DlgConfirm/btnCancel");
 				Assert.DoesNotContain("Dlg/DlgConfirm", GameLoop.Tree());
 				Assert.False(GameLoop.quitRequested);
 
 				game.Do("key Escape");
-				See(game, "Dlg/DlgConfirm");
+				game.See("Dlg/DlgConfirm");
 				game.Do("click Dlg/DlgConfirm/btnOK");
 				Assert.True(GameLoop.quitRequested);
 			}

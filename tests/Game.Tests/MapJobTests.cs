@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using System.Threading;
 using LitJson;
 using PokeMon;
 using UnityEngine;
@@ -23,7 +22,7 @@ namespace Game.Tests
 		static string Answer(GameSession game, string json, string text)
 		{
 			game.server.SendJson(json);
-			return LoginTests.See(game, text);
+			return game.See(text);
 		}
 
 		static JsonData Sent(GameSession game, string proto)
@@ -31,15 +30,6 @@ namespace Game.Tests
 			string p = game.server.WaitForPacket(proto, 2000);
 			Assert.NotNull(p);
 			return JsonMapper.ToObject(p);
-		}
-
-		static void WaitUntil(Func<bool> done)
-		{
-			for (int i = 0; i < 500 && !done(); i++)
-			{
-				GameLoop.Step();
-				Thread.Sleep(20);
-			}
 		}
 
 		const string Talk = @"{""proto"":""ShowNpcTalk"",""data"":{""t"":101,""npc"":1,""a"":"""",""as"":0,""o"":[{""id"":1,""lab"":""好的"",""icon"":"""",""ex"":""go""}],""s"":[{""s"":1020101,""t"":0,""c"":""你好，{RoleName}！""},{""s"":1020101,""t"":0,""c"":""要去冒险吗？""}],""cb"":""cb1""}}";
@@ -57,7 +47,7 @@ namespace Game.Tests
 				Assert.Contains("labNpcName  label \"木村博士\"", screen);
 				Assert.Contains("你好，小智！", screen);
 				game.Do("click Dlg/Dlgtalk/btnContent");
-				Assert.Contains("labOpt  label \"好的\"", LoginTests.See(game, "好的"));
+				Assert.Contains("labOpt  label \"好的\"", game.See("好的"));
 				game.Do("click Dlg/Dlgtalk/listBig/NpcTalkOpt(Clone)/btnOpt");
 				JsonData done = Sent(game, "NpcTalkDone");
 				Assert.Equal(1, (int)done["s"]);
@@ -75,7 +65,7 @@ namespace Game.Tests
 				// 3000 coins in the bag: 1000 each buys at most 3, though the shop has 5
 				int chosen = 0;
 				DlgHowManyToDo.ShowBuy(new ShopItemData { item_id = 202001, item_cnt = 5, price_id = 990001, price_cnt = 1000 }, n => chosen = n);
-				LoginTests.See(game, "Dlg/DlgHowManyToDo");
+				game.See("Dlg/DlgHowManyToDo");
 				game.Do("click Dlg/DlgHowManyToDo/btnDec");
 				Assert.Contains("labCnt  label \"x1\"", GameLoop.Tree());
 				for (int i = 0; i < 5; i++)
@@ -99,7 +89,7 @@ namespace Game.Tests
 				EnterMap(game);
 				Answer(game, @"{""proto"":""ShowUI"",""ui"":""TipsAddItem"",""param"":""你获得了新的徽章！""}", "你获得了新的徽章！");
 				game.server.SendJson(@"{""proto"":""CloseUI"",""ui"":""TipsAddItem""}");
-				WaitUntil(() => !GameLoop.Tree().Contains("TipsAddItem"));
+				GameSession.WaitUntil(() => !GameLoop.Tree().Contains("TipsAddItem"));
 				Assert.DoesNotContain("TipsAddItem", GameLoop.Tree());
 
 				Answer(game, @"{""proto"":""ShowConfirmDlg"",""msg"":""要治疗精灵吗？"",""todo"":7}", "要治疗精灵吗？");
@@ -130,13 +120,13 @@ namespace Game.Tests
 				Assert.Equal(1, (int)rename["resp"]);
 
 				game.Do("click UIMap/goContainer/mainBall");
-				LoginTests.See(game, "Dlg/DlgMainMenu");
+				game.See("Dlg/DlgMainMenu");
 				game.server.SendJson(@"{""proto"":""Lock"",""num"":1}");
-				WaitUntil(() => !GameLoop.Tree().Contains("Dlg/DlgMainMenu"));
+				GameSession.WaitUntil(() => !GameLoop.Tree().Contains("Dlg/DlgMainMenu"));
 				Assert.DoesNotContain("Dlg/DlgMainMenu", GameLoop.Tree());
 
 				Answer(game, @"{""proto"":""Notice"",""type"":0,""content"":""十分钟后维护"",""life"":1}", "十分钟后维护");
-				WaitUntil(() => !GameLoop.Tree().Contains("十分钟后维护"));
+				GameSession.WaitUntil(() => !GameLoop.Tree().Contains("十分钟后维护"));
 				Assert.DoesNotContain("十分钟后维护", GameLoop.Tree());
 			}
 		}
@@ -170,7 +160,7 @@ namespace Game.Tests
 				string screen = Answer(game, @"{""proto"":""Fishing"",""s"":" + WorldProxy.instance.mainRole.id.serial + @",""t"":1,""n"":""小智"",""tool"":236001}", "Dlg/DlgFishing");
 				Assert.Contains("sprFishingTool  sprite \"item_236001\"", screen);
 				game.server.SendJson(@"{""proto"":""Fishing"",""s"":" + WorldProxy.instance.mainRole.id.serial + @",""t"":1,""n"":""小智"",""tool"":0}");
-				WaitUntil(() => !GameLoop.Tree().Contains("DlgFishing"));
+				GameSession.WaitUntil(() => !GameLoop.Tree().Contains("DlgFishing"));
 				Assert.DoesNotContain("DlgFishing", GameLoop.Tree());
 
 				int planted = PokeMon.Timer.TimestampNow() - 3 * 3600;
@@ -179,7 +169,7 @@ namespace Game.Tests
 
 				Assert.Contains("Pick2", GameLoop.Tree());
 				game.server.SendJson(@"{""proto"":""Map_Pick"",""data"":{""uid"":" + WorldProxy.instance.mainRole.id.serial + @",""id"":2,""dt"":0}}");
-				WaitUntil(() => !GameLoop.Tree().Contains("Pick2"));
+				GameSession.WaitUntil(() => !GameLoop.Tree().Contains("Pick2"));
 				Assert.DoesNotContain("Pick2", GameLoop.Tree());
 			}
 		}
@@ -191,14 +181,14 @@ namespace Game.Tests
 			{
 				EnterMap(game);
 				game.server.SendJson(@"{""proto"":""ItemData"",""data"":{""uid"":" + WorldProxy.instance.mainRole.id.serial + @",""id"":231016,""dt"":0,""cnt"":1}}");
-				WaitUntil(() => WorldProxy.instance.mainRole.itemMgr.GetItemCount(231016) > 0);
+				GameSession.WaitUntil(() => WorldProxy.instance.mainRole.itemMgr.GetItemCount(231016) > 0);
 				game.Do("click UIMap/goContainer/mainBall");
-				LoginTests.See(game, "Dlg/DlgMainMenu");
+				game.See("Dlg/DlgMainMenu");
 				game.Do("click Dlg/DlgMainMenu/btn6");
-				LoginTests.See(game, "btnMyPos");
+				game.See("btnMyPos");
 				game.Do("type Dlg/DlgWorld/dragObj 450 950");
 				game.Do("click Dlg/DlgWorld/dragObj");
-				string screen = LoginTests.See(game, "Dlg/DlgWorldMapIntro");
+				string screen = game.See("Dlg/DlgWorldMapIntro");
 				Assert.Contains("新叶镇  toggle on", screen);
 				Assert.Contains("被树林环绕的宁静小镇", screen);
 				game.Do("click Dlg/DlgWorldMapIntro/新叶道路");
@@ -206,7 +196,7 @@ namespace Game.Tests
 
 				RoleProxy role = WorldProxy.instance.mainRole;
 				game.server.SendJson(@"{""proto"":""FlyToPos"",""id"":{""s"":" + role.id.serial + @",""t"":1,""n"":""小智""},""pos"":{""m"":10201,""i"":1,""x"":3,""y"":17,""h"":3},""move"":{""x"":3,""y"":17,""a"":1,""sp"":100,""rd"":0,""fc"":2}}");
-				WaitUntil(() => role.pos.grid == new GridPos(3, 17));
+				GameSession.WaitUntil(() => role.pos.grid == new GridPos(3, 17));
 				Assert.Equal(new GridPos(3, 17), role.pos.grid);
 			}
 		}
@@ -218,11 +208,11 @@ namespace Game.Tests
 			{
 				EnterMap(game);
 				game.Do("click UIMap/goContainer/mainBall");
-				LoginTests.See(game, "Dlg/DlgMainMenu");
+				game.See("Dlg/DlgMainMenu");
 				game.Do("click Dlg/DlgMainMenu/btn9");
-				LoginTests.See(game, "游戏设置");
+				game.See("游戏设置");
 				game.Do("click Dlg/DlgSetting/list/DlgSetting_Btn(Clone)");
-				LoginTests.See(game, "Dlg/DlgSettingSnd");
+				game.See("Dlg/DlgSettingSnd");
 				game.Do("click Dlg/DlgSettingSnd/btnMusic");
 				game.Do("click Dlg/DlgSettingSnd/btnSnd");
 				string screen = GameLoop.Tree();
@@ -251,15 +241,15 @@ namespace Game.Tests
 				game.server.SendJson(@"{""proto"":""PropMgr"",""data"":{""NoDual"":""0"",""shortcut"":""[561001]""}}");
 				int expire = PokeMon.Timer.TimestampNow() + 2;
 				game.server.SendJson(@"{""proto"":""Quest"",""data"":{""uid"":" + serial + @",""id"":100001,""dt"":1,""prop"":""{\""Prog\"":\""0/1\"",\""Expire\"":\""" + expire + @"\""}""}}");
-				WaitUntil(() => WorldProxy.instance.mainRole.shortcutItems.Count == 1 && WorldProxy.instance.mainRole.questMgr.GetCurQuests().Count == 1);
+				GameSession.WaitUntil(() => WorldProxy.instance.mainRole.shortcutItems.Count == 1 && WorldProxy.instance.mainRole.questMgr.GetCurQuests().Count == 1);
 
 				game.Do("click MainRole/btnBox");
-				Assert.Contains("labText  label \"自行车 开\"", LoginTests.See(game, "自行车"));
+				Assert.Contains("labText  label \"自行车 开\"", game.See("自行车"));
 				game.Do("click Dlg/DlgShortcut/listView/DlgShortcut_Item(Clone)");
 				Assert.Equal(561001, (int)Sent(game, "ChangeRide")["ride"]);
 
 				game.Do("click UIMap/goContainer/mainBall");
-				LoginTests.See(game, "Dlg/DlgMainMenu");
+				game.See("Dlg/DlgMainMenu");
 				game.Do("click Dlg/DlgMainMenu/btn4");
 				string screen = game.WaitFor("剩余时间:");
 				Assert.Contains("labTitle  label \"店员的委托\"", screen);

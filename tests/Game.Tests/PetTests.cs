@@ -24,34 +24,17 @@ namespace Game.Tests
 		public static string OpenFromMainMenu(GameSession game, string btn, string dlg)
 		{
 			game.Do("click UIMap/goContainer/mainBall");
-			PetJobs.Wait(game, "Dlg/DlgMainMenu");
+			game.See("Dlg/DlgMainMenu");
 			game.Do("click Dlg/DlgMainMenu/" + btn);
-			return PetJobs.Wait(game, dlg);
+			return game.See(dlg);
 		}
 
-		/// <summary>
-		/// Waits for the text on the screen, then runs one frame more so that what just appeared has
-		/// started (its buttons wired) before the next click; returns the screen.
-		/// </summary>
-		public static string Wait(GameSession game, string text)
-		{
-			game.WaitFor(text);
-			GameLoop.Step();
-			return GameLoop.Tree();
-		}
 
-		/// <summary>Runs frames until the game has sent a packet of that proto; returns it (null after ten seconds).</summary>
+		/// <summary>The packet of that proto the game has sent, as JSON (null after ten seconds).</summary>
 		public static JsonData WaitForPacket(GameSession game, string proto)
 		{
-			for (int i = 0; i < 500; i++)
-			{
-				string p = game.server.WaitForPacket(proto, 0);
-				if (p != null)
-					return JsonMapper.ToObject(p);
-				GameLoop.Step();
-				Thread.Sleep(20);
-			}
-			return null;
+			string p = game.WaitForSent(proto);
+			return p == null ? null : JsonMapper.ToObject(p);
 		}
 	}
 
@@ -69,7 +52,7 @@ namespace Game.Tests
 				string screen = PetJobs.OpenFromMainMenu(game, "btn0", "Dlg/DlgPetsInBag");
 				Assert.Contains("label \"火尾狐\"", screen);
 				game.Do("click Dlg/DlgPetsInBag/goPetsParent/p");
-				screen = PetJobs.Wait(game, "Dlg/DlgPetDetail");
+				screen = game.See("Dlg/DlgPetDetail");
 				// 叶芽兽 Lv5, base 45/49/49/65/65/45, IVs 15, nature 坦率 (neutral).
 				Assert.Contains("labHp  label \"20/20\"", screen);
 				Assert.Contains("labAttack  label \"10\"", screen);
@@ -78,7 +61,7 @@ namespace Game.Tests
 				Assert.Contains("labSpecAttr  label \"茂盛\"", screen);
 				Assert.Contains("labSkillName  label \"撞击\"", screen);
 				game.Do("click Dlg/DlgPetsInBag/Dlg/DlgPetDetail/PetDetailInfo(Clone)/1");
-				Assert.Contains("labHp  label \"15\"", PetJobs.Wait(game, "labHp  label \"15\""));
+				Assert.Contains("labHp  label \"15\"", game.See("labHp  label \"15\""));
 			}
 		}
 
@@ -90,9 +73,9 @@ namespace Game.Tests
 				PetJobs.EnterWorld(game);
 				PetJobs.OpenFromMainMenu(game, "btn0", "Dlg/DlgPetsInBag");
 				game.Do("click Dlg/DlgPetsInBag/goPetsParent/p");
-				PetJobs.Wait(game, "Dlg/DlgPetDetail");
+				game.See("Dlg/DlgPetDetail");
 				game.server.SendJson("{\"proto\":\"RenamePet\",\"t\":\"给叶芽兽起个名字吧\",\"c\":1,\"pet\":\"10001-1\"}");
-				PetJobs.Wait(game, "Dlg/DlgRename");
+				game.See("Dlg/DlgRename");
 				game.Do("type Dlg/DlgRename/input 小叶");
 				game.Do("click Dlg/DlgRename/btnOK");
 				JsonData req = PetJobs.WaitForPacket(game, "RenamePet");
@@ -100,7 +83,7 @@ namespace Game.Tests
 				Assert.Equal(1, (int)req["resp"]);
 				// The server's answer: the pet with its new name, which the party list shows.
 				game.server.SendJson(PetData1.Replace("\"name\":\"\"", "\"name\":\"小叶\""));
-				Assert.Contains("p小叶  button enabled", PetJobs.Wait(game, "p小叶"));
+				Assert.Contains("p小叶  button enabled", game.See("p小叶"));
 			}
 		}
 
@@ -111,13 +94,13 @@ namespace Game.Tests
 			{
 				PetJobs.EnterWorld(game);
 				game.server.SendJson("{\"proto\":\"ShowUI\",\"ui\":\"DlgPetMgr\",\"param\":\"3\"}");
-				string screen = PetJobs.Wait(game, "Dlg/DlgPetMgr");
+				string screen = game.See("Dlg/DlgPetMgr");
 				Assert.Contains("labBox  label \"盒子3\"", screen);
 				game.Do("click Dlg/DlgPetMgr/btnSetPos");
 				JsonData req = PetJobs.WaitForPacket(game, "SetPetPos");
 				Assert.Equal(PetJobs.Pet1, (string)req["pet"]);
 				Assert.Equal(300, (int)req["pos"]);
-				screen = PetJobs.Wait(game, "携带随行");
+				screen = game.See("携带随行");
 				Assert.Contains("goBox\n        " + PetJobs.Pet1, screen);
 				game.Do("click Dlg/DlgPetMgr/btnBack");
 				Assert.Equal(3, (int)PetJobs.WaitForPacket(game, "PetMgrBox")["box"]);
@@ -132,9 +115,9 @@ namespace Game.Tests
 				PetJobs.EnterWorld(game);
 				PetJobs.OpenFromMainMenu(game, "btn0", "Dlg/DlgPetsInBag");
 				game.Do("click Dlg/DlgPetsInBag/goPetsParent/p");
-				PetJobs.Wait(game, "btnForget");
+				game.See("btnForget");
 				game.Do("click Dlg/DlgPetsInBag/Dlg/DlgPetDetail/PetSkills(Clone)/btnForget");
-				PetJobs.Wait(game, "Dlg/DlgConfirm");
+				game.See("Dlg/DlgConfirm");
 				game.Do("click Dlg/DlgConfirm/btnOK");
 				JsonData req = PetJobs.WaitForPacket(game, "RemovePetSkill");
 				Assert.Equal(PetJobs.Pet1, (string)req["pet"]);
@@ -159,12 +142,12 @@ namespace Game.Tests
 				// The server's answers: the pet now knows four skills, then an NPC offers 藤鞭.
 				game.server.SendJson("{\"proto\":\"PetData\",\"data\":{\"guid\":\"10001-1\",\"id\":1,\"idex\":0,\"sex\":1,\"sg\":0,\"uid\":10001,\"pos\":0,\"name\":\"\",\"lv\":7,\"xg\":7,\"size\":1,\"hp\":24,\"exp\":0,\"qm\":70,\"pv0\":15,\"up0\":0,\"pvf0\":0,\"pv1\":15,\"up1\":0,\"pvf1\":0,\"pv2\":15,\"up2\":0,\"pvf2\":0,\"pv3\":15,\"up3\":0,\"pvf3\":0,\"pv4\":15,\"up4\":0,\"pvf4\":0,\"pv5\":15,\"up5\":0,\"pvf5\":0,\"cx\":0,\"cxer\":\"\",\"tx\":0,\"item\":0,\"sk0\":33,\"pp0\":35,\"pm0\":35,\"sk1\":45,\"pp1\":40,\"pm1\":40,\"sk2\":15,\"pp2\":30,\"pm2\":30,\"sk3\":98,\"pp3\":30,\"pm3\":30,\"yc\":0,\"ct\":0,\"ball\":201001,\"bind\":0}}");
 				game.server.SendJson("{\"proto\":\"ShowPetLearnSkill\",\"msg\":\"要学习藤鞭吗？\",\"pet\":\"10001-1\",\"sk\":22}");
-				PetJobs.Wait(game, "Dlg/DlgConfirm");
+				game.See("Dlg/DlgConfirm");
 				game.Do("click Dlg/DlgConfirm/btnOK");
-				string screen = PetJobs.Wait(game, "Dlg/DlgSelSkillToForget");
+				string screen = game.See("Dlg/DlgSelSkillToForget");
 				Assert.Contains("藤鞭", screen);
 				game.Do("click Dlg/DlgSelSkillToForget/PetSkills(Clone)/skillContainer/SkillInPetDetail(Clone)");
-				screen = PetJobs.Wait(game, "Dlg/DlgConfirmForgetSkill");
+				screen = game.See("Dlg/DlgConfirmForgetSkill");
 				Assert.Contains("labName  label \"撞击\"", screen);
 				game.Do("click Dlg/DlgConfirmForgetSkill/btn0");
 				JsonData req = PetJobs.WaitForPacket(game, "PetLearnSkillInMap");
@@ -180,7 +163,7 @@ namespace Game.Tests
 			{
 				PetJobs.EnterWorld(game);
 				game.server.SendJson("{\"proto\":\"PetEvo\",\"guid\":\"10001-1\",\"evo\":0,\"petId\":2,\"petIdex\":0}");
-				Assert.Contains("Dlg/DlgPetEvo", PetJobs.Wait(game, "叶芽兽的样子有些奇怪"));
+				Assert.Contains("Dlg/DlgPetEvo", game.See("叶芽兽的样子有些奇怪"));
 				JsonData done = PetJobs.WaitForPacket(game, "PetEvoDone");
 				Assert.Equal(1, (int)done["res"]);
 				Assert.Equal(PetJobs.Pet1, (string)done["guid"]);
@@ -194,7 +177,7 @@ namespace Game.Tests
 			{
 				PetJobs.EnterWorld(game);
 				game.server.SendJson("{\"proto\":\"ShowUI\",\"ui\":\"DlgTeamMgr\",\"param\":\"1\"}");
-				Assert.Contains("labTeamId  label \"队伍1\"", PetJobs.Wait(game, "Dlg/DlgTeamMgr"));
+				Assert.Contains("labTeamId  label \"队伍1\"", game.See("Dlg/DlgTeamMgr"));
 				game.Do("click Dlg/DlgTeamMgr/petsInTeam/" + PetJobs.Pet2);
 				game.Do("click Dlg/DlgTeamMgr/goSwap/btnSwapLeft");
 				JsonData req = PetJobs.WaitForPacket(game, "SetTeam");

@@ -27,11 +27,11 @@ namespace Game.Tests
 		{
 			PetJobs.EnterWorld(game);
 			game.Do("click UIMap/goContainer/mainBall");
-			PetJobs.Wait(game, "Dlg/DlgMainMenu");
+			game.See("Dlg/DlgMainMenu");
 			game.Do("click Dlg/DlgMainMenu/btn7");
 			Assert.NotNull(PetJobs.WaitForPacket(game, "OnBtnPvp"));
 			game.server.SendJson("{\"proto\":\"ShowUI\",\"ui\":\"DlgPvp\"}");
-			PetJobs.Wait(game, "Dlg/DlgPvp");
+			game.See("Dlg/DlgPvp");
 			// The arena's records and shop outlive a session in WorldProxy; a new program starts without them.
 			WorldProxy.instance.arenaRecordList.Clear();
 			WorldProxy.instance.myRecordList = null;
@@ -42,7 +42,7 @@ namespace Game.Tests
 
 		static string Screen(GameSession game, string text)
 		{
-			PetJobs.Wait(game, text);
+			game.See(text);
 			GameLoop.Step(2);
 			return GameLoop.Tree();
 		}

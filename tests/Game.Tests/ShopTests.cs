@@ -18,7 +18,7 @@ namespace Game.Tests
 		{
 			PetJobs.EnterWorld(game);
 			game.server.SendJson(json);
-			return PetJobs.Wait(game, dlg);
+			return game.See(dlg);
 		}
 
 		[Fact]
@@ -33,9 +33,9 @@ namespace Game.Tests
 				Assert.Contains("labItemCnt  label \"拥有 5\"", screen);
 				// The first row is chosen; a second tap asks how many.
 				game.Do("click Dlg/DlgShop/listItems/DlgShop_Item(Clone)");
-				PetJobs.Wait(game, "Dlg/DlgHowManyToDo");
+				game.See("Dlg/DlgHowManyToDo");
 				game.Do("click Dlg/DlgHowManyToDo/btnAdd");
-				screen = PetJobs.Wait(game, "labTotalPrice  label \"400\"");
+				screen = game.See("labTotalPrice  label \"400\"");
 				Assert.Contains("labCnt  label \"x2\"", screen);
 				game.Do("click Dlg/DlgHowManyToDo/btnOK");
 				JsonData buy = PetJobs.WaitForPacket(game, "Buy");
@@ -44,7 +44,7 @@ namespace Game.Tests
 				// The server's answer: the balls and the money left, which the panel shows.
 				game.server.SendJson("{\"proto\":\"ItemData\",\"data\":{\"uid\":10001,\"id\":990001,\"dt\":0,\"cnt\":2600}}");
 				game.server.SendJson("{\"proto\":\"ItemData\",\"data\":{\"uid\":10001,\"id\":201001,\"dt\":0,\"cnt\":7}}");
-				screen = PetJobs.Wait(game, "labItemCnt  label \"拥有 7\"");
+				screen = game.See("labItemCnt  label \"拥有 7\"");
 				Assert.Contains("labCurrency  label \"2600\"", screen);
 			}
 		}
@@ -57,10 +57,10 @@ namespace Game.Tests
 				// 1400 for one: two would cost 2800, three 4200 > 3000.
 				Open(game, ShowShop.Replace("\"pc\":200", "\"pc\":1400"), "labPrice  label \"300\"");
 				game.Do("click Dlg/DlgShop/listItems/DlgShop_Item(Clone)");
-				PetJobs.Wait(game, "Dlg/DlgHowManyToDo");
+				game.See("Dlg/DlgHowManyToDo");
 				game.Do("click Dlg/DlgHowManyToDo/btnAdd");
 				game.Do("click Dlg/DlgHowManyToDo/btnAdd");
-				string screen = PetJobs.Wait(game, "零花钱不足");
+				string screen = game.See("零花钱不足");
 				Assert.Contains("labCnt  label \"x2\"", screen);
 				Assert.Contains("labTotalPrice  label \"2800\"", screen);
 			}
@@ -74,9 +74,9 @@ namespace Game.Tests
 				// A limit of 1 (sc): the count stays at 1, and the purchase lowers the limit.
 				Open(game, ShowShop.Replace("\"sc\":0,\"pi\":990001,\"pc\":200", "\"sc\":1,\"pi\":990001,\"pc\":200"), "labPrice  label \"300\"");
 				game.Do("click Dlg/DlgShop/listItems/DlgShop_Item(Clone)");
-				PetJobs.Wait(game, "Dlg/DlgHowManyToDo");
+				game.See("Dlg/DlgHowManyToDo");
 				game.Do("click Dlg/DlgHowManyToDo/btnAdd");
-				string screen = PetJobs.Wait(game, "labCnt");
+				string screen = game.See("labCnt");
 				Assert.Contains("labCnt  label \"x1\"", screen);
 				Assert.DoesNotContain("不足", screen);
 				game.Do("click Dlg/DlgHowManyToDo/btnOK");
@@ -94,11 +94,11 @@ namespace Game.Tests
 				string ball = "click Dlg/DlgLottery/DlgLottery_item(Clone)";
 				game.Do(ball);
 				game.Do("click Dlg/DlgLottery/btnOne");
-				PetJobs.Wait(game, "请先选好3个数字");
+				game.See("请先选好3个数字");
 				Assert.DoesNotContain("Dlg/DlgConfirm", GameLoop.Tree());
 				game.Do("click Dlg/DlgLottery/btnRandom");
 				game.Do("click Dlg/DlgLottery/btnTen");
-				PetJobs.Wait(game, "Dlg/DlgConfirm");
+				game.See("Dlg/DlgConfirm");
 				game.Do("click Dlg/DlgConfirm/btnOK");
 				JsonData buy = PetJobs.WaitForPacket(game, "LotteryBuy");
 				Assert.Equal(10, (int)buy["cnt"]);
@@ -116,9 +116,9 @@ namespace Game.Tests
 				string screen = Open(game, "{\"proto\":\"ShowUI\",\"ui\":\"DlgClothShop\",\"param\":\"0\"}", "labName  label \"晒黑肤色\"");
 				Assert.Contains("labName  label \"小麦肤色\"", screen);
 				game.Do("click Dlg/DlgClothShop/listView/DlgClothShop_Item(Clone)");
-				screen = PetJobs.Wait(game, "labLeft  label \"小麦肤色\"");
+				screen = game.See("labLeft  label \"小麦肤色\"");
 				game.Do("click Dlg/DlgClothShop/listView/DlgClothShop_Item(Clone)");
-				screen = PetJobs.Wait(game, "Dlg/DlgClothShop_Confirm");
+				screen = game.See("Dlg/DlgClothShop_Confirm");
 				Assert.Contains("30，确定要购买吗？", screen);
 				game.Do("click Dlg/DlgClothShop_Confirm/btnOK");
 				JsonData buy = PetJobs.WaitForPacket(game, "BuyCloth");
@@ -126,7 +126,7 @@ namespace Game.Tests
 				Assert.Equal(1, (int)buy["part"]);
 				game.server.SendJson("{\"proto\":\"RoleCloth\",\"data\":{\"uid\":10001,\"id\":11,\"dt\":0}}");
 				game.server.SendJson("{\"proto\":\"BuyClothRes\",\"res\":0}");
-				screen = PetJobs.Wait(game, "非常感谢！");
+				screen = game.See("非常感谢！");
 				Assert.Contains("labBuy  label \"已拥有\"", screen);
 			}
 		}
@@ -139,9 +139,9 @@ namespace Game.Tests
 			{
 				Open(game, "{\"proto\":\"ShowUI\",\"ui\":\"DlgLihuiShop\",\"param\":\"0\"}", "labName  label \"晒黑肤色\"");
 				game.Do("click Dlg/DlgLihuiShop/listView/DlgLihuiShop_Item(Clone)");
-				PetJobs.Wait(game, "labLeft  label \"小麦肤色\"");
+				game.See("labLeft  label \"小麦肤色\"");
 				game.Do("click Dlg/DlgLihuiShop/listView/DlgLihuiShop_Item(Clone)");
-				PetJobs.Wait(game, "Dlg/DlgClothShop_Confirm");
+				game.See("Dlg/DlgClothShop_Confirm");
 				game.Do("click Dlg/DlgClothShop_Confirm/btnOK");
 				Assert.Equal(5, (int)PetJobs.WaitForPacket(game, "BuyLihui")["buy"]);
 			}
@@ -169,15 +169,15 @@ namespace Game.Tests
 				PetJobs.EnterWorld(game);
 				game.server.SendJson("{\"proto\":\"cookie\",\"data\":[{\"uid\":10001,\"id\":101,\"dt\":2},{\"uid\":10001,\"id\":201,\"dt\":1}]}");
 				game.server.SendJson("{\"proto\":\"ShowUI\",\"ui\":\"DlgCookies\"}");
-				string screen = PetJobs.Wait(game, "CookieItem(Clone)");
+				string screen = game.See("CookieItem(Clone)");
 				Assert.Contains("labCnt  label \"2/", screen);
 				Assert.Contains("labCnt  label \"x2\"", screen);
 				game.Do("click Dlg/DlgCookies/btnClose");
 				game.server.SendJson("{\"proto\":\"ShowUI\",\"ui\":\"DlgBoxAward\",\"param\":\"{\\\"box\\\":101,\\\"bp\\\":5,\\\"tz\\\":[101,1]}\"}");
-				screen = PetJobs.Wait(game, "Dlg/DlgBoxAward");
+				screen = game.See("Dlg/DlgBoxAward");
 				Assert.Contains("labBpCnt  label \"+5\"", screen);
 				game.Do("click Dlg/DlgBoxAward/btnBg");
-				screen = PetJobs.Wait(game, "labTieZhiName  label \"叶子贴纸\"");
+				screen = game.See("labTieZhiName  label \"叶子贴纸\"");
 				Assert.Contains("labTieZhiLv  label \"当前总数：2\"", screen);
 			}
 		}
@@ -192,7 +192,7 @@ namespace Game.Tests
 				Assert.Contains("label \"60钻石\"", screen);
 				game.Do("click Dlg/DlgDonate/listItems/DonateItem(Clone)/btn");
 				Assert.Equal(1, (int)PetJobs.WaitForPacket(game, "OnTapIap")["iap"]);
-				PetJobs.Wait(game, "未支付");
+				game.See("未支付");
 			}
 		}
 
@@ -206,7 +206,7 @@ namespace Game.Tests
 				PetJobs.OpenFromMainMenu(game, "btn8", "Dlg/DlgMainMenu");
 				Assert.NotNull(PetJobs.WaitForPacket(game, "OnBtnIap"));
 				game.server.SendJson("{\"proto\":\"ShowUI\",\"ui\":\"DlgIap\"}");
-				string screen = PetJobs.Wait(game, "labD  label \"680");
+				string screen = game.See("labD  label \"680");
 				Assert.Contains("labRmb  label \"300钻石\"", screen);
 			}
 		}

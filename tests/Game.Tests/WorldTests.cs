@@ -32,7 +32,7 @@ namespace Game.Tests
 			game.Do("type Dlg/DlgCreateRole/inputName " + roleName);
 			game.Do("click Dlg/DlgCreateRole/btnOK");
 			Assert.Contains("labTips", Shown(game, "Dlg/DlgLoadingMap"));
-			WaitUntil(() => !MapMonitor.cs.bLoading && GameLoop.Tree().Contains("mainBall"));
+			GameSession.WaitUntil(() => !MapMonitor.cs.bLoading && GameLoop.Tree().Contains("mainBall"));
 			return GameLoop.Tree();
 		}
 
@@ -56,15 +56,6 @@ namespace Game.Tests
 				}
 			}
 			return last;
-		}
-
-		static void WaitUntil(Func<bool> done)
-		{
-			for (int i = 0; i < 500 && !done(); i++)
-			{
-				GameLoop.Step();
-				Thread.Sleep(20);
-			}
 		}
 
 		[Fact]
@@ -98,23 +89,23 @@ namespace Game.Tests
 				Assert.Equal(new GridPos(10, 11), role.pos.grid);
 
 				game.Do("key LeftArrow");
-				WaitUntil(() => role.pos.grid == new GridPos(9, 11));
+				GameSession.WaitUntil(() => role.pos.grid == new GridPos(9, 11));
 				Assert.Equal(9, (int)LastMove(game)["pos"]["x"]);
 
 				// (5,2) lies beyond the block at x 4..7, y 3..5: the path goes round it
 				game.Do("type UIMap/goContainer 5 2");
 				game.Do("click UIMap/goContainer");
 				List<GridPos> passed = new List<GridPos>();
-				WaitUntil(() => { passed.Add(role.pos.grid); return role.pos.grid == new GridPos(5, 2); });
+				GameSession.WaitUntil(() => { passed.Add(role.pos.grid); return role.pos.grid == new GridPos(5, 2); });
 				Assert.Equal(new GridPos(5, 2), role.pos.grid);
 				Assert.DoesNotContain(passed, g => WorldProxy.instance.curMap.info.GetZdAt(g) == 1);
 				Assert.Equal(2, (int)LastMove(game)["pos"]["y"]);
 
 				GameObject right = GameObject.Find("UIMap/goContainer/PanelMoveCtrl/container/1Right");
 				right.SendMessage("OnPress", true);
-				WaitUntil(() => role.pos.grid.x >= 7);
+				GameSession.WaitUntil(() => role.pos.grid.x >= 7);
 				right.SendMessage("OnPress", false);
-				WaitUntil(() => role.pos.grid == role.move.gridNext);
+				GameSession.WaitUntil(() => role.pos.grid == role.move.gridNext);
 				Assert.Equal(2, role.pos.grid.y);
 				Assert.InRange(role.pos.grid.x, 7, 9);
 			}
@@ -133,7 +124,7 @@ namespace Game.Tests
 
 				game.server.SendJson("{\"proto\":\"EntityMove\",\"id\":{\"s\":20002,\"t\":1,\"n\":\"小霞\"},\"pos\":{\"m\":10201,\"i\":1,\"x\":12,\"y\":12,\"h\":3},\"move\":{\"x\":12,\"y\":13,\"a\":0,\"sp\":100,\"rd\":0,\"fc\":2}}");
 				RoleProxy other = null;
-				WaitUntil(() => (other = WorldProxy.instance.curMap.roleMgr.Find(20002)) != null && other.pos.grid == new GridPos(12, 13));
+				GameSession.WaitUntil(() => (other = WorldProxy.instance.curMap.roleMgr.Find(20002)) != null && other.pos.grid == new GridPos(12, 13));
 				Assert.Equal(new GridPos(12, 13), other.pos.grid);
 
 				game.Do("click roleInMap(Clone)/btnBox");
@@ -143,7 +134,7 @@ namespace Game.Tests
 				game.Do("click Dlg/MenuForRole/btnBgClose");
 
 				game.server.SendJson("{\"proto\":\"LeaveMap\",\"s\":20002,\"t\":1,\"n\":\"小霞\"}");
-				WaitUntil(() => !GameLoop.Tree().Contains("小霞"));
+				GameSession.WaitUntil(() => !GameLoop.Tree().Contains("小霞"));
 				Assert.DoesNotContain("小霞", GameLoop.Tree());
 				Assert.Null(WorldProxy.instance.curMap.roleMgr.Find(20002));
 			}
@@ -194,12 +185,12 @@ namespace Game.Tests
 				DlgChannel.Show();
 				Shown(game, "DlgChannel_Item(Clone)");
 				GameObject list = GameObject.Find("Dlg/DlgChannel/listChannel");
-				WaitUntil(() => list.transform.childCount == 2);
+				GameSession.WaitUntil(() => list.transform.childCount == 2);
 				list.transform.GetChild(1).gameObject.SendMessage("OnClick");
 				Shown(game, "Dlg/DlgConfirm");
 				game.server.ClearReceived();
 				game.Do("click Dlg/DlgConfirm/btnOK");
-				WaitUntil(() => game.server.WaitForPacket("MapLoaded", 0) != null);
+				GameSession.WaitUntil(() => game.server.WaitForPacket("MapLoaded", 0) != null);
 				Assert.NotNull(game.server.WaitForPacket("EnterGame", 0));
 				string screen = Shown(game, "label \"小智\"");
 				Assert.DoesNotContain("Dlg/DlgConfirm", screen);
