@@ -197,8 +197,15 @@ namespace Game.Tests
 			{
 				OpenArena(game);
 				game.Do("click " + Fight + "btnVideo");
-				Screen(game, "Dlg/DlgPvp_TV");
+				Assert.Contains("labTitle  label \"新手竞技场\"", Screen(game, "Dlg/DlgPvp_TV"));
 				Assert.Equal(1, (int)PetJobs.WaitForPacket(game, "PvpLoadRecord")["arena"]);
+				// The arrows go round the five arenas: left of the first is the fifth.
+				game.server.ClearReceived();
+				game.Do("click Dlg/DlgPvp_TV/btnLeft");
+				Assert.Equal(5, (int)PetJobs.WaitForPacket(game, "PvpLoadRecord")["arena"]);
+				Assert.Contains("labTitle  label \"冠军竞技场\"", Screen(game, "冠军竞技场"));
+				game.Do("click Dlg/DlgPvp_TV/btnRight");
+				Screen(game, "labTitle  label \"新手竞技场\"");
 				// RecordList twice with the same record: the arena keeps it once.
 				string list = "{\"proto\":\"RecordList\",\"arena\":1,\"data\":[" + Record("R1") + "]}";
 				game.server.SendJson(list);
