@@ -188,6 +188,11 @@ namespace Game.Tests
 				req = PetJobs.WaitForPacket(game, "SetTeam");
 				Assert.Equal(1, req["pets"].Count);
 				Assert.Equal(PetJobs.Pet1, (string)req["pets"][0]);
+				// The next team (2 of the five the server sends) shows its two pets.
+				game.Do("click Dlg/DlgTeamMgr/btnTeamNext");
+				string screen = game.See("labTeamId  label \"队伍2\"");
+				int at = screen.IndexOf("petsInTeam");
+				Assert.Equal(2, screen.Substring(at, screen.IndexOf("goSwap") - at).Split("labLv").Length - 1);
 			}
 		}
 
