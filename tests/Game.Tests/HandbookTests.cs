@@ -26,9 +26,8 @@ namespace Game.Tests
 				PetJobs.EnterWorld(game);
 				GiveHandbook(game);
 				string screen = PetJobs.OpenFromMainMenu(game, "btn1", "Dlg/DlgHandbook");
-				// The role's history: 叶芽兽 and 火尾狐 caught, 飞羽雀 only seen.
-				Assert.Contains("labGetCnt  label \"2\"", screen);
-				Assert.Contains("labUngetCnt  label \"3\"", screen);
+				// The role's history: 叶芽兽 and 火尾狐 caught, 飞羽雀 only seen; the region row counts them.
+				Assert.Contains("10000  button enabled\n          labTitle  label \"新叶地区图鉴\"\n          labGetCnt  label \"2\"\n          labUngetCnt  label \"3\"", screen);
 				game.Do("click Dlg/DlgHandbook/listArea/10000");
 				screen = game.See("Dlg/DlgHandbookArea");
 				Assert.Contains("labCount  label \"2/6\"", screen);
