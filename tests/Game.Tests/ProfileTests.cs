@@ -78,7 +78,7 @@ namespace Game.Tests
 				Assert.Contains("labTitle  label \"新人训练家\"", Part(GameLoop.Tree(), "Dlg/DlgSelfInfo"));
 				// the server answers with the role's new look, which the name tag shows
 				int serial = WorldProxy.instance.mainRoleSerial;
-				game.server.SendJson("{\"proto\":\"RoleVisualData\",\"id\":{\"s\":" + serial + ",\"t\":1,\"n\":\"Ash\"},\"visual\":{\"sex\":1,\"body\":1,\"cloth\":2,\"face\":0,\"hair\":3,\"hair_color\":1,\"hat\":0,\"tag\":0,\"bubble\":0,\"ride\":0,\"title\":1}}");
+				game.server.SendJson("{\"proto\":\"RoleVisualData\",\"id\":{\"s\":" + serial + ",\"t\":1,\"n\":\"Ash\"},\"visual\":{\"sex\":1,\"body\":1,\"cloth\":2,\"face\":0,\"hair\":3,\"hair_color\":101,\"hat\":0,\"tag\":0,\"bubble\":0,\"ride\":0,\"title\":1}}");
 				string tag = "lab  label \"Ash\"\n        labTitle  label \"新人训练家\"";
 				Assert.Contains(tag, game.WaitFor(tag));
 				// pressing again takes the title off

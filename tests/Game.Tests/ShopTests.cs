@@ -107,7 +107,7 @@ namespace Game.Tests
 			}
 		}
 
-		/// <summary>ShowUI DlgClothShop (param "0", the shop): try on, buy with BuyCloth; BuyClothRes answers.</summary>
+		/// <summary>ShowUI DlgClothShop (param "0", the shop): a hair colour is tried on and bought with BuyCloth; BuyClothRes answers.</summary>
 		[Fact]
 		public void ClothShopTriesOnAndSendsBuyCloth()
 		{
@@ -115,16 +115,19 @@ namespace Game.Tests
 			{
 				string screen = Open(game, "{\"proto\":\"ShowUI\",\"ui\":\"DlgClothShop\",\"param\":\"0\"}", "labName  label \"晒黑肤色\"");
 				Assert.Contains("labName  label \"小麦肤色\"", screen);
+				// The hair colour tab: 金色 (its own id, apart from the clothes the role owns) is not owned yet.
+				game.Do("click Dlg/DlgClothShop/5");
+				game.See("labName  label \"金色\"");
 				game.Do("click Dlg/DlgClothShop/listView/DlgClothShop_Item(Clone)");
-				screen = game.See("labLeft  label \"小麦肤色\"");
+				screen = game.See("labLeft  label \"金色\"");
 				game.Do("click Dlg/DlgClothShop/listView/DlgClothShop_Item(Clone)");
 				screen = game.See("Dlg/DlgClothShop_Confirm");
-				Assert.Contains("30，确定要购买吗？", screen);
+				Assert.Contains("10，确定要购买吗？", screen);
 				game.Do("click Dlg/DlgClothShop_Confirm/btnOK");
 				JsonData buy = PetJobs.WaitForPacket(game, "BuyCloth");
-				Assert.Equal(11, (int)buy["buy"]);
-				Assert.Equal(1, (int)buy["part"]);
-				game.server.SendJson("{\"proto\":\"RoleCloth\",\"data\":{\"uid\":10001,\"id\":11,\"dt\":0}}");
+				Assert.Equal(103, (int)buy["buy"]);
+				Assert.Equal(5, (int)buy["part"]);
+				game.server.SendJson("{\"proto\":\"RoleCloth\",\"data\":{\"uid\":10001,\"id\":103,\"dt\":0}}");
 				game.server.SendJson("{\"proto\":\"BuyClothRes\",\"res\":0}");
 				screen = game.See("非常感谢！");
 				Assert.Contains("labBuy  label \"已拥有\"", screen);

@@ -213,7 +213,7 @@ namespace Game.Tests
 				game.Do("click UIMap/goContainer/notice/btnChat");
 				Shown(game, "Dlg/DlgChat");
 				game.Do("click Dlg/DlgChat/btnClose");
-				game.server.SendJson("{\"proto\":\"EnterMap\",\"id\":" + Misty + ",\"pos\":{\"m\":10201,\"i\":1,\"x\":12,\"y\":12,\"h\":3},\"move\":{\"x\":12,\"y\":12,\"a\":0,\"sp\":100,\"rd\":0,\"fc\":0},\"visual\":{\"sex\":0,\"body\":1,\"cloth\":2,\"face\":0,\"hair\":3,\"hair_color\":1,\"hat\":0,\"tag\":0,\"bubble\":0,\"ride\":0,\"title\":0},\"follow_pets\":[],\"st\":0}");
+				game.server.SendJson("{\"proto\":\"EnterMap\",\"id\":" + Misty + ",\"pos\":{\"m\":10201,\"i\":1,\"x\":12,\"y\":12,\"h\":3},\"move\":{\"x\":12,\"y\":12,\"a\":0,\"sp\":100,\"rd\":0,\"fc\":0},\"visual\":{\"sex\":0,\"body\":1,\"cloth\":2,\"face\":0,\"hair\":3,\"hair_color\":101,\"hat\":0,\"tag\":0,\"bubble\":0,\"ride\":0,\"title\":0},\"follow_pets\":[],\"st\":0}");
 				Shown(game, "roleInMap(Clone)");
 				game.Do("click roleInMap(Clone)/btnBox");
 				Assert.Contains("who  label \"小霞\"", Shown(game, "Dlg/MenuForRole"));

@@ -14,7 +14,7 @@ namespace Game.Tests
 {
 	public class WorldTests
 	{
-		const string OtherRole = "{\"proto\":\"EnterMap\",\"id\":{\"s\":20002,\"t\":1,\"n\":\"小霞\"},\"pos\":{\"m\":10201,\"i\":1,\"x\":12,\"y\":12,\"h\":3},\"move\":{\"x\":12,\"y\":12,\"a\":0,\"sp\":100,\"rd\":0,\"fc\":0},\"visual\":{\"sex\":0,\"body\":1,\"cloth\":2,\"face\":0,\"hair\":3,\"hair_color\":1,\"hat\":0,\"tag\":0,\"bubble\":0,\"ride\":0,\"title\":0},\"follow_pets\":[],\"st\":0}";
+		const string OtherRole = "{\"proto\":\"EnterMap\",\"id\":{\"s\":20002,\"t\":1,\"n\":\"小霞\"},\"pos\":{\"m\":10201,\"i\":1,\"x\":12,\"y\":12,\"h\":3},\"move\":{\"x\":12,\"y\":12,\"a\":0,\"sp\":100,\"rd\":0,\"fc\":0},\"visual\":{\"sex\":0,\"body\":1,\"cloth\":2,\"face\":0,\"hair\":3,\"hair_color\":101,\"hat\":0,\"tag\":0,\"bubble\":0,\"ride\":0,\"title\":0},\"follow_pets\":[],\"st\":0}";
 
 		/// <summary>Registers an account, enters the game, makes the role and waits for the map.</summary>
 		static string EnterWorld(GameSession game, string roleName)
