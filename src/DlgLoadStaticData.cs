@@ -47,6 +47,7 @@ public class DlgLoadStaticData : MonoBehaviour {
         yield return null;
             
 		ConstVal.Parse( LoadStaticTableContent("constval.json") );
+		StringTable.Parse( LoadStaticTableContent("stringtable.json") );
 		InfoMgr<IapInfo>.Parse( LoadStaticTableContent("iap.json") );
         bar.value += step;
         yield return null;

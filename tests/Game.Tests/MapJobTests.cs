@@ -132,6 +132,17 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void BillboardShowsTheTextOfItsKey()
+		{
+			using (GameSession game = new GameSession())
+			{
+				EnterMap(game);
+				string screen = Answer(game, @"{""proto"":""ShowBillboard"",""content"":""board_1020104""}", "Dlg/DlgMsg");
+				Assert.Contains("labelMsg  label \"新叶镇\\n被树林环绕的宁静小镇，博士的研究所就在这里。\"", screen);
+			}
+		}
+
+		[Fact]
 		public void StoryScriptRunsAloneAndHearsJsonAndProp()
 		{
 			using (GameSession game = new GameSession())
