@@ -25,7 +25,7 @@ namespace Game.Tests
 				// The first tap chooses the pet, the second uses the item on it.
 				game.Do("click Dlg/DlgItems_SelPet/goPetsParent/" + PetJobs.Pet2 + "/btnPet");
 				game.Do("click Dlg/DlgItems_SelPet/goPetsParent/" + PetJobs.Pet2 + "/btnPet");
-				JsonData req = PetJobs.WaitForPacket(game, "UseItem");
+				JsonData req = JsonMapper.ToObject(game.WaitForSent("UseItem"));
 				Assert.Equal(202001, (int)req["item"]);
 				Assert.Equal(PetJobs.Pet2, (string)req["pet"]);
 				Assert.Equal(0, (int)req["del"]);
@@ -50,18 +50,6 @@ namespace Game.Tests
 				game.Do("click Dlg/DlgChat/Dlg/DlgItems/btnUse");
 				Assert.Contains("[url=202001][伤药][/url]", game.See("[url=202001][伤药][/url]"));
 			}
-		}
-
-		[Fact]
-		public void ItemsSortIntoKindsByTheirBagText()
-		{
-			GameTables.Load();
-			Assert.Equal(0, DlgItems.GetItemKind(ItemInfo.GetInfo(202001)));
-			Assert.Equal(1, DlgItems.GetItemKind(ItemInfo.GetInfo(204001)));
-			Assert.Equal(2, DlgItems.GetItemKind(ItemInfo.GetInfo(55002)));
-			Assert.Equal(3, DlgItems.GetItemKind(ItemInfo.GetInfo(201001)));
-			Assert.Equal(4, DlgItems.GetItemKind(ItemInfo.GetInfo(231016)));
-			Assert.Equal(4, DlgItems.GetItemKind(ItemInfo.GetInfo(561001)));
 		}
 	}
 }

@@ -1,5 +1,3 @@
-using System;
-using System.Threading;
 using LitJson;
 using PokeMon;
 using UnityEngine;
@@ -46,35 +44,6 @@ namespace Game.Tests
 				+ ",\"round\":0,\"state\":\"等待出场\",\"persons\":[" + me + "," + wild + "],\"fighters\":[" + f0 + "," + f1 + "],\"buff\":[]}";
 		}
 
-		static void WaitUntil(Func<bool> done)
-		{
-			for (int i = 0; i < 900 && !done(); i++)
-			{
-				GameLoop.Step();
-				Thread.Sleep(5);
-			}
-		}
-
-		/// <summary>Runs frames until the game has sent the packet (since the last ClearReceived); gives it.</summary>
-		static JsonData Sent(GameSession game, string proto)
-		{
-			string found = null;
-			WaitUntil(() => (found = game.server.Received.Find(p => p.Contains("\"proto\":\"" + proto + "\""))) != null);
-			Assert.NotNull(found);
-			return JsonMapper.ToObject(found);
-		}
-
-		/// <summary>
-		/// Runs frames until the screen shows the text, and two more (a dialog's Start wires its
-		/// buttons and makes its rows, whose own Start wires theirs); gives the screen.
-		/// </summary>
-		static string Screen(GameSession game, string text)
-		{
-			WaitUntil(() => GameLoop.Tree().Contains(text));
-			GameLoop.Step(2);
-			return GameLoop.Tree();
-		}
-
 		static bool CanOperate()
 		{
 			return GameObject.Find(Panel + "goCanNotOperate") == null;
@@ -85,9 +54,9 @@ namespace Game.Tests
 		{
 			int serial = EnterWorld(game);
 			game.server.SendJson(FightStart(serial, type, props, hp2));
-			Screen(game, "Se/SE_BlackToFight");
-			Screen(game, "PanelFight");
-			WaitUntil(CanOperate);
+			game.See("Se/SE_BlackToFight");
+			game.See("PanelFight");
+			GameSession.WaitUntil(CanOperate);
 			game.server.ClearReceived();
 			return serial;
 		}
@@ -129,11 +98,11 @@ namespace Game.Tests
 			{
 				StartFight(game);
 				game.Do("click " + Panel + "btnFight");
-				Assert.Equal("F1", (string)Sent(game, "OnBtnFight")["fid"]);
+				Assert.Equal("F1", (string)JsonMapper.ToObject(game.WaitForSent("OnBtnFight"))["fid"]);
 				game.server.SendJson("{\"proto\":\"BtnFightResp\",\"resp\":0,\"msg\":\"\"}");
-				Assert.Contains("labSkillName  label \"撞击\"", Screen(game, "Dlg/Fight/FightSelSkill"));
+				Assert.Contains("labSkillName  label \"撞击\"", game.See("Dlg/Fight/FightSelSkill"));
 				game.Do("click Dlg/Fight/FightSelSkill/PetSkills(Clone)/skillContainer/SkillInPetDetail(Clone)");
-				JsonData sel = Sent(game, "OnSelSkill");
+				JsonData sel = JsonMapper.ToObject(game.WaitForSent("OnSelSkill"));
 				Assert.Equal(33, (int)sel["sk"]);
 				Assert.Equal(0, (int)sel["pos"]);
 				Assert.DoesNotContain("FightSelSkill", GameLoop.Tree());
@@ -148,7 +117,7 @@ namespace Game.Tests
 				StartFight(game);
 				game.server.SendJson("{\"proto\":\"FighterStateChanged\",\"num\":2}");
 				game.server.SendJson("{\"proto\":\"FightRoundBegin\",\"num\":1}");
-				WaitUntil(() => !CanOperate() && WorldProxy.instance.curFight.fightreports.Count > 0);
+				GameSession.WaitUntil(() => !CanOperate() && WorldProxy.instance.curFight.fightreports.Count > 0);
 				game.server.SendJson(Nodes("[" + string.Join(",",
 					Node("ShowActionDesc", 0, 0, 500, "{\"msg\":\"叶芽兽使用了\\n撞击\"}"),
 					Node("FlashFighter", 500, 1, 300),
@@ -157,8 +126,8 @@ namespace Game.Tests
 					Node("DeltaHp", 1600, 0, 300, "{\"CurHp\":4}"),
 					Node("StatLevel", 1900, 1, 300, "{\"stat\":0,\"lv\":-1,\"delta\":-1}")) + "]",
 					"[" + Node("DeltaHp", 0, 1, 300, "{\"CurHp\":0}") + "," + Node("FighterLeave", 300, 1, 800) + "]"));
-				Assert.Contains("label \"飞羽雀使用了\\n撞击\"", Screen(game, "飞羽雀使用了"));
-				Assert.Equal("F1", (string)Sent(game, "FightNodesPlayed")["fight"]);
+				Assert.Contains("label \"飞羽雀使用了\\n撞击\"", game.See("飞羽雀使用了"));
+				Assert.Equal("F1", (string)JsonMapper.ToObject(game.WaitForSent("FightNodesPlayed"))["fight"]);
 				Assert.Equal(new[] { "第1回合", "    叶芽兽使用了撞击", "    飞羽雀使用了撞击" }, WorldProxy.instance.curFight.fightreports.ToArray());
 				FighterStateInfo mine = FightMonitor.cs.GetFighterStateAt(0);
 				Assert.Equal("4/20", mine.labHp.text);
@@ -172,21 +141,21 @@ namespace Game.Tests
 				PetData second = WorldProxy.instance.curFight.myFighter.team.pets[1];
 				game.server.SendJson("{\"proto\":\"FightRefreshPets\",\"pets\":[" + Pet(second.guid, 4, 5, 7, 10, 45) + "],\"buff\":[]}");
 				game.server.SendJson("{\"proto\":\"FighterTime\",\"pos\":0,\"sf\":125,\"sr\":30}");
-				WaitUntil(() => WorldProxy.instance.curFight.myFighter.secFight == 125);
+				GameSession.WaitUntil(() => WorldProxy.instance.curFight.myFighter.secFight == 125);
 				Assert.Equal(7, second.hp);
 				Assert.Equal(string.Empty, mine.labTime.text);
 
 				game.server.SendJson("{\"proto\":\"FighterStateChanged\",\"num\":1}");
-				Assert.Contains("label \"叶芽兽该怎么办？\"", Screen(game, "该怎么办"));
+				Assert.Contains("label \"叶芽兽该怎么办？\"", game.See("该怎么办"));
 				Assert.True(CanOperate());
 				game.Do("click PanelFight/fighterRoot1/btnPetUnder");
-				Assert.Contains("spr  sprite \"fight_sprit_arrow_down\"", Screen(game, "Dlg/Fight/DlgFighterState"));
+				Assert.Contains("spr  sprite \"fight_sprit_arrow_down\"", game.See("Dlg/Fight/DlgFighterState"));
 				game.Do("click Dlg/Fight/DlgFighterState/btnBack");
 				game.Do("click PanelFight/fighterRoot0/btnPetUnder");
 				game.Do("click Dlg/Fight/DlgFighterState/labSpecAttr/btn");
-				Assert.Contains("labBuffName  label \"茂盛\"", Screen(game, "Dlg/Fight/DlgFighterBuffDetail"));
+				Assert.Contains("labBuffName  label \"茂盛\"", game.See("Dlg/Fight/DlgFighterBuffDetail"));
 				game.Do("click " + Panel + "btnReport");
-				Assert.Contains("fightreportline(Clone)  label \"    飞羽雀使用了撞击\"", Screen(game, "Dlg/Fight/DlgFightReport"));
+				Assert.Contains("fightreportline(Clone)  label \"    飞羽雀使用了撞击\"", game.See("Dlg/Fight/DlgFightReport"));
 			}
 		}
 
@@ -197,11 +166,11 @@ namespace Game.Tests
 			{
 				int serial = StartFight(game);
 				game.Do("click " + Panel + "btnPoison");
-				Assert.Contains("labText  label \"伤药 x3\"", Screen(game, "Dlg/Fight/DlgFight_SelItem"));
+				Assert.Contains("labText  label \"伤药 x3\"", game.See("Dlg/Fight/DlgFight_SelItem"));
 				game.Do("click Dlg/Fight/DlgFight_SelItem/btnUse");
-				Screen(game, "Dlg/Fight/DlgFight_SelItemTarget");
+				game.See("Dlg/Fight/DlgFight_SelItemTarget");
 				game.Do("click Dlg/Fight/DlgFight_SelItemTarget/containerPets/PetAsItemTarget(Clone)");
-				JsonData act = Sent(game, "FightAction")["act"];
+				JsonData act = JsonMapper.ToObject(game.WaitForSent("FightAction"))["act"];
 				Assert.Equal(2, (int)act["a"]);
 				Assert.Equal(202001, (int)act["j"]["item"]);
 				Assert.Equal(serial + "-1", (string)act["j"]["pet"]);
@@ -209,15 +178,15 @@ namespace Game.Tests
 
 				game.server.ClearReceived();
 				game.server.SendJson("{\"proto\":\"FighterStateChanged\",\"num\":1}");
-				WaitUntil(CanOperate);
+				GameSession.WaitUntil(CanOperate);
 				game.Do("click " + Panel + "btnBall");
-				Assert.Contains("labItemName  label \"精灵球\"", Screen(game, "Dlg/Fight/DlgFight_UseItem"));
+				Assert.Contains("labItemName  label \"精灵球\"", game.See("Dlg/Fight/DlgFight_UseItem"));
 				game.Do("click Dlg/Fight/DlgFight_UseItem/btnUse");
-				Assert.Equal(201001, (int)Sent(game, "FightAction")["act"]["j"]["item"]);
+				Assert.Equal(201001, (int)JsonMapper.ToObject(game.WaitForSent("FightAction"))["act"]["j"]["item"]);
 				game.server.SendJson(Nodes("[" + Node("CatchPet", 0, 0, 10000, "{\"pet\":\"w1\",\"shake\":3,\"ball\":201001}") + "]"));
-				Screen(game, "throwball_201001(Clone)");
-				Screen(game, "catchok_201001(Clone)");
-				Sent(game, "FightNodesPlayed");
+				game.See("throwball_201001(Clone)");
+				game.See("catchok_201001(Clone)");
+				Assert.NotNull(game.WaitForSent("FightNodesPlayed"));
 				Assert.Contains("    捕获成功！", WorldProxy.instance.curFight.fightreports);
 			}
 		}
@@ -229,19 +198,19 @@ namespace Game.Tests
 			{
 				int serial = StartFight(game);
 				game.Do("click " + Panel + "btnPet");
-				Sent(game, "OnBtnChangePet");
+				Assert.NotNull(game.WaitForSent("OnBtnChangePet"));
 				game.server.SendJson("{\"proto\":\"BtnChangePetResp\",\"resp\":0,\"msg\":\"\"}");
-				string screen = Screen(game, "Dlg/Fight/DlgFight_SelPet");
+				string screen = game.See("Dlg/Fight/DlgFight_SelPet");
 				Assert.Contains("labInFight  label \"战斗中\"", screen);
 				Assert.Contains("labName  label \"火尾狐\"", screen);
 				game.Do("click Dlg/Fight/DlgFight_SelPet/goPetsParent/p");
-				Screen(game, "Dlg/Fight/DlgFight_SelPet2");
+				game.See("Dlg/Fight/DlgFight_SelPet2");
 				Assert.Null(GameObject.Find("Dlg/Fight/DlgFight_SelPet2/btnChangePet"));
 				game.Do("click Dlg/Fight/DlgFight_SelPet2/1");
 				game.Do("click Dlg/Fight/DlgFight_SelPet2/btnDetail");
-				Assert.Contains("labSpecAttr  label \"猛火\"", Screen(game, "panelDetail"));
+				Assert.Contains("labSpecAttr  label \"猛火\"", game.See("panelDetail"));
 				game.Do("click Dlg/Fight/DlgFight_SelPet2/btnChangePet");
-				JsonData act = Sent(game, "FightAction")["act"];
+				JsonData act = JsonMapper.ToObject(game.WaitForSent("FightAction"))["act"];
 				Assert.Equal(1, (int)act["a"]);
 				Assert.Equal(serial + "-2", (string)act["j"]["pet"]);
 			}
@@ -254,12 +223,12 @@ namespace Game.Tests
 			{
 				StartFight(game, 0, "{}", 0);
 				game.server.SendJson("{\"proto\":\"FighterStateChanged\",\"num\":3}");
-				Screen(game, "Dlg/Fight/DlgFight_SelPet");
+				game.See("Dlg/Fight/DlgFight_SelPet");
 				game.Do("click Dlg/Fight/DlgFight_SelPet/btnBack");
-				Assert.Contains("label \"必须选择替换的精灵！\"", Screen(game, "必须选择"));
+				Assert.Contains("label \"必须选择替换的精灵！\"", game.See("必须选择"));
 				Assert.NotNull(GameObject.Find("Dlg/Fight/DlgFight_SelPet"));
 				game.Do("click Dlg/Fight/DlgFight_SelPet/goPetsParent/p");
-				Screen(game, "Dlg/Fight/DlgFight_SelPet2");
+				game.See("Dlg/Fight/DlgFight_SelPet2");
 				game.Do("click Dlg/Fight/DlgFight_SelPet2/1");
 				Assert.Contains("labCurHp  label \"0\"", GameLoop.Tree());
 				Assert.Null(GameObject.Find("Dlg/Fight/DlgFight_SelPet2/btnChangePet"));
@@ -277,21 +246,21 @@ namespace Game.Tests
 			{
 				int serial = StartFight(game);
 				game.Do("click " + Panel + "btnEscape");
-				Assert.Equal(0, (int)Sent(game, "OnBtnEscape")["pos"]);
+				Assert.Equal(0, (int)JsonMapper.ToObject(game.WaitForSent("OnBtnEscape"))["pos"]);
 				game.server.SendJson("{\"proto\":\"BtnEscapeResp\",\"resp\":1,\"msg\":\"逃不掉了！\"}");
-				Screen(game, "逃不掉了！");
+				game.See("逃不掉了！");
 				Assert.True(CanOperate());
 				game.server.SendJson("{\"proto\":\"FightEnd\",\"num\":1}");
-				WaitUntil(() => GameObject.Find("PanelFight") == null);
+				GameSession.WaitUntil(() => GameObject.Find("PanelFight") == null);
 
 				game.server.SendJson(FightStart(serial, 1, "{\"surrender\":\"1\"}"));
-				Screen(game, "PanelFight");
-				WaitUntil(CanOperate);
+				game.See("PanelFight");
+				GameSession.WaitUntil(CanOperate);
 				game.server.ClearReceived();
 				game.Do("click " + Panel + "btnEscape");
-				Assert.Contains("label \"要放弃对战，\\n直接投降吗？\"", Screen(game, "Dlg/Fight/DlgFight_Surrender"));
+				Assert.Contains("label \"要放弃对战，\\n直接投降吗？\"", game.See("Dlg/Fight/DlgFight_Surrender"));
 				game.Do("click Dlg/Fight/DlgFight_Surrender/btnSurrender");
-				Assert.Equal(4, (int)Sent(game, "FightAction")["act"]["a"]);
+				Assert.Equal(4, (int)JsonMapper.ToObject(game.WaitForSent("FightAction"))["act"]["a"]);
 				Assert.Null(game.server.Received.Find(p => p.Contains("OnBtnEscape")));
 			}
 		}
@@ -307,33 +276,33 @@ namespace Game.Tests
 					Node("DeltaExp", 0, 0, 500, "{\"exp\":4550}"),
 					Node("PetLevelUp", 500, 0, 1000, "{\"pet\":\"" + serial + "-1\",\"lv\":6}"),
 					Node("PetLearnSkill", 1500, 0, 99500, "{\"pet\":" + learner + ",\"sk\":16,\"lv\":6}")) + "]"));
-				Assert.Contains("labDelta0  label \"+2\"", Screen(game, "Dlg/Fight/DlgFighterLevelUp"));
-				Assert.Contains("学习新招式起风", Screen(game, "Dlg/Fight/DlgFight_ForgetOrNot"));
+				Assert.Contains("labDelta0  label \"+2\"", game.See("Dlg/Fight/DlgFighterLevelUp"));
+				Assert.Contains("学习新招式起风", game.See("Dlg/Fight/DlgFight_ForgetOrNot"));
 				game.Do("click Dlg/Fight/DlgFight_ForgetOrNot/btnForget");
-				Screen(game, "Dlg/DlgSelSkillToForget");
+				game.See("Dlg/DlgSelSkillToForget");
 				game.Do("click Dlg/DlgSelSkillToForget/PetSkills(Clone)/skillContainer/SkillInPetDetail(Clone)");
 				game.Do("click Dlg/DlgConfirmForgetSkill/btn0");
-				JsonData learn = Sent(game, "PetLearnSkillInFight");
+				JsonData learn = JsonMapper.ToObject(game.WaitForSent("PetLearnSkillInFight"));
 				Assert.Equal(16, (int)learn["sk"]);
 				Assert.Equal(33, (int)learn["del"]);
-				Sent(game, "FightNodesPlayed");
+				Assert.NotNull(game.WaitForSent("FightNodesPlayed"));
 				game.server.SendJson("{\"proto\":\"FightEnd\",\"num\":0}");
-				Screen(game, "Dlg/DlgDarking");
-				WaitUntil(() => GameObject.Find("PanelFight") == null);
+				game.See("Dlg/DlgDarking");
+				GameSession.WaitUntil(() => GameObject.Find("PanelFight") == null);
 				Assert.Null(WorldProxy.instance.curFight);
 				Assert.Contains("MainRole", GameLoop.Tree());
 
 				game.server.SendJson(FightStart(serial, 1, "{}"));
-				Screen(game, "PanelFight");
+				game.See("PanelFight");
 				game.server.SendJson(Nodes("[" + Node("NpcTalk", 0, 1, 99500, "{\"Npc\":1020101,\"Section\":[\"你还差得远呢！\",\"下次再来吧。\"]}") + "]",
 					"[" + Node("BackToPC", 0, 0, 2000, "{\"msg\":\"Ash被送回了精灵中心\"}") + "]"));
-				Assert.Contains("labContent  label \"你还差得远呢！\"", Screen(game, "Dlg/DlgNpcTalkInFight"));
+				Assert.Contains("labContent  label \"你还差得远呢！\"", game.See("Dlg/DlgNpcTalkInFight"));
 				game.Do("click Dlg/DlgNpcTalkInFight/btn");
-				Screen(game, "下次再来吧。");
+				game.See("下次再来吧。");
 				game.Do("click Dlg/DlgNpcTalkInFight/btn");
-				Assert.Contains("labMsg  label \"Ash被送回了精灵中心\"", Screen(game, "Dlg/Fight/dlgfightLose"));
+				Assert.Contains("labMsg  label \"Ash被送回了精灵中心\"", game.See("Dlg/Fight/dlgfightLose"));
 				game.server.SendJson("{\"proto\":\"FightEnd\",\"num\":1}");
-				WaitUntil(() => GameObject.Find("PanelFight") == null);
+				GameSession.WaitUntil(() => GameObject.Find("PanelFight") == null);
 				Assert.Null(WorldProxy.instance.curFight);
 			}
 		}
@@ -351,13 +320,13 @@ namespace Game.Tests
 				game.server.SendJson("{\"proto\":\"PlayFightRecord\",\"guid\":\"R1\",\"arena\":0,\"t\":0,\"pt\":0,\"c0\":0,\"c1\":0,\"win\":0,\"d0\":0,\"d1\":0,\"k0\":0,\"k1\":0,"
 					+ "\"side0\":{\"s\":" + serial + ",\"t\":1,\"n\":\"Ash\"},\"side1\":{\"s\":900001,\"t\":2,\"n\":\"wild\"},\"data\":[" + start.ToJson()
 					+ ",{\"proto\":\"FightRoundBegin\",\"num\":1}," + nodes + ",{\"proto\":\"FightEnd\",\"num\":0}]}");
-				Screen(game, "PanelFight");
+				game.See("PanelFight");
 				Assert.NotNull(FightMonitor.record);
 				FightProxy replayed = FightMonitor.cs.fight;
 				Assert.Same(WorldProxy.instance.fightRecord.fight, replayed);
 				Assert.False(CanOperate());
-				Screen(game, "叶芽兽使用了");
-				WaitUntil(() => GameObject.Find("PanelFight") == null);
+				game.See("叶芽兽使用了");
+				GameSession.WaitUntil(() => GameObject.Find("PanelFight") == null);
 				Assert.Equal(new[] { "第1回合", "    叶芽兽使用了撞击" }, replayed.fightreports.ToArray());
 				Assert.Equal(0, replayed.GetFighterAt(1).curPet.hp);
 				Assert.Null(FightMonitor.record);

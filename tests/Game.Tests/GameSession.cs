@@ -1,7 +1,9 @@
 using System;
 using System.IO;
+using System.Runtime.CompilerServices;
 using System.Threading;
 using UnityEngine;
+using Xunit;
 
 [assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
 
@@ -42,13 +44,14 @@ namespace Game.Tests
 		}
 
 		/// <summary>
-		/// Waits for the text, then runs one frame more so that what just appeared has started (its
-		/// buttons wired) before the next click; returns the screen.
+		/// Waits for the text, then runs two frames more so that what just appeared has started
+		/// before the next click (a dialog's Start wires its buttons and makes its rows, whose own
+		/// Start wires theirs); returns the screen.
 		/// </summary>
 		public string See(string text)
 		{
 			WaitFor(text);
-			GameLoop.Step();
+			GameLoop.Step(2);
 			return GameLoop.Tree();
 		}
 
@@ -77,35 +80,39 @@ namespace Game.Tests
 
 		/// <summary>
 		/// Runs frames, with a little real time for the web and channel work, until the screen
-		/// shows the text or ten seconds have passed; returns the screen.
+		/// shows the text; returns the screen. Fails the test after ten seconds.
 		/// </summary>
 		public string WaitFor(string text)
 		{
-			WaitUntil(() => GameLoop.Tree().Contains(text));
+			WaitUntil(() => GameLoop.Tree().Contains(text), "the screen to show \"" + text + "\"");
 			return GameLoop.Tree();
 		}
 
 		/// <summary>
 		/// Runs frames, with a little real time for the web and channel work, until the condition
-		/// holds or ten seconds have passed.
+		/// holds. Fails the test after ten seconds (500 frames), naming what it waited for.
 		/// </summary>
-		public static void WaitUntil(Func<bool> done)
+		public static void WaitUntil(Func<bool> done, [CallerArgumentExpression("done")] string what = null)
 		{
-			for (int i = 0; i < 500 && !done(); i++)
+			for (int i = 0; !done(); i++)
 			{
+				if (i == 500)
+				{
+					Assert.Fail("Waited ten seconds in vain for " + what + "\nThe screen:\n" + GameLoop.Tree());
+				}
 				GameLoop.Step();
 				Thread.Sleep(20);
 			}
 		}
 
 		/// <summary>
-		/// Runs frames until the game has sent a packet of that proto; returns it (null after ten
-		/// seconds).
+		/// Runs frames until the game has sent a packet of that proto (since the start or the last
+		/// ClearReceived); returns it. Fails the test after ten seconds.
 		/// </summary>
 		public string WaitForSent(string proto)
 		{
 			string p = null;
-			WaitUntil(() => (p = server.WaitForPacket(proto, 0)) != null);
+			WaitUntil(() => (p = server.WaitForPacket(proto, 0)) != null, "the game to send " + proto);
 			return p;
 		}
 

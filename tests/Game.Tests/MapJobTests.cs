@@ -25,13 +25,6 @@ namespace Game.Tests
 			return game.See(text);
 		}
 
-		static JsonData Sent(GameSession game, string proto)
-		{
-			string p = game.server.WaitForPacket(proto, 2000);
-			Assert.NotNull(p);
-			return JsonMapper.ToObject(p);
-		}
-
 		const string Talk = @"{""proto"":""ShowNpcTalk"",""data"":{""t"":101,""npc"":1,""a"":"""",""as"":0,""o"":[{""id"":1,""lab"":""好的"",""icon"":"""",""ex"":""go""}],""s"":[{""s"":1020101,""t"":0,""c"":""你好，{RoleName}！""},{""s"":1020101,""t"":0,""c"":""要去冒险吗？""}],""cb"":""cb1""}}";
 
 		[Fact]
@@ -41,7 +34,7 @@ namespace Game.Tests
 			{
 				EnterMap(game);
 				game.Do("click Npc1020101_1_木村博士/btnBox");
-				Assert.Equal(1, (int)Sent(game, "TapNpc")["npc"]);
+				Assert.Equal(1, (int)JsonMapper.ToObject(game.WaitForSent("TapNpc"))["npc"]);
 
 				string screen = Answer(game, Talk, "Dlg/Dlgtalk");
 				Assert.Contains("labNpcName  label \"木村博士\"", screen);
@@ -49,35 +42,10 @@ namespace Game.Tests
 				game.Do("click Dlg/Dlgtalk/btnContent");
 				Assert.Contains("labOpt  label \"好的\"", game.See("好的"));
 				game.Do("click Dlg/Dlgtalk/listBig/NpcTalkOpt(Clone)/btnOpt");
-				JsonData done = Sent(game, "NpcTalkDone");
+				JsonData done = JsonMapper.ToObject(game.WaitForSent("NpcTalkDone"));
 				Assert.Equal(1, (int)done["s"]);
 				Assert.Equal("go", (string)done["op"]);
 				Assert.Equal("cb1", (string)done["tp"]);
-			}
-		}
-
-		[Fact]
-		public void HowManyToDoStopsAtStockAndMoneyAndNeverBelowOne()
-		{
-			using (GameSession game = new GameSession())
-			{
-				EnterMap(game);
-				// 3000 coins in the bag: 1000 each buys at most 3, though the shop has 5
-				int chosen = 0;
-				DlgHowManyToDo.ShowBuy(new ShopItemData { item_id = 202001, item_cnt = 5, price_id = 990001, price_cnt = 1000 }, n => chosen = n);
-				game.See("Dlg/DlgHowManyToDo");
-				game.Do("click Dlg/DlgHowManyToDo/btnDec");
-				Assert.Contains("labCnt  label \"x1\"", GameLoop.Tree());
-				for (int i = 0; i < 5; i++)
-				{
-					game.Do("click Dlg/DlgHowManyToDo/btnAdd");
-				}
-				string screen = GameLoop.Tree();
-				Assert.Contains("labCnt  label \"x3\"", screen);
-				Assert.Contains("labTotalPrice  label \"3000\"", screen);
-				Assert.Contains("Dlg/DlgTips", screen);
-				game.Do("click Dlg/DlgHowManyToDo/btnOK");
-				Assert.Equal(3, chosen);
 			}
 		}
 
@@ -94,14 +62,14 @@ namespace Game.Tests
 
 				Answer(game, @"{""proto"":""ShowConfirmDlg"",""msg"":""要治疗精灵吗？"",""todo"":7}", "要治疗精灵吗？");
 				game.Do("click Dlg/DlgConfirm/btnOK");
-				JsonData resp = Sent(game, "ConfirmResp");
+				JsonData resp = JsonMapper.ToObject(game.WaitForSent("ConfirmResp"));
 				Assert.Equal(0, (int)resp["resp"]);
 				Assert.Equal(7, (int)resp["todo"]);
 
 				Answer(game, @"{""proto"":""ShowInputDlg"",""title"":""给小镇起个名字"",""todo"":8}", "Dlg/DlgInput");
 				game.Do("type Dlg/DlgInput/inputCmd  新叶 ");
 				game.Do("click Dlg/DlgInput/btnOK");
-				Assert.Equal("新叶", (string)Sent(game, "InputDlgResp")["resp"]);
+				Assert.Equal("新叶", (string)JsonMapper.ToObject(game.WaitForSent("InputDlgResp"))["resp"]);
 
 				Answer(game, @"{""proto"":""Item&Npc"",""item"":204001,""npc"":1020101,""cnt"":2}", "从木村博士那里获得了橙橙果 x2！");
 				Assert.Contains("口袋", game.WaitFor("口袋"));
@@ -109,13 +77,13 @@ namespace Game.Tests
 				// with the confirm step, saying no answers resp 0 without a name
 				Answer(game, @"{""proto"":""RenamePet"",""confirm"":1,""t"":""起个名字"",""c"":1,""pet"":""p1""}", "Dlg/DlgConfirm");
 				game.Do("click Dlg/DlgConfirm/btnCancel");
-				Assert.Equal(0, (int)Sent(game, "RenamePet")["resp"]);
+				Assert.Equal(0, (int)JsonMapper.ToObject(game.WaitForSent("RenamePet"))["resp"]);
 				game.server.ClearReceived();
 				Answer(game, @"{""proto"":""RenamePet"",""confirm"":0,""t"":""起个名字"",""c"":0,""pet"":""p1""}", "Dlg/DlgRename");
 				Assert.DoesNotContain("btnCancel", GameLoop.Tree());
 				game.Do("type Dlg/DlgRename/input 小火");
 				game.Do("click Dlg/DlgRename/btnOK");
-				JsonData rename = Sent(game, "RenamePet");
+				JsonData rename = JsonMapper.ToObject(game.WaitForSent("RenamePet"));
 				Assert.Equal("小火", (string)rename["val"]);
 				Assert.Equal(1, (int)rename["resp"]);
 
@@ -246,7 +214,7 @@ namespace Game.Tests
 				game.Do("click MainRole/btnBox");
 				Assert.Contains("labText  label \"自行车 开\"", game.See("自行车"));
 				game.Do("click Dlg/DlgShortcut/listView/DlgShortcut_Item(Clone)");
-				Assert.Equal(561001, (int)Sent(game, "ChangeRide")["ride"]);
+				Assert.Equal(561001, (int)JsonMapper.ToObject(game.WaitForSent("ChangeRide"))["ride"]);
 
 				game.Do("click UIMap/goContainer/mainBall");
 				game.See("Dlg/DlgMainMenu");

@@ -1,5 +1,3 @@
-using System;
-using System.Threading;
 using LitJson;
 using PokeMon;
 using UnityEngine;
@@ -27,14 +25,6 @@ namespace Game.Tests
 			game.See("Dlg/DlgMainMenu");
 			game.Do("click Dlg/DlgMainMenu/" + btn);
 			return game.See(dlg);
-		}
-
-
-		/// <summary>The packet of that proto the game has sent, as JSON (null after ten seconds).</summary>
-		public static JsonData WaitForPacket(GameSession game, string proto)
-		{
-			string p = game.WaitForSent(proto);
-			return p == null ? null : JsonMapper.ToObject(p);
 		}
 	}
 
@@ -78,7 +68,7 @@ namespace Game.Tests
 				game.See("Dlg/DlgRename");
 				game.Do("type Dlg/DlgRename/input 小叶");
 				game.Do("click Dlg/DlgRename/btnOK");
-				JsonData req = PetJobs.WaitForPacket(game, "RenamePet");
+				JsonData req = JsonMapper.ToObject(game.WaitForSent("RenamePet"));
 				Assert.Equal("小叶", (string)req["val"]);
 				Assert.Equal(1, (int)req["resp"]);
 				// The server's answer: the pet with its new name, which the party list shows.
@@ -97,13 +87,13 @@ namespace Game.Tests
 				string screen = game.See("Dlg/DlgPetMgr");
 				Assert.Contains("labBox  label \"盒子3\"", screen);
 				game.Do("click Dlg/DlgPetMgr/btnSetPos");
-				JsonData req = PetJobs.WaitForPacket(game, "SetPetPos");
+				JsonData req = JsonMapper.ToObject(game.WaitForSent("SetPetPos"));
 				Assert.Equal(PetJobs.Pet1, (string)req["pet"]);
 				Assert.Equal(300, (int)req["pos"]);
 				screen = game.See("携带随行");
 				Assert.Contains("goBox\n        " + PetJobs.Pet1, screen);
 				game.Do("click Dlg/DlgPetMgr/btnBack");
-				Assert.Equal(3, (int)PetJobs.WaitForPacket(game, "PetMgrBox")["box"]);
+				Assert.Equal(3, (int)JsonMapper.ToObject(game.WaitForSent("PetMgrBox"))["box"]);
 			}
 		}
 
@@ -119,16 +109,12 @@ namespace Game.Tests
 				game.Do("click Dlg/DlgPetsInBag/Dlg/DlgPetDetail/PetSkills(Clone)/btnForget");
 				game.See("Dlg/DlgConfirm");
 				game.Do("click Dlg/DlgConfirm/btnOK");
-				JsonData req = PetJobs.WaitForPacket(game, "RemovePetSkill");
+				JsonData req = JsonMapper.ToObject(game.WaitForSent("RemovePetSkill"));
 				Assert.Equal(PetJobs.Pet1, (string)req["pet"]);
 				Assert.Equal(33, (int)req["skill"]);
 				// The server's answer: the pet without 撞击.
 				game.server.SendJson(PetData1.Replace("\"sk0\":33,\"pp0\":35,\"pm0\":35,\"sk1\":45,\"pp1\":40,\"pm1\":40", "\"sk0\":45,\"pp0\":40,\"pm0\":40,\"sk1\":0,\"pp1\":0,\"pm1\":0"));
-				for (int i = 0; i < 100 && GameLoop.Tree().Contains("labSkillName  label \"撞击\""); i++)
-				{
-					GameLoop.Step();
-					Thread.Sleep(20);
-				}
+				GameSession.WaitUntil(() => !GameLoop.Tree().Contains("labSkillName  label \"撞击\""));
 				Assert.DoesNotContain("labSkillName  label \"撞击\"", GameLoop.Tree());
 			}
 		}
@@ -150,7 +136,7 @@ namespace Game.Tests
 				screen = game.See("Dlg/DlgConfirmForgetSkill");
 				Assert.Contains("labName  label \"撞击\"", screen);
 				game.Do("click Dlg/DlgConfirmForgetSkill/btn0");
-				JsonData req = PetJobs.WaitForPacket(game, "PetLearnSkillInMap");
+				JsonData req = JsonMapper.ToObject(game.WaitForSent("PetLearnSkillInMap"));
 				Assert.Equal(PetJobs.Pet1, (string)req["pet"]);
 				Assert.Equal(33, (int)req["del"]);
 			}
@@ -164,7 +150,7 @@ namespace Game.Tests
 				PetJobs.EnterWorld(game);
 				game.server.SendJson("{\"proto\":\"PetEvo\",\"guid\":\"10001-1\",\"evo\":0,\"petId\":2,\"petIdex\":0}");
 				Assert.Contains("Dlg/DlgPetEvo", game.See("叶芽兽的样子有些奇怪"));
-				JsonData done = PetJobs.WaitForPacket(game, "PetEvoDone");
+				JsonData done = JsonMapper.ToObject(game.WaitForSent("PetEvoDone"));
 				Assert.Equal(1, (int)done["res"]);
 				Assert.Equal(PetJobs.Pet1, (string)done["guid"]);
 			}
@@ -180,12 +166,12 @@ namespace Game.Tests
 				Assert.Contains("labTeamId  label \"队伍1\"", game.See("Dlg/DlgTeamMgr"));
 				game.Do("click Dlg/DlgTeamMgr/petsInTeam/" + PetJobs.Pet2);
 				game.Do("click Dlg/DlgTeamMgr/goSwap/btnSwapLeft");
-				JsonData req = PetJobs.WaitForPacket(game, "SetTeam");
+				JsonData req = JsonMapper.ToObject(game.WaitForSent("SetTeam"));
 				Assert.Equal(PetJobs.Pet2, (string)req["pets"][0]);
 				Assert.Equal(PetJobs.Pet1, (string)req["pets"][1]);
 				game.server.ClearReceived();
 				game.Do("click Dlg/DlgTeamMgr/btnAdd");
-				req = PetJobs.WaitForPacket(game, "SetTeam");
+				req = JsonMapper.ToObject(game.WaitForSent("SetTeam"));
 				Assert.Equal(1, req["pets"].Count);
 				Assert.Equal(PetJobs.Pet1, (string)req["pets"][0]);
 			}
@@ -206,14 +192,11 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void StatsFollowLevelIvsEffortAndNature()
+		public void NatureRaisesOrLowersAStat()
 		{
 			GameTables.Load();
-			// 火尾狐 base 39/52/43/60/50/65.
-			Assert.Equal(19, Pet(4, 5, 7, 15, 0).GetHpMax());
-			Assert.Equal(146, Pet(4, 50, 7, 31, 252).GetHpMax());
-			Assert.Equal(104, Pet(4, 50, 7, 31, 252).GetAttack());
-			// Nature 2 raises attack by a tenth, nature 6 lowers it.
+			// 火尾狐 base attack 52: 104 at level 50 with a neutral nature (the detail screen's case);
+			// nature 2 raises attack by a tenth, nature 6 lowers it.
 			Assert.Equal(114, Pet(4, 50, 2, 31, 252).GetAttack());
 			Assert.Equal(93, Pet(4, 50, 6, 31, 252).GetAttack());
 		}

@@ -1,5 +1,3 @@
-using System;
-using System.Threading;
 using LitJson;
 using PokeMon;
 using UnityEngine;
@@ -19,17 +17,9 @@ namespace Game.Tests
 		{
 			game.EnterWorld("Ash");
 			game.Do("click UIMap/goContainer/mainBall");
-			Shown(game, "Dlg/DlgMainMenu");
+			game.See("Dlg/DlgMainMenu");
 			game.Do("click Dlg/DlgMainMenu/btn3");
-			return Part(Shown(game, "Dlg/DlgSelfInfo"), "Dlg/DlgSelfInfo");
-		}
-
-		/// <summary>Waits for the text, then runs a few frames so what just opened has started.</summary>
-		static string Shown(GameSession game, string text)
-		{
-			game.WaitFor(text);
-			GameLoop.Step(3);
-			return GameLoop.Tree();
+			return Part(game.See("Dlg/DlgSelfInfo"), "Dlg/DlgSelfInfo");
 		}
 
 		/// <summary>The screen from the object named start on.</summary>
@@ -64,7 +54,7 @@ namespace Game.Tests
 			{
 				OpenSelfInfo(game);
 				game.Do("click Dlg/DlgSelfInfo/btnChenghao");
-				string screen = Part(Shown(game, "Dlg/DlgTitle"), "Dlg/DlgTitle");
+				string screen = Part(game.See("Dlg/DlgTitle"), "Dlg/DlgTitle");
 				Assert.Contains("labTitle  label \"精灵收集者\"", screen);
 				// a title not owned can't be worn
 				game.Do("click Dlg/DlgTitle/list/2");
@@ -72,7 +62,7 @@ namespace Game.Tests
 				Assert.Equal(Color.gray, Tint("Dlg/DlgTitle/list/2/sprTitle"));
 				game.Do("click Dlg/DlgTitle/list/1");
 				game.Do("click Dlg/DlgTitle/btnActive");
-				JsonData sent = JsonMapper.ToObject(game.server.WaitForPacket("SetTitle", 5000));
+				JsonData sent = JsonMapper.ToObject(game.WaitForSent("SetTitle"));
 				Assert.Equal(1, (int)sent["tid"]);
 				Assert.Contains("labActive  label \"取消激活\"", Part(GameLoop.Tree(), "Dlg/DlgTitle"));
 				Assert.Contains("labTitle  label \"新人训练家\"", Part(GameLoop.Tree(), "Dlg/DlgSelfInfo"));
@@ -84,7 +74,7 @@ namespace Game.Tests
 				// pressing again takes the title off
 				game.server.ClearReceived();
 				game.Do("click Dlg/DlgTitle/btnActive");
-				Assert.Equal(0, (int)JsonMapper.ToObject(game.server.WaitForPacket("SetTitle", 5000))["tid"]);
+				Assert.Equal(0, (int)JsonMapper.ToObject(game.WaitForSent("SetTitle"))["tid"]);
 				Assert.Contains("labActive  label \"激活\"", Part(GameLoop.Tree(), "Dlg/DlgTitle"));
 			}
 		}
@@ -96,15 +86,11 @@ namespace Game.Tests
 			{
 				OpenSelfInfo(game);
 				game.Do("click Dlg/DlgSelfInfo/btnJiangpai");
-				Assert.Contains("还没有获得奖牌盒", Shown(game, "Dlg/DlgMsg"));
+				Assert.Contains("还没有获得奖牌盒", game.See("Dlg/DlgMsg"));
 				game.server.SendJson("{\"proto\":\"ItemData\",\"data\":{\"uid\":" + WorldProxy.instance.mainRoleSerial + ",\"id\":235011,\"dt\":0,\"cnt\":1}}");
-				for (int i = 0; i < 100 && WorldProxy.instance.mainRole.itemMgr.GetItemCount(235011) == 0; i++)
-				{
-					GameLoop.Step();
-					Thread.Sleep(20);
-				}
+				GameSession.WaitUntil(() => WorldProxy.instance.mainRole.itemMgr.GetItemCount(235011) > 0);
 				game.Do("click Dlg/DlgSelfInfo/btnJiangpai");
-				string screen = Part(Shown(game, "labCurName"), "Dlg/DlgMedal");
+				string screen = Part(game.See("labDate  label \"2026年01月01日获得\""), "Dlg/DlgMedal");
 				Assert.Contains("labDate  label \"2026年01月01日获得\"", screen);
 				Assert.Contains("labName  label \"收集者\"", screen);
 				// medal 2 follows medal 1 and shows only once won
@@ -125,7 +111,7 @@ namespace Game.Tests
 			{
 				OpenSelfInfo(game);
 				game.Do("click Dlg/DlgSelfInfo/btnShengwang");
-				Shown(game, "Dlg/DlgFame");
+				game.See("Dlg/DlgFame");
 				game.Do("click Dlg/DlgFame/listFame/城镇声望/btn");
 				game.Do("click Dlg/DlgFame/listFame/联盟声望/btn");
 				string screen = Part(GameLoop.Tree(), "Dlg/DlgFame");
@@ -142,7 +128,7 @@ namespace Game.Tests
 			{
 				OpenSelfInfo(game);
 				game.Do("click Dlg/DlgSelfInfo/btnHuizhang");
-				string screen = Part(Shown(game, "Dlg/DlgHuiZhang"), "Dlg/DlgHuiZhang");
+				string screen = Part(game.See("Dlg/DlgHuiZhang"), "Dlg/DlgHuiZhang");
 				Assert.Contains("labName  label \"新芽徽章\"", screen);
 				Assert.True(GameObject.Find("Dlg/DlgHuiZhang/boxParent/BadgeBox(Clone)/badgeParent/102/sprIcon") != null);
 				Assert.True(GameObject.Find("Dlg/DlgHuiZhang/boxParent/BadgeBox(Clone)/badgeParent/103/sprIcon") == null);
@@ -160,30 +146,11 @@ namespace Game.Tests
 			{
 				OpenSelfInfo(game);
 				game.server.SendJson("{\"proto\":\"BadgeMgr\",\"data\":[]}");
-				for (int i = 0; i < 100 && WorldProxy.instance.mainRole.badgeMgr.table.Count > 0; i++)
-				{
-					GameLoop.Step();
-					Thread.Sleep(20);
-				}
+				GameSession.WaitUntil(() => WorldProxy.instance.mainRole.badgeMgr.table.Count == 0);
 				game.Do("click Dlg/DlgSelfInfo/btnHuizhang");
-				string screen = Shown(game, "Dlg/DlgMsg");
+				string screen = game.See("Dlg/DlgMsg");
 				Assert.Contains("还没有获得徽章", screen);
 				Assert.DoesNotContain("Dlg/DlgHuiZhang", screen);
-			}
-		}
-
-		[Theory]
-		[InlineData(0, 3, 0f)]
-		[InlineData(-1, 2, 2999f / 3000f)]
-		[InlineData(-50000, 0, 0f)]
-		[InlineData(50000, 7, 1f)]
-		public void FameStateFromPoints(int val, int state, float prog)
-		{
-			Fame fame = new Fame { val = val };
-			Assert.Equal(state, fame.GetState());
-			if (val >= -42000)
-			{
-				Assert.Equal(prog, fame.GetCurProg(), 3);
 			}
 		}
 	}

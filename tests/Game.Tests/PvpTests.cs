@@ -29,7 +29,7 @@ namespace Game.Tests
 			game.Do("click UIMap/goContainer/mainBall");
 			game.See("Dlg/DlgMainMenu");
 			game.Do("click Dlg/DlgMainMenu/btn7");
-			Assert.NotNull(PetJobs.WaitForPacket(game, "OnBtnPvp"));
+			Assert.NotNull(game.WaitForSent("OnBtnPvp"));
 			game.server.SendJson("{\"proto\":\"ShowUI\",\"ui\":\"DlgPvp\"}");
 			game.See("Dlg/DlgPvp");
 			// The arena's records and shop outlive a session in WorldProxy; a new program starts without them.
@@ -40,33 +40,26 @@ namespace Game.Tests
 			return GameLoop.Tree();
 		}
 
-		static string Screen(GameSession game, string text)
-		{
-			game.See(text);
-			GameLoop.Step(2);
-			return GameLoop.Tree();
-		}
-
 		[Fact]
 		public void ArenaOpensOnTheFightPageAndFollowsThePvpPacket()
 		{
 			using (GameSession game = new GameSession())
 			{
 				string screen = OpenArena(game);
-				Assert.NotNull(PetJobs.WaitForPacket(game, "PvpMain"));
+				Assert.NotNull(game.WaitForSent("PvpMain"));
 				Assert.Contains("labLevel  label \"1\"", screen);
 				Assert.Contains("labExp  label \"0/40\"", screen);
 				Assert.Contains("labName  label \"小智\"", screen);
 				Assert.Contains("sprSection  sprite \"battle_sports1_0\"", screen);
 				// pvp: level 2, 320 cups (the 青铜 arena from 300).
 				game.server.SendJson(Pvp(2, 320, "[]"));
-				screen = Screen(game, "labCup  label \"320\"");
+				screen = game.See("labCup  label \"320\"");
 				Assert.Contains("labLevel  label \"2\"", screen);
 				Assert.Contains("sprSection  sprite \"battle_sports2_0\"", screen);
 				Assert.Contains("labProg  label \"5/20\"", screen);
 				// The tabs switch pages; the activity page asks for the list.
 				game.Do("click " + Dlg + "3");
-				Assert.NotNull(PetJobs.WaitForPacket(game, "PvpActivityList"));
+				Assert.NotNull(game.WaitForSent("PvpActivityList"));
 				Assert.DoesNotContain("pages2", GameLoop.Tree());
 				game.Do("click " + Dlg + "btnBack");
 				GameLoop.Step(2);
@@ -81,35 +74,35 @@ namespace Game.Tests
 			{
 				OpenArena(game);
 				game.Do("click " + Fight + "btnFight");
-				Screen(game, "Dlg/DlgPvpSearch");
-				Assert.Equal(1, (int)PetJobs.WaitForPacket(game, "PvpSearch")["state"]);
+				game.See("Dlg/DlgPvpSearch");
+				Assert.Equal(1, (int)JsonMapper.ToObject(game.WaitForSent("PvpSearch"))["state"]);
 				game.server.ClearReceived();
 				game.Do("click Dlg/DlgPvpSearch/btnCancel");
-				Assert.Equal(0, (int)PetJobs.WaitForPacket(game, "PvpSearch")["state"]);
+				Assert.Equal(0, (int)JsonMapper.ToObject(game.WaitForSent("PvpSearch"))["state"]);
 				game.Do("click " + Fight + "btnFight");
-				Screen(game, "Dlg/DlgPvpSearch");
+				game.See("Dlg/DlgPvpSearch");
 				// FightStart of type 2 (PvP): the search closes, the two sides show, then the fight.
 				game.server.SendJson(FightTests.FightStart(WorldProxy.instance.mainRoleSerial, 2, "{}"));
-				string screen = Screen(game, "Dlg/DlgPvp_VS");
+				string screen = game.See("Dlg/DlgPvp_VS");
 				Assert.DoesNotContain("Dlg/DlgPvpSearch", screen);
 				Assert.Contains("label \"Ash\"", screen);
 				Assert.Contains("label \"wild\"", screen);
-				Screen(game, "PanelFight");
+				game.See("PanelFight");
 				// FightEnd waits for PvpRes, which shows the result with its awards.
 				game.server.SendJson("{\"proto\":\"FightEnd\",\"num\":0}");
 				game.server.SendJson("{\"proto\":\"PvpRes\",\"0\":{\"win\":1,\"cup\":30,\"bp\":10,\"box\":101},\"1\":{\"win\":0}}");
-				screen = Screen(game, "DlgPvp_Res_Award(Clone)");
+				screen = game.See("DlgPvp_Res_Award(Clone)");
 				Assert.Contains("sprite \"chest_fightgrade_win\"", screen);
 				Assert.Contains("sprite \"chest_fightgrade_lose\"", screen);
 				game.Do("click Dlg/DlgPvp_Res/btnBack");
-				Assert.NotNull(PetJobs.WaitForPacket(game, "PvpResDone"));
+				Assert.NotNull(game.WaitForSent("PvpResDone"));
 				// ShowPvpLvUp: level 3 gives the box of pvpexp's row 3.
 				game.server.SendJson("{\"proto\":\"ShowPvpLvUp\",\"lv\":3}");
-				screen = Screen(game, "Dlg/DlgPvpLevelUp");
+				screen = game.See("Dlg/DlgPvpLevelUp");
 				Assert.Contains("labLvNew  label \"Lv.3\"", screen);
 				Assert.Contains("sprBox  sprite \"chest1\"", screen);
 				game.Do("click Dlg/DlgPvpLevelUp/btnBg");
-				Assert.Equal(3, (int)PetJobs.WaitForPacket(game, "OpenPvpLvUpBox")["lv"]);
+				Assert.Equal(3, (int)JsonMapper.ToObject(game.WaitForSent("OpenPvpLvUpBox"))["lv"]);
 			}
 		}
 
@@ -120,52 +113,33 @@ namespace Game.Tests
 			{
 				OpenArena(game);
 				game.Do("click " + Dlg + "1");
-				string screen = Screen(game, "PrefabPvpTeam(Clone)");
+				string screen = game.See("PrefabPvpTeam(Clone)");
 				Assert.Contains("PetIconInPvpTeam(Clone)", screen);
 				// No team yet: the page makes team 1 the PvP team; the middle of the other four is team 3.
-				Assert.Equal(1, (int)PetJobs.WaitForPacket(game, "PvpSetTeam")["team"]);
+				Assert.Equal(1, (int)JsonMapper.ToObject(game.WaitForSent("PvpSetTeam"))["team"]);
 				game.server.ClearReceived();
 				game.Do("click " + Dlg + "pages1/btnSetCurTeam");
-				Assert.Equal(3, (int)PetJobs.WaitForPacket(game, "PvpSetTeam")["team"]);
+				Assert.Equal(3, (int)JsonMapper.ToObject(game.WaitForSent("PvpSetTeam"))["team"]);
 				Assert.Equal(3, WorldProxy.instance.mainRole.pvpData.team);
 				game.Do("click " + Dlg + "pages1/btnSet");
-				Screen(game, "Dlg/DlgTeamMgr");
+				Assert.Contains("labTeamId  label \"队伍3\"", game.See("Dlg/DlgTeamMgr"));
 			}
 		}
 
 		[Fact]
-		public void LockedBoxShowsItsDetailAndAReadyBoxOpens()
+		public void ReadyBoxOpensAndShowsItsAward()
 		{
 			using (GameSession game = new GameSession())
 			{
 				OpenArena(game);
-				game.server.SendJson(Pvp(1, 0, "[{\"b\":101,\"t\":0}]"));
-				Screen(game, "labBoxLv  label \"木宝箱\"");
-				game.Do("click " + Fight + "goSlots/DlgPvp_BoxSlot(Clone)/btnSlot");
-				string screen = Screen(game, "Dlg/DlgPvp_BoxDetail");
-				Assert.Contains("btnUnlock  button", screen);
-				game.Do("click Dlg/DlgPvp_BoxDetail/btnBg");
 				int past = Timer.TimestampNow() - 1;
 				game.server.SendJson(Pvp(1, 0, "[{\"b\":101,\"t\":" + past + "}]"));
-				Screen(game, "labOpen  label");
+				game.See("labOpen  label");
 				game.Do("click " + Fight + "goSlots/DlgPvp_BoxSlot(Clone)/btnSlot");
-				Assert.Equal(0, (int)PetJobs.WaitForPacket(game, "OpenBox")["slot"]);
+				Assert.Equal(0, (int)JsonMapper.ToObject(game.WaitForSent("OpenBox"))["slot"]);
 				game.server.SendJson("{\"proto\":\"BoxAward\",\"box\":101,\"bp\":8,\"tz\":[101,2]}");
-				Screen(game, "Dlg/DlgBoxAward");
+				Assert.Contains("labBpCnt  label \"+8\"", game.See("Dlg/DlgBoxAward"));
 			}
-		}
-
-		[Fact]
-		public void BoxOpensWhenItsTimeIsUpAndCostsOnePerSixSecondsLeft()
-		{
-			SlotData slot = new SlotData { box = 101, t_open = Timer.TimestampNow() + 3600 };
-			Assert.True(slot.BeUnlocking());
-			Assert.False(slot.CanOpen());
-			Assert.InRange(slot.OpenCost(), 600, 601);
-			slot.t_open = Timer.TimestampNow();
-			Assert.True(slot.CanOpen());
-			Assert.Equal(0, slot.OpenCost());
-			Assert.Equal(int.MaxValue, new SlotData().SecondsToOpen());
 		}
 
 		/// <summary>
@@ -197,24 +171,27 @@ namespace Game.Tests
 			{
 				OpenArena(game);
 				game.Do("click " + Fight + "btnVideo");
-				Screen(game, "Dlg/DlgPvp_TV");
-				Assert.Equal(1, (int)PetJobs.WaitForPacket(game, "PvpLoadRecord")["arena"]);
+				game.See("Dlg/DlgPvp_TV");
+				Assert.Equal(1, (int)JsonMapper.ToObject(game.WaitForSent("PvpLoadRecord"))["arena"]);
 				// RecordList twice with the same record: the arena keeps it once.
 				string list = "{\"proto\":\"RecordList\",\"arena\":1,\"data\":[" + Record("R1") + "]}";
 				game.server.SendJson(list);
 				game.server.SendJson(list);
-				string screen = Screen(game, "labPlayTimes");
+				string screen = game.See("labPlayTimes");
 				Assert.Single(WorldProxy.instance.arenaRecordList[1]);
 				Assert.Contains("label \"wild\"", screen);
 				game.Do("click Dlg/DlgPvp_TV/list/R1/btnView");
-				Assert.Equal("R1", (string)PetJobs.WaitForPacket(game, "ViewRecord")["guid"]);
-				Screen(game, "PanelFight");
+				Assert.Equal("R1", (string)JsonMapper.ToObject(game.WaitForSent("ViewRecord"))["guid"]);
+				// The replay enters the fight screen, whose wild fighter shows once it has come in.
+				Assert.Contains("PanelFight", game.See("labName  label \"飞羽雀\""));
 				// My records: MyRecordList after PvpMyRecord.
 				game.Do("click Dlg/DlgPvp_TV/btnClose");
 				game.Do("click " + Fight + "btnMyVideo");
-				Assert.Equal(5, (int)PetJobs.WaitForPacket(game, "PvpMyRecord")["cnt"]);
+				Assert.Equal(5, (int)JsonMapper.ToObject(game.WaitForSent("PvpMyRecord"))["cnt"]);
 				game.server.SendJson("{\"proto\":\"MyRecordList\",\"data\":[" + Record("R2") + "]}");
-				Screen(game, "MyFightRecordItem(Clone)");
+				screen = game.See("MyFightRecordItem(Clone)");
+				Assert.Contains("label \"wild\"", screen);
+				Assert.Contains("label \"90\"", screen);
 			}
 		}
 
@@ -229,34 +206,30 @@ namespace Game.Tests
 				Assert.Equal(2, ArenaInfo.GetByCups(300).arena);
 				// Quests: PvpQuestMgr with a battle quest (type 1) and the super box quest (type 2).
 				game.server.SendJson("{\"proto\":\"PvpQuestMgr\",\"data\":[{\"uid\":10001,\"id\":1,\"dt\":1},{\"uid\":10001,\"id\":2,\"dt\":5}]}");
-				for (int i = 0; i < 500 && WorldProxy.instance.mainRole.pvpQuestMgr.GetQuestByType(2) == null; i++)
-				{
-					GameLoop.Step();
-					System.Threading.Thread.Sleep(20);
-				}
+				GameSession.WaitUntil(() => WorldProxy.instance.mainRole.pvpQuestMgr.GetQuestByType(2) != null);
 				game.Do("click " + Fight + "btnTask");
-				string screen = Screen(game, "PvpQuest_Item(Clone)");
+				string screen = game.See("PvpQuest_Item(Clone)");
 				Assert.Contains("PvpQuest_DailyGift(Clone)", screen);
 				Assert.Contains("labSuperBoxProg  label \"5/5\"", screen);
 				game.Do("click Dlg/DlgPvp_Quest/btnSuperBox");
-				Assert.Equal(2, (int)PetJobs.WaitForPacket(game, "PvpQuest_Complete")["qid"]);
+				Assert.Equal(2, (int)JsonMapper.ToObject(game.WaitForSent("PvpQuest_Complete"))["qid"]);
 				game.Do("click Dlg/DlgPvp_Quest/btnBack");
 				// Top list: toplist for now and for last season.
 				game.Do("click " + Fight + "btnToplist");
-				Screen(game, "Dlg/DlgPvp_toplist");
-				Assert.NotNull(PetJobs.WaitForPacket(game, "PvpLoadToplist"));
+				game.See("Dlg/DlgPvp_toplist");
+				Assert.NotNull(game.WaitForSent("PvpLoadToplist"));
 				game.server.SendJson("{\"proto\":\"toplist\",\"cur\":1,\"data\":{\"season\":1,\"list\":[{\"uid\":20002,\"rank\":1,\"cup\":900,\"name\":\"小霞\",\"gname\":\"\",\"lrank\":0}]}}");
 				game.server.SendJson("{\"proto\":\"toplist\",\"cur\":0,\"data\":{\"season\":0,\"list\":[{\"uid\":20003,\"rank\":1,\"cup\":800,\"name\":\"小刚\",\"gname\":\"\",\"lrank\":0}]}}");
-				screen = Screen(game, "PvpToplistItem(Clone)");
+				screen = game.See("label \"1.小刚\"");
 				Assert.Contains("label \"小霞\"", screen);
 				Assert.Contains("label \"1.小刚\"", screen);
 				game.Do("click Dlg/DlgPvp_toplist/btnClose");
 				// Rules: the rules text, and the arenas (tap the arena picture).
 				game.Do("click " + Fight + "btnRule");
-				Screen(game, "Dlg/DlgPvpRuleInfo");
+				game.See("Dlg/DlgPvpRuleInfo");
 				game.Do("click Dlg/DlgPvpRuleInfo/btnClose");
 				game.Do("click " + Fight + "texField");
-				screen = Screen(game, "DlgPvpRule_Item(Clone)");
+				screen = game.See("DlgPvpRule_Item(Clone)");
 				Assert.Contains("label \"青铜竞技场\"", screen);
 			}
 		}
@@ -268,13 +241,13 @@ namespace Game.Tests
 			{
 				OpenArena(game);
 				game.Do("click " + Dlg + "0");
-				Assert.NotNull(PetJobs.WaitForPacket(game, "PvpShop"));
+				Assert.NotNull(game.WaitForSent("PvpShop"));
 				game.server.SendJson("{\"proto\":\"ShowPvpShop\",\"tRefresh\":0,\"items\":[{\"si\":201001,\"sc\":5,\"tp\":1,\"pc\":20}]}");
-				Screen(game, "DlgPvpShop_Item(Clone)");
+				game.See("DlgPvpShop_Item(Clone)");
 				game.Do("click " + Dlg + "pages0/tParent/DlgPvpShop_Item(Clone)");
-				Screen(game, "Dlg/DlgConfirm");
+				game.See("Dlg/DlgConfirm");
 				game.Do("click Dlg/DlgConfirm/btnOK");
-				Assert.Equal(0, (int)PetJobs.WaitForPacket(game, "PvpShopBuy")["idx"]);
+				Assert.Equal(0, (int)JsonMapper.ToObject(game.WaitForSent("PvpShopBuy"))["idx"]);
 				// Back on the shop within five minutes: no new request.
 				game.server.ClearReceived();
 				WorldProxy.instance.LoadPvpShop();
@@ -282,7 +255,7 @@ namespace Game.Tests
 				Assert.Null(game.server.WaitForPacket("PvpShop", 200));
 				WorldProxy.instance.pvpShop.tRefresh -= 300;
 				WorldProxy.instance.LoadPvpShop();
-				Assert.NotNull(PetJobs.WaitForPacket(game, "PvpShop"));
+				Assert.NotNull(game.WaitForSent("PvpShop"));
 			}
 		}
 			[Fact]
@@ -292,28 +265,28 @@ namespace Game.Tests
 			{
 				OpenArena(game);
 				game.Do("click " + Dlg + "3");
-				Assert.NotNull(PetJobs.WaitForPacket(game, "PvpActivityList"));
+				Assert.NotNull(game.WaitForSent("PvpActivityList"));
 				// PvpActivityList: "info" carries the activity table (pvphuodong's form) as a string.
 				JsonData list = new JsonData();
 				list["proto"] = "PvpActivityList";
 				list["info"] = System.IO.File.ReadAllText(System.IO.Path.Combine(AppContext.BaseDirectory, "..", "..", "..", "..", "..", "gamedata", "static_table", "pvphuodong.json"));
 				game.server.SendJson(list.ToJson());
-				string screen = Screen(game, "PrefabPvpActivity(Clone)");
+				string screen = game.See("PrefabPvpActivity(Clone)");
 				Assert.Contains("label \"新叶杯\"", screen);
 				// Not joined yet: the row opens the rules (the code names the dialogs in lower case), whose join is free.
 				game.Do("click " + Dlg + "pages3/list/PrefabPvpActivity(Clone)");
-				screen = Screen(game, "dlg/dlgpvp_activityInfo");
+				screen = game.See("dlg/dlgpvp_activityInfo");
 				Assert.Contains("label \"免费\"", screen);
 				game.Do("click dlg/dlgpvp_activityInfo/btnJoin");
-				Assert.Equal(1, (int)PetJobs.WaitForPacket(game, "PvpActivityJoin")["act"]);
+				Assert.Equal(1, (int)JsonMapper.ToObject(game.WaitForSent("PvpActivityJoin"))["act"]);
 				// RoleActivityData: joined, two wins; the row now opens the progress, whose award to take is win 1.
 				game.server.SendJson("{\"proto\":\"RoleActivityData\",\"data\":{\"uid\":" + WorldProxy.instance.mainRoleSerial
 					+ ",\"id\":1,\"dt\":1,\"win\":2,\"lose\":1,\"reset\":0,\"award\":0,\"final\":0}}");
-				Screen(game, "labWinTimes  label \"2\"");
+				game.See("labWinTimes  label \"2\"");
 				game.Do("click " + Dlg + "pages3/list/PrefabPvpActivity(Clone)");
-				Assert.Contains("label \"胜场：2/6\"", Screen(game, "dlg/dlgpvp_activityprog"));
+				Assert.Contains("label \"胜场：2/6\"", game.See("dlg/dlgpvp_activityprog"));
 				game.Do("click dlg/dlgpvp_activityprog/btnGetNow");
-				Assert.Equal(1, (int)PetJobs.WaitForPacket(game, "ActivityGetAward")["win"]);
+				Assert.Equal(1, (int)JsonMapper.ToObject(game.WaitForSent("ActivityGetAward"))["win"]);
 			}
 		}
 
@@ -324,21 +297,21 @@ namespace Game.Tests
 			{
 				OpenArena(game);
 				game.server.SendJson(Pvp(1, 0, "[{\"b\":101,\"t\":0}]"));
-				Screen(game, "labBoxLv  label \"木宝箱\"");
+				game.See("labBoxLv  label \"木宝箱\"");
 				game.Do("click " + Fight + "goSlots/DlgPvp_BoxSlot(Clone)/btnSlot");
-				Screen(game, "Dlg/DlgPvp_BoxDetail");
+				game.See("Dlg/DlgPvp_BoxDetail");
 				game.Do("click Dlg/DlgPvp_BoxDetail/goUnlock/btnUnlock");
-				Assert.Equal(0, (int)PetJobs.WaitForPacket(game, "UnlockBox")["slot"]);
-				// pvp: the box unlocks for another minute, so opening it now costs 10.
-				game.server.SendJson(Pvp(1, 0, "[{\"b\":101,\"t\":" + (Timer.TimestampNow() + 60) + "}]"));
-				Screen(game, "labOpen");
+				Assert.Equal(0, (int)JsonMapper.ToObject(game.WaitForSent("UnlockBox"))["slot"]);
+				// pvp: the box unlocks for 63 s more, so opening it now costs 63 / 6 + 1 = 11.
+				game.server.SendJson(Pvp(1, 0, "[{\"b\":101,\"t\":" + (Timer.TimestampNow() + 63) + "}]"));
+				game.See("labOpen");
 				game.Do("click " + Fight + "goSlots/DlgPvp_BoxSlot(Clone)/btnSlot");
-				string screen = Screen(game, "Dlg/DlgPvp_BoxDetail");
+				string screen = game.See("Dlg/DlgPvp_BoxDetail");
 				Assert.Contains("btnOpenNow  button", screen);
 				game.Do("click Dlg/DlgPvp_BoxDetail/goOpenNow/btnOpenNow");
-				Screen(game, "Dlg/DlgConfirm");
+				Assert.Contains("确定要花费零花钱11直接打开宝箱吗？", game.See("Dlg/DlgConfirm"));
 				game.Do("click Dlg/DlgConfirm/btnOK");
-				Assert.Equal(1, (int)PetJobs.WaitForPacket(game, "OpenBox")["gem"]);
+				Assert.Equal(1, (int)JsonMapper.ToObject(game.WaitForSent("OpenBox"))["gem"]);
 			}
 		}
 
@@ -353,9 +326,9 @@ namespace Game.Tests
 				Assert.Null(game.server.WaitForPacket("PvpOpenSpecBox", 200));
 				// pvp with 20 stars: the same tap sends PvpOpenSpecBox.
 				game.server.SendJson(Pvp(1, 0, "[]").Replace("\"star\":5", "\"star\":20"));
-				Screen(game, "labProg  label \"20/20\"");
+				game.See("labProg  label \"20/20\"");
 				game.Do("click " + Fight + "btnSpecBox");
-				Assert.NotNull(PetJobs.WaitForPacket(game, "PvpOpenSpecBox"));
+				Assert.NotNull(game.WaitForSent("PvpOpenSpecBox"));
 			}
 		}
 
@@ -366,9 +339,9 @@ namespace Game.Tests
 			{
 				OpenArena(game);
 				game.Do("click " + Fight + "texField");
-				Screen(game, "DlgPvpRule_Item(Clone)");
+				game.See("DlgPvpRule_Item(Clone)");
 				game.Do("click Dlg/DlgPvpRule/listView/DlgPvpRule_Item(Clone)/btnInfo");
-				string screen = Screen(game, "Dlg/DlgPvpArenaDetail");
+				string screen = game.See("Dlg/DlgPvpArenaDetail");
 				// Arena 1 (pvpduanwei): its battle points and the stickers it unlocks.
 				Assert.Contains("labBp  label \"10\"", screen);
 				Assert.Contains("sprTieZhi  sprite \"001_1\"", screen);

@@ -1,4 +1,5 @@
 using LitJson;
+using PokeMon;
 using UnityEngine;
 using Xunit;
 
@@ -38,7 +39,7 @@ namespace Game.Tests
 				screen = game.See("labTotalPrice  label \"400\"");
 				Assert.Contains("labCnt  label \"x2\"", screen);
 				game.Do("click Dlg/DlgHowManyToDo/btnOK");
-				JsonData buy = PetJobs.WaitForPacket(game, "Buy");
+				JsonData buy = JsonMapper.ToObject(game.WaitForSent("Buy"));
 				Assert.Equal(201001, (int)buy["item"]);
 				Assert.Equal(2, (int)buy["cnt"]);
 				// The server's answer: the balls and the money left, which the panel shows.
@@ -71,16 +72,18 @@ namespace Game.Tests
 		{
 			using (GameSession game = new GameSession())
 			{
-				// A limit of 1 (sc): the count stays at 1, and the purchase lowers the limit.
+				// A limit of 1 (sc): the count stays at 1 either way, and the purchase lowers the limit.
 				Open(game, ShowShop.Replace("\"sc\":0,\"pi\":990001,\"pc\":200", "\"sc\":1,\"pi\":990001,\"pc\":200"), "labPrice  label \"300\"");
 				game.Do("click Dlg/DlgShop/listItems/DlgShop_Item(Clone)");
 				game.See("Dlg/DlgHowManyToDo");
+				game.Do("click Dlg/DlgHowManyToDo/btnDec");
+				Assert.Contains("labCnt  label \"x1\"", GameLoop.Tree());
 				game.Do("click Dlg/DlgHowManyToDo/btnAdd");
 				string screen = game.See("labCnt");
 				Assert.Contains("labCnt  label \"x1\"", screen);
 				Assert.DoesNotContain("不足", screen);
 				game.Do("click Dlg/DlgHowManyToDo/btnOK");
-				Assert.Equal(1, (int)PetJobs.WaitForPacket(game, "Buy")["cnt"]);
+				Assert.Equal(1, (int)JsonMapper.ToObject(game.WaitForSent("Buy"))["cnt"]);
 			}
 		}
 
@@ -90,7 +93,8 @@ namespace Game.Tests
 		{
 			using (GameSession game = new GameSession())
 			{
-				Open(game, "{\"proto\":\"ShowUI\",\"ui\":\"DlgLottery\",\"param\":\"10,3,2\"}", "label \"[f00000]10\"");
+				string screen = Open(game, "{\"proto\":\"ShowUI\",\"ui\":\"DlgLottery\",\"param\":\"10,3,2\"}", "labNum  label \"10\"");
+				Assert.DoesNotContain("labNum  label \"11\"", screen);
 				string ball = "click Dlg/DlgLottery/DlgLottery_item(Clone)";
 				game.Do(ball);
 				game.Do("click Dlg/DlgLottery/btnOne");
@@ -100,7 +104,7 @@ namespace Game.Tests
 				game.Do("click Dlg/DlgLottery/btnTen");
 				game.See("Dlg/DlgConfirm");
 				game.Do("click Dlg/DlgConfirm/btnOK");
-				JsonData buy = PetJobs.WaitForPacket(game, "LotteryBuy");
+				JsonData buy = JsonMapper.ToObject(game.WaitForSent("LotteryBuy"));
 				Assert.Equal(10, (int)buy["cnt"]);
 				Assert.Equal(2, (int)buy["ltp"]);
 				Assert.Equal(3, ((string)buy["code"]).Split(',').Length);
@@ -121,7 +125,7 @@ namespace Game.Tests
 				screen = game.See("Dlg/DlgClothShop_Confirm");
 				Assert.Contains("30，确定要购买吗？", screen);
 				game.Do("click Dlg/DlgClothShop_Confirm/btnOK");
-				JsonData buy = PetJobs.WaitForPacket(game, "BuyCloth");
+				JsonData buy = JsonMapper.ToObject(game.WaitForSent("BuyCloth"));
 				Assert.Equal(11, (int)buy["buy"]);
 				Assert.Equal(1, (int)buy["part"]);
 				game.server.SendJson("{\"proto\":\"RoleCloth\",\"data\":{\"uid\":10001,\"id\":11,\"dt\":0}}");
@@ -143,7 +147,7 @@ namespace Game.Tests
 				game.Do("click Dlg/DlgLihuiShop/listView/DlgLihuiShop_Item(Clone)");
 				game.See("Dlg/DlgClothShop_Confirm");
 				game.Do("click Dlg/DlgClothShop_Confirm/btnOK");
-				Assert.Equal(5, (int)PetJobs.WaitForPacket(game, "BuyLihui")["buy"]);
+				Assert.Equal(5, (int)JsonMapper.ToObject(game.WaitForSent("BuyLihui"))["buy"]);
 			}
 		}
 
@@ -155,7 +159,7 @@ namespace Game.Tests
 			{
 				Open(game, "{\"proto\":\"ShowUI\",\"ui\":\"DlgLihuiShop\",\"param\":\"1\"}", "labName  label \"标准肤色\"");
 				game.Do("click Dlg/DlgLihuiShop/btnChange");
-				JsonData set = PetJobs.WaitForPacket(game, "SetLihui");
+				JsonData set = JsonMapper.ToObject(game.WaitForSent("SetLihui"));
 				Assert.Equal(1, (int)set["lihui"][0]);
 			}
 		}
@@ -190,9 +194,12 @@ namespace Game.Tests
 			{
 				string screen = Open(game, "{\"proto\":\"ShowUI\",\"ui\":\"DlgDonate\"}", "label \"680钻石\"");
 				Assert.Contains("label \"60钻石\"", screen);
+				int gems = WorldProxy.instance.mainRole.itemMgr.GetItemCount(990002);
 				game.Do("click Dlg/DlgDonate/listItems/DonateItem(Clone)/btn");
-				Assert.Equal(1, (int)PetJobs.WaitForPacket(game, "OnTapIap")["iap"]);
-				game.See("未支付");
+				Assert.Equal(1, (int)JsonMapper.ToObject(game.WaitForSent("OnTapIap"))["iap"]);
+				Assert.Contains("未支付", game.See("未支付"));
+				GameLoop.Step(5);
+				Assert.Equal(gems, WorldProxy.instance.mainRole.itemMgr.GetItemCount(990002));
 			}
 		}
 
@@ -204,7 +211,7 @@ namespace Game.Tests
 			{
 				PetJobs.EnterWorld(game);
 				PetJobs.OpenFromMainMenu(game, "btn8", "Dlg/DlgMainMenu");
-				Assert.NotNull(PetJobs.WaitForPacket(game, "OnBtnIap"));
+				Assert.NotNull(game.WaitForSent("OnBtnIap"));
 				game.server.SendJson("{\"proto\":\"ShowUI\",\"ui\":\"DlgIap\"}");
 				string screen = game.See("labD  label \"680");
 				Assert.Contains("labRmb  label \"300钻石\"", screen);

@@ -1,5 +1,4 @@
 using System;
-using System.Threading;
 using LitJson;
 using PokeMon;
 using UnityEngine;
@@ -40,28 +39,6 @@ namespace Game.Tests
 				+ ",\"last\":" + last + ",\"lihui\":[1,2,0,0,0,3,0,0,0,0],\"pvp\":[],\"title\":1,\"ts\":0}}";
 		}
 
-		/// <summary>Waits for the text, then runs a frame so what just appeared has started.</summary>
-		static string Shown(GameSession game, string text)
-		{
-			string screen = game.WaitFor(text);
-			GameLoop.Step();
-			return screen;
-		}
-
-		static string Proto(GameSession game, string proto)
-		{
-			return game.server.WaitForPacket(proto, 3000);
-		}
-
-		static void WaitUntil(Func<bool> done)
-		{
-			for (int i = 0; i < 300 && !done(); i++)
-			{
-				GameLoop.Step();
-				Thread.Sleep(10);
-			}
-		}
-
 		[Fact]
 		public void ChatSendsOnEachChannelShowsLinesAttachesAndWhispers()
 		{
@@ -69,43 +46,43 @@ namespace Game.Tests
 			{
 				EnterWorld(game);
 				game.Do("click UIMap/goContainer/notice/btnChat");
-				Assert.Contains("公开(频道", Shown(game, "Dlg/DlgChat"));
+				Assert.Contains("公开(频道", game.See("Dlg/DlgChat"));
 
 				game.Do("submit Dlg/DlgChat/chatInput");
 				game.Do("type Dlg/DlgChat/chatInput 大家好");
 				game.Do("click Dlg/DlgChat/btnLaba");
-				Assert.Contains("缺少道具[喇叭]", Shown(game, "缺少道具[喇叭]"));
+				Assert.Contains("缺少道具[喇叭]", game.See("缺少道具[喇叭]"));
 				game.Do("submit Dlg/DlgChat/chatInput");
-				JsonData sent = JsonMapper.ToObject(Proto(game, "Chat"));
+				JsonData sent = JsonMapper.ToObject(game.WaitForSent("Chat"));
 				Assert.Equal((int)EChannel.Local, (int)sent["ch"]);
 				Assert.Equal("大家好", (string)sent["c"]);
 				Assert.Single(game.server.Received.FindAll(p => p.Contains("\"proto\":\"Chat\"")));
 
 				game.server.SendJson(Card(Misty, 81, 0));
 				game.server.SendJson(Chat(0, Misty, "你好啊"));
-				string screen = Shown(game, "label \"你好啊\"");
+				string screen = game.See("label \"你好啊\"");
 				Assert.Contains("labNotice  label \"[小霞]  你好啊\"", screen);
 				// the line is laid out in full: its bubble fits the text and the row is at least 120 high
 				Assert.True(GameObject.Find("Dlg/DlgChat/tabList0/ChatItem(Clone)").GetComponent<ChatItem>().container.height >= 120);
 
 				game.Do("click Dlg/DlgChat/btnItems");
-				Shown(game, "Dlg/DlgItems");
+				game.See("Dlg/DlgItems");
 				game.Do("click Dlg/DlgChat/Dlg/DlgItems/listItems/202001");
 				game.Do("click Dlg/DlgChat/Dlg/DlgItems/btnUse");
-				Assert.Contains("input \"[url=202001][伤药][/url]\"", Shown(game, "[url=202001]"));
+				Assert.Contains("input \"[url=202001][伤药][/url]\"", game.See("[url=202001]"));
 
 				game.Do("click Dlg/DlgChat/tabList0/ChatItem(Clone)/btnHeadIcon");
-				Shown(game, "Dlg/PopupMenu");
+				game.See("Dlg/PopupMenu");
 				game.Do("click Dlg/PopupMenu/sprBg/私聊/btnMenu");
-				Assert.Contains("labWhisperTargetName  label \"小霞\"", Shown(game, "\"小霞\""));
+				Assert.Contains("labWhisperTargetName  label \"小霞\"", game.See("\"小霞\""));
 				game.server.ClearReceived();
 				game.Do("submit Dlg/DlgChat/chatInput");
-				sent = JsonMapper.ToObject(Proto(game, "Chat"));
+				sent = JsonMapper.ToObject(game.WaitForSent("Chat"));
 				Assert.Equal((int)EChannel.Whisper, (int)sent["ch"]);
 				Assert.Equal(20002, (int)sent["receiver"]["s"]);
 
 				game.server.SendJson(Chat(2, Misty, "悄悄话"));
-				Assert.Contains("label \"悄悄话\"", Shown(game, "悄悄话"));
+				Assert.Contains("label \"悄悄话\"", game.See("悄悄话"));
 			}
 		}
 
@@ -116,48 +93,48 @@ namespace Game.Tests
 			{
 				EnterWorld(game);
 				game.Do("click UIMap/goContainer/mainBall");
-				Shown(game, "Dlg/DlgMainMenu");
+				game.See("Dlg/DlgMainMenu");
 				game.Do("click Dlg/DlgMainMenu/btn5");
-				Shown(game, "Dlg/DlgFriend");
+				game.See("Dlg/DlgFriend");
 				game.server.SendJson("{\"proto\":\"FriendMgr\",\"data\":[{\"uid\":1,\"id\":20002,\"dt\":0}]}");
-				Assert.Contains("label \"加载中……\"", Shown(game, "FriendItem20002"));
+				Assert.Contains("label \"加载中……\"", game.See("FriendItem20002"));
 				game.server.SendJson(Card(Misty, 81, 0));
-				string screen = Shown(game, "label \"小霞\"");
+				string screen = game.See("label \"小霞\"");
 				Assert.Contains("sprOnline  sprite \"friend_online\"", screen);
 				Assert.Contains("labCnt  label \"1/200\"", screen);
 
 				game.Do("click Dlg/DlgFriend/btnAdd");
-				Shown(game, "Dlg/DlgFriendAdd");
+				game.See("Dlg/DlgFriendAdd");
 				game.Do("type Dlg/DlgFriendAdd/input 小刚");
 				game.Do("click Dlg/DlgFriendAdd/btnSearch");
-				Assert.Equal("小刚", (string)JsonMapper.ToObject(Proto(game, "SearchRole"))["key"]);
+				Assert.Equal("小刚", (string)JsonMapper.ToObject(game.WaitForSent("SearchRole"))["key"]);
 				game.server.SendJson(Card(Brock, 0, PokeMon.Timer.TimestampNow() - 7200));
 				game.server.SendJson("{\"proto\":\"SearchRole\",\"for\":\"AddFriend\",\"res\":[20003]}");
-				Assert.Contains("labLast  label \"2小时前\"", Shown(game, "labName  label \"小刚\""));
+				Assert.Contains("labLast  label \"2小时前\"", game.See("labName  label \"小刚\""));
 				game.Do("click Dlg/DlgFriendAdd/list/FriendItem20003");
-				Shown(game, "Dlg/PopupMenu");
+				game.See("Dlg/PopupMenu");
 				game.Do("click Dlg/PopupMenu/sprBg/加为好友/btnMenu");
-				Assert.Contains("\"roleid\":20003", Proto(game, "AddFriend"));
+				Assert.Contains("\"roleid\":20003", game.WaitForSent("AddFriend"));
 				game.Do("click Dlg/DlgFriendAdd/btnBack");
 				game.server.SendJson("{\"proto\":\"Friend\",\"data\":{\"uid\":1,\"id\":20003,\"dt\":0}}");
-				Assert.Contains("labCnt  label \"2/200\"", Shown(game, "FriendItem20003"));
+				Assert.Contains("labCnt  label \"2/200\"", game.See("FriendItem20003"));
 
 				game.Do("click Dlg/DlgFriend/btnPage");
 				game.server.SendJson("{\"proto\":\"FriendReqMgr\",\"data\":[{\"uid\":1,\"id\":20005,\"dt\":0,\"name\":\"小茂\"}]}");
-				Shown(game, "FriendItem20005");
+				game.See("FriendItem20005");
 				game.server.ClearReceived();
 				game.Do("click Dlg/DlgFriend/list/FriendItem20005");
-				Shown(game, "Dlg/PopupMenu");
+				game.See("Dlg/PopupMenu");
 				game.Do("click Dlg/PopupMenu/sprBg/同意/btnMenu");
-				Assert.Contains("\"roleid\":20005", Proto(game, "AddFriend"));
-				Assert.Contains("\"roleid\":20005", Proto(game, "RemoveFriendReq"));
+				Assert.Contains("\"roleid\":20005", game.WaitForSent("AddFriend"));
+				Assert.Contains("\"roleid\":20005", game.WaitForSent("RemoveFriendReq"));
 				Assert.Empty(WorldProxy.instance.mainRole.friendReqMgr.table);
 
 				game.Do("click Dlg/DlgFriend/btnPage");
 				game.Do("click Dlg/DlgFriend/list/FriendItem20002");
-				Shown(game, "Dlg/PopupMenu");
+				game.See("Dlg/PopupMenu");
 				game.Do("click Dlg/PopupMenu/sprBg/删除好友/btnMenu");
-				Assert.Contains("\"roleid\":20002", Proto(game, "RemoveFriend"));
+				Assert.Contains("\"roleid\":20002", game.WaitForSent("RemoveFriend"));
 				GameLoop.Step();
 				Assert.DoesNotContain("FriendItem20002", GameLoop.Tree());
 			}
@@ -170,36 +147,36 @@ namespace Game.Tests
 			{
 				EnterWorld(game);
 				game.Do("click UIMap/goContainer/notice/btnChat");
-				Shown(game, "Dlg/DlgChat");
+				game.See("Dlg/DlgChat");
 				game.server.SendJson(Card(Brock, 81, 0));
 				game.server.SendJson(Chat(0, Brock, "我是小刚"));
-				Shown(game, "label \"我是小刚\"");
+				game.See("label \"我是小刚\"");
 				game.Do("click Dlg/DlgChat/tabList0/ChatItem(Clone)/btnHeadIcon");
-				Shown(game, "Dlg/PopupMenu");
+				game.See("Dlg/PopupMenu");
 				game.Do("click Dlg/PopupMenu/sprBg/加入黑名单/btnMenu");
-				JsonData added = JsonMapper.ToObject(Proto(game, "AddBlacklist"));
+				JsonData added = JsonMapper.ToObject(game.WaitForSent("AddBlacklist"));
 				Assert.Equal(20003, (int)added["roleid"]);
 				Assert.Equal("小刚", (string)added["rolename"]);
 
 				game.server.SendJson(Chat(2, Brock, "被屏蔽的话"));
 				game.server.SendJson(Chat(2, Misty, "没被屏蔽"));
-				WaitUntil(() => WorldProxy.instance.mainRole.whisperMgr.FindById(20002) != null);
+				GameSession.WaitUntil(() => WorldProxy.instance.mainRole.whisperMgr.FindById(20002) != null);
 				game.Do("click Dlg/DlgChat/1");
-				string screen = Shown(game, "WhisperItem20002");
+				string screen = game.See("WhisperItem20002");
 				Assert.DoesNotContain("WhisperItem20003", screen);
 				Assert.Equal(1, WorldProxy.instance.mainRole.whisperMgr.FindById(20003).GetChatHistory().Count);
 
 				game.Do("click Dlg/DlgChat/btnClose");
 				game.Do("click UIMap/goContainer/mainBall");
-				Shown(game, "Dlg/DlgMainMenu");
+				game.See("Dlg/DlgMainMenu");
 				game.Do("click Dlg/DlgMainMenu/btn9");
-				Shown(game, "labBtn  label \"黑名单\"");
+				game.See("labBtn  label \"黑名单\"");
 				GameObject.Find("Dlg/DlgSetting/list").transform.GetChild(1).gameObject.SendMessage("OnClick");
-				Assert.Contains("labCnt  label \"1/200\"", Shown(game, "label \"1/200\""));
+				Assert.Contains("labCnt  label \"1/200\"", game.See("label \"1/200\""));
 				game.server.ClearReceived();
 				game.Do("click Dlg/DlgBlacklist/list/BlacklistItem(Clone)/btnRemove");
-				Assert.Contains("\"roleid\":20003", Proto(game, "RemoveBlacklist"));
-				Assert.Contains("labCnt  label \"0/200\"", Shown(game, "label \"0/200\""));
+				Assert.Contains("\"roleid\":20003", game.WaitForSent("RemoveBlacklist"));
+				Assert.Contains("labCnt  label \"0/200\"", game.See("label \"0/200\""));
 			}
 		}
 
@@ -211,33 +188,33 @@ namespace Game.Tests
 				EnterWorld(game);
 				// the chat has been opened and put away once, as the notice line's button does
 				game.Do("click UIMap/goContainer/notice/btnChat");
-				Shown(game, "Dlg/DlgChat");
+				game.See("Dlg/DlgChat");
 				game.Do("click Dlg/DlgChat/btnClose");
 				game.server.SendJson("{\"proto\":\"EnterMap\",\"id\":" + Misty + ",\"pos\":{\"m\":10201,\"i\":1,\"x\":12,\"y\":12,\"h\":3},\"move\":{\"x\":12,\"y\":12,\"a\":0,\"sp\":100,\"rd\":0,\"fc\":0},\"visual\":{\"sex\":0,\"body\":1,\"cloth\":2,\"face\":0,\"hair\":3,\"hair_color\":1,\"hat\":0,\"tag\":0,\"bubble\":0,\"ride\":0,\"title\":0},\"follow_pets\":[],\"st\":0}");
-				Shown(game, "roleInMap(Clone)");
+				game.See("roleInMap(Clone)");
 				game.Do("click roleInMap(Clone)/btnBox");
-				Assert.Contains("who  label \"小霞\"", Shown(game, "Dlg/MenuForRole"));
-				Assert.NotNull(Proto(game, "TapRole"));
+				Assert.Contains("who  label \"小霞\"", game.See("Dlg/MenuForRole"));
+				Assert.NotNull(game.WaitForSent("TapRole"));
 				game.server.SendJson(Card(Misty, 81, 0));
-				WaitUntil(() => WorldProxy.instance.roleCards.ContainsKey(20002));
+				GameSession.WaitUntil(() => WorldProxy.instance.roleCards.ContainsKey(20002));
 				game.Do("click Dlg/MenuForRole/btnWhisper");
-				string screen = Shown(game, "labWhisperTargetName  label \"小霞\"");
+				string screen = game.See("labWhisperTargetName  label \"小霞\"");
 				Assert.Contains("Dlg/DlgChat", screen);
 				Assert.DoesNotContain("Dlg/MenuForRole", screen);
 				game.server.ClearReceived();
 				game.Do("type Dlg/DlgChat/chatInput 嗨");
 				game.Do("submit Dlg/DlgChat/chatInput");
-				Assert.Equal((int)EChannel.Whisper, (int)JsonMapper.ToObject(Proto(game, "Chat"))["ch"]);
+				Assert.Equal((int)EChannel.Whisper, (int)JsonMapper.ToObject(game.WaitForSent("Chat"))["ch"]);
 
 				game.Do("click Dlg/DlgChat/btnClose");
 				game.Do("click UIMap/goContainer/mainBall");
 				game.Do("click Dlg/DlgMainMenu/btn5");
 				game.server.SendJson("{\"proto\":\"FriendMgr\",\"data\":[{\"uid\":1,\"id\":20002,\"dt\":0}]}");
-				Shown(game, "FriendItem20002");
+				game.See("FriendItem20002");
 				game.Do("click Dlg/DlgFriend/list/FriendItem20002");
-				Shown(game, "Dlg/PopupMenu");
+				game.See("Dlg/PopupMenu");
 				game.Do("click Dlg/PopupMenu/sprBg/查看信息/btnMenu");
-				screen = Shown(game, "Dlg/DlgRoleCard");
+				screen = game.See("Dlg/DlgRoleCard");
 				Assert.Contains("labId  label \"ID:20002\"", screen);
 				Assert.Contains("labTitle  label \"称号:新人训练家\"", screen);
 				Assert.Contains("labArena  label \"新手竞技场\"", screen);
@@ -255,7 +232,7 @@ namespace Game.Tests
 				EnterWorld(game);
 				game.server.SendJson("{\"proto\":\"MailMgr\",\"data\":[{\"id\":\"m1\",\"uid\":1,\"dt\":0,\"title\":\"奖励\",\"content\":\"给你\",\"attachment\":\"\",\"state\":0}]}");
 				game.server.SendJson("{\"proto\":\"ShowUI\",\"ui\":\"DlgMail\"}");
-				Shown(game, "Dlg/DlgMail");
+				game.See("Dlg/DlgMail");
 				Assert.Equal("奖励", WorldProxy.instance.mainRole.mailMgr.table["m1"].title);
 				game.Do("click Dlg/DlgMail/btnGet");
 				game.Do("click Dlg/DlgMail/btnBack");
@@ -272,9 +249,9 @@ namespace Game.Tests
 				EnterWorld(game);
 				game.Do("click UIMap/goContainer/mainBall");
 				game.Do("click Dlg/DlgMainMenu/btn11");
-				Assert.NotNull(Proto(game, "ThankList"));
+				Assert.NotNull(game.WaitForSent("ThankList"));
 				game.server.SendJson("{\"proto\":\"ThankList\",\"list\":\"小智\\r\\n\\n小霞\"}");
-				string screen = Shown(game, "label \"小霞\"");
+				string screen = game.See("label \"小霞\"");
 				Assert.Equal(2, GameObject.Find("Dlg/DlgThankPlayer/listPlayer").transform.childCount);
 				Assert.Contains("label \"小智\"", screen);
 			}
@@ -290,7 +267,7 @@ namespace Game.Tests
 				game.server.SendJson(Chat(1, Misty, "世界"));
 				game.server.SendJson(Chat(2, Misty, "私聊"));
 				game.server.SendJson(Chat(0, Brock, "本地"));
-				WaitUntil(() => me.chatHistory != null && me.chatHistory.Count == 2);
+				GameSession.WaitUntil(() => me.chatHistory != null && me.chatHistory.Count == 2);
 				Assert.Equal(new[] { "世界", "本地" }, me.chatHistory.ConvertAll(c => c.content).ToArray());
 				Assert.Equal("私聊", me.whisperMgr.FindById(20002).GetLastChatContent());
 				Assert.Null(me.whisperMgr.FindById(20003));
@@ -304,13 +281,13 @@ namespace Game.Tests
 			{
 				EnterWorld(game);
 				Assert.Null(WorldProxy.instance.GetRoleCard(20002));
-				Assert.Equal(20002, (int)JsonMapper.ToObject(Proto(game, "RoleCard"))["role"]);
+				Assert.Equal(20002, (int)JsonMapper.ToObject(game.WaitForSent("RoleCard"))["role"]);
 				game.server.SendJson(Card(Misty, 81, 0));
-				WaitUntil(() => WorldProxy.instance.roleCards.ContainsKey(20002));
+				GameSession.WaitUntil(() => WorldProxy.instance.roleCards.ContainsKey(20002));
 				game.server.ClearReceived();
 				Assert.Equal(81, WorldProxy.instance.GetRoleCard(20002).channel);
 				game.server.SendJson(Card(Misty, 0, 0));
-				WaitUntil(() => WorldProxy.instance.roleCards[20002].channel == 0);
+				GameSession.WaitUntil(() => WorldProxy.instance.roleCards[20002].channel == 0);
 				Assert.Equal(0, WorldProxy.instance.GetRoleCard(20002).channel);
 				Assert.Null(game.server.WaitForPacket("RoleCard", 200));
 			}

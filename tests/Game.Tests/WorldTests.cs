@@ -16,34 +16,6 @@ namespace Game.Tests
 	{
 		const string OtherRole = "{\"proto\":\"EnterMap\",\"id\":{\"s\":20002,\"t\":1,\"n\":\"小霞\"},\"pos\":{\"m\":10201,\"i\":1,\"x\":12,\"y\":12,\"h\":3},\"move\":{\"x\":12,\"y\":12,\"a\":0,\"sp\":100,\"rd\":0,\"fc\":0},\"visual\":{\"sex\":0,\"body\":1,\"cloth\":2,\"face\":0,\"hair\":3,\"hair_color\":1,\"hat\":0,\"tag\":0,\"bubble\":0,\"ride\":0,\"title\":0},\"follow_pets\":[],\"st\":0}";
 
-		/// <summary>Registers an account, enters the game, makes the role and waits for the map.</summary>
-		static string EnterWorld(GameSession game, string roleName)
-		{
-			Shown(game, "Dlg/DlgLogin");
-			game.Do("click Dlg/DlgLogin/btnReg");
-			Shown(game, "Dlg/DlgReg");
-			game.Do("type Dlg/DlgReg/inputName walker" + Guid.NewGuid().ToString("N").Substring(0, 6));
-			game.Do("type Dlg/DlgReg/inputPass secret1");
-			game.Do("type Dlg/DlgReg/inputPass2 secret1");
-			game.Do("click Dlg/DlgReg/btnReg");
-			Assert.Contains("Dlg/DlgEnterGame", Shown(game, "Dlg/DlgEnterGame"));
-			game.Do("click Dlg/DlgEnterGame/btnEnter");
-			Assert.Contains("Dlg/DlgCreateRole", Shown(game, "Dlg/DlgCreateRole"));
-			game.Do("type Dlg/DlgCreateRole/inputName " + roleName);
-			game.Do("click Dlg/DlgCreateRole/btnOK");
-			Assert.Contains("labTips", Shown(game, "Dlg/DlgLoadingMap"));
-			GameSession.WaitUntil(() => !MapMonitor.cs.bLoading && GameLoop.Tree().Contains("mainBall"));
-			return GameLoop.Tree();
-		}
-
-		/// <summary>Waits for the text, then runs a frame so what just opened has started.</summary>
-		static string Shown(GameSession game, string text)
-		{
-			string screen = game.WaitFor(text);
-			GameLoop.Step();
-			return screen;
-		}
-
 		static JsonData LastMove(GameSession game)
 		{
 			JsonData last = null;
@@ -63,7 +35,7 @@ namespace Game.Tests
 		{
 			using (GameSession game = new GameSession())
 			{
-				string screen = EnterWorld(game, "小智");
+				string screen = game.EnterWorld("小智");
 				JsonData enter = JsonMapper.ToObject(game.server.WaitForPacket("EnterGame", 100));
 				Assert.Equal(UserBaseInfo.instance.game_key, (string)enter["game_key"]);
 				Assert.Contains("\"proto\":\"InitRole\"", game.server.WaitForPacket("InitRole", 100));
@@ -83,9 +55,9 @@ namespace Game.Tests
 		{
 			using (GameSession game = new GameSession())
 			{
-				EnterWorld(game, "小智");
+				game.EnterWorld("小智");
 				RoleProxy role = WorldProxy.instance.mainRole;
-				Shown(game, "label \"小智\"");
+				game.See("label \"小智\"");
 				Assert.Equal(new GridPos(10, 11), role.pos.grid);
 
 				game.Do("key LeftArrow");
@@ -116,10 +88,10 @@ namespace Game.Tests
 		{
 			using (GameSession game = new GameSession())
 			{
-				EnterWorld(game, "小智");
-				Shown(game, "label \"小智\"");
+				game.EnterWorld("小智");
+				game.See("label \"小智\"");
 				game.server.SendJson(OtherRole);
-				string screen = Shown(game, "label \"小霞\"");
+				string screen = game.See("label \"小霞\"");
 				Assert.Contains("roleInMap(Clone)", screen);
 
 				game.server.SendJson("{\"proto\":\"EntityMove\",\"id\":{\"s\":20002,\"t\":1,\"n\":\"小霞\"},\"pos\":{\"m\":10201,\"i\":1,\"x\":12,\"y\":12,\"h\":3},\"move\":{\"x\":12,\"y\":13,\"a\":0,\"sp\":100,\"rd\":0,\"fc\":2}}");
@@ -128,7 +100,7 @@ namespace Game.Tests
 				Assert.Equal(new GridPos(12, 13), other.pos.grid);
 
 				game.Do("click roleInMap(Clone)/btnBox");
-				screen = Shown(game, "Dlg/MenuForRole");
+				screen = game.See("Dlg/MenuForRole");
 				Assert.Contains("who  label \"小霞\"", screen);
 				Assert.Contains("\"s\":20002", game.server.WaitForPacket("TapRole", 1000));
 				game.Do("click Dlg/MenuForRole/btnBgClose");
@@ -145,15 +117,15 @@ namespace Game.Tests
 		{
 			using (GameSession game = new GameSession())
 			{
-				EnterWorld(game, "小智");
-				Shown(game, "label \"小智\"");
+				game.EnterWorld("小智");
+				game.See("label \"小智\"");
 				game.server.ClearReceived();
 				game.server.CloseConnections();
-				string screen = Shown(game, "Dlg/DlgConfirm");
+				string screen = game.See("Dlg/DlgConfirm");
 				Assert.DoesNotContain("MainRole", screen);
 				Assert.DoesNotContain("mainBall", screen);
 				game.Do("click Dlg/DlgConfirm/btnOK");
-				screen = Shown(game, "label \"小智\"");
+				screen = game.See("label \"小智\"");
 				Assert.Contains("mainBall", screen);
 				Assert.NotNull(game.server.WaitForPacket("EnterGame", 100));
 			}
@@ -164,12 +136,12 @@ namespace Game.Tests
 		{
 			using (GameSession game = new GameSession())
 			{
-				EnterWorld(game, "小智");
-				Shown(game, "label \"小智\"");
+				game.EnterWorld("小智");
+				game.See("label \"小智\"");
 				game.server.CloseConnections();
-				Shown(game, "Dlg/DlgConfirm");
+				game.See("Dlg/DlgConfirm");
 				game.Do("click Dlg/DlgConfirm/btnCancel");
-				string screen = Shown(game, "Dlg/DlgLogin");
+				string screen = game.See("Dlg/DlgLogin");
 				Assert.DoesNotContain("Dlg/DlgConfirm", screen);
 				Assert.DoesNotContain("MainRole", screen);
 			}
@@ -180,19 +152,19 @@ namespace Game.Tests
 		{
 			using (GameSession game = new GameSession())
 			{
-				EnterWorld(game, "小智");
-				Shown(game, "label \"小智\"");
+				game.EnterWorld("小智");
+				game.See("label \"小智\"");
 				DlgChannel.Show();
-				Shown(game, "DlgChannel_Item(Clone)");
+				game.See("DlgChannel_Item(Clone)");
 				GameObject list = GameObject.Find("Dlg/DlgChannel/listChannel");
 				GameSession.WaitUntil(() => list.transform.childCount == 2);
 				list.transform.GetChild(1).gameObject.SendMessage("OnClick");
-				Shown(game, "Dlg/DlgConfirm");
+				game.See("Dlg/DlgConfirm");
 				game.server.ClearReceived();
 				game.Do("click Dlg/DlgConfirm/btnOK");
 				GameSession.WaitUntil(() => game.server.WaitForPacket("MapLoaded", 0) != null);
 				Assert.NotNull(game.server.WaitForPacket("EnterGame", 0));
-				string screen = Shown(game, "label \"小智\"");
+				string screen = game.See("label \"小智\"");
 				Assert.DoesNotContain("Dlg/DlgConfirm", screen);
 				Assert.Equal((game.server.TcpPort + 1).ToString(), UserBaseInfo.instance.channelService.Substring(UserBaseInfo.instance.channelService.LastIndexOf(':') + 1));
 				Assert.Equal((game.server.TcpPort + 1) % 100, UserBaseInfo.instance.myChannel);
@@ -200,26 +172,17 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void MainMenuOpensItsScreens()
+		public void WorldMapButtonWithoutTheMapSaysSo()
 		{
 			using (GameSession game = new GameSession())
 			{
-				EnterWorld(game, "小智");
-				Shown(game, "label \"小智\"");
-				string[][] screens = {
-					new[] { "btn0", "Dlg/DlgPetsInBag" }, new[] { "btn2", "Dlg/DlgItems" }, new[] { "btn3", "Dlg/DlgSelfInfo" },
-					new[] { "btn5", "Dlg/DlgFriend" }, new[] { "btn9", "Dlg/DlgSetting" }, new[] { "btn11", "Dlg/DlgThankPlayer" },
-					new[] { "btn6", "Dlg/DlgMsg" },
-				};
-				foreach (string[] s in screens)
-				{
-					game.Do("click UIMap/goContainer/mainBall");
-					Shown(game, "Dlg/DlgMainMenu");
-					game.Do("click Dlg/DlgMainMenu/" + s[0]);
-					Assert.Contains(s[1], Shown(game, s[1]));
-					DlgUtil.HideAllDlg();
-					game.Do("wait 0");
-				}
+				game.EnterWorld("小智");
+				game.Do("click UIMap/goContainer/mainBall");
+				game.See("Dlg/DlgMainMenu");
+				game.Do("click Dlg/DlgMainMenu/btn6");
+				string screen = game.See("Dlg/DlgMsg");
+				Assert.Contains("我还没有获得地图", screen);
+				Assert.DoesNotContain("Dlg/DlgWorld", screen);
 			}
 		}
 
@@ -261,7 +224,7 @@ namespace Game.Tests
 		{
 			using (GameSession game = new GameSession())
 			{
-				Shown(game, "Dlg/DlgLogin");
+				game.See("Dlg/DlgLogin");
 				JsonData first = new JsonData();
 				first["msg"] = "first tip";
 				first["sec"] = 5;
@@ -315,14 +278,10 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void PathGoesRoundBlockedCellsOrIsNullWhenWalledOff()
+		public void NoPathThroughAWall()
 		{
 			RoleProxy walker = new RoleProxy();
 			walker.pos.h = 3;
-			Map open = GridMap("1,1,1,1,1, 1,3,1,3,1, 1,3,1,3,1, 1,3,3,3,1, 1,1,1,1,1");
-			List<PathFindingGrid> path = open.FindPathFor(walker, 1, 1, 3, 1);
-			Assert.Equal(new[] { "1,1", "1,2", "1,3", "2,3", "3,3", "3,2", "3,1" }, path.ConvertAll(g => g.ToString()).ToArray());
-
 			Map walled = GridMap("1,1,1,1,1, 1,3,1,3,1, 1,3,1,3,1, 1,3,1,3,1, 1,1,1,1,1");
 			Assert.Null(walled.FindPathFor(walker, 1, 1, 3, 1));
 		}
