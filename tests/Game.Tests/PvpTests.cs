@@ -236,8 +236,8 @@ namespace Game.Tests
 				game.See("Dlg/DlgPvpRuleInfo");
 				game.Do("click Dlg/DlgPvpRuleInfo/btnClose");
 				game.Do("click " + Fight + "texField");
-				screen = game.See("DlgPvpRule_Item(Clone)");
-				Assert.Contains("label \"青铜竞技场\"", screen);
+				// One row a frame: the second arena's row comes in time.
+				game.See("labName  label \"青铜竞技场\"");
 			}
 		}
 
