@@ -129,8 +129,6 @@ public class BadgeInBox : MonoBehaviour
     public static BadgeInBox Create(Transform tParent, int badge, DelegateIntParam callback)    //徽章的具体创建
     {
 		GameObject go = Object.Instantiate (Resources.Load ("dlg/prefab/BadgeInBox")) as GameObject;
-		// Each slot is named after its badge id, so a slot can be told from the others.
-		go.name = badge.ToString();
 		go.transform.parent = tParent;				//原Prefab的Transform ，现在更改为tParent（调用的地方传入的参数，见上面方法）
 		go.transform.localScale = Vector3.one;		
 		// The new object is already parented, so childCount includes it and minus one gives its

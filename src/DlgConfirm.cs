@@ -8,7 +8,7 @@ using UnityEngine;
 public class DlgConfirm : MonoBehaviour
 {
 	// The response numbers OnBtnOK/OnBtnCancel pass.
-	public enum Resp { yes = 0, no = 1 }
+	public enum Resp { yes = 0 }
 
 	// Use this for initialization
 	private void Start()

@@ -62,11 +62,6 @@ public class DlgCreateRole : MonoBehaviour
         Destroy(gameObject);
     }
 
-    void Update()
-    {
-
-    }
-
     public static void Show()
     {
         DlgUtil.ShowDlg("Dlg/DlgCreateRole");

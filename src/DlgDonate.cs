@@ -35,11 +35,6 @@ public class DlgDonate : MonoBehaviour
         ResMgr.PlaySndForCond("关闭界面");
     }
 
-    void Update()
-    {
-
-    }
-
     public static void Show()
     {
         DlgUtil.ShowDlg("Dlg/DlgDonate");

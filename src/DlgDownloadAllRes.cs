@@ -66,11 +66,6 @@ public class DlgDownloadAllRes : MonoBehaviour
         ResMgr.PlaySndForCond("关闭界面");
     }
 
-    void Update()
-    {
-
-    }
-
     public static void Show()
     {
         DlgUtil.ShowDlg("Dlg/DlgDownloadAllRes");

@@ -46,11 +46,6 @@ public class DlgEnterGame : MonoBehaviour
         GameStart.cs.EnterGame();
     }
 
-    void Update()
-    {
-
-    }
-
     public static void Show()
     {
         DlgUtil.ShowDlg("Dlg/DlgEnterGame");

@@ -33,11 +33,6 @@ public class DlgFame : MonoBehaviour
         ResMgr.PlaySndForCond("关闭界面");
     }
 
-    void Update()
-    {
-
-    }
-
     public static void Show()
     {
         DlgUtil.ShowDlg("Dlg/DlgFame");

@@ -47,11 +47,6 @@ public class DlgFight_ForgetOrNot : MonoBehaviour
             pet.GetName(), SkillInfo.GetInfo(skToLearn).GetName());
     }
 
-    void Update()
-    {
-
-    }
-
     public static void Show(PetData pet, int skToLearn, DelegateForgetOrNot callback, object param)
     {
         GameObject go = DlgUtil.ShowDlg("Dlg/Fight/DlgFight_ForgetOrNot", true);

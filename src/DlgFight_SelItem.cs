@@ -104,11 +104,6 @@ public class DlgFight_SelItem : MonoBehaviour
         }
     }
 
-    void Update()
-    {
-
-    }
-
     /// <summary>
     /// kind 0: fight items, kind 1: recovery items.
     /// </summary>

@@ -68,11 +68,6 @@ public class DlgHandbookArea : MonoBehaviour
         ResMgr.PlaySndForCond("关闭界面");
     }
 
-    void Update()
-    {
-
-    }
-
     public static void Show(int region)
     {
         GameObject go = DlgUtil.ShowDlg("Dlg/DlgHandbookArea");

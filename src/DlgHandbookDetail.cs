@@ -124,11 +124,6 @@ public class DlgHandbookDetail : MonoBehaviour
         }
     }
 
-    void Update()
-    {
-
-    }
-
     public static void Show(PetInfo pet, List<PetInfo> list)
     {
         GameObject go = DlgUtil.ShowDlg("Dlg/DlgHandbookDetail");

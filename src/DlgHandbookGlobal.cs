@@ -64,11 +64,6 @@ public class DlgHandbookGlobal : MonoBehaviour
         ResMgr.PlaySndForCond("关闭界面");
     }
 
-    void Update()
-    {
-
-    }
-
     public static void Show()
     {
         DlgUtil.ShowDlg("Dlg/DlgHandbookGlobal");

@@ -164,11 +164,6 @@ public class DlgHandbookSearch : MonoBehaviour
         labResultCnt.text = result.Count.ToString();
     }
 
-    void Update()
-    {
-
-    }
-
     public static void Show()
     {
         DlgUtil.ShowDlg("Dlg/DlgHandbookSearch");

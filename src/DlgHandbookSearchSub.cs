@@ -46,11 +46,6 @@ public class DlgHandbookSearchSub : MonoBehaviour
         ResMgr.PlaySndForCond("关闭界面");
     }
 
-    void Update()
-    {
-
-    }
-
     public static void Show(int itemIdx)
     {
         GameObject go = DlgUtil.ShowDlg("Dlg/DlgHandbookSearchSub");

@@ -322,11 +322,6 @@ public class DlgItems : MonitorBase
         WorldProxy.instance.SendDataToServer("UseItem", jd);
     }
 
-    void Update()
-    {
-
-    }
-
     public static DlgItems Show(int kind)
     {
         GameObject go = DlgUtil.ShowDlg("Dlg/DlgItems");

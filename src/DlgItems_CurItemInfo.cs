@@ -20,11 +20,6 @@ public class DlgItems_CurItemInfo : MonoBehaviour
     /// </summary>
     public int mode;
 
-    void Start()
-    {
-
-    }
-
     public void RefreshCurItemInfo(ItemData item, int currencyType)
     {
         sprCurrency.gameObject.SetActive(mode == 3);
@@ -60,11 +55,6 @@ public class DlgItems_CurItemInfo : MonoBehaviour
             labItemCnt.text = "x" + item.cnt.ToString();
         }
         labItemDesc.text = item.info.GetDesc();
-    }
-
-    void Update()
-    {
-
     }
 
     public static DlgItems_CurItemInfo CreateFor(Transform tParent, int mode)

@@ -70,11 +70,6 @@ public class DlgItems_SelPet : MonoBehaviour
         }
     }
 
-    void Update()
-    {
-
-    }
-
     public static DlgItems_SelPet Show(DlgItems dlg)
     {
         GameObject go = DlgUtil.ShowDlg("Dlg/DlgItems_SelPet");

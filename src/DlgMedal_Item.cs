@@ -54,8 +54,6 @@ public class DlgMedal_Item : MonoBehaviour
     {
         GameObject go = GameObject.Instantiate(Resources.Load("Dlg/prefab/DlgMedal_item")) as GameObject;
         go.transform.parent = tParent;
-        // Each row is named after its medal id, so a row can be told from the others.
-        go.name = medal.ToString();
         go.transform.localScale = Vector3.one;
         // Position depends on how many children tParent already has, so rows must be created in
         // display order and the parent should hold only these rows.

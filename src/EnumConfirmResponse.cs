@@ -4,5 +4,4 @@
 public enum EnumConfirmResponse
 {
 	Yes = 0,
-	No = 1,
 }

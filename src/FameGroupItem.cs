@@ -47,8 +47,6 @@ public class FameGroupItem : MonoBehaviour {
             {
                 GameObject go = GameObject.Instantiate(itemPrefab) as GameObject;
                 go.transform.parent = transform.parent;
-                // Each row is named after its fame id.
-                go.name = i.id.ToString();
                 go.transform.localScale = Vector3.one;
                 go.transform.localPosition = transform.localPosition + new Vector3(0, -100 * ++idx);
                 go.GetComponent<FameItem>().SetFame(i);
@@ -95,8 +93,6 @@ public class FameGroupItem : MonoBehaviour {
         GameObject itemPrefab = Resources.Load("Dlg/Prefab/FameGroupItem") as GameObject;
         GameObject go = GameObject.Instantiate(itemPrefab) as GameObject;
         go.transform.parent = tParent;
-        // Each header is named after its group.
-        go.name = g.g[StrInfo.language];
         go.transform.localScale = Vector3.one;
         // childCount already includes this header, so the first sits at y 520, the second at 420,
         // and so on.

@@ -55,8 +55,6 @@ public class PopupMenu : MonoBehaviour
 		foreach (PopupMenuItem item in menuItems)
 		{
 			GameObject go = GameObject.Instantiate(refPrefab) as GameObject;
-			// Named after its text, so each entry can be told from the others.
-			go.name = item.menuText;
 			go.transform.parent = sprBg.transform;
 			go.transform.localScale = Vector3.one;
 			// The child is already parented, so childCount counts it: the first item sits at

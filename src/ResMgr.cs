@@ -258,7 +258,6 @@ public class ResMgr : MonoBehaviour
         if (fileListRemote == null)
         {
             Debug.LogError("AssetBundleLoad before file list load " + abName);
-            yield break;
         }
         JsonFileInList jf = fileListRemote.Find(abName);
         if (jf != null)

@@ -38,8 +38,6 @@ public class TitleItem : MonoBehaviour {
 	public static TitleItem Create(Transform tParent, TitleInfo info, TitleTapCallback callback) {
 		GameObject go = Instantiate(Resources.Load("Dlg/prefab/TitleItem")) as GameObject;
 		go.transform.parent = tParent;
-		// Each row is named after its title id, so a row can be told from the others.
-		go.name = info.id.ToString();
 		go.transform.localScale = Vector3.one;
 		go.transform.localPosition = new Vector3(0, 320 - 90 * (tParent.childCount - 1), 0);
 		TitleItem ti = go.GetComponent<TitleItem>();

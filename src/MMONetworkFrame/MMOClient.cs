@@ -128,8 +128,7 @@ namespace MMONetworkFrame
         }
 
         /// <summary>
-        /// Hands every queued packet to its registered handler and then to packetHandler. An
-        /// exception in the registered handler is logged, and the packet still reaches packetHandler.
+        /// Hands every queued packet to its registered handler and then to packetHandler.
         /// </summary>
         public void ProcessReceivedPackets(ProtocolHandler packetHandler)
         {
@@ -152,17 +151,7 @@ namespace MMONetworkFrame
                 }
                 if (handler != null)
                 {
-                    try
-                    {
-                        handler(json);
-                    }
-                    catch (Exception e)
-                    {
-                        if (Connection.logError != null)
-                        {
-                            Connection.logError("protocol " + (string)json["proto"] + " handler exception:" + e.Message + "\n" + e.StackTrace);
-                        }
-                    }
+                    handler(json);
                 }
                 if (packetHandler != null)
                 {

@@ -2,12 +2,11 @@ namespace PokeMon
 {
     /// <summary>
     /// The container an item of a SaveableDataMgr sits in; the value indexes its four container
-    /// lists, so it stays within 0..3. Slot 1 is the store.
+    /// lists, so it stays within 0..3.
     /// </summary>
     public enum EContainerType
     {
         Bag = 0,
-        Store = 1,
     }
 
     /// <summary>
@@ -48,15 +47,10 @@ namespace PokeMon
     }
 
     /// <summary>
-    /// Kind of step, kept in EntityMoveData.moveAct: a normal step, a forced slide (SlideTo), a
-    /// slide or jump over the ground, and a spin (SpinTo).
+    /// Kind of step; RoleClothPreview keeps the last one.
     /// </summary>
     public enum EMoveAct
     {
-        Normal = 0,
-        SlideTo = 1,
-        Slide = 2,
-        Spin = 3,
     }
 
     /// <summary>

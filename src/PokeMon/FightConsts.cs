@@ -11,13 +11,11 @@ namespace PokeMon
     }
 
     /// <summary>
-    /// FightAction.action values: 1 changes the pet, 2 uses an item, 3 uses a skill.
+    /// FightAction.action values: 2 uses an item.
     /// </summary>
     public enum EFightAction
     {
-        changePet = 1,
         useItem = 2,
-        skill = 3,
     }
 
     /// <summary>

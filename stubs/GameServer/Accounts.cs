@@ -54,22 +54,6 @@ namespace GameServer
             File.WriteAllText(file, w.ToString());
         }
 
-        public Account Find(string acc)
-        {
-            lock (this)
-            {
-                return data.accounts.Find(a => a.acc == acc);
-            }
-        }
-
-        public Account FindBySerial(int serial)
-        {
-            lock (this)
-            {
-                return data.accounts.Find(a => a.serial == serial);
-            }
-        }
-
         /// <summary>
         /// Changes the password ("ModifyPassword") or trade code ("ModifyTradeCode") of the role's
         /// account; the old value must match (an unset trade code takes any old value).

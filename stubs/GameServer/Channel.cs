@@ -78,11 +78,6 @@ namespace GameServer
             File.WriteAllText(RolesFile, jd.ToJson());
         }
 
-        public int ClientCount
-        {
-            get { lock (clients) { return clients.Count; } }
-        }
-
         /// <summary>
         /// Channel 1 listens on port, channel 2 on port+1. The game takes the channel number from the
         /// last two digits of the service "host:port", so the ports chosen for port 0 end in 01 and 02.

@@ -33,8 +33,6 @@ namespace GameServer
         public string BaseUrl { get { return "http://127.0.0.1:" + HttpPort; } }
         public string UpdateUrl { get { return BaseUrl + "/res/"; } }
 
-        public event Action<string> PacketReceived;
-
         internal Accounts accounts;
         internal ResourceSite resources;
         internal Channel channel;
@@ -109,8 +107,6 @@ namespace GameServer
             channel.SendToAll(json);
         }
 
-        public int ClientCount { get { return channel.ClientCount; } }
-
         /// <summary>Closes the game clients' channel connections, as a server dropping them does.</summary>
         public void CloseConnections()
         {
@@ -163,10 +159,6 @@ namespace GameServer
                     Output.WriteLine(json);
                     Output.Flush();
                 }
-            }
-            if (PacketReceived != null)
-            {
-                PacketReceived(json);
             }
         }
 

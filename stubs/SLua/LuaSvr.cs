@@ -9,8 +9,6 @@ namespace SLua
     {
         LSF_BASIC = 0,
         LSF_DEBUG = 1,
-        LSF_EXTLIB = 2,
-        LSF_3RDDLL = 4,
     }
 
     public class LuaSvr

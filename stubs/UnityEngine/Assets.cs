@@ -37,7 +37,7 @@ namespace UnityEngine
         public bool LoadImage(byte[] data) { m_encoded = data; return data != null && data.Length > 0; }
     }
 
-    public enum RenderTextureFormat { ARGB32 = 0, Depth = 1, ARGBHalf = 2, Default = 7, DefaultHDR = 9 }
+    public enum RenderTextureFormat { Default = 7 }
 
     public class RenderTexture : Texture
     {

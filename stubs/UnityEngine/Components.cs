@@ -3,7 +3,7 @@ using System;
 
 namespace UnityEngine
 {
-    public enum DepthTextureMode { None = 0, Depth = 1, DepthNormals = 2, MotionVectors = 4 }
+    public enum DepthTextureMode { None = 0, Depth = 1 }
 
     public class Camera : Behaviour
     {
@@ -82,7 +82,7 @@ namespace UnityEngine
         public static void PlayClipAtPoint(AudioClip c, Vector3 position, float volume) { }
     }
 
-    public enum ParticleSystemSimulationSpace { Local = 0, World = 1, Custom = 2 }
+    public enum ParticleSystemSimulationSpace { World = 1 }
 
     /// Emits nothing: keeps its settings; it counts as emitting (it plays on awake).
     public class ParticleSystem : Component

@@ -39,9 +39,10 @@ namespace Game.Tests
 			return i < 0 ? "" : screen.Substring(i);
 		}
 
-		static Color Tint(string path)
+		/// <summary>The tint of the named sprite in the list's nth row (from 1).</summary>
+		static Color Tint(string list, int n, string sprite)
 		{
-			return GameObject.Find(path).GetComponent<UISprite>().color;
+			return GameObject.Find(list).transform.GetChild(n - 1).Find(sprite).GetComponent<UISprite>().color;
 		}
 
 		[Fact]
@@ -67,10 +68,10 @@ namespace Game.Tests
 				string screen = Part(Shown(game, "Dlg/DlgTitle"), "Dlg/DlgTitle");
 				Assert.Contains("labTitle  label \"精灵收集者\"", screen);
 				// a title not owned can't be worn
-				game.Do("click Dlg/DlgTitle/list/2");
+				game.Do("click Dlg/DlgTitle/list/TitleItem(Clone)#2");
 				Assert.DoesNotContain("btnActive", Part(GameLoop.Tree(), "Dlg/DlgTitle"));
-				Assert.Equal(Color.gray, Tint("Dlg/DlgTitle/list/2/sprTitle"));
-				game.Do("click Dlg/DlgTitle/list/1");
+				Assert.Equal(Color.gray, Tint("Dlg/DlgTitle/list", 2, "sprTitle"));
+				game.Do("click Dlg/DlgTitle/list/TitleItem(Clone)#1");
 				game.Do("click Dlg/DlgTitle/btnActive");
 				JsonData sent = JsonMapper.ToObject(game.server.WaitForPacket("SetTitle", 5000));
 				Assert.Equal(1, (int)sent["tid"]);
@@ -109,9 +110,9 @@ namespace Game.Tests
 				Assert.Contains("labName  label \"收集者\"", screen);
 				// medal 2 follows medal 1 and shows only once won
 				Assert.DoesNotContain("对战好手", screen);
-				Assert.Equal(Color.white, Tint("Dlg/DlgMedal/list/1/sprBg"));
-				Assert.Equal(Color.gray, Tint("Dlg/DlgMedal/list/3/sprBg"));
-				game.Do("click Dlg/DlgMedal/list/3");
+				Assert.Equal(Color.white, Tint("Dlg/DlgMedal/list", 1, "sprBg"));
+				Assert.Equal(Color.gray, Tint("Dlg/DlgMedal/list", 2, "sprBg"));
+				game.Do("click Dlg/DlgMedal/list/DlgMedal_item(Clone)#2");
 				screen = Part(GameLoop.Tree(), "Dlg/DlgMedal");
 				Assert.Contains("labDate  label \"尚未获得\"", screen);
 				Assert.Contains("labProg  label \"0/5\"", screen);
@@ -126,12 +127,12 @@ namespace Game.Tests
 				OpenSelfInfo(game);
 				game.Do("click Dlg/DlgSelfInfo/btnShengwang");
 				Shown(game, "Dlg/DlgFame");
-				game.Do("click Dlg/DlgFame/listFame/城镇声望/btn");
-				game.Do("click Dlg/DlgFame/listFame/联盟声望/btn");
+				game.Do("click Dlg/DlgFame/listFame/FameGroupItem(Clone)#1/btn");
+				game.Do("click Dlg/DlgFame/listFame/FameGroupItem(Clone)#2/btn");
 				string screen = Part(GameLoop.Tree(), "Dlg/DlgFame");
-				Assert.Contains("1\n          labName  label \"新叶镇\"\n          labProp  label \"友善\"\n          bar  bar 0.25", screen);
-				Assert.Contains("2\n          labName  label \"新叶道路\"\n          labProp  label \"中立\"\n          bar  bar 0.00", screen);
-				Assert.Contains("11\n          labName  label \"新叶联盟\"\n          labProp  label \"敌对\"", screen);
+				Assert.Contains("FameItem(Clone)\n          labName  label \"新叶镇\"\n          labProp  label \"友善\"\n          bar  bar 0.25", screen);
+				Assert.Contains("FameItem(Clone)\n          labName  label \"新叶道路\"\n          labProp  label \"中立\"\n          bar  bar 0.00", screen);
+				Assert.Contains("FameItem(Clone)\n          labName  label \"新叶联盟\"\n          labProp  label \"敌对\"", screen);
 			}
 		}
 
@@ -144,9 +145,10 @@ namespace Game.Tests
 				game.Do("click Dlg/DlgSelfInfo/btnHuizhang");
 				string screen = Part(Shown(game, "Dlg/DlgHuiZhang"), "Dlg/DlgHuiZhang");
 				Assert.Contains("labName  label \"新芽徽章\"", screen);
-				Assert.True(GameObject.Find("Dlg/DlgHuiZhang/boxParent/BadgeBox(Clone)/badgeParent/102/sprIcon") != null);
-				Assert.True(GameObject.Find("Dlg/DlgHuiZhang/boxParent/BadgeBox(Clone)/badgeParent/103/sprIcon") == null);
-				game.Do("click Dlg/DlgHuiZhang/boxParent/BadgeBox(Clone)/badgeParent/102");
+				// won badges show their icon
+				Assert.Contains("sprIcon  sprite \"102\"", screen);
+				Assert.DoesNotContain("sprIcon  sprite \"103\"", screen);
+				game.Do("click Dlg/DlgHuiZhang/boxParent/BadgeBox(Clone)/badgeParent/BadgeInBox(Clone)#2");
 				screen = Part(GameLoop.Tree(), "Dlg/DlgHuiZhang");
 				Assert.Contains("labMaster  label \"馆主：岩山\"", screen);
 				Assert.Null(GameObject.Find("Dlg/DlgHuiZhang/texNpc").GetComponent<UITexture>().mainTexture);
