@@ -74,6 +74,7 @@ public class DlgChat: MonitorBase
         chatInput.onChange.Add(new EventDelegate(OnInputChange));
         chatInput.label.supportEncoding = true;
         btnClose.onClick.Add(new EventDelegate(OnBtnClose));
+        btnSend.onClick.Add(new EventDelegate(OnBtnSend));
         btnLaba.onClick.Add(new EventDelegate(OnLaba));
 
         btnAttachment.onClick.Add(new EventDelegate(OnBtnAttach));

@@ -167,6 +167,7 @@ public class DlgLoadStaticData : MonoBehaviour {
 		bar.value += step;
 		yield return null;
         InfoMgr<NpcResInfo>.Parse(LoadStaticTableContent("npcwaiguan.json"));
+        InfoMgr<NpcFightInfo>.Parse(LoadStaticTableContent("npcshuzhi.json"));
         bar.value += step;
         yield return null;
 

@@ -149,9 +149,9 @@ public class DlgPetDetail : MonitorBase {
 			if (callback != null) {
 				if (showForWhat == 1) {
 					btnChangePet.GetComponentInChildren<UILabel> ().text = StrInfo.GetVal ("调换");
-					// Mode 1 needs cbParam to be a PetData; swapping is offered only for a living
-					// pet other than the one passed in.
-					btnChangePet.gameObject.SetActive (curPet.Alive () && (cbParam as PetData).guid != curPet.guid);
+					// Swapping is offered only for a living pet other than the one passed in; the
+					// server's ChoosePet passes its JSON, and then any living pet can be chosen.
+					btnChangePet.gameObject.SetActive (curPet.Alive () && (!(cbParam is PetData) || (cbParam as PetData).guid != curPet.guid));
 					btnMedal.gameObject.SetActive (false);
 				} else if (showForWhat == 2) {
 					btnChangePet.gameObject.SetActive (true);

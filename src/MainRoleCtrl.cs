@@ -41,7 +41,6 @@ public class MainRoleCtrl : LuaBehaviour
 			var jd = new JsonData ();
 			jd ["role"] = role.id.ToJsonData ();
 			WorldProxy.instance.SendDataToServer ("TapRole", jd);
-			UIMenuForRole.Show (role.id);
 		}
 	}
 

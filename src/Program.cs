@@ -4,8 +4,9 @@ using UnityEngine;
 /// <summary>
 /// The start. The first scene is not part of the source, so its root objects are built here in
 /// code, wired as the scene wires them, and handed to the engine's loop, which reads the player's
-/// typed commands. Arguments: --server URL (the account web service, GameStart.baseUrl) and
-/// --data DIR (Application.persistentDataPath).
+/// typed commands. Arguments: --server URL (the account web service, GameStart.baseUrl),
+/// --data DIR (Application.persistentDataPath) and --editor (Application.isEditor, as running in
+/// the editor).
 /// </summary>
 public static class Program
 {
@@ -23,6 +24,7 @@ public static class Program
 	/// </summary>
 	public static void Start(string[] args)
 	{
+		Application.isEditor = Array.IndexOf(args, "--editor") >= 0;
 		for (int i = 0; i + 1 < args.Length; i++)
 		{
 			if (args[i] == "--server")
@@ -103,8 +105,9 @@ public static class Program
 
 	/// <summary>
 	/// The map's overlay: goContainer is the whole-screen tap catcher (tap to walk) and holds the
-	/// main ball, the notice line, the move stick, the action buttons for what the role faces
-	/// and the dark-map button; UIMap hides it all while no map is shown.
+	/// main ball, the notice line, the move stick, the action buttons for what the role faces,
+	/// the dark-map button and the NPC-challenge and PvP-wait buttons; UIMap hides it all while
+	/// no map is shown.
 	/// </summary>
 	static GameObject BuildUIMap(GameObject goUiRoot)
 	{
@@ -170,6 +173,10 @@ public static class Program
 		UIMapDark dark = goRight.AddComponent<UIMapDark>();
 		dark.btnDark = Child(goRight, "btnDark").AddComponent<UIButton>();
 		uiMap.goRightTop = goRight;
+
+		// The scene's two buttons for UIMap's public jobs: challenge an NPC by id, wait for PvP.
+		Child(goCont, "btnChallengeNpc").AddComponent<UIButton>().onClick.Add(new EventDelegate(uiMap.ChallengeNpc));
+		Child(goCont, "btnWaitPvp").AddComponent<UIButton>().onClick.Add(new EventDelegate(uiMap.StartWaitPvp));
 		return goUiMap;
 	}
 }

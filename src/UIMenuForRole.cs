@@ -34,8 +34,6 @@ public class UIMenuForRole : MonoBehaviour {
 		OnBgClose();
 		// The whisper target is read after Destroy, which is fine because Destroy only takes
 		// effect at the end of the frame.
-		// The chat may be closed (moved off screen) or not made yet; the whisper opens it.
-		DlgChat.Show();
 		DlgChat.cs.WhisperTo(ownerId.serial);
 	}
 

@@ -273,7 +273,6 @@ public class WorldHost : LuaBehaviour
 			{
 				luaOnJson.call(luaTab, this, oneEvent.json);
 			}
-			StoryLua.CallLua("OnJson", this, oneEvent.json);
 		}
 		else if (oneEvent.eventName == "DoLua")
 		{
@@ -355,7 +354,6 @@ public class WorldHost : LuaBehaviour
 			{
 				luaOnProp.call(luaTab, this, prop, val);
 			}
-			StoryLua.CallLua("OnProp", this, prop, val);
 		}
 		else if (oneEvent.eventName == "ShowUI")
 		{

@@ -107,9 +107,13 @@ namespace UnityEngine
                     }
                 case "key":
                     {
-                        KeyCode k;
-                        if (!Enum.TryParse(rest, true, out k)) return "unknown key: " + rest + "\n";
-                        Input.Press(k);
+                        // Several names press the keys together, a chord such as `key LeftControl Return`.
+                        foreach (string name in rest.Split(' ', StringSplitOptions.RemoveEmptyEntries))
+                        {
+                            KeyCode k;
+                            if (!Enum.TryParse(name, true, out k)) return "unknown key: " + name + "\n";
+                            Input.Press(k);
+                        }
                         return "";
                     }
                 case "wait":
@@ -123,7 +127,7 @@ namespace UnityEngine
                     quitRequested = true;
                     return "";
                 default:
-                    return "unknown command: " + cmd + " (tree, click PATH, type PATH TEXT, submit PATH, key NAME, wait SECONDS, quit)\n";
+                    return "unknown command: " + cmd + " (tree, click PATH, type PATH TEXT, submit PATH, key NAME..., wait SECONDS, quit)\n";
             }
         }
 

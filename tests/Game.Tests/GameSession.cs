@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Threading;
 using UnityEngine;
 
@@ -21,7 +22,8 @@ namespace Game.Tests
 		static readonly string startVerData = ResMgr.ver_data;
 		static readonly string startVerRes = ResMgr.ver_res;
 
-		public GameSession()
+		/// <param name="args">Further start arguments, such as --editor.</param>
+		public GameSession(params string[] args)
 		{
 			GameLoop.Reset();
 			ResMgr.ver_data = startVerData;
@@ -30,7 +32,8 @@ namespace Game.Tests
 			Directory.CreateDirectory(dataDir);
 			server = new GameServer.Server { DataDir = Path.Combine(dataDir, "server"), Output = TextWriter.Null };
 			server.Start(0, 0);
-			Program.Start(new[] { "--server", server.BaseUrl, "--data", Path.Combine(dataDir, "client") });
+			string[] start = { "--server", server.BaseUrl, "--data", Path.Combine(dataDir, "client") };
+			Program.Start(start.Concat(args).ToArray());
 			GameLoop.Step(2);
 		}
 

@@ -57,6 +57,49 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void MapButtonChallengesTheNpcOfTheTypedId()
+		{
+			using (GameSession game = new GameSession())
+			{
+				EnterMap(game);
+				game.Do("click UIMap/goContainer/btnChallengeNpc");
+				Assert.Contains("请输入要挑战的npc的ID", game.See("Dlg/DlgInput"));
+				game.Do("type Dlg/DlgInput/inputCmd 1020103");
+				game.Do("click Dlg/DlgInput/btnOK");
+				Assert.Equal(1020103, (int)Sent(game, "ChallengeNpc")["npc"]);
+			}
+		}
+
+		[Fact]
+		public void MapButtonWaitsForPvpUntilCancelled()
+		{
+			using (GameSession game = new GameSession())
+			{
+				EnterMap(game);
+				game.Do("click UIMap/goContainer/btnWaitPvp");
+				Assert.Contains("Please wait ...", game.See("Dlg/DlgWaitPvp"));
+				Assert.Equal("1", (string)Sent(game, "WaitPvp")["message"]);
+				game.server.ClearReceived();
+				game.Do("click Dlg/DlgWaitPvp/btnOK");
+				Assert.Equal("0", (string)Sent(game, "WaitPvp")["message"]);
+			}
+		}
+
+		[Fact]
+		public void EditorStartOpensTheGmBoxWhichSendsTheCommand()
+		{
+			using (GameSession game = new GameSession("--editor"))
+			{
+				EnterMap(game);
+				game.Do("key LeftControl Return");
+				Assert.Contains("Dlg/DlgGmCmd", game.See("Dlg/DlgGmCmd"));
+				game.Do("type Dlg/DlgGmCmd/inputCmd additem 201001 5");
+				game.Do("click Dlg/DlgGmCmd/btnOK");
+				Assert.Equal("additem 201001 5", (string)Sent(game, "GmCmd")["cmd"]);
+			}
+		}
+
+		[Fact]
 		public void HowManyToDoStopsAtStockAndMoneyAndNeverBelowOne()
 		{
 			using (GameSession game = new GameSession())
@@ -132,7 +175,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void StoryScriptRunsAloneAndHearsJsonAndProp()
+		public void StoryScriptRunsAloneAndHearsTheRoleWalk()
 		{
 			using (GameSession game = new GameSession())
 			{
@@ -140,11 +183,13 @@ namespace Game.Tests
 				const string DoLua = @"{""proto"":""DoLua"",""lua"":""story/welcome""}";
 				Answer(game, DoLua, "故事开始：小智");
 				game.server.SendJson(DoLua);
-				Answer(game, @"{""proto"":""Json"",""story"":""博士在等你""}", "博士在等你");
+				game.Do("key LeftArrow");
+				Assert.Contains("走到了(9,11)", game.See("走到了(9,11)"));
 				Assert.Single(WorldHost.cs.GetComponents<StoryLua>());
 
-				Answer(game, @"{""proto"":""Prop"",""prop"":""step"",""val"":""2""}", "step = 2");
-				Answer(game, @"{""proto"":""Json"",""story"":""end""}", "故事结束");
+				game.Do("type UIMap/goContainer 5 2");
+				game.Do("click UIMap/goContainer");
+				Assert.Contains("故事结束", game.See("故事结束"));
 				Assert.Null(StoryLua.cs);
 				Answer(game, DoLua, "故事开始");
 				Assert.NotNull(StoryLua.cs);

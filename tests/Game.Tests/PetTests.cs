@@ -66,6 +66,25 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void ServerChoosePetOpensTheTappedCardAndSendsTheChoice()
+		{
+			using (GameSession game = new GameSession())
+			{
+				PetJobs.EnterWorld(game);
+				game.server.SendJson("{\"proto\":\"ChoosePet\",\"todo\":3}");
+				Assert.Contains("label \"火尾狐\"", game.See("label \"火尾狐\""));
+				game.Do("click Dlg/DlgPetsInBag/goPetsParent/p#2");
+				string screen = game.See("Dlg/DlgPetDetail");
+				Assert.Contains("labPetName  label \"火尾狐\"", screen);
+				Assert.Contains("btnChangePet  button enabled\n          lab  label \"调换\"", screen);
+				game.Do("click Dlg/DlgPetsInBag/Dlg/DlgPetDetail/btnChangePet");
+				JsonData chosen = PetJobs.WaitForPacket(game, "ChoosePet");
+				Assert.Equal(PetJobs.Pet2, (string)chosen["pet"]);
+				Assert.Equal(3, (int)chosen["todo"]);
+			}
+		}
+
+		[Fact]
 		public void PetIsRenamedAtTheServersAsking()
 		{
 			using (GameSession game = new GameSession())

@@ -75,7 +75,7 @@ namespace Game.Tests
 				game.Do("type Dlg/DlgChat/chatInput 大家好");
 				game.Do("click Dlg/DlgChat/btnLaba");
 				Assert.Contains("缺少道具[喇叭]", Shown(game, "缺少道具[喇叭]"));
-				game.Do("submit Dlg/DlgChat/chatInput");
+				game.Do("click Dlg/DlgChat/btnSend");
 				JsonData sent = JsonMapper.ToObject(Proto(game, "Chat"));
 				Assert.Equal((int)EChannel.Local, (int)sent["ch"]);
 				Assert.Equal("大家好", (string)sent["c"]);
@@ -96,7 +96,7 @@ namespace Game.Tests
 
 				game.Do("click Dlg/DlgChat/tabList0/ChatItem(Clone)/btnHeadIcon");
 				Shown(game, "Dlg/PopupMenu");
-				game.Do("click Dlg/PopupMenu/sprBg/私聊/btnMenu");
+				game.Do("click Dlg/PopupMenu/sprBg/PrefabPopupMenuItem(Clone)#3/btnMenu");
 				Assert.Contains("labWhisperTargetName  label \"小霞\"", Shown(game, "\"小霞\""));
 				game.server.ClearReceived();
 				game.Do("submit Dlg/DlgChat/chatInput");
@@ -136,7 +136,7 @@ namespace Game.Tests
 				Assert.Contains("labLast  label \"2小时前\"", Shown(game, "labName  label \"小刚\""));
 				game.Do("click Dlg/DlgFriendAdd/list/FriendItem20003");
 				Shown(game, "Dlg/PopupMenu");
-				game.Do("click Dlg/PopupMenu/sprBg/加为好友/btnMenu");
+				game.Do("click Dlg/PopupMenu/sprBg/PrefabPopupMenuItem(Clone)#2/btnMenu");
 				Assert.Contains("\"roleid\":20003", Proto(game, "AddFriend"));
 				game.Do("click Dlg/DlgFriendAdd/btnBack");
 				game.server.SendJson("{\"proto\":\"Friend\",\"data\":{\"uid\":1,\"id\":20003,\"dt\":0}}");
@@ -148,7 +148,7 @@ namespace Game.Tests
 				game.server.ClearReceived();
 				game.Do("click Dlg/DlgFriend/list/FriendItem20005");
 				Shown(game, "Dlg/PopupMenu");
-				game.Do("click Dlg/PopupMenu/sprBg/同意/btnMenu");
+				game.Do("click Dlg/PopupMenu/sprBg/PrefabPopupMenuItem(Clone)#2/btnMenu");
 				Assert.Contains("\"roleid\":20005", Proto(game, "AddFriend"));
 				Assert.Contains("\"roleid\":20005", Proto(game, "RemoveFriendReq"));
 				Assert.Empty(WorldProxy.instance.mainRole.friendReqMgr.table);
@@ -156,7 +156,7 @@ namespace Game.Tests
 				game.Do("click Dlg/DlgFriend/btnPage");
 				game.Do("click Dlg/DlgFriend/list/FriendItem20002");
 				Shown(game, "Dlg/PopupMenu");
-				game.Do("click Dlg/PopupMenu/sprBg/删除好友/btnMenu");
+				game.Do("click Dlg/PopupMenu/sprBg/PrefabPopupMenuItem(Clone)#2/btnMenu");
 				Assert.Contains("\"roleid\":20002", Proto(game, "RemoveFriend"));
 				GameLoop.Step();
 				Assert.DoesNotContain("FriendItem20002", GameLoop.Tree());
@@ -176,7 +176,7 @@ namespace Game.Tests
 				Shown(game, "label \"我是小刚\"");
 				game.Do("click Dlg/DlgChat/tabList0/ChatItem(Clone)/btnHeadIcon");
 				Shown(game, "Dlg/PopupMenu");
-				game.Do("click Dlg/PopupMenu/sprBg/加入黑名单/btnMenu");
+				game.Do("click Dlg/PopupMenu/sprBg/PrefabPopupMenuItem(Clone)#5/btnMenu");
 				JsonData added = JsonMapper.ToObject(Proto(game, "AddBlacklist"));
 				Assert.Equal(20003, (int)added["roleid"]);
 				Assert.Equal("小刚", (string)added["rolename"]);
@@ -204,40 +204,20 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void RoleCardOpensFromTheFriendMenuAndTheMapRoleMenuWhispers()
+		public void RoleCardOpensFromTheFriendMenu()
 		{
 			using (GameSession game = new GameSession())
 			{
 				EnterWorld(game);
-				// the chat has been opened and put away once, as the notice line's button does
-				game.Do("click UIMap/goContainer/notice/btnChat");
-				Shown(game, "Dlg/DlgChat");
-				game.Do("click Dlg/DlgChat/btnClose");
-				game.server.SendJson("{\"proto\":\"EnterMap\",\"id\":" + Misty + ",\"pos\":{\"m\":10201,\"i\":1,\"x\":12,\"y\":12,\"h\":3},\"move\":{\"x\":12,\"y\":12,\"a\":0,\"sp\":100,\"rd\":0,\"fc\":0},\"visual\":{\"sex\":0,\"body\":1,\"cloth\":2,\"face\":0,\"hair\":3,\"hair_color\":1,\"hat\":0,\"tag\":0,\"bubble\":0,\"ride\":0,\"title\":0},\"follow_pets\":[],\"st\":0}");
-				Shown(game, "roleInMap(Clone)");
-				game.Do("click roleInMap(Clone)/btnBox");
-				Assert.Contains("who  label \"小霞\"", Shown(game, "Dlg/MenuForRole"));
-				Assert.NotNull(Proto(game, "TapRole"));
 				game.server.SendJson(Card(Misty, 81, 0));
-				WaitUntil(() => WorldProxy.instance.roleCards.ContainsKey(20002));
-				game.Do("click Dlg/MenuForRole/btnWhisper");
-				string screen = Shown(game, "labWhisperTargetName  label \"小霞\"");
-				Assert.Contains("Dlg/DlgChat", screen);
-				Assert.DoesNotContain("Dlg/MenuForRole", screen);
-				game.server.ClearReceived();
-				game.Do("type Dlg/DlgChat/chatInput 嗨");
-				game.Do("submit Dlg/DlgChat/chatInput");
-				Assert.Equal((int)EChannel.Whisper, (int)JsonMapper.ToObject(Proto(game, "Chat"))["ch"]);
-
-				game.Do("click Dlg/DlgChat/btnClose");
 				game.Do("click UIMap/goContainer/mainBall");
 				game.Do("click Dlg/DlgMainMenu/btn5");
 				game.server.SendJson("{\"proto\":\"FriendMgr\",\"data\":[{\"uid\":1,\"id\":20002,\"dt\":0}]}");
-				Shown(game, "FriendItem20002");
+				Shown(game, "label \"小霞\"");
 				game.Do("click Dlg/DlgFriend/list/FriendItem20002");
 				Shown(game, "Dlg/PopupMenu");
-				game.Do("click Dlg/PopupMenu/sprBg/查看信息/btnMenu");
-				screen = Shown(game, "Dlg/DlgRoleCard");
+				game.Do("click Dlg/PopupMenu/sprBg/PrefabPopupMenuItem(Clone)#1/btnMenu");
+				string screen = Shown(game, "Dlg/DlgRoleCard");
 				Assert.Contains("labId  label \"ID:20002\"", screen);
 				Assert.Contains("labTitle  label \"称号:新人训练家\"", screen);
 				Assert.Contains("labArena  label \"新手竞技场\"", screen);

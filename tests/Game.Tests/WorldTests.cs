@@ -127,11 +127,15 @@ namespace Game.Tests
 				GameSession.WaitUntil(() => (other = WorldProxy.instance.curMap.roleMgr.Find(20002)) != null && other.pos.grid == new GridPos(12, 13));
 				Assert.Equal(new GridPos(12, 13), other.pos.grid);
 
+				// the server answers TapRole with the options it offers for that role
 				game.Do("click roleInMap(Clone)/btnBox");
-				screen = Shown(game, "Dlg/MenuForRole");
-				Assert.Contains("who  label \"小霞\"", screen);
-				Assert.Contains("\"s\":20002", game.server.WaitForPacket("TapRole", 1000));
-				game.Do("click Dlg/MenuForRole/btnBgClose");
+				Assert.Contains("\"s\":20002", game.WaitForSent("TapRole"));
+				game.server.SendJson("{\"proto\":\"ShowUI\",\"ui\":\"DlgOtherRole\",\"role\":20002,\"o\":[{\"id\":1,\"lab\":\"私聊\",\"icon\":\"\",\"ex\":\"\"},{\"id\":2,\"lab\":\"加为好友\",\"icon\":\"\",\"ex\":\"\"}]}");
+				Assert.Contains("labOpt  label \"加为好友\"", Shown(game, "加为好友"));
+				game.Do("click Dlg/DlgOtherRole/listView/NpcTalkOpt(Clone)#2/btnOpt");
+				JsonData r2r = JsonMapper.ToObject(game.WaitForSent("Role2Role"));
+				Assert.Equal(2, (int)r2r["op"]);
+				Assert.Equal(20002, (int)r2r["role"]);
 
 				game.server.SendJson("{\"proto\":\"LeaveMap\",\"s\":20002,\"t\":1,\"n\":\"小霞\"}");
 				GameSession.WaitUntil(() => !GameLoop.Tree().Contains("小霞"));

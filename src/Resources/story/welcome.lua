@@ -1,26 +1,21 @@
 -- The story script a DoLua packet names ({"proto":"DoLua","lua":"story/welcome"}); it runs on
--- StoryLua while the story lasts. OnStart greets the player on the notice line; a Json packet
--- {"proto":"Json","story":TEXT} tells the next line of the story and {"story":"end"} ends it;
--- a Prop packet says which property of the role changed.
+-- StoryLua while the story lasts. OnStart greets the player on the notice line and names the
+-- cell to walk to; each cell the main role reaches is told there, and reaching that cell ends
+-- the story.
 local T = {}
 
 function T:OnStart(story)
 	self.story = story
-	UINotice.ShowNotice("故事开始：" .. WorldProxy.instance.mainRole.id.name)
+	UINotice.ShowNotice("故事开始：" .. WorldProxy.instance.mainRole.id.name .. "，走到(5,2)吧")
 end
 
-function T:OnJson(host, json)
-	local text = WorldHost.GetJsonStr(json, "story")
-	if text == "end" then
+function T:OnMainRoleReachedPos(x, y)
+	if x == 5 and y == 2 then
 		UINotice.ShowNotice("故事结束")
 		UnityEngine.Object.Destroy(self.story)
 	else
-		UINotice.ShowNotice(text)
+		UINotice.ShowNotice("走到了(" .. x .. "," .. y .. ")")
 	end
-end
-
-function T:OnProp(host, prop, val)
-	UINotice.ShowNotice(prop .. " = " .. val)
 end
 
 return T
