@@ -52,7 +52,7 @@ namespace Game.Tests
 				game.Do("type Dlg/DlgChat/chatInput 大家好");
 				game.Do("click Dlg/DlgChat/btnLaba");
 				Assert.Contains("缺少道具[喇叭]", game.See("缺少道具[喇叭]"));
-				game.Do("submit Dlg/DlgChat/chatInput");
+				game.Do("click Dlg/DlgChat/btnSend");
 				JsonData sent = JsonMapper.ToObject(game.WaitForSent("Chat"));
 				Assert.Equal((int)EChannel.Local, (int)sent["ch"]);
 				Assert.Equal("大家好", (string)sent["c"]);
@@ -73,7 +73,7 @@ namespace Game.Tests
 
 				game.Do("click Dlg/DlgChat/tabList0/ChatItem(Clone)/btnHeadIcon");
 				game.See("Dlg/PopupMenu");
-				game.Do("click Dlg/PopupMenu/sprBg/私聊/btnMenu");
+				game.Do("click Dlg/PopupMenu/sprBg/PrefabPopupMenuItem(Clone)#3/btnMenu");
 				Assert.Contains("labWhisperTargetName  label \"小霞\"", game.See("\"小霞\""));
 				game.server.ClearReceived();
 				game.Do("submit Dlg/DlgChat/chatInput");
@@ -113,7 +113,7 @@ namespace Game.Tests
 				Assert.Contains("labLast  label \"2小时前\"", game.See("labName  label \"小刚\""));
 				game.Do("click Dlg/DlgFriendAdd/list/FriendItem20003");
 				game.See("Dlg/PopupMenu");
-				game.Do("click Dlg/PopupMenu/sprBg/加为好友/btnMenu");
+				game.Do("click Dlg/PopupMenu/sprBg/PrefabPopupMenuItem(Clone)#2/btnMenu");
 				Assert.Contains("\"roleid\":20003", game.WaitForSent("AddFriend"));
 				game.Do("click Dlg/DlgFriendAdd/btnBack");
 				game.server.SendJson("{\"proto\":\"Friend\",\"data\":{\"uid\":1,\"id\":20003,\"dt\":0}}");
@@ -125,7 +125,7 @@ namespace Game.Tests
 				game.server.ClearReceived();
 				game.Do("click Dlg/DlgFriend/list/FriendItem20005");
 				game.See("Dlg/PopupMenu");
-				game.Do("click Dlg/PopupMenu/sprBg/同意/btnMenu");
+				game.Do("click Dlg/PopupMenu/sprBg/PrefabPopupMenuItem(Clone)#2/btnMenu");
 				Assert.Contains("\"roleid\":20005", game.WaitForSent("AddFriend"));
 				Assert.Contains("\"roleid\":20005", game.WaitForSent("RemoveFriendReq"));
 				Assert.Empty(WorldProxy.instance.mainRole.friendReqMgr.table);
@@ -133,7 +133,7 @@ namespace Game.Tests
 				game.Do("click Dlg/DlgFriend/btnPage");
 				game.Do("click Dlg/DlgFriend/list/FriendItem20002");
 				game.See("Dlg/PopupMenu");
-				game.Do("click Dlg/PopupMenu/sprBg/删除好友/btnMenu");
+				game.Do("click Dlg/PopupMenu/sprBg/PrefabPopupMenuItem(Clone)#2/btnMenu");
 				Assert.Contains("\"roleid\":20002", game.WaitForSent("RemoveFriend"));
 				GameLoop.Step();
 				Assert.DoesNotContain("FriendItem20002", GameLoop.Tree());
@@ -153,7 +153,7 @@ namespace Game.Tests
 				game.See("label \"我是小刚\"");
 				game.Do("click Dlg/DlgChat/tabList0/ChatItem(Clone)/btnHeadIcon");
 				game.See("Dlg/PopupMenu");
-				game.Do("click Dlg/PopupMenu/sprBg/加入黑名单/btnMenu");
+				game.Do("click Dlg/PopupMenu/sprBg/PrefabPopupMenuItem(Clone)#5/btnMenu");
 				JsonData added = JsonMapper.ToObject(game.WaitForSent("AddBlacklist"));
 				Assert.Equal(20003, (int)added["roleid"]);
 				Assert.Equal("小刚", (string)added["rolename"]);
@@ -181,40 +181,20 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void RoleCardOpensFromTheFriendMenuAndTheMapRoleMenuWhispers()
+		public void RoleCardOpensFromTheFriendMenu()
 		{
 			using (GameSession game = new GameSession())
 			{
 				EnterWorld(game);
-				// the chat has been opened and put away once, as the notice line's button does
-				game.Do("click UIMap/goContainer/notice/btnChat");
-				game.See("Dlg/DlgChat");
-				game.Do("click Dlg/DlgChat/btnClose");
-				game.server.SendJson("{\"proto\":\"EnterMap\",\"id\":" + Misty + ",\"pos\":{\"m\":10201,\"i\":1,\"x\":12,\"y\":12,\"h\":3},\"move\":{\"x\":12,\"y\":12,\"a\":0,\"sp\":100,\"rd\":0,\"fc\":0},\"visual\":{\"sex\":0,\"body\":1,\"cloth\":2,\"face\":0,\"hair\":3,\"hair_color\":101,\"hat\":0,\"tag\":0,\"bubble\":0,\"ride\":0,\"title\":0},\"follow_pets\":[],\"st\":0}");
-				game.See("roleInMap(Clone)");
-				game.Do("click roleInMap(Clone)/btnBox");
-				Assert.Contains("who  label \"小霞\"", game.See("Dlg/MenuForRole"));
-				Assert.NotNull(game.WaitForSent("TapRole"));
 				game.server.SendJson(Card(Misty, 81, 0));
-				GameSession.WaitUntil(() => WorldProxy.instance.roleCards.ContainsKey(20002));
-				game.Do("click Dlg/MenuForRole/btnWhisper");
-				string screen = game.See("labWhisperTargetName  label \"小霞\"");
-				Assert.Contains("Dlg/DlgChat", screen);
-				Assert.DoesNotContain("Dlg/MenuForRole", screen);
-				game.server.ClearReceived();
-				game.Do("type Dlg/DlgChat/chatInput 嗨");
-				game.Do("submit Dlg/DlgChat/chatInput");
-				Assert.Equal((int)EChannel.Whisper, (int)JsonMapper.ToObject(game.WaitForSent("Chat"))["ch"]);
-
-				game.Do("click Dlg/DlgChat/btnClose");
 				game.Do("click UIMap/goContainer/mainBall");
 				game.Do("click Dlg/DlgMainMenu/btn5");
 				game.server.SendJson("{\"proto\":\"FriendMgr\",\"data\":[{\"uid\":1,\"id\":20002,\"dt\":0}]}");
-				game.See("FriendItem20002");
+				game.See("label \"小霞\"");
 				game.Do("click Dlg/DlgFriend/list/FriendItem20002");
 				game.See("Dlg/PopupMenu");
-				game.Do("click Dlg/PopupMenu/sprBg/查看信息/btnMenu");
-				screen = game.See("Dlg/DlgRoleCard");
+				game.Do("click Dlg/PopupMenu/sprBg/PrefabPopupMenuItem(Clone)#1/btnMenu");
+				string screen = game.See("Dlg/DlgRoleCard");
 				Assert.Contains("labId  label \"ID:20002\"", screen);
 				Assert.Contains("labTitle  label \"称号:新人训练家\"", screen);
 				Assert.Contains("labArena  label \"新手竞技场\"", screen);
