@@ -154,7 +154,9 @@ public class UIButton : UIButtonColor
 /// <summary>
 /// A checkbox or tab. Toggles sharing a non-zero group are exclusive: switching one on switches
 /// the others off (each firing its own onChange first), and the one on can't be switched off
-/// unless optionCanBeNone. startsActive is the state before anything sets value.
+/// unless optionCanBeNone. startsActive is the state before anything sets value; as in NGUI's
+/// UIToggle.Start, a toggle that starts active and that nothing has set yet is set on at Start,
+/// firing onChange.
 /// </summary>
 public class UIToggle : MonoBehaviour
 {
@@ -180,6 +182,13 @@ public class UIToggle : MonoBehaviour
 
 	void OnEnable() { if (!list.Contains(this)) list.Add(this); }
 	void OnDisable() { list.Remove(this); }
+
+	void Start()
+	{
+		if (mSet || !startsActive) return;
+		mSet = true;
+		Set(true);
+	}
 
 	public void OnClick()
 	{

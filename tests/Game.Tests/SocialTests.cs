@@ -86,7 +86,7 @@ namespace Game.Tests
 				string screen = Shown(game, "label \"你好啊\"");
 				Assert.Contains("labNotice  label \"[小霞]  你好啊\"", screen);
 				// the line is laid out in full: its bubble fits the text and the row is at least 120 high
-				Assert.True(GameObject.Find("Dlg/DlgChat/tabList0/ChatItem(Clone)").GetComponent<ChatItem>().container.height >= 120);
+				Assert.True(GameObject.Find("Dlg/DlgChat/tabContent0/tabList0/ChatItem(Clone)").GetComponent<ChatItem>().container.height >= 120);
 
 				game.Do("click Dlg/DlgChat/btnItems");
 				Shown(game, "Dlg/DlgItems");
@@ -94,10 +94,13 @@ namespace Game.Tests
 				game.Do("click Dlg/DlgChat/Dlg/DlgItems/btnUse");
 				Assert.Contains("input \"[url=202001][伤药][/url]\"", Shown(game, "[url=202001]"));
 
-				game.Do("click Dlg/DlgChat/tabList0/ChatItem(Clone)/btnHeadIcon");
+				game.Do("click Dlg/DlgChat/tabContent0/tabList0/ChatItem(Clone)/btnHeadIcon");
 				Shown(game, "Dlg/PopupMenu");
 				game.Do("click Dlg/PopupMenu/sprBg/私聊/btnMenu");
-				Assert.Contains("labWhisperTargetName  label \"小霞\"", Shown(game, "\"小霞\""));
+				screen = Shown(game, "labWhisperTargetName  label \"小霞\"");
+				Assert.Contains("labWhisperTargetName  label \"小霞\"", screen);
+				// the whisper tab hides the public tab's lines
+				Assert.DoesNotContain("ChatItem(Clone)", screen);
 				game.server.ClearReceived();
 				game.Do("submit Dlg/DlgChat/chatInput");
 				sent = JsonMapper.ToObject(Proto(game, "Chat"));
@@ -174,7 +177,7 @@ namespace Game.Tests
 				game.server.SendJson(Card(Brock, 81, 0));
 				game.server.SendJson(Chat(0, Brock, "我是小刚"));
 				Shown(game, "label \"我是小刚\"");
-				game.Do("click Dlg/DlgChat/tabList0/ChatItem(Clone)/btnHeadIcon");
+				game.Do("click Dlg/DlgChat/tabContent0/tabList0/ChatItem(Clone)/btnHeadIcon");
 				Shown(game, "Dlg/PopupMenu");
 				game.Do("click Dlg/PopupMenu/sprBg/加入黑名单/btnMenu");
 				JsonData added = JsonMapper.ToObject(Proto(game, "AddBlacklist"));
@@ -294,6 +297,10 @@ namespace Game.Tests
 				Assert.Equal(new[] { "世界", "本地" }, me.chatHistory.ConvertAll(c => c.content).ToArray());
 				Assert.Equal("私聊", me.whisperMgr.FindById(20002).GetLastChatContent());
 				Assert.Null(me.whisperMgr.FindById(20003));
+				// the chat opened afterwards shows the public and world lines on its public tab
+				game.Do("click UIMap/goContainer/notice/btnChat");
+				Assert.Contains("label \"本地\"", Shown(game, "label \"本地\""));
+				Assert.Equal(2, GameObject.Find("Dlg/DlgChat/tabContent0/tabList0").transform.childCount);
 			}
 		}
 

@@ -214,7 +214,7 @@ namespace Game.Tests
 				foreach (string[] s in screens)
 				{
 					game.Do("click UIMap/goContainer/mainBall");
-					Shown(game, "Dlg/DlgMainMenu");
+					Assert.Contains("tab0  toggle on", Shown(game, "Dlg/DlgMainMenu"));
 					game.Do("click Dlg/DlgMainMenu/" + s[0]);
 					Assert.Contains(s[1], Shown(game, s[1]));
 					DlgUtil.HideAllDlg();
