@@ -192,7 +192,9 @@ namespace Game.Tests
 				Assert.Contains("新叶镇  toggle on", screen);
 				Assert.Contains("被树林环绕的宁静小镇", screen);
 				game.Do("click Dlg/DlgWorldMapIntro/新叶道路");
-				Assert.Contains("常有野生精灵出没", GameLoop.Tree());
+				screen = GameLoop.Tree();
+				Assert.Contains("常有野生精灵出没", screen);
+				Assert.Contains("新叶镇  toggle off", screen);
 
 				RoleProxy role = WorldProxy.instance.mainRole;
 				game.server.SendJson(@"{""proto"":""FlyToPos"",""id"":{""s"":" + role.id.serial + @",""t"":1,""n"":""小智""},""pos"":{""m"":10201,""i"":1,""x"":3,""y"":17,""h"":3},""move"":{""x"":3,""y"":17,""a"":1,""sp"":100,""rd"":0,""fc"":2}}");
