@@ -60,8 +60,25 @@ namespace Game.Tests
 				Assert.Contains("labCharactor  label \"坦率\"", screen);
 				Assert.Contains("labSpecAttr  label \"茂盛\"", screen);
 				Assert.Contains("labSkillName  label \"撞击\"", screen);
+				// the first skill's details show at once
+				Assert.Contains("labSkillPower  label \"40\"", screen);
 				game.Do("click Dlg/DlgPetsInBag/Dlg/DlgPetDetail/PetDetailInfo(Clone)/1");
 				Assert.Contains("labHp  label \"15\"", game.See("labHp  label \"15\""));
+			}
+		}
+
+		[Fact]
+		public void ServerAskingForAPetGetsTheOneChosenInTheParty()
+		{
+			using (GameSession game = new GameSession())
+			{
+				PetJobs.EnterWorld(game);
+				game.server.SendJson("{\"proto\":\"ChoosePet\",\"why\":1}");
+				string screen = game.See("label \"选定\"");
+				// only the two party pets offer 选定, not the four empty slots
+				Assert.Equal(2, screen.Split("btnChangePet  button enabled").Length - 1);
+				game.Do("click Dlg/DlgPetsInBag/goPetsParent/p/container/btnChangePet");
+				Assert.Equal(PetJobs.Pet1, (string)PetJobs.WaitForPacket(game, "ChoosePet")["pet"]);
 			}
 		}
 
