@@ -232,7 +232,8 @@ namespace Game.Tests
 				Sent(game, "OnBtnChangePet");
 				game.server.SendJson("{\"proto\":\"BtnChangePetResp\",\"resp\":0,\"msg\":\"\"}");
 				string screen = Screen(game, "Dlg/Fight/DlgFight_SelPet");
-				Assert.Contains("labInFight  label \"战斗中\"", screen);
+				// only the pet out reads 战斗中: the four empty cells show nothing
+				Assert.Equal(1, screen.Split("labInFight  label \"战斗中\"").Length - 1);
 				Assert.Contains("labName  label \"火尾狐\"", screen);
 				game.Do("click Dlg/Fight/DlgFight_SelPet/goPetsParent/p");
 				Screen(game, "Dlg/Fight/DlgFight_SelPet2");
@@ -264,9 +265,32 @@ namespace Game.Tests
 				Assert.Contains("labCurHp  label \"0\"", GameLoop.Tree());
 				Assert.Null(GameObject.Find("Dlg/Fight/DlgFight_SelPet2/btnChangePet"));
 				Assert.Null(GameObject.Find("Dlg/Fight/DlgFight_SelPet2/btnHeal"));
+				Assert.Contains("labBuff  label \"濒死\"", GameLoop.Tree());
+				// the healthy pet shows no 濒死 (the team list under it still marks the fainted one)
+				game.Do("click Dlg/Fight/DlgFight_SelPet2/0");
+				string screen = GameLoop.Tree();
+				Assert.DoesNotContain("濒死", screen.Substring(screen.IndexOf("Dlg/Fight/DlgFight_SelPet2")));
 				UIFight.cs.OnChangePet(WorldProxy.instance.curFight.myFighter.team.pets[1], null);
 				GameLoop.Step(5);
 				Assert.DoesNotContain(game.server.Received, p => p.Contains("FightAction") || p.Contains("FighterChoosePet"));
+			}
+		}
+
+		[Fact]
+		public void FaintedPetIsReplacedAndTheNewOneShowsNoFaintMark()
+		{
+			using (GameSession game = new GameSession())
+			{
+				int serial = StartFight(game);
+				game.server.SendJson("{\"proto\":\"FighterStateChanged\",\"num\":2}");
+				game.server.SendJson("{\"proto\":\"FightRoundBegin\",\"num\":1}");
+				game.server.SendJson(Nodes("[" + Node("DeltaHp", 0, 0, 300, "{\"CurHp\":0}") + "]"));
+				Assert.Contains("labState  label \"濒死\"", Screen(game, "濒死"));
+				game.server.SendJson(Nodes("[" + Node("FighterLeave", 0, 0, 800) + "," + Node("FighterEnter", 800, 0, 800, "{\"pet\":\"" + serial + "-2\"}") + "]"));
+				FighterStateInfo mine = FightMonitor.cs.GetFighterStateAt(0);
+				WaitUntil(() => mine.labName.text == "火尾狐");
+				Assert.Equal("火尾狐", mine.labName.text);
+				Assert.False(mine.labState.gameObject.activeInHierarchy);
 			}
 		}
 
