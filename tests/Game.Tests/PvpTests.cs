@@ -169,25 +169,16 @@ namespace Game.Tests
 		}
 
 		/// <summary>
-		/// A recorded PvP fight of arena 1 (six pets a side, so every pet cell shows): the fight
-		/// start, a round and its end, as PlayFightRecord carries them.
+		/// A recorded PvP fight of arena 1 (two pets against one): the fight start, a round and its
+		/// end, as PlayFightRecord carries them.
 		/// </summary>
 		static string Record(string guid)
 		{
 			int serial = WorldProxy.instance.mainRoleSerial;
 			string start = FightTests.FightStart(serial, 2, "{}").Replace("\"state\":1", "\"state\":0");
-			string six0 = "", six1 = "";
-			for (int i = 1; i <= 6; i++)
-			{
-				six0 += (i > 1 ? "," : "") + FightTests.Pet(serial + "-" + i, 1, 5, 20, 33, 45);
-				six1 += (i > 1 ? "," : "") + FightTests.Pet("w" + i, 16, 3, 20, 33, 0);
-			}
-			JsonData js = JsonMapper.ToObject(start);
-			js["fighters"][0]["team"] = JsonMapper.ToObject("[" + six0 + "]");
-			js["fighters"][1]["team"] = JsonMapper.ToObject("[" + six1 + "]");
 			return "{\"guid\":\"" + guid + "\",\"arena\":1,\"t\":0,\"pt\":0,\"c0\":100,\"c1\":90,\"win\":0,\"d0\":0,\"d1\":0,\"k0\":0,\"k1\":0,"
 				+ "\"side0\":{\"s\":" + serial + ",\"t\":1,\"n\":\"Ash\"},\"side1\":{\"s\":900001,\"t\":2,\"n\":\"wild\"},"
-				+ "\"data\":[" + js.ToJson() + ",{\"proto\":\"FightRoundBegin\",\"num\":1},{\"proto\":\"FightEnd\",\"num\":0}]}";
+				+ "\"data\":[" + start + ",{\"proto\":\"FightRoundBegin\",\"num\":1},{\"proto\":\"FightEnd\",\"num\":0}]}";
 		}
 
 		[Fact]
@@ -206,6 +197,9 @@ namespace Game.Tests
 				string screen = Screen(game, "labPlayTimes");
 				Assert.Single(WorldProxy.instance.arenaRecordList[1]);
 				Assert.Contains("label \"wild\"", screen);
+				// each pet shows in a cell of its own; the empty cells are hidden
+				Assert.Contains("labMyPetsLv1  label \"lv.5\"", screen);
+				Assert.DoesNotContain("goMyPet2", screen);
 				game.Do("click Dlg/DlgPvp_TV/list/R1/btnView");
 				Assert.Equal("R1", (string)PetJobs.WaitForPacket(game, "ViewRecord")["guid"]);
 				Screen(game, "PanelFight");
@@ -214,7 +208,7 @@ namespace Game.Tests
 				game.Do("click " + Fight + "btnMyVideo");
 				Assert.Equal(5, (int)PetJobs.WaitForPacket(game, "PvpMyRecord")["cnt"]);
 				game.server.SendJson("{\"proto\":\"MyRecordList\",\"data\":[" + Record("R2") + "]}");
-				Screen(game, "MyFightRecordItem(Clone)");
+				Assert.Contains("labEnemyPetsLv0  label \"lv.3\"", Screen(game, "MyFightRecordItem(Clone)"));
 			}
 		}
 
@@ -296,10 +290,18 @@ namespace Game.Tests
 				// PvpActivityList: "info" carries the activity table (pvphuodong's form) as a string.
 				JsonData list = new JsonData();
 				list["proto"] = "PvpActivityList";
-				list["info"] = System.IO.File.ReadAllText(System.IO.Path.Combine(AppContext.BaseDirectory, "..", "..", "..", "..", "..", "gamedata", "static_table", "pvphuodong.json"));
+				JsonData table = JsonMapper.ToObject(System.IO.File.ReadAllText(System.IO.Path.Combine(AppContext.BaseDirectory, "..", "..", "..", "..", "..", "gamedata", "static_table", "pvphuodong.json")));
+				// and a free one (cost 0), whose row hides only its loss marks
+				JsonData free = JsonMapper.ToObject(table["pool"][0].ToJson());
+				free["id"] = 2;
+				free["name"][0] = "友谊赛";
+				free["cost"] = 0;
+				table["pool"].Add(free);
+				list["info"] = table.ToJson();
 				game.server.SendJson(list.ToJson());
 				string screen = Screen(game, "PrefabPvpActivity(Clone)");
 				Assert.Contains("label \"新叶杯\"", screen);
+				Assert.Contains("label \"友谊赛\"", screen);
 				// Not joined yet: the row opens the rules (the code names the dialogs in lower case), whose join is free.
 				game.Do("click " + Dlg + "pages3/list/PrefabPvpActivity(Clone)");
 				screen = Screen(game, "dlg/dlgpvp_activityInfo");
