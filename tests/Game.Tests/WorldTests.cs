@@ -182,7 +182,7 @@ namespace Game.Tests
 			{
 				game.EnterWorld("小智");
 				game.Do("click UIMap/goContainer/mainBall");
-				game.See("Dlg/DlgMainMenu");
+				Assert.Contains("tab0  toggle on", game.See("Dlg/DlgMainMenu"));
 				game.Do("click Dlg/DlgMainMenu/btn6");
 				string screen = game.See("Dlg/DlgMsg");
 				Assert.Contains("我还没有获得地图", screen);
