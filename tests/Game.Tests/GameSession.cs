@@ -19,10 +19,12 @@ namespace Game.Tests
 		public readonly GameServer.Server server;
 		public readonly string dataDir;
 
-		// The versions the program starts with: statics outlive GameLoop.Reset in the test process,
-		// and a data folder without ver_data.txt/ver_res.txt must start from these, as a new process does.
+		// The versions and platform the program starts with: statics outlive GameLoop.Reset in the test
+		// process, and each session must start from these, as a new process does (a data folder without
+		// ver_data.txt/ver_res.txt; a platform picked, or set by --editor, in an earlier session).
 		static readonly string startVerData = ResMgr.ver_data;
 		static readonly string startVerRes = ResMgr.ver_res;
+		static readonly string startPt = GameStart.pt;
 
 		/// <param name="args">Further start arguments, such as --editor.</param>
 		public GameSession(params string[] args)
@@ -30,6 +32,7 @@ namespace Game.Tests
 			GameLoop.Reset();
 			ResMgr.ver_data = startVerData;
 			ResMgr.ver_res = startVerRes;
+			GameStart.pt = startPt;
 			dataDir = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
 			Directory.CreateDirectory(dataDir);
 			server = new GameServer.Server { DataDir = Path.Combine(dataDir, "server"), Output = TextWriter.Null };

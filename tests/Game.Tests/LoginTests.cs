@@ -129,26 +129,17 @@ namespace Game.Tests
 		[Fact]
 		public void TesterAccountNameRevealsThePlatformPicker()
 		{
-			string pt = GameStart.pt;
 			using (GameSession game = new GameSession())
 			{
-				try
-				{
-					string screen = game.See("当前服务器 afk3");
-					Assert.DoesNotContain("btnSelPt", screen);
-					game.Do("type Dlg/DlgLogin/inputName devtester1");
-					game.Do("submit Dlg/DlgLogin/inputName");
-					game.Do("click Dlg/DlgLogin/btnSelPt");
-					game.See("Dlg/DlgSelectPlatform");
-					game.Do("click Dlg/DlgSelectPlatform/beta");
-					screen = game.See("当前服务器 beta");
-					Assert.Contains("当前服务器 beta", screen);
-					Assert.DoesNotContain("Dlg/DlgSelectPlatform", screen);
-				}
-				finally
-				{
-					GameStart.pt = pt;
-				}
+				string screen = game.See("当前服务器 afk3");
+				Assert.DoesNotContain("btnSelPt", screen);
+				game.Do("type Dlg/DlgLogin/inputName devtester1");
+				game.Do("submit Dlg/DlgLogin/inputName");
+				game.Do("click Dlg/DlgLogin/btnSelPt");
+				game.See("Dlg/DlgSelectPlatform");
+				game.Do("click Dlg/DlgSelectPlatform/beta");
+				screen = game.See("当前服务器 beta");
+				Assert.DoesNotContain("Dlg/DlgSelectPlatform", screen);
 			}
 		}
 
