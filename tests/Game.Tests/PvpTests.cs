@@ -355,6 +355,8 @@ namespace Game.Tests
 				// Arena 1 (pvpduanwei): its battle points and the stickers it unlocks.
 				Assert.Contains("labBp  label \"10\"", screen);
 				Assert.Contains("sprTieZhi  sprite \"001_1\"", screen);
+				// one count a box colour (boxId's eight), so the legendary box (colour 5) shows its stickers
+				Assert.Contains("labCnt5  label \"7\"", screen);
 				game.Do("click Dlg/DlgPvpArenaDetail/btnClose");
 				GameLoop.Step(2);
 				Assert.DoesNotContain("Dlg/DlgPvpArenaDetail", GameLoop.Tree());
