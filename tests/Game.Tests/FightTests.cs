@@ -152,6 +152,7 @@ namespace Game.Tests
 				Assert.Contains("spr  sprite \"fight_sprit_arrow_down\"", game.See("Dlg/Fight/DlgFighterState"));
 				game.Do("click Dlg/Fight/DlgFighterState/btnBack");
 				game.Do("click PanelFight/fighterRoot0/btnPetUnder");
+				Assert.DoesNotContain("labSpecState", game.See("Dlg/Fight/DlgFighterState"));
 				game.Do("click Dlg/Fight/DlgFighterState/labSpecAttr/btn");
 				Assert.Contains("labBuffName  label \"茂盛\"", game.See("Dlg/Fight/DlgFighterBuffDetail"));
 				game.Do("click " + Panel + "btnReport");
@@ -168,7 +169,8 @@ namespace Game.Tests
 				game.Do("click " + Panel + "btnPoison");
 				Assert.Contains("labText  label \"伤药 x3\"", game.See("Dlg/Fight/DlgFight_SelItem"));
 				game.Do("click Dlg/Fight/DlgFight_SelItem/btnUse");
-				game.See("Dlg/Fight/DlgFight_SelItemTarget");
+				// healthy pets show no state: the state label sits in the hidden state sprite
+				Assert.DoesNotContain("labPetState", game.See("Dlg/Fight/DlgFight_SelItemTarget"));
 				game.Do("click Dlg/Fight/DlgFight_SelItemTarget/containerPets/PetAsItemTarget(Clone)");
 				JsonData act = JsonMapper.ToObject(game.WaitForSent("FightAction"))["act"];
 				Assert.Equal(2, (int)act["a"]);

@@ -49,6 +49,8 @@ namespace Game.Tests
 				Assert.Contains("labSpecAttack  label \"12\"", screen);
 				Assert.Contains("labCharactor  label \"坦率\"", screen);
 				Assert.Contains("labSpecAttr  label \"茂盛\"", screen);
+				// a healthy pet shows no state: its label sits in the hidden state sprite
+				Assert.DoesNotContain("labState", screen.Substring(screen.IndexOf("PetDetailInfo(Clone)")));
 				Assert.Contains("labSkillName  label \"撞击\"", screen);
 				// the first skill's details show at once
 				Assert.Contains("labSkillPower  label \"40\"", screen);
