@@ -295,7 +295,7 @@ namespace Game.Tests
 				game.See("labWinTimes  label \"2\"");
 				game.Do("click " + Dlg + "pages3/list/PrefabPvpActivity(Clone)");
 				Assert.Contains("label \"胜场：2/6\"", game.See("dlg/dlgpvp_activityprog"));
-				game.Do("click dlg/dlgpvp_activityprog/btnGetNow");
+				game.Do("click dlg/dlgpvp_activityprog/goGetCurAward/btnGetNow");
 				Assert.Equal(1, (int)JsonMapper.ToObject(game.WaitForSent("ActivityGetAward"))["win"]);
 			}
 		}

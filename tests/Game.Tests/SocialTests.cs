@@ -73,7 +73,7 @@ namespace Game.Tests
 
 				game.Do("click Dlg/DlgChat/tabContent0/tabList0/ChatItem(Clone)/btnHeadIcon");
 				game.See("Dlg/PopupMenu");
-				game.Do("click Dlg/PopupMenu/sprBg/PrefabPopupMenuItem(Clone)#3/btnMenu");
+				game.Do("click Dlg/PopupMenu/goPos/sprBg/PrefabPopupMenuItem(Clone)#3/btnMenu");
 				screen = game.See("labWhisperTargetName  label \"小霞\"");
 				Assert.Contains("labWhisperTargetName  label \"小霞\"", screen);
 				// the whisper tab hides the public tab's lines
@@ -116,7 +116,7 @@ namespace Game.Tests
 				Assert.Contains("labLast  label \"2小时前\"", game.See("labName  label \"小刚\""));
 				game.Do("click Dlg/DlgFriendAdd/list/FriendItem20003");
 				game.See("Dlg/PopupMenu");
-				game.Do("click Dlg/PopupMenu/sprBg/PrefabPopupMenuItem(Clone)#2/btnMenu");
+				game.Do("click Dlg/PopupMenu/goPos/sprBg/PrefabPopupMenuItem(Clone)#2/btnMenu");
 				Assert.Contains("\"roleid\":20003", game.WaitForSent("AddFriend"));
 				game.Do("click Dlg/DlgFriendAdd/btnBack");
 				game.server.SendJson("{\"proto\":\"Friend\",\"data\":{\"uid\":1,\"id\":20003,\"dt\":0}}");
@@ -128,7 +128,7 @@ namespace Game.Tests
 				game.server.ClearReceived();
 				game.Do("click Dlg/DlgFriend/list/FriendItem20005");
 				game.See("Dlg/PopupMenu");
-				game.Do("click Dlg/PopupMenu/sprBg/PrefabPopupMenuItem(Clone)#2/btnMenu");
+				game.Do("click Dlg/PopupMenu/goPos/sprBg/PrefabPopupMenuItem(Clone)#2/btnMenu");
 				Assert.Contains("\"roleid\":20005", game.WaitForSent("AddFriend"));
 				Assert.Contains("\"roleid\":20005", game.WaitForSent("RemoveFriendReq"));
 				Assert.Empty(WorldProxy.instance.mainRole.friendReqMgr.table);
@@ -136,7 +136,7 @@ namespace Game.Tests
 				game.Do("click Dlg/DlgFriend/btnPage");
 				game.Do("click Dlg/DlgFriend/list/FriendItem20002");
 				game.See("Dlg/PopupMenu");
-				game.Do("click Dlg/PopupMenu/sprBg/PrefabPopupMenuItem(Clone)#2/btnMenu");
+				game.Do("click Dlg/PopupMenu/goPos/sprBg/PrefabPopupMenuItem(Clone)#2/btnMenu");
 				Assert.Contains("\"roleid\":20002", game.WaitForSent("RemoveFriend"));
 				GameLoop.Step();
 				Assert.DoesNotContain("FriendItem20002", GameLoop.Tree());
@@ -156,7 +156,7 @@ namespace Game.Tests
 				game.See("label \"我是小刚\"");
 				game.Do("click Dlg/DlgChat/tabContent0/tabList0/ChatItem(Clone)/btnHeadIcon");
 				game.See("Dlg/PopupMenu");
-				game.Do("click Dlg/PopupMenu/sprBg/PrefabPopupMenuItem(Clone)#5/btnMenu");
+				game.Do("click Dlg/PopupMenu/goPos/sprBg/PrefabPopupMenuItem(Clone)#5/btnMenu");
 				JsonData added = JsonMapper.ToObject(game.WaitForSent("AddBlacklist"));
 				Assert.Equal(20003, (int)added["roleid"]);
 				Assert.Equal("小刚", (string)added["rolename"]);
@@ -196,7 +196,7 @@ namespace Game.Tests
 				game.See("label \"小霞\"");
 				game.Do("click Dlg/DlgFriend/list/FriendItem20002");
 				game.See("Dlg/PopupMenu");
-				game.Do("click Dlg/PopupMenu/sprBg/PrefabPopupMenuItem(Clone)#1/btnMenu");
+				game.Do("click Dlg/PopupMenu/goPos/sprBg/PrefabPopupMenuItem(Clone)#1/btnMenu");
 				string screen = game.See("Dlg/DlgRoleCard");
 				Assert.Contains("labId  label \"ID:20002\"", screen);
 				Assert.Contains("labTitle  label \"称号:新人训练家\"", screen);
