@@ -23,6 +23,13 @@ namespace Game.Tests
 				+ ",\"star\":5,\"t_spec\":0,\"team\":1,\"win\":3,\"slot\":\"" + slot.Replace("\"", "\\\"") + "\"}}";
 		}
 
+		/// <summary>The PvP fight start (type 2): FightTests' fight start with each person's portrait parts (lihui).</summary>
+		static string PvpFightStart(int serial)
+		{
+			const string lihui = ",\"lihui\":[1,2,0,0,0,3,0,0,0,0]}";
+			return FightTests.FightStart(serial, 2, "{}").Replace("\"tp\":0}", "\"tp\":0" + lihui).Replace("\"tp\":1}", "\"tp\":1" + lihui);
+		}
+
 		static string OpenArena(GameSession game)
 		{
 			PetJobs.EnterWorld(game);
@@ -82,11 +89,11 @@ namespace Game.Tests
 				game.Do("click " + Fight + "btnFight");
 				game.See("Dlg/DlgPvpSearch");
 				// FightStart of type 2 (PvP): the search closes, the two sides show, then the fight.
-				game.server.SendJson(FightTests.FightStart(WorldProxy.instance.mainRoleSerial, 2, "{}"));
+				game.server.SendJson(PvpFightStart(WorldProxy.instance.mainRoleSerial));
 				string screen = game.See("Dlg/DlgPvp_VS");
 				Assert.DoesNotContain("Dlg/DlgPvpSearch", screen);
-				Assert.Contains("label \"Ash\"", screen);
-				Assert.Contains("label \"wild\"", screen);
+				Assert.Contains("labName0  label \"Ash\"", screen);
+				Assert.Contains("labName1  label \"wild\"", screen);
 				game.See("PanelFight");
 				// FightEnd waits for PvpRes, which shows the result with its awards.
 				game.server.SendJson("{\"proto\":\"FightEnd\",\"num\":0}");
@@ -149,7 +156,7 @@ namespace Game.Tests
 		static string Record(string guid)
 		{
 			int serial = WorldProxy.instance.mainRoleSerial;
-			string start = FightTests.FightStart(serial, 2, "{}").Replace("\"state\":1", "\"state\":0");
+			string start = PvpFightStart(serial).Replace("\"state\":1", "\"state\":0");
 			return "{\"guid\":\"" + guid + "\",\"arena\":1,\"t\":0,\"pt\":0,\"c0\":100,\"c1\":90,\"win\":0,\"d0\":0,\"d1\":0,\"k0\":0,\"k1\":0,"
 				+ "\"side0\":{\"s\":" + serial + ",\"t\":1,\"n\":\"Ash\"},\"side1\":{\"s\":900001,\"t\":2,\"n\":\"wild\"},"
 				+ "\"data\":[" + start + ",{\"proto\":\"FightRoundBegin\",\"num\":1},{\"proto\":\"FightEnd\",\"num\":0}]}";
