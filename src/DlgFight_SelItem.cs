@@ -3,10 +3,10 @@ using PokeMon;
 using System.Collections.Generic;
 
 /// <summary>
-/// Item list for a fight turn. Kind 1 lists recovery items, which are then aimed at a team pet in
-/// DlgFight_SelItemTarget; kind 0 lists the other items a fight can use (not balls, which have
-/// their own button, nor key items, mounts or skill books), used on the pet now fighting. A row's
-/// tap shows the item, the use button hands it on; the callback finally gets pet and item.
+/// Item list for a fight turn, of the items a fight can use (u_f[1]; balls, u_f[0], have their own
+/// button). Kind 1 lists the recovery items among them, which are then aimed at a team pet in
+/// DlgFight_SelItemTarget; kind 0 lists the others, used on the pet now fighting. A row's tap shows
+/// the item, the use button hands it on; the callback finally gets pet and item.
 /// </summary>
 public class DlgFight_SelItem : MonoBehaviour
 {
@@ -40,11 +40,11 @@ public class DlgFight_SelItem : MonoBehaviour
 
     bool InKind(ItemInfo info)
     {
-        if (myKind == 1)
+        if (info.u_f[1] == 0)
         {
-            return info.IsPoison();
+            return false;
         }
-        return !info.IsPoison() && !info.IsBall() && !info.IsKeyItem() && !info.IsRide() && !info.IsSkillBook();
+        return myKind == 1 ? info.IsPoison() : !info.IsPoison();
     }
 
     void BuildList()

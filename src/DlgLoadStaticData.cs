@@ -99,7 +99,7 @@ public class DlgLoadStaticData : MonoBehaviour {
             yield return null;
 
             Debug.Log( "SkillInfo" );
-            InfoMgr<SkillInfo>.Parse( LoadStaticTableContent( "jineng.json" ) );
+            InfoMgr<SkillInfo>.Parse( LoadStaticTableContent( "jineng.json" ), true );
             bar.value += step;
             yield return null;
 
@@ -168,6 +168,7 @@ public class DlgLoadStaticData : MonoBehaviour {
 		bar.value += step;
 		yield return null;
         InfoMgr<NpcResInfo>.Parse(LoadStaticTableContent("npcwaiguan.json"));
+        InfoMgr<NpcPetInfo>.Parse(LoadStaticTableContent("npcjingling.json"));
         InfoMgr<NpcFightInfo>.Parse(LoadStaticTableContent("npcshuzhi.json"));
         bar.value += step;
         yield return null;

@@ -76,10 +76,16 @@ public class UIButton : UIButtonColor
 
 	bool mIsEnabled = true;
 
-	/// <summary>Whether the button takes clicks: the component is enabled and not switched off.</summary>
+	/// <summary>Whether the button takes clicks: the component is enabled and not switched off, and a
+	/// collider on its object is on (one that the code switched off lets no tap through).</summary>
 	public bool isEnabled
 	{
-		get { return enabled && mIsEnabled; }
+		get
+		{
+			Collider col = GetComponent<Collider>();
+			Collider2D col2 = GetComponent<Collider2D>();
+			return enabled && mIsEnabled && (col == null || col.enabled) && (col2 == null || col2.enabled);
+		}
 		set
 		{
 			if (mIsEnabled == value) return;
@@ -154,9 +160,8 @@ public class UIButton : UIButtonColor
 /// <summary>
 /// A checkbox or tab. Toggles sharing a non-zero group are exclusive: switching one on switches
 /// the others off (each firing its own onChange first), and the one on can't be switched off
-/// unless optionCanBeNone. startsActive is the state before anything sets value; as in NGUI's
-/// UIToggle.Start, a toggle that starts active and that nothing has set yet is set on at Start,
-/// firing onChange.
+/// unless optionCanBeNone. Until Start, a value set is only recorded in startsActive; Start then
+/// sets a toggle that starts active on, firing onChange with the handlers added in the meantime.
 /// </summary>
 public class UIToggle : MonoBehaviour
 {
@@ -168,15 +173,15 @@ public class UIToggle : MonoBehaviour
 	public bool optionCanBeNone = false;
 	public List<EventDelegate> onChange = new List<EventDelegate>();
 
-	bool mSet;
+	bool mStarted;
 	bool mIsActive;
 
 	public bool value
 	{
-		get { return mSet ? mIsActive : startsActive; }
+		get { return mStarted ? mIsActive : startsActive; }
 		set
 		{
-			if (group == 0 || value || optionCanBeNone) Set(value);
+			if (!mStarted || group == 0 || value || optionCanBeNone) Set(value);
 		}
 	}
 
@@ -185,9 +190,8 @@ public class UIToggle : MonoBehaviour
 
 	void Start()
 	{
-		if (mSet || !startsActive) return;
-		mSet = true;
-		Set(true);
+		mStarted = true;
+		if (startsActive) Set(true);
 	}
 
 	public void OnClick()
@@ -197,12 +201,12 @@ public class UIToggle : MonoBehaviour
 
 	public void Set(bool state)
 	{
-		if (this.value == state)
+		if (!mStarted)
 		{
-			mIsActive = state;
-			mSet = true;
+			startsActive = state;
 			return;
 		}
+		if (mIsActive == state) return;
 		if (state && group != 0)
 		{
 			foreach (UIToggle t in list.ToArray())
@@ -211,7 +215,6 @@ public class UIToggle : MonoBehaviour
 			}
 		}
 		mIsActive = state;
-		mSet = true;
 		UIToggle prev = current;
 		current = this;
 		try

@@ -83,6 +83,10 @@ namespace UnityEngine
                     {
                         GameObject go = FindTarget(rest);
                         if (go == null) return "not found: " + rest + "\n";
+                        // A tap reaches only an object whose collider is on; one with no collider takes it as before.
+                        Collider col = go.GetComponent<Collider>();
+                        Collider2D col2 = go.GetComponent<Collider2D>();
+                        if ((col != null && !col.enabled) || (col2 != null && !col2.enabled)) return "collider off: " + rest + "\n";
                         go.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
                         if (go.activeInHierarchy) go.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);
                         if (go.activeInHierarchy) go.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);

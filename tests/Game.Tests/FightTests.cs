@@ -21,24 +21,25 @@ namespace Game.Tests
 		}
 
 		/// <summary>A pet as the server writes it (the role file's form).</summary>
-		internal static string Pet(string guid, int id, int lv, int hp, int sk0, int sk1)
+		internal static string Pet(string guid, int id, int lv, int hp, int sk0, int sk1, int sk2 = 0, int sk3 = 0)
 		{
 			return "{\"guid\":\"" + guid + "\",\"id\":" + id + ",\"idex\":0,\"sex\":1,\"sg\":0,\"uid\":0,\"pos\":0,\"name\":\"\",\"lv\":" + lv
 				+ ",\"xg\":7,\"size\":1,\"hp\":" + hp + ",\"exp\":0,\"qm\":70,\"pv0\":15,\"up0\":0,\"pvf0\":0,\"pv1\":15,\"up1\":0,\"pvf1\":0,\"pv2\":15,\"up2\":0,\"pvf2\":0,\"pv3\":15,\"up3\":0,\"pvf3\":0,\"pv4\":15,\"up4\":0,\"pvf4\":0,\"pv5\":15,\"up5\":0,\"pvf5\":0,\"cx\":0,\"cxer\":\"\",\"tx\":0,\"item\":0,"
-				+ "\"sk0\":" + sk0 + ",\"pp0\":35,\"pm0\":35,\"sk1\":" + sk1 + ",\"pp1\":40,\"pm1\":40,\"sk2\":0,\"pp2\":0,\"pm2\":0,\"sk3\":0,\"pp3\":0,\"pm3\":0,\"yc\":0,\"ct\":0,\"ball\":201001,\"bind\":0}";
+				+ "\"sk0\":" + sk0 + ",\"pp0\":35,\"pm0\":35,\"sk1\":" + sk1 + ",\"pp1\":40,\"pm1\":40,\"sk2\":" + sk2 + ",\"pp2\":0,\"pm2\":0,\"sk3\":" + sk3 + ",\"pp3\":0,\"pm3\":0,\"yc\":0,\"ct\":0,\"ball\":201001,\"bind\":0}";
 		}
 
 		const string Temp = "{\"stat\":[0,0,0,0,0,0,0],\"spec\":0,\"attr\":\"\",\"attrex\":\"\",\"maxHp\":0}";
 
 		/// <summary>
-		/// FightStart of the role (side 0, its two pets, the second one given hp2) against a wild
-		/// 飞羽雀 (side 1, 20 HP); the role's fighter waits for an action (state 1).
+		/// FightStart of the role (side 0, its two pets: the first with four moves, the second with two
+		/// and given hp2) against a wild 飞羽雀 (side 1, 20 HP); the role's fighter waits for an action
+		/// (state 1).
 		/// </summary>
 		internal static string FightStart(int serial, int type, string props, int hp2 = 19)
 		{
 			string me = "{\"id\":{\"s\":" + serial + ",\"t\":1,\"n\":\"Ash\"},\"pos\":{\"m\":10201,\"i\":1,\"x\":10,\"y\":11,\"h\":3},\"move\":{\"x\":10,\"y\":11,\"a\":0,\"sp\":100,\"rd\":0,\"fc\":0},\"tp\":0}";
 			string wild = "{\"id\":{\"s\":900001,\"t\":2,\"n\":\"wild\"},\"pos\":{\"m\":10201,\"i\":1,\"x\":0,\"y\":0,\"h\":3},\"move\":{\"x\":0,\"y\":0,\"a\":0,\"sp\":100,\"rd\":0,\"fc\":0},\"tp\":1}";
-			string f0 = "{\"team\":[" + Pet(serial + "-1", 1, 5, 20, 33, 45) + "," + Pet(serial + "-2", 4, 5, hp2, 10, 45) + "],\"state\":1,\"pos\":0,\"pet\":\"" + serial + "-1\",\"owner_type\":0,\"owner\":" + serial + ",\"temp\":" + Temp + ",\"sf\":125,\"sr\":30}";
+			string f0 = "{\"team\":[" + Pet(PetJobs.Pet1, 1, 5, 20, 33, 45, 15, 98) + "," + Pet(PetJobs.Pet2, 4, 5, hp2, 10, 45) + "],\"state\":1,\"pos\":0,\"pet\":\"" + PetJobs.Pet1 + "\",\"owner_type\":0,\"owner\":" + serial + ",\"temp\":" + Temp + ",\"sf\":125,\"sr\":30}";
 			string f1 = "{\"team\":[" + Pet("w1", 16, 3, 20, 33, 0) + "],\"state\":0,\"pos\":1,\"pet\":\"w1\",\"owner_type\":1,\"owner\":900001,\"temp\":" + Temp + ",\"sf\":125,\"sr\":30}";
 			return "{\"proto\":\"FightStart\",\"fid\":\"F1\",\"type\":" + type + ",\"field\":{\"f\":1,\"p\":2,\"w\":0},\"propMgr\":" + props
 				+ ",\"round\":0,\"state\":\"等待出场\",\"persons\":[" + me + "," + wild + "],\"fighters\":[" + f0 + "," + f1 + "],\"buff\":[]}";
@@ -166,6 +167,12 @@ namespace Game.Tests
 			using (GameSession game = new GameSession())
 			{
 				int serial = StartFight(game);
+				// the fight items list only what a fight can use (u_f): 橙橙果, not the 喇叭
+				game.server.SendJson("{\"proto\":\"ItemData\",\"data\":{\"uid\":" + serial + ",\"id\":231001,\"dt\":0,\"cnt\":1}}");
+				GameSession.WaitUntil(() => WorldProxy.instance.mainRole.itemMgr.FindItem(231001) != null);
+				game.Do("click " + Panel + "btnBag");
+				Assert.DoesNotContain("喇叭", game.See("橙橙果 x2"));
+				game.Do("click Dlg/Fight/DlgFight_SelItem/btnBack");
 				game.Do("click " + Panel + "btnPoison");
 				Assert.Contains("labText  label \"伤药 x3\"", game.See("Dlg/Fight/DlgFight_SelItem"));
 				game.Do("click Dlg/Fight/DlgFight_SelItem/btnUse");
@@ -175,7 +182,7 @@ namespace Game.Tests
 				JsonData act = JsonMapper.ToObject(game.WaitForSent("FightAction"))["act"];
 				Assert.Equal(2, (int)act["a"]);
 				Assert.Equal(202001, (int)act["j"]["item"]);
-				Assert.Equal(serial + "-1", (string)act["j"]["pet"]);
+				Assert.Equal(PetJobs.Pet1, (string)act["j"]["pet"]);
 				Assert.False(CanOperate());
 
 				game.server.ClearReceived();
@@ -207,15 +214,20 @@ namespace Game.Tests
 				Assert.Equal(1, screen.Split("labInFight  label \"战斗中\"").Length - 1);
 				Assert.Contains("labName  label \"火尾狐\"", screen);
 				game.Do("click Dlg/Fight/DlgFight_SelPet/goPetsParent/p");
-				game.See("Dlg/Fight/DlgFight_SelPet2");
+				Assert.Contains("labName  label \"居合斩\"", game.See("Dlg/Fight/DlgFight_SelPet2"));
 				Assert.Null(GameObject.Find("Dlg/Fight/DlgFight_SelPet2/btnChangePet"));
-				game.Do("click Dlg/Fight/DlgFight_SelPet2/1");
+				// 火尾狐 has two moves: both views hide the rows of the first pet's third and fourth
 				game.Do("click Dlg/Fight/DlgFight_SelPet2/btnDetail");
-				Assert.Contains("labSpecAttr  label \"猛火\"", game.See("panelDetail"));
+				Assert.Contains("labSkillName  label \"电光一闪\"", game.See("panelDetail"));
+				game.Do("click Dlg/Fight/DlgFight_SelPet2/1");
+				Assert.Contains("labSpecAttr  label \"猛火\"", GameLoop.Tree());
+				Assert.DoesNotContain("电光一闪", GameLoop.Tree());
+				game.Do("click Dlg/Fight/DlgFight_SelPet2/btnBack");
+				Assert.DoesNotContain("居合斩", GameLoop.Tree());
 				game.Do("click Dlg/Fight/DlgFight_SelPet2/btnChangePet");
 				JsonData act = JsonMapper.ToObject(game.WaitForSent("FightAction"))["act"];
 				Assert.Equal(1, (int)act["a"]);
-				Assert.Equal(serial + "-2", (string)act["j"]["pet"]);
+				Assert.Equal(PetJobs.Pet2, (string)act["j"]["pet"]);
 			}
 		}
 
@@ -257,7 +269,7 @@ namespace Game.Tests
 				game.server.SendJson("{\"proto\":\"FightRoundBegin\",\"num\":1}");
 				game.server.SendJson(Nodes("[" + Node("DeltaHp", 0, 0, 300, "{\"CurHp\":0}") + "]"));
 				Assert.Contains("labState  label \"濒死\"", game.See("濒死"));
-				game.server.SendJson(Nodes("[" + Node("FighterLeave", 0, 0, 800) + "," + Node("FighterEnter", 800, 0, 800, "{\"pet\":\"" + serial + "-2\"}") + "]"));
+				game.server.SendJson(Nodes("[" + Node("FighterLeave", 0, 0, 800) + "," + Node("FighterEnter", 800, 0, 800, "{\"pet\":\"" + PetJobs.Pet2 + "\"}") + "]"));
 				FighterStateInfo mine = FightMonitor.cs.GetFighterStateAt(0);
 				GameSession.WaitUntil(() => mine.labName.text == "火尾狐");
 				Assert.Equal("火尾狐", mine.labName.text);
@@ -297,10 +309,10 @@ namespace Game.Tests
 			using (GameSession game = new GameSession())
 			{
 				int serial = StartFight(game);
-				string learner = Pet(serial + "-1", 1, 6, 20, 33, 45).Replace("\"sk2\":0", "\"sk2\":10").Replace("\"sk3\":0", "\"sk3\":33");
+				string learner = Pet(PetJobs.Pet1, 1, 6, 20, 33, 45, 10, 33);
 				game.server.SendJson(Nodes("[" + string.Join(",",
 					Node("DeltaExp", 0, 0, 500, "{\"exp\":4550}"),
-					Node("PetLevelUp", 500, 0, 1000, "{\"pet\":\"" + serial + "-1\",\"lv\":6}"),
+					Node("PetLevelUp", 500, 0, 1000, "{\"pet\":\"" + PetJobs.Pet1 + "\",\"lv\":6}"),
 					Node("PetLearnSkill", 1500, 0, 99500, "{\"pet\":" + learner + ",\"sk\":16,\"lv\":6}")) + "]"));
 				Assert.Contains("labDelta0  label \"+2\"", game.See("Dlg/Fight/DlgFighterLevelUp"));
 				Assert.Contains("学习新招式起风", game.See("Dlg/Fight/DlgFight_ForgetOrNot"));

@@ -7,12 +7,12 @@ namespace Game.Tests
 {
 	/// <summary>
 	/// The way into the world for the pet, bag and handbook jobs: the role of stubs/GameServer/role.json
-	/// (pets 10001-1 叶芽兽 and 10001-2 火尾狐, both level 5, in the bag).
+	/// (pets Pet1 叶芽兽 and Pet2 火尾狐, both level 5, in the bag).
 	/// </summary>
 	static class PetJobs
 	{
-		public const string Pet1 = "10001-1";
-		public const string Pet2 = "10001-2";
+		public const string Pet1 = "00010001-0000-4000-8000-000000000001";
+		public const string Pet2 = "00010001-0000-4000-8000-000000000002";
 
 		public static void EnterWorld(GameSession game)
 		{
@@ -31,7 +31,7 @@ namespace Game.Tests
 	public class PetTests
 	{
 		/// <summary>The role file's first pet as the server sends it in PetData.</summary>
-		const string PetData1 = "{\"proto\":\"PetData\",\"data\":{\"guid\":\"10001-1\",\"id\":1,\"idex\":0,\"sex\":1,\"sg\":0,\"uid\":10001,\"pos\":0,\"name\":\"\",\"lv\":5,\"xg\":7,\"size\":1,\"hp\":20,\"exp\":0,\"qm\":70,\"pv0\":15,\"up0\":0,\"pvf0\":0,\"pv1\":15,\"up1\":0,\"pvf1\":0,\"pv2\":15,\"up2\":0,\"pvf2\":0,\"pv3\":15,\"up3\":0,\"pvf3\":0,\"pv4\":15,\"up4\":0,\"pvf4\":0,\"pv5\":15,\"up5\":0,\"pvf5\":0,\"cx\":0,\"cxer\":\"\",\"tx\":0,\"item\":0,\"sk0\":33,\"pp0\":35,\"pm0\":35,\"sk1\":45,\"pp1\":40,\"pm1\":40,\"sk2\":0,\"pp2\":0,\"pm2\":0,\"sk3\":0,\"pp3\":0,\"pm3\":0,\"yc\":0,\"ct\":0,\"ball\":201001,\"bind\":0}}";
+		const string PetData1 = "{\"proto\":\"PetData\",\"data\":{\"guid\":\"00010001-0000-4000-8000-000000000001\",\"id\":1,\"idex\":0,\"sex\":1,\"sg\":0,\"uid\":10001,\"pos\":0,\"name\":\"\",\"lv\":5,\"xg\":7,\"size\":1,\"hp\":20,\"exp\":0,\"qm\":70,\"pv0\":15,\"up0\":0,\"pvf0\":0,\"pv1\":15,\"up1\":0,\"pvf1\":0,\"pv2\":15,\"up2\":0,\"pvf2\":0,\"pv3\":15,\"up3\":0,\"pvf3\":0,\"pv4\":15,\"up4\":0,\"pvf4\":0,\"pv5\":15,\"up5\":0,\"pvf5\":0,\"cx\":0,\"cxer\":\"\",\"tx\":0,\"item\":0,\"sk0\":33,\"pp0\":35,\"pm0\":35,\"sk1\":45,\"pp1\":40,\"pm1\":40,\"sk2\":0,\"pp2\":0,\"pm2\":0,\"sk3\":0,\"pp3\":0,\"pm3\":0,\"yc\":0,\"ct\":0,\"ball\":201001,\"bind\":0}}";
 
 		[Fact]
 		public void PetDetailShowsStatsComputedFromTheTables()
@@ -102,7 +102,7 @@ namespace Game.Tests
 				PetJobs.OpenFromMainMenu(game, "btn0", "Dlg/DlgPetsInBag");
 				game.Do("click Dlg/DlgPetsInBag/goPetsParent/p");
 				game.See("Dlg/DlgPetDetail");
-				game.server.SendJson("{\"proto\":\"RenamePet\",\"t\":\"给叶芽兽起个名字吧\",\"c\":1,\"pet\":\"10001-1\"}");
+				game.server.SendJson("{\"proto\":\"RenamePet\",\"t\":\"给叶芽兽起个名字吧\",\"c\":1,\"pet\":\"00010001-0000-4000-8000-000000000001\"}");
 				game.See("Dlg/DlgRename");
 				game.Do("type Dlg/DlgRename/input 小叶");
 				game.Do("click Dlg/DlgRename/btnOK");
@@ -142,17 +142,17 @@ namespace Game.Tests
 			{
 				PetJobs.EnterWorld(game);
 				PetJobs.OpenFromMainMenu(game, "btn0", "Dlg/DlgPetsInBag");
-				game.Do("click Dlg/DlgPetsInBag/goPetsParent/p");
+				game.Do("click Dlg/DlgPetsInBag/goPetsParent/p#2");
 				game.See("btnForget");
 				game.Do("click Dlg/DlgPetsInBag/Dlg/DlgPetDetail/PetSkills(Clone)/btnForget");
 				game.See("Dlg/DlgConfirm");
 				game.Do("click Dlg/DlgConfirm/btnOK");
 				JsonData req = JsonMapper.ToObject(game.WaitForSent("RemovePetSkill"));
-				Assert.Equal(PetJobs.Pet1, (string)req["pet"]);
-				Assert.Equal(33, (int)req["skill"]);
-				// The server's answer: the pet without 撞击.
-				game.server.SendJson(PetData1.Replace("\"sk0\":33,\"pp0\":35,\"pm0\":35,\"sk1\":45,\"pp1\":40,\"pm1\":40", "\"sk0\":45,\"pp0\":40,\"pm0\":40,\"sk1\":0,\"pp1\":0,\"pm1\":0"));
-				GameSession.WaitUntil(() => !GameLoop.Tree().Contains("labSkillName  label \"撞击\""));
+				Assert.Equal(PetJobs.Pet2, (string)req["pet"]);
+				Assert.Equal(10, (int)req["skill"]);
+				// The server's answer: 火尾狐 without 抓; the card stays on it, not on the first pet.
+				game.server.SendJson(PetData1.Replace(PetJobs.Pet1, PetJobs.Pet2).Replace("\"id\":1,", "\"id\":4,").Replace("\"sk0\":33,\"pp0\":35,\"pm0\":35,\"sk1\":45,\"pp1\":40,\"pm1\":40", "\"sk0\":45,\"pp0\":40,\"pm0\":40,\"sk1\":0,\"pp1\":0,\"pm1\":0"));
+				GameSession.WaitUntil(() => !GameLoop.Tree().Contains("labSkillName  label \"抓\""));
 				Assert.DoesNotContain("labSkillName  label \"撞击\"", GameLoop.Tree());
 			}
 		}
@@ -164,8 +164,8 @@ namespace Game.Tests
 			{
 				PetJobs.EnterWorld(game);
 				// The server's answers: the pet now knows four skills, then an NPC offers 藤鞭.
-				game.server.SendJson("{\"proto\":\"PetData\",\"data\":{\"guid\":\"10001-1\",\"id\":1,\"idex\":0,\"sex\":1,\"sg\":0,\"uid\":10001,\"pos\":0,\"name\":\"\",\"lv\":7,\"xg\":7,\"size\":1,\"hp\":24,\"exp\":0,\"qm\":70,\"pv0\":15,\"up0\":0,\"pvf0\":0,\"pv1\":15,\"up1\":0,\"pvf1\":0,\"pv2\":15,\"up2\":0,\"pvf2\":0,\"pv3\":15,\"up3\":0,\"pvf3\":0,\"pv4\":15,\"up4\":0,\"pvf4\":0,\"pv5\":15,\"up5\":0,\"pvf5\":0,\"cx\":0,\"cxer\":\"\",\"tx\":0,\"item\":0,\"sk0\":33,\"pp0\":35,\"pm0\":35,\"sk1\":45,\"pp1\":40,\"pm1\":40,\"sk2\":15,\"pp2\":30,\"pm2\":30,\"sk3\":98,\"pp3\":30,\"pm3\":30,\"yc\":0,\"ct\":0,\"ball\":201001,\"bind\":0}}");
-				game.server.SendJson("{\"proto\":\"ShowPetLearnSkill\",\"msg\":\"要学习藤鞭吗？\",\"pet\":\"10001-1\",\"sk\":22}");
+				game.server.SendJson("{\"proto\":\"PetData\",\"data\":{\"guid\":\"00010001-0000-4000-8000-000000000001\",\"id\":1,\"idex\":0,\"sex\":1,\"sg\":0,\"uid\":10001,\"pos\":0,\"name\":\"\",\"lv\":7,\"xg\":7,\"size\":1,\"hp\":24,\"exp\":0,\"qm\":70,\"pv0\":15,\"up0\":0,\"pvf0\":0,\"pv1\":15,\"up1\":0,\"pvf1\":0,\"pv2\":15,\"up2\":0,\"pvf2\":0,\"pv3\":15,\"up3\":0,\"pvf3\":0,\"pv4\":15,\"up4\":0,\"pvf4\":0,\"pv5\":15,\"up5\":0,\"pvf5\":0,\"cx\":0,\"cxer\":\"\",\"tx\":0,\"item\":0,\"sk0\":33,\"pp0\":35,\"pm0\":35,\"sk1\":45,\"pp1\":40,\"pm1\":40,\"sk2\":15,\"pp2\":30,\"pm2\":30,\"sk3\":98,\"pp3\":30,\"pm3\":30,\"yc\":0,\"ct\":0,\"ball\":201001,\"bind\":0}}");
+				game.server.SendJson("{\"proto\":\"ShowPetLearnSkill\",\"msg\":\"要学习藤鞭吗？\",\"pet\":\"00010001-0000-4000-8000-000000000001\",\"sk\":22}");
 				game.See("Dlg/DlgConfirm");
 				game.Do("click Dlg/DlgConfirm/btnOK");
 				string screen = game.See("Dlg/DlgSelSkillToForget");
@@ -186,7 +186,7 @@ namespace Game.Tests
 			using (GameSession game = new GameSession())
 			{
 				PetJobs.EnterWorld(game);
-				game.server.SendJson("{\"proto\":\"PetEvo\",\"guid\":\"10001-1\",\"evo\":0,\"petId\":2,\"petIdex\":0}");
+				game.server.SendJson("{\"proto\":\"PetEvo\",\"guid\":\"00010001-0000-4000-8000-000000000001\",\"evo\":0,\"petId\":2,\"petIdex\":0}");
 				Assert.Contains("Dlg/DlgPetEvo", game.See("叶芽兽的样子有些奇怪"));
 				JsonData done = JsonMapper.ToObject(game.WaitForSent("PetEvoDone"));
 				Assert.Equal(1, (int)done["res"]);

@@ -214,14 +214,15 @@ namespace Game.Tests
 				Assert.Equal(1, ArenaInfo.GetByCups(299).arena);
 				Assert.Equal(2, ArenaInfo.GetByCups(300).arena);
 				// Quests: PvpQuestMgr with a battle quest (type 1) and the super box quest (type 2).
-				game.server.SendJson("{\"proto\":\"PvpQuestMgr\",\"data\":[{\"uid\":10001,\"id\":1,\"dt\":1},{\"uid\":10001,\"id\":2,\"dt\":5}]}");
+				game.server.SendJson("{\"proto\":\"PvpQuestMgr\",\"data\":[{\"uid\":10001,\"id\":1,\"dt\":1},{\"uid\":10001,\"id\":45,\"dt\":5}]}");
 				GameSession.WaitUntil(() => WorldProxy.instance.mainRole.pvpQuestMgr.GetQuestByType(2) != null);
 				game.Do("click " + Fight + "btnTask");
 				string screen = game.See("PvpQuest_Item(Clone)");
 				Assert.Contains("PvpQuest_DailyGift(Clone)", screen);
 				Assert.Contains("labSuperBoxProg  label \"5/5\"", screen);
+				Assert.Contains("sprSuperBox  sprite \"chest3\"", screen);
 				game.Do("click Dlg/DlgPvp_Quest/btnSuperBox");
-				Assert.Equal(2, (int)JsonMapper.ToObject(game.WaitForSent("PvpQuest_Complete"))["qid"]);
+				Assert.Equal(45, (int)JsonMapper.ToObject(game.WaitForSent("PvpQuest_Complete"))["qid"]);
 				game.Do("click Dlg/DlgPvp_Quest/btnBack");
 				// Top list: toplist for now and for last season.
 				game.Do("click " + Fight + "btnToplist");
