@@ -80,12 +80,7 @@ public class UIButton : UIButtonColor
 	/// collider on its object is on (one that the code switched off lets no tap through).</summary>
 	public bool isEnabled
 	{
-		get
-		{
-			Collider col = GetComponent<Collider>();
-			Collider2D col2 = GetComponent<Collider2D>();
-			return enabled && mIsEnabled && (col == null || col.enabled) && (col2 == null || col2.enabled);
-		}
+		get { return enabled && mIsEnabled && GameLoop.TapReaches(gameObject); }
 		set
 		{
 			if (mIsEnabled == value) return;

@@ -83,10 +83,7 @@ namespace UnityEngine
                     {
                         GameObject go = FindTarget(rest);
                         if (go == null) return "not found: " + rest + "\n";
-                        // A tap reaches only an object whose collider is on; one with no collider takes it as before.
-                        Collider col = go.GetComponent<Collider>();
-                        Collider2D col2 = go.GetComponent<Collider2D>();
-                        if ((col != null && !col.enabled) || (col2 != null && !col2.enabled)) return "collider off: " + rest + "\n";
+                        if (!TapReaches(go)) return "collider off: " + rest + "\n";
                         go.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
                         if (go.activeInHierarchy) go.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);
                         if (go.activeInHierarchy) go.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
@@ -133,6 +130,14 @@ namespace UnityEngine
                 default:
                     return "unknown command: " + cmd + " (tree, click PATH, type PATH TEXT, submit PATH, key NAME..., wait SECONDS, quit)\n";
             }
+        }
+
+        /// Whether a tap reaches the object: no collider on it is switched off (one with no collider takes taps as before).
+        public static bool TapReaches(GameObject go)
+        {
+            Collider col = go.GetComponent<Collider>();
+            Collider2D col2 = go.GetComponent<Collider2D>();
+            return (col == null || col.enabled) && (col2 == null || col2.enabled);
         }
 
         static GameObject FindTarget(string path)

@@ -205,7 +205,7 @@ namespace Game.Tests
 		{
 			using (GameSession game = new GameSession())
 			{
-				int serial = StartFight(game);
+				StartFight(game);
 				game.Do("click " + Panel + "btnPet");
 				Assert.NotNull(game.WaitForSent("OnBtnChangePet"));
 				game.server.SendJson("{\"proto\":\"BtnChangePetResp\",\"resp\":0,\"msg\":\"\"}");
@@ -264,7 +264,7 @@ namespace Game.Tests
 		{
 			using (GameSession game = new GameSession())
 			{
-				int serial = StartFight(game);
+				StartFight(game);
 				game.server.SendJson("{\"proto\":\"FighterStateChanged\",\"num\":2}");
 				game.server.SendJson("{\"proto\":\"FightRoundBegin\",\"num\":1}");
 				game.server.SendJson(Nodes("[" + Node("DeltaHp", 0, 0, 300, "{\"CurHp\":0}") + "]"));
