@@ -6,15 +6,17 @@ public class DlgLoadingMap : MonoBehaviour {
 	public UIProgressBar bar;
 
 	/// <summary>
-	/// Holds the most recently started instance so the static Step and Hide can reach it without a
-	/// reference.
+	/// Holds the most recently shown instance so the static Step and Hide can reach it without a
+	/// reference, even before its Start has run.
 	/// </summary>
 	static DlgLoadingMap cs;
 
 	void Start()
 	{
-		cs = this;
-		bar.value = 0;
+		if( cs != this ) {
+			cs = this;
+			bar.value = 0;
+		}
 	}
 
 	void OnDestroy()
@@ -54,6 +56,8 @@ public class DlgLoadingMap : MonoBehaviour {
 		GameObject go = DlgUtil.ShowDlg( "Dlg/DlgLoadingMap", true );
 		DlgLoadingMap ins = go.GetComponent<DlgLoadingMap>();
 		ins.labTips.text = tips;
+		ins.bar.value = 0;
+		cs = ins;
 
 		return ins;
 	}
