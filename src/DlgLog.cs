@@ -169,7 +169,9 @@ public class DlgLog : MonoBehaviour
         List<PokeMon.Quest> listQuests = PokeMon.WorldProxy.instance.mainRole.questMgr.GetCurQuests();
         foreach (PokeMon.Quest quest in listQuests)
         {
-            // Unlike the instance Show, this loop reads quest.info without a null check.
+            // Like the instance Show, quests without info or with a positive hide flag are skipped.
+            if (quest.info == null)
+                continue;
             if (quest.info.hide > 0)
                 continue;
             bHasVisble = true;
