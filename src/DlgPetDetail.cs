@@ -41,6 +41,7 @@ public class DlgPetDetail : MonitorBase {
 				if(pet == curPet)
 				{
 					t.value = true;
+					petIdx = count;
 				}
 				t.onChange.Add(new EventDelegate(OnPetChanged));
 				t.gameObject.SetActive(pet != null);
@@ -71,6 +72,8 @@ public class DlgPetDetail : MonitorBase {
 	void OnPetData(WorldEvent oneEvent)
 	{
 		Debug.Log ("OnPetData");
+		if (showForWhat == 3)
+			return;
 		// Reloads the pet in the selected slot whenever pet data changes.
 		SetPet (WorldProxy.instance.mainRole.petMgr.bag [petIdx]);
 	}
