@@ -130,14 +130,14 @@ public class DlgPvp_ActivityInfo:MonoBehaviour {
 				Debug.Log("InvalidItemId "+(win*2-2)+", "+info.awards[win*2-2]);
 			}
 			
-			// Ids under 10 are chest colours. frame_color[itemId-2] works only for ids 2 to 5; any
-			// other id would index outside the four frames.
+			// Ids under 10 are chest colours. Ids 2 to 5 use frame_color[itemId-2]; any other id
+			// uses the first frame.
 			if( itemId<10 ){				
 				PvpBoxInfo cbInfo = PvpBoxInfo.GetInfo(
 					WorldProxy.instance.mainRole.pvpData.GetCurArenaBox(itemId));
 				sprCurrency.spriteName = "chest"+itemId;
 				if(sprFrame!=null)
-					sprFrame.spriteName = frame_color[itemId-2]+"frame";							
+					sprFrame.spriteName = frame_color[(itemId>=2 && itemId<=5) ? itemId-2 : 0]+"frame";							
 			}else if(itemId>100 && itemId < 99999){ //贴纸
 				int color_idx = 0;
 				Debug.Log("itemId="+itemId);
