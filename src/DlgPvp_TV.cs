@@ -29,6 +29,8 @@ public class DlgPvp_TV : MonitorBase
 
     public int curArena = 1;
 
+    private Coroutine buildRoutine;
+
     private void Start()
     {
         cs = this;
@@ -53,6 +55,11 @@ public class DlgPvp_TV : MonitorBase
     {
         // Title uses every third arena entry, so arena 2 shows the name of entry 6.
         labTitle.text = ArenaInfo.GetInfo(curArena * 3).GetName();
+        if (buildRoutine != null)
+        {
+            StopCoroutine(buildRoutine);
+            buildRoutine = null;
+        }
         NGUITools.DestroyChildren(list.transform);
         if (!WorldProxy.instance.arenaRecordList.ContainsKey(curArena) || WorldProxy.instance.arenaRecordList[curArena].Count == 0)
         {
@@ -100,7 +107,11 @@ public class DlgPvp_TV : MonitorBase
 
     private void OnRecordList(WorldEvent oneEvent = null)
     {
-        StartCoroutine(BuildRecordList());
+        if (buildRoutine != null)
+        {
+            StopCoroutine(buildRoutine);
+        }
+        buildRoutine = StartCoroutine(BuildRecordList());
     }
 
     private IEnumerator BuildRecordList()
