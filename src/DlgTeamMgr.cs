@@ -183,10 +183,12 @@ public class DlgTeamMgr : MonoBehaviour
     /// </summary>
     void OnBtnAdd()
     {
+        if (curPet == null)
+            return;
+
         WorldProxy.instance.mainRole.teamMgr.TogglePetInTeam(curPet.guid, curTeam);
 
-        // curPet is null after this branch, so RefreshBtnAdd below dereferences it only when the
-        // pet stayed in the team.
+        // curPet is cleared when the pet left the team, so RefreshBtnAdd below offers adding.
         if (!WorldProxy.instance.mainRole.teamMgr.FindById(curTeam).pets.Contains(curPet.guid))
         {
             curPet = null;
@@ -278,7 +280,7 @@ public class DlgTeamMgr : MonoBehaviour
             team = teamMgr.InitTeam(curTeam);
         }
 
-        if (team.pets.Contains(curPet.guid))
+        if (curPet != null && team.pets.Contains(curPet.guid))
         {
             labBtnAdd.text = StrInfo.GetVal("移出队伍");
         }
@@ -374,6 +376,7 @@ public class DlgTeamMgr : MonoBehaviour
         curTeam = t;
         labTeamId.text = string.Format(StrInfo.GetVal("队伍{0}"), t);
         curPet = null;
+        goSwap.gameObject.SetActive(false);
         RefreshTeam();
         RefreshBox();
     }
