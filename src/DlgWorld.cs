@@ -35,6 +35,7 @@ public class DlgWorld : MonoBehaviour {
     float curScale = 1f;
     string location;
     float camRate = 1f;
+    RenderTexture rt;
     // Use this for initialization
     void Start() {
         // The map loads in ShowWorldMap; until it finishes goWorldMap is null, and the tap, drag
@@ -167,7 +168,10 @@ public class DlgWorld : MonoBehaviour {
             prefab = ab.LoadAsset < GameObject>("worldmap");
         }
 
-        prefab = Resources.Load("worldmap") as GameObject;
+        if (prefab == null)
+        {
+            prefab = Resources.Load("worldmap") as GameObject;
+        }
         if(prefab!=null){
             goWorldMap=GameObject.Instantiate(prefab) as GameObject;
             if (ab != null)
@@ -191,7 +195,7 @@ public class DlgWorld : MonoBehaviour {
 
             Debug.Log("rt size =" + Convert.ToInt32(720 * camRate) + "," + Convert.ToInt32(1280 * camRate));
 
-            RenderTexture rt = new RenderTexture(Convert.ToInt32(720 * camRate), Convert.ToInt32(1280 * camRate), 32);
+            rt = new RenderTexture(Convert.ToInt32(720 * camRate), Convert.ToInt32(1280 * camRate), 32);
             camMap.targetTexture = rt;
             texMap.mainTexture = rt;
             texMap.width = rt.width;
@@ -366,6 +370,12 @@ public class DlgWorld : MonoBehaviour {
     void OnDestroy()
     {
         MapMonitor.EnableMap(true);
+        if (rt != null)
+        {
+            rt.Release();
+            Destroy(rt);
+            rt = null;
+        }
     }
     
 	// Update is called once per frame

@@ -45,6 +45,8 @@ namespace UnityEngine
         public int depth;
         public RenderTexture(int width, int height, int depth) { m_width = width; m_height = height; this.depth = depth; }
         public RenderTexture(int width, int height, int depth, RenderTextureFormat format) : this(width, height, depth) { this.format = format; }
+        /// <summary>No GPU memory is held here, so there is nothing to free.</summary>
+        public void Release() { }
     }
 
     public class Sprite : Object
