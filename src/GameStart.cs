@@ -219,6 +219,10 @@ public class GameStart : MonoBehaviour {
 			if(!string.IsNullOrEmpty(w.error)) {
 				Debug.Log(w.error);
 				Debug.Log("Try again");
+				if(retry == 2) {
+					DlgBusy.Hide();
+					DlgMsg.Show(StrInfo.GetFormatVal("登录失败"), 10f, DlgLogin.Show);
+				}
 			} else {
 				if(Application.isEditor) {
 					Debug.Log(w.text);
@@ -233,9 +237,11 @@ public class GameStart : MonoBehaviour {
 						PlayerPrefs.SetString("pt", pt);
 						PlayerPrefs.Save();
 					} else {
+						DlgBusy.Hide();
 						DlgMsg.Show(ret.res, 10f, DlgLogin.Show);
 					}
 				} catch(Exception e) {
+					DlgBusy.Hide();
 					DlgMsg.Show(StrInfo.GetFormatVal("登录失败"), 10f, DlgLogin.Show);
 				}
 				break;
@@ -261,11 +267,14 @@ public class GameStart : MonoBehaviour {
 
 		if(!string.IsNullOrEmpty(w.error)) {
 			Debug.Log(w.error);
+			DlgBusy.Hide();
+			DlgMsg.Show(StrInfo.GetFormatVal("登录失败"), 10f, DlgLogin.Show);
 		} else {
 			UserBaseInfo.instance = JsonMapper.ToObject<UserBaseInfo>(w.text);
 			if(UserBaseInfo.instance.res == "OK") {
 				StartCoroutine(DoGetServerList(UserBaseInfo.instance));
 			} else {
+				DlgBusy.Hide();
 				DlgMsg.Show(UserBaseInfo.instance.res, 10f, DlgLogin.Show);
 			}
 		}
@@ -283,6 +292,7 @@ public class GameStart : MonoBehaviour {
 		if(!string.IsNullOrEmpty(w.error)) {
 			Debug.Log(w.error);
 			DlgBusy.Hide();
+			DlgMsg.Show(StrInfo.GetFormatVal("登录失败"), 10f, DlgLogin.Show);
 		}else {
 			if(Application.isEditor) {
 				Debug.Log(w.text);
@@ -299,7 +309,7 @@ public class GameStart : MonoBehaviour {
 
 	IEnumerator DoCheckVersion() {
 		yield return null;
-		int compareGameVer = string.Compare (ServerListMgr.instance.game_ver, ResMgr.ver_game);
+		int compareGameVer = CompareVersion (ServerListMgr.instance.game_ver, ResMgr.ver_game);
 		if (compareGameVer > 0) {
 			DlgBusy.Hide ();
 			Debug.Log ("客户端版本太旧");
@@ -324,6 +334,19 @@ public class GameStart : MonoBehaviour {
 				DlgLoadStaticData.Show();
 			}
 		}
+	}
+
+	private static int CompareVersion(string a, string b) {
+		string[] pa = (a ?? string.Empty).Split('.');
+		string[] pb = (b ?? string.Empty).Split('.');
+		for(int i=0; i<Math.Max(pa.Length, pb.Length); i++) {
+			string sa = i < pa.Length ? pa[i] : "0";
+			string sb = i < pb.Length ? pb[i] : "0";
+			int na, nb;
+			int c = (int.TryParse(sa, out na) && int.TryParse(sb, out nb)) ? na.CompareTo(nb) : string.Compare(sa, sb);
+			if(c != 0) return c;
+		}
+		return 0;
 	}
 
 	void OnMsgBoxNeedUpdateReturn() {

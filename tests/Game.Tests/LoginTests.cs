@@ -77,6 +77,7 @@ namespace Game.Tests
 				string screen = game.See("Dlg/DlgMsg");
 				Assert.Contains("密码错误！", screen);
 				Assert.DoesNotContain("Dlg/DlgLogin", screen);
+				Assert.DoesNotContain("DlgBusy", screen);
 				game.Do("click Dlg/DlgMsg/btnOK");
 				screen = game.See("Dlg/DlgLogin");
 				Assert.DoesNotContain("Dlg/DlgMsg", screen);
