@@ -41,7 +41,7 @@ public class MapObjMonitor : MonoBehaviour {
 			// The child shows only while the owner's state is 0; a MeshRenderer must exist below
 			// it or this throws.
 			childObj.SetActive (owner.state == 0);
-			childObj.GetComponentInChildren<MeshRenderer>().sortingLayerName = "sl-role2";
+			childObj.GetComponentInChildren<MeshRenderer>(true).sortingLayerName = "sl-role2";
 		}
 	}
 }
