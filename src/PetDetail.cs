@@ -146,7 +146,8 @@ public class PetDetail : MonoBehaviour
 	void OnTapShine()
 	{
 		curPet.sg = 1 - curPet.sg;
-		SetPet(curPet);
+		goShine.SetActive(curPet.sg > 0);
+		sprPet.GetComponent<PetAniOnUI>().SetPet(curPet, 200);
 	}
 
 	void OnTapPetSex()
@@ -154,7 +155,9 @@ public class PetDetail : MonoBehaviour
 		if(curPet.info.non_sex == 0)
 		{
 			curPet.sex = 1 - curPet.sex;
-			SetPet(curPet);
+			sprSex.spriteName = petSexSprite[curPet.sex];
+			sprSex.MakePixelPerfect();
+			sprPet.GetComponent<PetAniOnUI>().SetPet(curPet, 200);
 		}
 	}
 
