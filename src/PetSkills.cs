@@ -51,8 +51,8 @@ public class PetSkills : MonoBehaviour
 			transform.localPosition = new Vector3(0, 40, 0);
 		}
 		btnForget.gameObject.SetActive(!bForFight && skToLearn == 0);
-		// Entries past the pet's move count are not cleared, so a reused panel keeps earlier ids
-		// in those slots.
+		// Entries past the pet's move count are cleared, so a reused panel keeps no earlier ids.
+		System.Array.Clear(arrSkId, 0, arrSkId.Length);
 		for (int i = 0; i < pet.skills.Length; ++i)
 		{
 			arrSkId[i] = pet.skills[i];
@@ -62,11 +62,11 @@ public class PetSkills : MonoBehaviour
 			arrSkId[4] = skToLearn;
 		}
 		curPet = pet;
-		// Rows are built only on the first call; the row count and container offset are fixed
-		// then, so later calls with a different skToLearn keep the first layout.
+		// Rows are built only on the first call; the fifth row is shown only while a move is
+		// being learned.
 		if (skills == null)
 		{
-			skills = new PetSkillInDlgPetDetail[skToLearn > 0 ? 5 : 4];
+			skills = new PetSkillInDlgPetDetail[5];
 			if (!bForFight)
 			{
 				skillContainer.transform.localPosition += new Vector3(0, -100, 0);
@@ -83,7 +83,8 @@ public class PetSkills : MonoBehaviour
 				skills[i] = skillObj.GetComponent<PetSkillInDlgPetDetail>();
 			}
 		}
-		for (int i = 0; i < skills.Length; ++i)
+		skills[4].gameObject.SetActive(skToLearn > 0);
+		for (int i = 0; i < (skToLearn > 0 ? 5 : 4); ++i)
 		{
 			skills[i].SetPetSkill(this, i, bForFight);
 		}
@@ -161,7 +162,7 @@ public class PetSkills : MonoBehaviour
 	void OnConfirmForgetSkill(object paramObj)
 	{
 		RemovePetSkill(curPet, arrSkId[curIdx]);
-		ShowSkillInfo(0);
+		SetPet(curPet, selCallback);
 	}
 
 	/// <summary>

@@ -150,6 +150,8 @@ namespace Game.Tests
 				JsonData req = JsonMapper.ToObject(game.WaitForSent("RemovePetSkill"));
 				Assert.Equal(PetJobs.Pet2, (string)req["pet"]);
 				Assert.Equal(10, (int)req["skill"]);
+				// the list drops the move at once, so it can't be forgotten twice
+				Assert.DoesNotContain("labSkillName  label \"抓\"", GameLoop.Tree());
 				// The server's answer: 火尾狐 without 抓; the card stays on it, not on the first pet.
 				game.server.SendJson(PetData1.Replace(PetJobs.Pet1, PetJobs.Pet2).Replace("\"id\":1,", "\"id\":4,").Replace("\"sk0\":33,\"pp0\":35,\"pm0\":35,\"sk1\":45,\"pp1\":40,\"pm1\":40", "\"sk0\":45,\"pp0\":40,\"pm0\":40,\"sk1\":0,\"pp1\":0,\"pm1\":0"));
 				GameSession.WaitUntil(() => !GameLoop.Tree().Contains("labSkillName  label \"抓\""));
