@@ -173,7 +173,7 @@ namespace PokeMon
                 value = (value * ((ulong)chars.Length)) + ((ulong)numArray[j]);
             }
             Console.WriteLine("value = {0}", value);
-            string str = Convert.ToString((long)value, 0x10);
+            string str = Convert.ToString((long)value, 0x10).PadLeft(12, '0');
             Console.WriteLine("res = {0}", str);
             return str;
         }
