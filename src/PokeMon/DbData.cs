@@ -402,7 +402,7 @@ namespace PokeMon
         {
             // Single quotes in title and content become double quotes before escaping, so quotes
             // are changed in the stored mail. The attachment is only escaped.
-            return String.Format("insert into mail set guid='{0}',uid={1},title='{2}',content='{3}',attachement='{4}',dt={5}", 
+            return String.Format("insert into mail set guid='{0}',uid={1},title='{2}',content='{3}',attachment='{4}',dt={5}", 
                 guid, uid, SqlText.Escape(this.title.Replace("'", "\"")), SqlText.Escape(this.content.Replace("'", "\"")), SqlText.Escape(this.attachment), dt);
         }
 
