@@ -29,10 +29,19 @@ namespace PokeMon
 
         public void ProcessTasks()
         {
-            while (this.doneTasks.Count > 0)
+            while (true)
             {
-                this.doneTasks[0].callback(this.doneTasks[0]);
-                this.doneTasks.RemoveAt(0);
+                DownloadInfo task;
+                lock (this.doneTasks)
+                {
+                    if (this.doneTasks.Count == 0)
+                    {
+                        break;
+                    }
+                    task = this.doneTasks[0];
+                    this.doneTasks.RemoveAt(0);
+                }
+                task.callback(task);
             }
         }
 
@@ -69,7 +78,10 @@ namespace PokeMon
                     Console.WriteLine("Are you behind a firewall?  If so, go through the proxy server.");
                 }
                 userState.result = DownErrCode.BeginAsyncFail;
-                this.doneTasks.Add(userState);
+                lock (this.doneTasks)
+                {
+                    this.doneTasks.Add(userState);
+                }
             }
             catch (Exception exception2)
             {
@@ -101,6 +113,7 @@ namespace PokeMon
                     {
                         Console.WriteLine("Unzip fail.");
                         Console.WriteLine(exception.Message);
+                        info.result = DownErrCode.CancelOrError;
                     }
                 }
             }
@@ -111,7 +124,10 @@ namespace PokeMon
             }
             try
             {
-                this.doneTasks.Add(info);
+                lock (this.doneTasks)
+                {
+                    this.doneTasks.Add(info);
+                }
             }
             catch (Exception exception2)
             {
