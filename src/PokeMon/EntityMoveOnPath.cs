@@ -194,8 +194,8 @@ namespace PokeMon
 
         /// <summary>
         /// Advances the index after each grid is reached. Forward at the end: mode 1 turns back
-        /// onto the last grid, mode 0 wraps to 0, any other mode pauses. Backward at index 0 or
-        /// below turns forward again.
+        /// toward the grid before the last, mode 0 wraps to 0, any other mode pauses. Backward at
+        /// index 0 or below turns forward again.
         /// </summary>
         public override void OnEntityReachedGrid()
         {
@@ -209,9 +209,14 @@ namespace PokeMon
                     if( loopMode == 1)
                     {
                         forward = !forward;
-                        // The index goes back to the last grid, which is the one just reached, so
-                        // the next arrival steps back from there.
-                        curIdx--;
+                        // The index goes back to the grid before the last one, so the walker turns
+                        // back; a path of two grids or fewer simply restarts from index 0.
+                        curIdx -= 2;
+                        if (curIdx <= 0)
+                        {
+                            forward = true;
+                            curIdx = 0;
+                        }
                     }
                     else if (loopMode == 0)
                     {
