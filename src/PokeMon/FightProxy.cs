@@ -356,8 +356,8 @@ namespace PokeMon
             {
                 foreach (FighterProxy fighter in fighters)
                 {
-                    // This loop stops at slot 4, unlike the 0-5 range in RefreshPetsAndBuff.
-                    for (int j = 0; j < 5; j++)
+                    // This loop checks slots 0-5, the same range as in RefreshPetsAndBuff.
+                    for (int j = 0; j < 6; j++)
                     {
                         PetData curData = fighter.team.GetByIdx(j);
                         if (curData != null && curData.guid == newData.guid)
