@@ -19,9 +19,8 @@ namespace PokeMon
         public virtual void FromJsonData(JsonData jData)
         {
             uid = (int)jData["uid"];
-            // Read from "id" but written as "guid" by ToJsonData, so a round trip through these
-            // two methods does not find the guid.
-            guid = (string)jData["id"];
+            // Read from "guid" as written by ToJsonData; "id" is still accepted when "guid" is absent.
+            guid = jData.Keys.Contains("guid") ? (string)jData["guid"] : (string)jData["id"];
             dt = (int)jData["dt"];
         }
         public virtual JsonData ToJsonData()

@@ -217,6 +217,9 @@ namespace Game.Tests
 				game.server.SendJson("{\"proto\":\"ShowUI\",\"ui\":\"DlgMail\"}");
 				game.See("Dlg/DlgMail");
 				Assert.Equal("奖励", WorldProxy.instance.mainRole.mailMgr.table["m1"].title);
+				// a Mail packet replaces the record kept under the same id
+				game.server.SendJson("{\"proto\":\"Mail\",\"data\":{\"id\":\"m1\",\"uid\":1,\"dt\":0,\"title\":\"奖励\",\"content\":\"给你\",\"attachment\":\"\",\"state\":1}}");
+				GameSession.WaitUntil(() => WorldProxy.instance.mainRole.mailMgr.table["m1"].state == 1);
 				game.Do("click Dlg/DlgMail/btnGet");
 				game.Do("click Dlg/DlgMail/btnBack");
 				GameLoop.Step();
