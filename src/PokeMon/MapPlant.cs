@@ -72,7 +72,7 @@ namespace PokeMon
                 if (w % 10 > 0) opCnt ++;
                 w /= 10;
             }
-            int harvest = (info.c[0] + info.c[1]) * (opCnt - 1) + MyRandom.Rand(info.c[1] - info.c[1]);
+            int harvest = (info.c[0] + info.c[1]) * (opCnt - 1) + MyRandom.Rand(info.c[1] - info.c[0]);
             // e.g. c={4,8} with 3 care steps gives 12*2/4+4 = 10 before the random term.
             harvest /= 4;
             harvest += info.c[0];
