@@ -236,6 +236,8 @@ namespace PokeMon
                 history.dt = Timer.TimestampNow();
                 PetHistorySub item = new PetHistorySub();
                 item.idex = pet.info.idex;
+                item.sex = pet.sex;
+                item.shiny = pet.sg;
                 if ((this.GetOwner() != null) && (pet.cx == this.GetOwner().GetUID()))
                 {
                     item.map_id = mapId;
