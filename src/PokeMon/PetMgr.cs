@@ -267,11 +267,16 @@ namespace PokeMon
 					return;
 				}
 
+				if(newPos != d.pos && boxs[boxIdx2].ContainsKey(newPos))
+				{
+					return;
+				}
+
 				boxs[boxIdx1].Remove(d.pos);
 				d.pos = newPos;
 				boxs[boxIdx2].Add(d.pos, d);
-				// Leaving the bag closes the gap so bag keys stay contiguous from 0.
-				if(boxIdx1 == 0)
+				// Leaving or entering the bag renumbers it so bag keys stay contiguous from 0.
+				if(boxIdx1 == 0 || boxIdx2 == 0)
 				{
 					SortBag();
 				}
