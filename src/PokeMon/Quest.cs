@@ -257,7 +257,8 @@ public class QuestMgr : RoleObjDataMgr<Quest>
             // Main-story quests are marked for monitoring as soon as they are created.
             if (quest.info.IsMainStory())
                 quest.propMgr.SetProp("Monitor", 1);
-            curQuests.Add(quest.id, quest);
+            if (newState < TimestampDone)
+                curQuests.Add(quest.id, quest);
 
             AddData(quest);
 
@@ -269,6 +270,7 @@ public class QuestMgr : RoleObjDataMgr<Quest>
             if (newState == 0 && quest.info.recycle > 0)   // 循环的quest做过一次, 可以删除其中进度记录了
             {
                 RemoveData(quest);
+                curQuests.Remove(questId);
                 return SetQuestState(questId, newState, questNpc);
             }
             return false;
