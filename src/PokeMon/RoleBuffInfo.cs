@@ -118,8 +118,8 @@ namespace PokeMon
 
             buff.uid = GetOwner().GetUID();
 
-            // dt stores the starting point for the mode: a time, a step count or a map id. Modes 3
-            // and 4 leave dt at 0 here.
+            // dt stores the starting point for the mode: a time, a step count, a map id or a play
+            // time.
             switch (buff.info.mode)
             {
                 case 0:
@@ -131,6 +131,12 @@ namespace PokeMon
                 case 2:
                     // 记录其角色的地图id到buff中
                     buff.dt = ownerRole.GetMapId();
+                    break;
+                case 3:
+                    buff.dt = Timer.TimestampNow();
+                    break;
+                case 4:
+                    buff.dt = ownerRole.GetPlayTime();
                     break;
             }
 
