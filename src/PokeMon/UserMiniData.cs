@@ -56,7 +56,11 @@ namespace PokeMon
 
 		public static bool operator == (EntityIdData left, EntityIdData right)
 		{
-			// Throws when either side is null, because both operands are dereferenced.
+			// Two nulls are equal; a null never equals a non-null id.
+			if(object.ReferenceEquals(left, right))
+				return true;
+			if(object.ReferenceEquals(left, null) || object.ReferenceEquals(right, null))
+				return false;
 			return (left.eType == right.eType &&
 		        	left.serial == right.serial);
 		}
