@@ -204,10 +204,11 @@ public class UIMapInteractive: LuaBehaviour
 	}
 
 	void TweenShow() {
-		// Does nothing when no button was set or the panel is already shown, so the tween does not
-		// replay.
-		if (visibleBtns > 0 && curVisible == false) {
+		// Does nothing when no button was set; when the panel is already shown only the button
+		// count is refreshed, so the tween does not replay.
+		if (visibleBtns > 0)
 			SetBtnCount(visibleBtns);
+		if (visibleBtns > 0 && curVisible == false) {
 			tp.enabled = true;
 			tp.PlayForward();
 			curVisible = true;
