@@ -70,7 +70,7 @@ public class DlgPvpArenaDetail : MonoBehaviour
 
     public static void Show(ArenaInfo arenaInfo)
     {
-        GameObject gameObject = DlgUtil.ShowDlg("Dlg/DlgPvpArenaDetail");
-        gameObject.GetComponent<DlgPvpArenaDetail>().myArena = arenaInfo;
+        GameObject go = DlgUtil.ShowDlg("Dlg/DlgPvpArenaDetail");
+        go.GetComponent<DlgPvpArenaDetail>().myArena = arenaInfo;
     }
 }

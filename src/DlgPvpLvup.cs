@@ -40,7 +40,7 @@ public class DlgPvpLvup : MonoBehaviour
 
     public static void Show(JsonData json)
     {
-        GameObject gameObject = DlgUtil.ShowDlg("Dlg/DlgPvpLevelUp");
-        gameObject.GetComponent<DlgPvpLvup>().json = json;
+        GameObject go = DlgUtil.ShowDlg("Dlg/DlgPvpLevelUp");
+        go.GetComponent<DlgPvpLvup>().json = json;
     }
 }

@@ -100,7 +100,7 @@ public class DlgPvpSearch : MonitorBase
 
     public static void Show(int activityId)
     {
-        GameObject gameObject = DlgUtil.ShowDlg("Dlg/DlgPvpSearch");
-        gameObject.GetComponent<DlgPvpSearch>().SetActivityId(activityId);
+        GameObject go = DlgUtil.ShowDlg("Dlg/DlgPvpSearch");
+        go.GetComponent<DlgPvpSearch>().SetActivityId(activityId);
     }
 }

@@ -59,7 +59,7 @@ public class DlgPvp_VS : MonoBehaviour
 
     public static void Show(FightProxy fight)
     {
-        GameObject gameObject = DlgUtil.ShowDlg("Dlg/DlgPvp_VS");
-        gameObject.GetComponent<DlgPvp_VS>().fight = fight;
+        GameObject go = DlgUtil.ShowDlg("Dlg/DlgPvp_VS");
+        go.GetComponent<DlgPvp_VS>().fight = fight;
     }
 }

@@ -70,8 +70,8 @@ public class DlgRename : MonoBehaviour
 
     public static void ShowRename(JsonData json, DelegateObjParam callback = null)
     {
-        GameObject gameObject = DlgUtil.ShowDlg("Dlg/DlgRename");
-        gameObject.GetComponent<DlgRename>().Init(json);
-        gameObject.GetComponent<DlgRename>().callback = callback;
+        GameObject go = DlgUtil.ShowDlg("Dlg/DlgRename");
+        go.GetComponent<DlgRename>().Init(json);
+        go.GetComponent<DlgRename>().callback = callback;
     }
 }

@@ -95,8 +95,8 @@ public class DlgRoleCard : MonitorBase
 
     public static GameObject Show(int roleId)
     {
-        GameObject gameObject = DlgUtil.ShowDlg("Dlg/DlgRoleCard");
-        gameObject.GetComponent<DlgRoleCard>().SetRoleCard(roleId);
-        return gameObject;
+        GameObject go = DlgUtil.ShowDlg("Dlg/DlgRoleCard");
+        go.GetComponent<DlgRoleCard>().SetRoleCard(roleId);
+        return go;
     }
 }

@@ -27,28 +27,28 @@ public class DlgSelSkillToForget : MonoBehaviour
     private void Start()
     {
         // In a fight, the pet detail panel is skipped and the fight background is dimmed instead.
-        bool flag = WorldProxy.instance.curFight != null;
-        bgNormal.SetActive(!flag);
-        bgFight.SetActive(flag);
+        bool inFight = WorldProxy.instance.curFight != null;
+        bgNormal.SetActive(!inFight);
+        bgFight.SetActive(inFight);
         btnBack.onClick.Add(new EventDelegate(OnBtnBack));
-        if (flag)
+        if (inFight)
         {
             bgFight.GetComponent<UIWidget>().alpha = 0.2f;
         }
         else
         {
-            GameObject gameObject = (GameObject)Object.Instantiate(Resources.Load("Dlg/prefab/PetDetailInfo"));
-            gameObject.transform.parent = base.transform;
-            gameObject.transform.localScale = Vector3.one;
-            gameObject.transform.localPosition = Vector3.zero;
+            GameObject goDetail = (GameObject)Object.Instantiate(Resources.Load("Dlg/prefab/PetDetailInfo"));
+            goDetail.transform.parent = base.transform;
+            goDetail.transform.localScale = Vector3.one;
+            goDetail.transform.localPosition = Vector3.zero;
             // SetData runs from Show before Start, so myPet is ready here.
-            gameObject.GetComponent<PetDetail>().SetPet(myPet);
+            goDetail.GetComponent<PetDetail>().SetPet(myPet);
         }
-        GameObject gameObject2 = (GameObject)Object.Instantiate(Resources.Load("Dlg/prefab/PetSkills"));
-        gameObject2.transform.parent = base.transform;
-        gameObject2.transform.localScale = Vector3.one;
-        gameObject2.transform.localPosition = Vector3.zero;
-        gameObject2.GetComponent<PetSkills>().SetPet(myPet, OnSelSkill, skillIdToLearn);
+        GameObject goSkills = (GameObject)Object.Instantiate(Resources.Load("Dlg/prefab/PetSkills"));
+        goSkills.transform.parent = base.transform;
+        goSkills.transform.localScale = Vector3.one;
+        goSkills.transform.localPosition = Vector3.zero;
+        goSkills.GetComponent<PetSkills>().SetPet(myPet, OnSelSkill, skillIdToLearn);
     }
 
     private void OnBtnBack()
@@ -91,7 +91,7 @@ public class DlgSelSkillToForget : MonoBehaviour
 
     public static void Show(PetData pet, int newSkillId, DelegateReplaceSkill callback, object callbackParam)
     {
-        GameObject gameObject = DlgUtil.ShowDlg("Dlg/DlgSelSkillToForget", true);
-        gameObject.GetComponent<DlgSelSkillToForget>().SetData(pet, newSkillId, callback, callbackParam);
+        GameObject go = DlgUtil.ShowDlg("Dlg/DlgSelSkillToForget", true);
+        go.GetComponent<DlgSelSkillToForget>().SetData(pet, newSkillId, callback, callbackParam);
     }
 }
