@@ -139,9 +139,9 @@ public class BadgeInBox : MonoBehaviour
 		go.transform.localPosition = new Vector3 ((-225+cnt%4*150), (128-cnt/4*256));			//每行4个，决定了当前的徽章的位置，越界是调整值-225 150 128 256
 	
 
-		BadgeInBox badge1 = go.GetComponent<BadgeInBox> ();										//具体的新徽章
-		badge1.SetBadge (badge, callback);														//更新myBadge
-		return badge1;
+		BadgeInBox badgeInBox = go.GetComponent<BadgeInBox> ();										//具体的新徽章
+		badgeInBox.SetBadge (badge, callback);														//更新myBadge
+		return badgeInBox;
 	}
 
 }
@@ -307,9 +307,9 @@ public class ChatItem : MonitorBase
 				pets = new List<PetData>();
 				for ( int i = 0; i<myChat.attachments.Count; ++i)
 				{
-					PetData pet1 = new PetData();
-					pet1.FromJsonData (myChat.attachments[i]);
-					pets.Add(pet1);
+					PetData pet = new PetData();
+					pet.FromJsonData (myChat.attachments[i]);
+					pets.Add(pet);
 				}
 			}
 

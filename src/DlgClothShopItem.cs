@@ -62,18 +62,18 @@ public class DlgClothShopItem : MonoBehaviour
 			break;
 		case PokeMon.ClothInfo.Part.tag:
 		{
-			var infoColor = PokeMon.NameTagInfo.GetInfo(myId);
-			labName.text = infoColor.GetName();
+			var info = PokeMon.NameTagInfo.GetInfo(myId);
+			labName.text = info.GetName();
 			labColor.text = string.Empty;
-			labPrice.text = infoColor.price.ToString();
+			labPrice.text = info.price.ToString();
 		}
 			break;
 		case PokeMon.ClothInfo.Part.bubble:
 		{
-			var infoColor = PokeMon.BubbleInfo.GetInfo(myId);
-			labName.text = infoColor.GetName();
+			var info = PokeMon.BubbleInfo.GetInfo(myId);
+			labName.text = info.GetName();
 			labColor.text = string.Empty;
-			labPrice.text = infoColor.price.ToString();
+			labPrice.text = info.price.ToString();
 		}
 			break;
 		}

@@ -56,16 +56,16 @@ public class DlgFight_SelItemTarget : MonoBehaviour
 		foreach (PetData pet in WorldProxy.instance.curFight.myFighter.team.pets) {
 			// Rows run down from y=250 in steps of 100, so the third pet sits at y=50. This runs
 			// from Start, after ShowFor has set the item and the selection.
-			PetAsItemTarget pbb = PetAsItemTarget.CreateOne (containerPets, pet, new Vector3 (0, 250 - idx * 100), myItem, new DelegateOnSetUseItemParam (OnTapPet), pet.guid == selPet.guid);
-			petBtns.Add (pbb);
+			PetAsItemTarget petBtn = PetAsItemTarget.CreateOne (containerPets, pet, new Vector3 (0, 250 - idx * 100), myItem, new DelegateOnSetUseItemParam (OnTapPet), pet.guid == selPet.guid);
+			petBtns.Add (petBtn);
 			idx++;
 		}
 	}
 		
 	public void Refresh ()
 	{
-		foreach (PetAsItemTarget pbb in petBtns) {
-			pbb.RefreshState (pbb.myPet == selPet);
+		foreach (PetAsItemTarget petBtn in petBtns) {
+			petBtn.RefreshState (petBtn.myPet == selPet);
 		}
 	}
 		

@@ -75,9 +75,9 @@ public class DlgFriend : MonitorBase {
     int roleid = oneEvent.GetJsonInt("roleid");
     // Rows are named "FriendItem"+roleid by DlgFriendItem.SetRoleId, so a card update refreshes
     // just that row.
-    GameObject card = GameObject.Find("FriendItem" + roleid.ToString());
-    if (card != null)
-      card.SendMessage("Refresh", SendMessageOptions.DontRequireReceiver);
+    GameObject row = GameObject.Find("FriendItem" + roleid.ToString());
+    if (row != null)
+      row.SendMessage("Refresh", SendMessageOptions.DontRequireReceiver);
   }
 
   void OnBtnBack()

@@ -13,21 +13,21 @@ public class DlgHandbook : MonoBehaviour {
     // The "view all" button reuses the region row component in its global mode.
     btnGlobal.GetComponent<HandbookGenItem>().SetGlobal();
 
-    GameObject res = Resources.Load("Dlg/Prefab/HandbookGenItem") as GameObject;
+    GameObject prefab = Resources.Load("Dlg/Prefab/HandbookGenItem") as GameObject;
     int cnt = 0;
     foreach(PokeMon.RegionInfo info in PokeMon.InfoMgr<PokeMon.RegionInfo>.table.Values)
     {
       // Regions with no entries get no row.
       if (info.total <= 0) continue;
-      GameObject tmp = GameObject.Instantiate(res) as GameObject;
-      tmp.transform.parent = listArea.transform;
-      tmp.transform.localScale = Vector3.one;
+      GameObject row = GameObject.Instantiate(prefab) as GameObject;
+      row.transform.parent = listArea.transform;
+      row.transform.localScale = Vector3.one;
       // Rows are spaced 86 apart from y 256: 256, 170, 84 and so on.
-      tmp.transform.localPosition = new Vector3(0, 256 - cnt*86, 0);
+      row.transform.localPosition = new Vector3(0, 256 - cnt*86, 0);
       cnt++;
-      tmp.GetComponent<HandbookGenItem>().SetRegion(info);
+      row.GetComponent<HandbookGenItem>().SetRegion(info);
       // OnTapArea parses the tapped button's name as the region id.
-      tmp.GetComponent<UIButton>().onClick.Add(new EventDelegate(OnTapArea));
+      row.GetComponent<UIButton>().onClick.Add(new EventDelegate(OnTapArea));
     }
 	}
 

@@ -197,18 +197,18 @@ public class DlgLottery : MonoBehaviour
     {
         if (json.Keys.Contains("param"))
         {
-            string[] pss = ((string)json["param"]).Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
-            if (pss.Length > 0)
+            string[] fields = ((string)json["param"]).Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
+            if (fields.Length > 0)
             {
-                maxNum = Convert.ToInt32(pss[0]);
+                maxNum = Convert.ToInt32(fields[0]);
             }
-            if (pss.Length > 1)
+            if (fields.Length > 1)
             {
-                selCnt = Convert.ToInt32(pss[1]);
+                selCnt = Convert.ToInt32(fields[1]);
             }
-            if (pss.Length > 2)
+            if (fields.Length > 2)
             {
-                lotteryType = Convert.ToInt32(pss[2]);
+                lotteryType = Convert.ToInt32(fields[2]);
             }
         }
     }

@@ -247,9 +247,9 @@ public class DlgPetMgr : MonoBehaviour {
     // turning on selects a pet.
     if(UIToggle.current.value) {
       string name = UIToggle.current.name;
-      PetData item = WorldProxy.instance.mainRole.petMgr.Find(name);
+      PetData pet = WorldProxy.instance.mainRole.petMgr.Find(name);
 
-      SetPet(item);
+      SetPet(pet);
     }
   }
 
