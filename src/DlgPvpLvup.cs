@@ -19,11 +19,11 @@ public class DlgPvpLvup : MonoBehaviour
 
     private void Start()
     {
-        int num = (int)json["lv"];
-        labLvNew.text = "Lv." + num;
+        int newLv = (int)json["lv"];
+        labLvNew.text = "Lv." + newLv;
         // Old level is assumed to be exactly one below the new one.
-        labLvOld.text = "Lv." + (num - 1);
-        PvpExpInfo info = PvpExpInfo.GetInfo(num);
+        labLvOld.text = "Lv." + (newLv - 1);
+        PvpExpInfo info = PvpExpInfo.GetInfo(newLv);
         sprBox.spriteName = "chest" + info.box;
         btnBg.onClick.Add(new EventDelegate(OnBtnClose));
     }

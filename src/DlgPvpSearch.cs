@@ -75,8 +75,8 @@ public class DlgPvpSearch : MonitorBase
         TextAsset textAsset = Resources.Load<TextAsset>("tips");
         // Splitting on both CR and LF with empty entries removed gives one tip per line for either
         // line ending.
-        string[] array = textAsset.text.Split(new char[] { '\n', '\r' }, System.StringSplitOptions.RemoveEmptyEntries);
-        string text = array[MyRandom.Rand(array.Length)];
+        string[] tips = textAsset.text.Split(new char[] { '\n', '\r' }, System.StringSplitOptions.RemoveEmptyEntries);
+        string text = tips[MyRandom.Rand(tips.Length)];
         labTips.text = text;
     }
 

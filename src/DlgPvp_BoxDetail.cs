@@ -106,12 +106,12 @@ public class DlgPvp_BoxDetail:MonoBehaviour {
 			if(WorldProxy.instance.mainRole.itemMgr.P<pvpData.slots[mySlot].OpenCost()){
 				DlgMsg.Show(StrInfo.GetFormatVal("零花钱不足！"),5);
 			}else{
-				LitJson.JsonData param2 = new LitJson.JsonData();
-            	param2["slot"] = (int)mySlot;
+				LitJson.JsonData jd = new LitJson.JsonData();
+            	jd["slot"] = (int)mySlot;
             	// gem 1 marks opening with currency instead of waiting for the unlock.
-            	param2["gem"] = (int)1;
+            	jd["gem"] = (int)1;
 
-            	WorldProxy.instance.SendDataToServer("OpenBox", param2);
+            	WorldProxy.instance.SendDataToServer("OpenBox", jd);
             	GameObject.Destroy(gameObject);
 			}	
 		}				

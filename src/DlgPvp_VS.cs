@@ -25,13 +25,13 @@ public class DlgPvp_VS : MonoBehaviour
 
     private void Start()
     {
-        RoleLihuiInDlg inDlg = RoleLihuiInDlg.Create(container[0].transform, 0.64f * Vector3.one, Vector3.zero);
-        inDlg.SetAlpha(0.7f);
-        StartCoroutine(inDlg.RefreshRoleLihui(fight.personList[fight.monitorFightSide].lihui));
+        RoleLihuiInDlg rlSelf = RoleLihuiInDlg.Create(container[0].transform, 0.64f * Vector3.one, Vector3.zero);
+        rlSelf.SetAlpha(0.7f);
+        StartCoroutine(rlSelf.RefreshRoleLihui(fight.personList[fight.monitorFightSide].lihui));
         // Negative x scale mirrors the opponent's portrait to face the player.
-        RoleLihuiInDlg inDlg2 = RoleLihuiInDlg.Create(container[1].transform, new Vector3(-0.64f, 0.64f), Vector3.zero);
-        inDlg2.SetAlpha(0.7f);
-        StartCoroutine(inDlg2.RefreshRoleLihui(fight.personList[1 - fight.monitorFightSide].lihui));
+        RoleLihuiInDlg rlEnemy = RoleLihuiInDlg.Create(container[1].transform, new Vector3(-0.64f, 0.64f), Vector3.zero);
+        rlEnemy.SetAlpha(0.7f);
+        StartCoroutine(rlEnemy.RefreshRoleLihui(fight.personList[1 - fight.monitorFightSide].lihui));
         labName[0].text = fight.personList[fight.monitorFightSide].id.name;
         labName[1].text = fight.personList[1 - fight.monitorFightSide].id.name;
         // Hides the first unused ball slot only, so a team of 4 hides balls0[4]; a team of 6 hides

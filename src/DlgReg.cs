@@ -58,23 +58,23 @@ public class DlgReg : MonoBehaviour
 
     private void OnBtnReg()
     {
-        string text = inputName.value.Trim();
-        string text2 = inputPass.value.Trim();
+        string account = inputName.value.Trim();
+        string password = inputPass.value.Trim();
         // Name and password need at least 4 characters after trimming.
-        if (text.Length <= 3)
+        if (account.Length <= 3)
         {
             Debug.Log("name too short");
             DlgMsg.Show(StrInfo.GetFormatVal("账号太短！至少4个字符。"), 10f);
             return;
         }
-        if (text2.Length <= 3)
+        if (password.Length <= 3)
         {
             Debug.Log("password too short.");
             DlgMsg.Show(StrInfo.GetFormatVal("密码太短！至少4个字符。"), 10f);
             return;
         }
         // Compared after trimming both, so surrounding spaces don't cause a mismatch.
-        if (text2 != inputPass2.value.Trim())
+        if (password != inputPass2.value.Trim())
         {
             Debug.Log("password not match.");
             DlgMsg.Show(StrInfo.GetFormatVal("两次输入的密码不一致！"), 10f);
@@ -84,7 +84,7 @@ public class DlgReg : MonoBehaviour
         // Destroyed before registering, so the form is gone whatever the result.
         Object.Destroy(base.gameObject);
         // Phone number is passed untrimmed, unlike the other fields.
-        GameStart.cs.Register(text, text2, activeCode, inputPhoneNumber.value);
+        GameStart.cs.Register(account, password, activeCode, inputPhoneNumber.value);
     }
 
     private void Update()

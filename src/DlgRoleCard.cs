@@ -76,13 +76,13 @@ public class DlgRoleCard : MonitorBase
         labTujian.text = StrInfo.GetVal("图鉴") + ":";
         labLv.text = roleCard.pvp.lv.ToString();
         labCup.text = StrInfo.GetNumberString(roleCard.pvp.cup);
-        ArenaInfo byCups = ArenaInfo.GetByCups(roleCard.pvp.cup);
+        ArenaInfo arena = ArenaInfo.GetByCups(roleCard.pvp.cup);
         // Arena ids come three to a tier: id 8 gives sub-level 2 of tier 3.
-        int num = 1 + (byCups.id - 1) % 3;
-        int num2 = 1 + (byCups.id - 1) / 3;
-        labArena.text = byCups.GetName();
+        int num = 1 + (arena.id - 1) % 3;
+        int tier = 1 + (arena.id - 1) / 3;
+        labArena.text = arena.GetName();
         // Tier picks the arena texture, matching the per-tier names in the rule list.
-        texArena.mainTexture = Resources.Load<Texture2D>("pvp/battle_sports" + num2);
+        texArena.mainTexture = Resources.Load<Texture2D>("pvp/battle_sports" + tier);
         sprGuild.spriteName = string.Empty;
         labGuild.text = string.Empty;
         NGUITools.DestroyChildren(goIconParent.transform);

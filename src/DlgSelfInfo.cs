@@ -62,16 +62,16 @@ public class DlgSelfInfo : MonoBehaviour
         }
         // "N" formatting adds group separators and two decimals; cutting the last three characters
         // drops the decimal part, e.g. 12345 becomes "12,345.00" then "12,345".
-        string text = mainRole.itemMgr.P.ToString("N");
-        labP.text = text.Substring(0, text.Length - 3);
-        string text2 = mainRole.itemMgr.Y.ToString("N");
-        labY.text = text2.Substring(0, text2.Length - 3);
-        string text3 = mainRole.itemMgr.D.ToString("N");
-        labD.text = text3.Substring(0, text3.Length - 3);
+        string pText = mainRole.itemMgr.P.ToString("N");
+        labP.text = pText.Substring(0, pText.Length - 3);
+        string yText = mainRole.itemMgr.Y.ToString("N");
+        labY.text = yText.Substring(0, yText.Length - 3);
+        string dText = mainRole.itemMgr.D.ToString("N");
+        labD.text = dText.Substring(0, dText.Length - 3);
         labHandbook.text = mainRole.petHistoryMgr.CountMeet.ToString();
         labPvpLv.text = mainRole.pvpData.lv.ToString();
-        string text4 = mainRole.itemMgr.BP.ToString("N");
-        labPvpPt.text = text4.Substring(0, text4.Length - 3);
+        string bpText = mainRole.itemMgr.BP.ToString("N");
+        labPvpPt.text = bpText.Substring(0, bpText.Length - 3);
         // Copies the portrait data through JSON so the preview is a separate object.
         lihuiPreview.FromJsonData(mainRole.lihui.ToJsonData());
         // Created only once so repeated refreshes reuse one portrait.
