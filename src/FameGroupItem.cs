@@ -43,13 +43,13 @@ public class FameGroupItem : MonoBehaviour {
 
             GameObject itemPrefab = Resources.Load("dlg/prefab/fameitem") as GameObject;
             int idx = 0;
-            foreach (FameInfo i in sames)
+            foreach (FameInfo info in sames)
             {
                 GameObject go = GameObject.Instantiate(itemPrefab) as GameObject;
                 go.transform.parent = transform.parent;
                 go.transform.localScale = Vector3.one;
                 go.transform.localPosition = transform.localPosition + new Vector3(0, -100 * ++idx);
-                go.GetComponent<FameItem>().SetFame(i);
+                go.GetComponent<FameItem>().SetFame(info);
                 subItems.Add(go);
             }
         }

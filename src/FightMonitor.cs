@@ -955,18 +955,18 @@ public class FightMonitor: MonitorBase
     void FighterStatChangeEff(int pos,int up)
     {
         string resName = (up>0) ? "StatUp" : "StatDown";
-        var se_lvup = Instantiate(Resources.Load(resName)) as GameObject;
+        var statEff = Instantiate(Resources.Load(resName)) as GameObject;
         if ( pos == fight.monitorFightSide )
         {
-            se_lvup.transform.localPosition = new Vector3(-0.304f, 0.422f, 0);
-            se_lvup.transform.localScale = new Vector3(0.21f, 0.21f, 0.18f);
+            statEff.transform.localPosition = new Vector3(-0.304f, 0.422f, 0);
+            statEff.transform.localScale = new Vector3(0.21f, 0.21f, 0.18f);
         }
         else
         {
-            se_lvup.transform.localPosition = new Vector3(0.346f, 0.67f, 0);
-            se_lvup.transform.localScale = new Vector3(0.15f, 0.15f, 0.13f);
+            statEff.transform.localPosition = new Vector3(0.346f, 0.67f, 0);
+            statEff.transform.localScale = new Vector3(0.15f, 0.15f, 0.13f);
         }
-        GameObject.Destroy(se_lvup, 1.5f);
+        GameObject.Destroy(statEff, 1.5f);
         ResMgr.PlaySndForCond(up>0 ? "战斗提升buff" : "战斗debuff");
     }
     public FighterCtrl GetFightCtrlAt(int pos)

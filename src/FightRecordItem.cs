@@ -121,13 +121,13 @@ public class FightRecordItem : MonoBehaviour {
 
    public static FightRecordItem Create(Transform tParent, Vector3 pos, FightRecord fr) {
        
-       GameObject tempRes =  GameObject.Instantiate(Resources.Load("Dlg/prefab/FightRecordItem")) as GameObject;
-       tempRes.transform.parent = tParent;
-       tempRes.transform.localScale = Vector3.one;
-       tempRes.transform.localPosition = pos;
+       GameObject go =  GameObject.Instantiate(Resources.Load("Dlg/prefab/FightRecordItem")) as GameObject;
+       go.transform.parent = tParent;
+       go.transform.localScale = Vector3.one;
+       go.transform.localPosition = pos;
        
-       FightRecordItem s = tempRes.GetComponent<FightRecordItem>();
-       s.SetRecord(fr);
-       return s;
+       FightRecordItem item = go.GetComponent<FightRecordItem>();
+       item.SetRecord(fr);
+       return item;
    }
 }

@@ -12,7 +12,7 @@ using PokeMon;
 public class FightRecordProxy : FightRecord
 {
 	public FightProxy fight;
-	FightAdapter adpter;
+	FightAdapter adapter;
 	int curNodesIdx;
 	bool callAllNodesPlayedOnUpdate;
 
@@ -25,7 +25,7 @@ public class FightRecordProxy : FightRecord
 	{
 		this.FromJsonData(json);
 		this.fight = new FightProxy ();
-		this.adpter = new FightAdapter (fight);
+		this.adapter = new FightAdapter (fight);
 		this.fight.FromJsonData (this.recordNodes [0]);
 		fight.CalcMonitorFightPos (WorldProxy.instance.mainRole.id.serial);
 	}
@@ -41,7 +41,7 @@ public class FightRecordProxy : FightRecord
 			var evt = new WorldEvent ();
 			evt.eventName = (string)node ["proto"];
 			evt.json = node;
-			adpter.OnFightProtocol (node);
+			adapter.OnFightProtocol (node);
 			go.SendMessage ("On" + evt.eventName, evt, SendMessageOptions.DontRequireReceiver);
 			// Only a "FightNodes" node is followed by another call from outside; any other node
 			// queues the next one for the following Update.

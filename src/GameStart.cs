@@ -190,10 +190,10 @@ public class GameStart : MonoBehaviour {
 		} else {
 			WorldProxy.instance.mainRoleSerial = UserBaseInfo.GetUserSerial();
 			WorldProxy.instance.mainRole = null;
-			JsonData ret = new JsonData();
-			ret["serial"] = Convert.ToInt32(UserBaseInfo.instance.user_serial);
-			ret["game_key"] = UserBaseInfo.instance.game_key;
-			WorldProxy.instance.EnterGame(ret);
+			JsonData req = new JsonData();
+			req["serial"] = Convert.ToInt32(UserBaseInfo.instance.user_serial);
+			req["game_key"] = UserBaseInfo.instance.game_key;
+			WorldProxy.instance.EnterGame(req);
 		}
 	}
 
