@@ -142,7 +142,7 @@ public class DlgHowManyToDo : MonoBehaviour
 				string colorStr="[00ff00]";
 				PokeMon.Fame fameData = PokeMon.WorldProxy.instance.mainRole.fameMgr.FindById(fameinfo.id);
 				// Red when the reputation is missing or below the required level, green otherwise.
-				if(fameData==null || (int)fameData.GetState()<itemToBuy.fame_need){
+				if(fameData==null || fameData.GetState()<itemToBuy.fame_need){
 					colorStr="[ff0000]";
 				}
 				// {1} is the colour tag and goes before the localized text. {2} is the reputation

@@ -72,7 +72,7 @@ public class DlgPetBadge : MonoBehaviour {
 		curPet = pet;
 		labPetName.text = pet.name;
 		labLevel.text = pet.lv.ToString();
-		sprSex.spriteName = PetDetail.petSexSprite[(int)pet.sex];
+		sprSex.spriteName = PetDetail.petSexSprite[pet.sex];
 		sprSex.MakePixelPerfect();
 		sprPet.GetComponent<PetAniOnUI> ().SetPet (curPet, 200);
 	}

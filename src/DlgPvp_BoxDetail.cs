@@ -107,9 +107,9 @@ public class DlgPvp_BoxDetail:MonoBehaviour {
 				DlgMsg.Show(StrInfo.GetFormatVal("零花钱不足！"),5);
 			}else{
 				LitJson.JsonData jd = new LitJson.JsonData();
-            	jd["slot"] = (int)mySlot;
+            	jd["slot"] = mySlot;
             	// gem 1 marks opening with currency instead of waiting for the unlock.
-            	jd["gem"] = (int)1;
+            	jd["gem"] = 1;
 
             	WorldProxy.instance.SendDataToServer("OpenBox", jd);
             	GameObject.Destroy(gameObject);

@@ -132,7 +132,7 @@ public class FighterCtrl : MonoBehaviour
         AssetBundle ab = ResMgr.cs.LoadAssetBundle("pokemon_atlas/" + atlas, true);
         if (ab != null)
         {
-            sprPet.atlas = ab.LoadAsset<GameObject>(atlas).GetComponent<UIAtlas>() as UIAtlas;
+            sprPet.atlas = ab.LoadAsset<GameObject>(atlas).GetComponent<UIAtlas>();
         }
 
         curFrame = 0;
