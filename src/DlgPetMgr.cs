@@ -246,8 +246,7 @@ public class DlgPetMgr : MonoBehaviour {
     // NGUI fires onChange for both the toggle turning off and the one turning on; only the one
     // turning on selects a pet.
     if(UIToggle.current.value) {
-      string name = UIToggle.current.name;
-      PetData pet = WorldProxy.instance.mainRole.petMgr.Find(name);
+      PetData pet = WorldProxy.instance.mainRole.petMgr.Find(UIToggle.current.name);
 
       SetPet(pet);
     }

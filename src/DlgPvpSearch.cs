@@ -76,8 +76,7 @@ public class DlgPvpSearch : MonitorBase
         // Splitting on both CR and LF with empty entries removed gives one tip per line for either
         // line ending.
         string[] tips = textAsset.text.Split(new char[] { '\n', '\r' }, System.StringSplitOptions.RemoveEmptyEntries);
-        string text = tips[MyRandom.Rand(tips.Length)];
-        labTips.text = text;
+        labTips.text = tips[MyRandom.Rand(tips.Length)];
     }
 
     private void CircleIcon()

@@ -67,8 +67,7 @@ public class DlgPvpShop_Item : MonoBehaviour
             sprCookie.spriteName = (infoByKey.id / 100).ToString("D3");
             if (infoByKey.id % 100 > 0)
             {
-                UISprite uISprite = sprCookie;
-                uISprite.spriteName = uISprite.spriteName + "_" + (infoByKey.id % 100);
+                sprCookie.spriteName = sprCookie.spriteName + "_" + (infoByKey.id % 100);
             }
         }
         else

@@ -28,7 +28,6 @@ public class DlgRename : MonoBehaviour
 
     private void OnBtnOK()
     {
-        string value = input.value;
         json["val"] = input.value;
         // "resp" is 1 for OK and 0 for cancel; "val" is set only on OK.
         json["resp"] = 1;

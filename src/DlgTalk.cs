@@ -127,8 +127,7 @@ public class DlgTalk : MonoBehaviour
     public static string ParseTalkContent(string content)
     {
         // Only the {RoleName} placeholder is replaced; other braces are left as they are.
-        string text = content.Replace("{RoleName}", WorldProxy.instance.mainRole.id.name);
-        return text;
+        return content.Replace("{RoleName}", WorldProxy.instance.mainRole.id.name);
     }
 
     void ShowCurSection()

@@ -88,8 +88,7 @@ public class DlgWorldMap : MonoBehaviour {
             Debug.Log(prefabAsset);  
             GameObject prefab = ab.LoadAsset(prefabAsset + ".prefab") as GameObject;
             yield return null;
-            GameObject goRes = GameObject.Instantiate(prefab) as GameObject;
-            goWorldMap = goRes;
+            goWorldMap = GameObject.Instantiate(prefab) as GameObject;
             goWorldMap.transform.parent = dragCont.transform;
             goWorldMap.transform.localScale = Vector3.one;
             goWorldMap.transform.localPosition = Vector3.zero;
