@@ -147,7 +147,7 @@ public class DlgFight_SelPet2 : MonoBehaviour
 		// Swapping is offered only for a living pet that is not the one already in battle.
 		btnChangePet.gameObject.SetActive (curPet.Alive () && (fp.curPet == null || fp.curPet.guid != curPet.guid));
 		// Healing needs fightType below 2, a living selected pet, and a living active pet.
-		btnHeal.gameObject.SetActive (WorldProxy.instance.curFight.fightType < 2 && curPet.Alive () && fp.curPet != null && fp.curPet.Alive ());
+		btnHeal.gameObject.SetActive (WorldProxy.instance.curFight.fightType < EFightType.PVP && curPet.Alive () && fp.curPet != null && fp.curPet.Alive ());
 	}
 	
 	// Update is called once per frame
