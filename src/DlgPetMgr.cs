@@ -38,7 +38,7 @@ public class DlgPetMgr : MonoBehaviour {
     btnSelForAttach.onClick.Add(new EventDelegate(OnBtnSelForAttach));
     // Start runs after ShowForChatAttach sets showForWhat, so these visibility checks see the
     // final mode.
-    btnSelForAttach.gameObject.SetActive(showForWhat==2);
+    btnSelForAttach.gameObject.SetActive(showForWhat==SHOW_FOR_CHAT_ATTACH);
     btnSetPos.gameObject.SetActive(showForWhat==0);
     btnRemove.gameObject.SetActive(showForWhat==0);
   }
