@@ -34,7 +34,7 @@ public class DlgChannel_Item : MonoBehaviour
     {
         // Response 0 is the confirm choice; the switch takes effect by closing the TCP client with
         // switchChannel set, leaving reconnection to the new service to GameStart.
-        if (resp == 0)
+        if (resp == (int)EnumConfirmResponse.Yes)
         {
             UserBaseInfo.instance.myChannel = myChannelId;
             UserBaseInfo.instance.channelService = (string) myCh["service"];

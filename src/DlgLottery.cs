@@ -177,7 +177,7 @@ public class DlgLottery : MonoBehaviour
     /// </summary>
     void OnConfirmBuy(object param, int resp)
     {
-        if (resp == 0)
+        if (resp == (int)EnumConfirmResponse.Yes)
         {
             JsonData json = param as JsonData;
             WorldProxy.instance.SendDataToServer("LotteryBuy", json);

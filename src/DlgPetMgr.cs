@@ -147,7 +147,7 @@ public class DlgPetMgr : MonoBehaviour {
   }
 
   void OnConfirmRemove(object param, int resp) {
-    if(resp==0) {
+    if(resp==(int)EnumConfirmResponse.Yes) {
       PetData pet = param as PetData;
 
       JsonData jd = new JsonData();

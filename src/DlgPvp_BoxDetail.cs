@@ -102,7 +102,7 @@ public class DlgPvp_BoxDetail:MonoBehaviour {
 	void OnConfirm(object param,int resp){
 		// resp 0 is taken as confirm. The balance is checked again here because it may have
 		// changed while the prompt was shown.
-		if(resp ==0){
+		if(resp ==(int)EnumConfirmResponse.Yes){
 			if(WorldProxy.instance.mainRole.itemMgr.P<pvpData.slots[mySlot].OpenCost()){
 				DlgMsg.Show(StrInfo.GetFormatVal("零花钱不足！"),5);
 			}else{

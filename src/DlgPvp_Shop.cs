@@ -85,7 +85,7 @@ public class DlgPvp_Shop : MonitorBase {
 	void OnConfirmBuy(object param, int resp){
 		// Only response 0 goes ahead with the purchase. idx comes back as the boxed int passed to
 		// DlgConfirm.
-		if (resp == 0) {
+		if (resp == (int)EnumConfirmResponse.Yes) {
 			int idx = System.Convert.ToInt32(param);
 			PvpShopItem item = WorldProxy.instance.pvpShop.items[idx];
 			

@@ -32,7 +32,7 @@ public class DlgSettingAccount : MonoBehaviour
     void OnConfirmChangeAccount(object param, int resp)
     {
         // A response of 0 means the player confirmed.
-        if (resp == 0)
+        if (resp == (int)EnumConfirmResponse.Yes)
         {
             // The flag is set before the connection is shut down so the shutdown handling can tell
             // this is an account switch rather than a lost connection.

@@ -74,7 +74,7 @@ public class DlgSettingSnd : MonoBehaviour
 
     void OnConfirmChangeAccount(object param, int resp)
     {
-        if (resp == 0)
+        if (resp == (int)EnumConfirmResponse.Yes)
         {
             GameStart.switchAccount = true;
             WorldProxy.instance.tcpConn.Shutdown();

@@ -123,7 +123,7 @@ public class GameStart : MonoBehaviour {
 	}
 
 	void OnConfirmQuit(object param, int resp) {
-		if(resp == 0) {
+		if(resp == (int)EnumConfirmResponse.Yes) {
 			Debug.Log("Application.Quit");
 			Application.Quit();
 		}
