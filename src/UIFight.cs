@@ -243,18 +243,18 @@ public class UIFight : MonitorBase
 		Time.timeScale = 1;
 	}
 
-	public void OnSelSkill(int btnIdx, int megeEvo)
+	public void OnSelSkill(int btnIdx, int megaEvo)
 	{
 		// Send use skill request
 		FightProxy fightProxy = FightMonitor.cs.fight;
-		PetData curpetmbyYs =	fightProxy.GetDownFighter(0).curPet;
-		int skillId = curpetmbyYs.skills[btnIdx];
+		PetData curPet =	fightProxy.GetDownFighter(0).curPet;
+		int skillId = curPet.skills[btnIdx];
 		
 		JsonData requestData = new JsonData();
 		requestData["fid"] = WorldProxy.instance.curFight.fightId;
 		requestData["pos"] = WorldProxy.instance.curFight.GetDownFighter(0).myPos;
 		requestData["sk"] = skillId;
-		requestData["mega"] = megeEvo ;
+		requestData["mega"] = megaEvo ;
 		
 		WorldProxy.instance.SendDataToServer("OnSelSkill", requestData);
 	}
