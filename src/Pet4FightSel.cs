@@ -75,8 +75,8 @@ public class Pet4FightSel : MonoBehaviour {
 			btnChangePet.gameObject.SetActive(false);
 			// During a fight the pet that GetDownFighter(0) has out is marked as in the fight.
 			if (PokeMon.WorldProxy.instance.curFight != null) {
-				PokeMon.FighterProxy upFighter = PokeMon.WorldProxy.instance.curFight.GetDownFighter(0);
-				if (upFighter != null && upFighter.curPet != null && myPet.guid == upFighter.curPet.guid) {
+				PokeMon.FighterProxy myFighter = PokeMon.WorldProxy.instance.curFight.GetDownFighter(0);
+				if (myFighter != null && myFighter.curPet != null && myPet.guid == myFighter.curPet.guid) {
 					labInFight.enabled = true;
 				}
 				else {

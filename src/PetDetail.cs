@@ -211,8 +211,8 @@ public class PetDetail : MonoBehaviour
 
 	void OnBtnSpecAttr()
 	{
-		SpecAttrInfo full = SpecAttrInfo.GetInfo(curPet.tx);
-		DlgTips.Show(full.GetName(), full.GetDesc());
+		SpecAttrInfo specAttr = SpecAttrInfo.GetInfo(curPet.tx);
+		DlgTips.Show(specAttr.GetName(), specAttr.GetDesc());
 	}
 
 	void OnTogTab()

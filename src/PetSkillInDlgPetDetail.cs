@@ -94,30 +94,30 @@ public class PetSkillInDlgPetDetail : MonoBehaviour
 			labEffect.transform.parent.gameObject.SetActive(skillInfo.type_i != 2);
 			if (bForFight)
 			{
-				PetData myself = WorldProxy.instance.curFight.GetUpFighter(0).curPet;
+				PetData enemyPet = WorldProxy.instance.curFight.GetUpFighter(0).curPet;
 				// The move's type is rated against both types of the first up-side fighter, and
 				// the two rates are multiplied, e.g. 2 x 0.5 gives 1.0, shown as normal.
-				double currentSelSkillDamage1 = AttrInfo.GetRate(skillInfo.attr, myself.info.attr[0]);                                                                                                                    
-				double currentSelSkillDamage2 = AttrInfo.GetRate(skillInfo.attr, myself.info.attr[1]);                                                                                                                 
-				Debug.Log("xiangke=" + currentSelSkillDamage1 + "," + currentSelSkillDamage2);
-				currentSelSkillDamage1 *= currentSelSkillDamage2;                                                                                                                                                 
+				double rate0 = AttrInfo.GetRate(skillInfo.attr, enemyPet.info.attr[0]);                                                                                                                    
+				double rate1 = AttrInfo.GetRate(skillInfo.attr, enemyPet.info.attr[1]);                                                                                                                 
+				Debug.Log("xiangke=" + rate0 + "," + rate1);
+				rate0 *= rate1;                                                                                                                                                 
 				// Bands: under 0.1 none, under 0.9 low, over 1.1 high, anything from 0.9 to 1.1
 				// normal.
-				if (currentSelSkillDamage1 < 0.1f)                                                     
+				if (rate0 < 0.1f)                                                     
 				{                    
 					labEffect.gradientTop = new Color(218f / 255f, 52f / 255f, 52f / 255f);
 					labEffect.gradientBottom = new Color(152f / 255f, 30f / 255f, 30f / 255f);
 					labEffect.applyGradient = true;      
 					labEffect.text = StrInfo.GetVal("no_effect");              
 				}
-				else if (currentSelSkillDamage1 < 0.9f)                                                
+				else if (rate0 < 0.9f)                                                
 				{              
 					labEffect.gradientTop = new Color(192f / 255f, 216f / 255f, 254f / 255f);
 					labEffect.gradientBottom = new Color(157f / 255f,131f / 255f,204f / 255f);
 					labEffect.applyGradient = true;      
 					labEffect.text = StrInfo.GetVal("low_effect");          
 				} 
-				else if (currentSelSkillDamage1 > 1.1f)                                                
+				else if (rate0 > 1.1f)                                                
 				{   
 					labEffect.gradientTop = new Color(221f / 255f, 207f / 255f, 131f / 255f);
 					labEffect.gradientBottom = new Color(193f / 255f, 144f / 255f, 42f / 255f);

@@ -63,9 +63,9 @@ public class RoleLihuiInDlg : MonoBehaviour {
 					if(ResMgr.cs.AssetBundleNeedPrepare(abName)) {
 						yield return StartCoroutine(ResMgr.cs.PrepareAssetBundle(abName));
 					}
-					AssetBundle ab1 = ResMgr.cs.LoadAssetBundle(abName, true);
-					if(ab1 != null) {
-						texPreview6_2.mainTexture = ab1.LoadAsset<Texture2D>(li.res[1]);
+					AssetBundle abWeapon = ResMgr.cs.LoadAssetBundle(abName, true);
+					if(abWeapon != null) {
+						texPreview6_2.mainTexture = abWeapon.LoadAsset<Texture2D>(li.res[1]);
 						texPreview6_2.MakePixelPerfect();
 						texPreview6_2.transform.localPosition = new Vector3(li.x2, li.y2, 0);
 					} else {

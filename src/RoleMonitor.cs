@@ -153,11 +153,11 @@ public class RoleMonitor : MonoBehaviour
 
 	public Vector3 GetPosOnScreen()
 	{
-		Vector3 localPos = transform.position;
-		Debug.Log(localPos);
-		localPos.x=Convert.ToInt32(localPos.x * (float)Screen.height/2f);
-		localPos.y=Convert.ToInt32(localPos.y * (float)Screen.height/2f + 32f);
-		return localPos;
+		Vector3 screenPos = transform.position;
+		Debug.Log(screenPos);
+		screenPos.x=Convert.ToInt32(screenPos.x * (float)Screen.height/2f);
+		screenPos.y=Convert.ToInt32(screenPos.y * (float)Screen.height/2f + 32f);
+		return screenPos;
 	}
 
 	void Update()

@@ -24,15 +24,15 @@ public class UIRoleOperation : MonoBehaviour {
 	void OnBtnTap() {
 		string name = UIButton.current.name;
 		// Button names carry the op id after a three character prefix, e.g. "btn3" gives 3.
-		int skillId = System.Convert.ToInt32(name.Substring(3));
-		Debug.Log("Btn " + skillId);
+		int opId = System.Convert.ToInt32(name.Substring(3));
+		Debug.Log("Btn " + opId);
 		if (owner.IsMainRole()) {
-			if (skillId == 0 && owner.IsMainRole()) {
+			if (opId == 0 && owner.IsMainRole()) {
 				MainRoleCtrl.cs.ToggleRide();
 			}
 		} else {
 			// The switch only logs; every op for another role is sent to the server the same way.
-			switch (skillId) {
+			switch (opId) {
 			case 0:
 				Debug.Log("请求查看 " + owner.id.name + " 的信息");
 				break;
@@ -51,7 +51,7 @@ public class UIRoleOperation : MonoBehaviour {
 			}
 			JsonData msgReq = new JsonData();
 			msgReq["to"] = owner.id.ToJsonData();
-			msgReq["op"] = skillId;
+			msgReq["op"] = opId;
 			WorldProxy.instance.SendDataToServer("Role2Role", msgReq);
 		}
 		OnBtnClose();
