@@ -22,16 +22,15 @@ public class HandbookGenItem : MonoBehaviour {
 	public void SetGlobal()
 	{
 		labTitle.text = PokeMon.StrInfo.GetVal("hb_global");
-		int cntIDToal = PokeMon.PetInfo.handbookGlobal.Count;
-		int cntGetTotal = PokeMon.WorldProxy.instance.mainRole.petHistoryMgr.CountMeet;
-		int cntHaveTotal = PokeMon.WorldProxy.instance.mainRole.petHistoryMgr.CountGet;
-		labGetCnt.text = cntHaveTotal.ToString();
-		// The two labels take the counts crosswise: labGetCnt shows CountGet and labUngetCnt shows
-		// CountMeet.
-		labUngetCnt.text = cntGetTotal.ToString();
+		int cntIdTotal = PokeMon.PetInfo.handbookGlobal.Count;
+		int cntMeetTotal = PokeMon.WorldProxy.instance.mainRole.petHistoryMgr.CountMeet;
+		int cntGetTotal = PokeMon.WorldProxy.instance.mainRole.petHistoryMgr.CountGet;
+		labGetCnt.text = cntGetTotal.ToString();
+		// labGetCnt shows CountGet; labUngetCnt, despite its name, shows CountMeet.
+		labUngetCnt.text = cntMeetTotal.ToString();
 		// The crown appears once the CountGet total reaches the number of entries in
 		// handbookGlobal.
-		sprCrown.gameObject.SetActive(cntHaveTotal >= cntIDToal);
+		sprCrown.gameObject.SetActive(cntGetTotal >= cntIdTotal);
 
 	}
 
@@ -43,12 +42,12 @@ public class HandbookGenItem : MonoBehaviour {
 		if (info.open > 0) {
 			sprBg.color = Color.white;
 			GetComponent<UIButton>().enabled = true;
-			int cntIDToal = info.total;
+			int cntIdTotal = info.total;
 			int cntGetTotal = PokeMon.WorldProxy.instance.mainRole.petHistoryMgr.CountGetInRegion(info);
-			int cntHaveTotal = PokeMon.WorldProxy.instance.mainRole.petHistoryMgr.CountMeetInRegion(info);
+			int cntMeetTotal = PokeMon.WorldProxy.instance.mainRole.petHistoryMgr.CountMeetInRegion(info);
 			labGetCnt.text = cntGetTotal.ToString();
-			labUngetCnt.text = cntHaveTotal.ToString();
-			sprCrown.gameObject.SetActive(cntGetTotal >= cntIDToal);
+			labUngetCnt.text = cntMeetTotal.ToString();
+			sprCrown.gameObject.SetActive(cntGetTotal >= cntIdTotal);
 		}
 		else {
 			sprBg.color = Color.gray;
