@@ -73,11 +73,11 @@ public class PopupMenu : MonoBehaviour
 	/// The menuText argument is a string key that is looked up through StrInfo, not shown as
 	/// written.
 	/// </summary>
-	public static void AddMenuItem(List<PopupMenuItem> menuItems, string menuText, PopupMenuCallback callback, object myRoleId = null)
+	public static void AddMenuItem(List<PopupMenuItem> menuItems, string menuText, PopupMenuCallback callback, object param = null)
 	{
 		PopupMenuItem item = new PopupMenuItem();
 		item.menuText = StrInfo.GetVal(menuText);
-		item.param = myRoleId;
+		item.param = param;
         item.callback = callback;
 		menuItems.Add(item);
 	}

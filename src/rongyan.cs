@@ -5,7 +5,7 @@ using UnityEngine;
 /// </summary>
 public class rongyan : MonoBehaviour {
 	private SpriteRenderer rend;
-	private float ff;
+	private float runTime;
 	// Use this for initialization
 	void Start () {
 		this.rend=GetComponent<SpriteRenderer>();
@@ -13,9 +13,9 @@ public class rongyan : MonoBehaviour {
 	
 	// Update is called once per frame
 	void Update () {
-		ff = Time.realtimeSinceStartup;
+		runTime = Time.realtimeSinceStartup;
         // Reading rend.material gives this renderer its own material instance, so the value does
         // not reach other sprites.
-        rend.material.SetFloat("_fRunTime", ff);
+        rend.material.SetFloat("_fRunTime", runTime);
 	}
 }
