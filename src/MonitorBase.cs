@@ -37,9 +37,9 @@ public class MonitorBase : MonoBehaviour
     {
         if (WorldHost.cs != null)
         {
-            foreach (string i in monitorEvents)
+            foreach (string eventName in monitorEvents)
             {
-                WorldHost.cs.UnMonitorEvent(i, gameObject);
+                WorldHost.cs.UnMonitorEvent(eventName, gameObject);
             }
         }
     }

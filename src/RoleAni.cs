@@ -108,10 +108,10 @@ public class RoleAni : MonoBehaviour
         {
             bLoadingParts = true;
 
-            foreach (SpriteRenderer i in parts)
+            foreach (SpriteRenderer part in parts)
             {
-                i.sprite = null;
-                i.gameObject.SetActive(false);
+                part.sprite = null;
+                part.gameObject.SetActive(false);
             }
 
             string zitai = "walk";
@@ -254,16 +254,16 @@ public class RoleAni : MonoBehaviour
             // Leaving act 2 puts parts back at rest, and entering it lifts them 15 units.
             if (lastAct == 2)
             {
-                foreach (SpriteRenderer i in parts)
+                foreach (SpriteRenderer part in parts)
                 {
-                    i.transform.localPosition = Vector3.zero;
+                    part.transform.localPosition = Vector3.zero;
                 }
             }
             if (owner.move.moveAct == 2)
             {
-                foreach (SpriteRenderer i in parts)
+                foreach (SpriteRenderer part in parts)
                 {
-                    i.transform.localPosition = new Vector3(0, 15f, 0f);
+                    part.transform.localPosition = new Vector3(0, 15f, 0f);
                 }
             }
             lastAct = owner.move.moveAct;

@@ -44,7 +44,7 @@ public class RoleBuffMonitor : MonitorBase
 
         //依次创建列表
         int idx = 0;
-        foreach (RoleBuffData i in WorldProxy.instance.mainRole.buffMgr.table.Values)
+        foreach (RoleBuffData buff in WorldProxy.instance.mainRole.buffMgr.table.Values)
         {
             GameObject go = GameObject.Instantiate(stateIconPrefab) as GameObject;
             go.transform.parent = listIcon.transform;
@@ -52,7 +52,7 @@ public class RoleBuffMonitor : MonitorBase
             // Icons fill a four-wide grid going right to left, 60 units apart: index 5 goes to
             // (30, -30).
             go.transform.localPosition = new Vector3(90 - (idx % 4) * 60, 30 - (idx / 4) * 60, 0);
-            go.GetComponent<StateIcon>().SetState(i);
+            go.GetComponent<StateIcon>().SetState(buff);
             idx++;
         }
     }

@@ -70,10 +70,10 @@ public class RoleClothPreview : MonoBehaviour {
 
     public IEnumerator RefreshParts()
     {
-        foreach (SpriteRenderer i in parts)
+        foreach (SpriteRenderer part in parts)
         {
-            i.sprite = null;
-            i.gameObject.SetActive(false);
+            part.sprite = null;
+            part.gameObject.SetActive(false);
         }
 
         string zitai = "walk";
