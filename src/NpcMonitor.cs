@@ -23,7 +23,7 @@ public class NpcMonitor : MonoBehaviour {
 			labName.AssumeNaturalSize();
 			// The tag width is half the label width plus 16, so a 100-wide name gives a 66-wide
 			// tag.
-			sprNameTag.width = Convert.ToInt32(labName.width)/2+16;//筐子比名字大。
+			sprNameTag.width = labName.width/2+16;//筐子比名字大。
 		}
 		else
 		{

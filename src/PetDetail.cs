@@ -502,11 +502,11 @@ public class PetDetail : MonoBehaviour
 		if(curTab == 0)
 		{
 			labHp.text = curPet.hp.ToString() + "/" + curPet.GetHpMax().ToString(); 
-			labAttack.text = Convert.ToInt32(curPet.GetAttack()).ToString();
-			labDefence.text = Convert.ToInt32(curPet.GetDefence()).ToString();
-			labSpecAttack.text = Convert.ToInt32(curPet.GetSpecAttack()).ToString();
-			labSpecDefence.text = Convert.ToInt32(curPet.GetSpecDefence()).ToString();
-			labSpeed.text = Convert.ToInt32(curPet.GetSpeed()).ToString();
+			labAttack.text = curPet.GetAttack().ToString();
+			labDefence.text = curPet.GetDefence().ToString();
+			labSpecAttack.text = curPet.GetSpecAttack().ToString();
+			labSpecDefence.text = curPet.GetSpecDefence().ToString();
+			labSpeed.text = curPet.GetSpeed().ToString();
 			
 		}
 		else if(curTab == 1)
