@@ -74,7 +74,7 @@ public class PetIconInTeamMgr : MonoBehaviour
 			this.sprEq.enabled = curPetInTeam.item > 0;
 			labLv.text = "Lv." + curPetInTeam.lv.ToString();
 		}
-		tog.value = curPetInTeam != null && (object)dlgTeamMgr.curPet == (object)curPetInTeam;
+		tog.value = curPetInTeam != null && dlgTeamMgr.curPet == curPetInTeam;
 		// With no pet chosen in the dialog, every icon's toggle is forced on, even empty slots.
 		if (dlgTeamMgr.curPet == null)
 		{

@@ -47,7 +47,7 @@ public class RoleMonitor : MonoBehaviour
 		// Tag 0 means no tag: sprite "0" and white text are used instead.
 		if (owner.visual.tag > 0)
 		{
-			NameTagInfo tag = NameTagInfo.GetInfo((int)owner.visual.tag);
+			NameTagInfo tag = NameTagInfo.GetInfo(owner.visual.tag);
 			sprNameTagName = tag.res;
 			lab.color = fontColor[tag.fc];
 			nameTagOffsetX = tag.x;

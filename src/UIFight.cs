@@ -403,7 +403,7 @@ public class UIFight : MonitorBase
 			return;
 		}
 		if(CheckPetAlive())
-			DlgFight_SelItem.Show(OnUseItemToPet, (int)1 );
+			DlgFight_SelItem.Show(OnUseItemToPet, 1 );
 	}
 
 	void OnBtnBag()
@@ -421,7 +421,7 @@ public class UIFight : MonitorBase
 		}
 		
 		if(CheckPetAlive())
-			DlgFight_SelItem.Show(OnUseItemToPet, (int)0);
+			DlgFight_SelItem.Show(OnUseItemToPet, 0);
 	}
 	
 	public void OnUseItemToPet( PetData pet , ItemData item , JsonData json)
