@@ -533,9 +533,8 @@ public class MapMonitor : MonitorBase {
 				prefab = ab.LoadAsset<GameObject>(prefabAsset);
 				DlgLoadingMap.Step(1);
 				yield return null;
-				GameObject goRes = (GameObject)GameObject.Instantiate(prefab);
 
-				this.curMapObject = goRes;
+				this.curMapObject = (GameObject)GameObject.Instantiate(prefab);
 				curMapObject.transform.parent = mapParent.transform;
 				curMapObject.transform.localScale = Vector3.one;
 				curMapObject.transform.localPosition = Vector3.zero;

@@ -421,8 +421,7 @@ public class ResMgr : MonoBehaviour
     public static bool bDebugDevice = false;
     public void PlayMusicLoop()
     {
-        string music = GetCurLoopMusic();
-        PlayMusic(music);
+        PlayMusic(GetCurLoopMusic());
     }
 
     static string lastMusic = null;

@@ -14,7 +14,7 @@ public class SE_BlackToFight : MonoBehaviour
     }
     void ShowFight()
     {
-        GameObject dlg = DlgUtil.ShowDlg("PanelFight", true);
+        DlgUtil.ShowDlg("PanelFight", true);
     }
     public static void DoEffect()
     {

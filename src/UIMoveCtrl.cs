@@ -69,8 +69,7 @@ public class UIMoveCtrl: MonoBehaviour
 		Debug.Log("OnPressDir " + dirName);
 		try {
 			// Direction buttons are named with the direction digit first, e.g. "2..." means down.
-			int dir = System.Convert.ToInt32(dirName.Substring(0, 1));
-			curWantMove = dir;
+			curWantMove = System.Convert.ToInt32(dirName.Substring(0, 1));
 			if (WorldProxy.instance.mainRole != null) {
 				WorldProxy.instance.mainRole.StopMoveToTapGrid();
 				Debug.Log("PressDir, cancel tapMove");
