@@ -96,7 +96,7 @@ public class UIFight : MonitorBase
 		
 		// Fight type 2 is treated as player-versus-player: no capture. A live match runs at speed
 		// 1 with no speed button, and only a recording gets close and pause.
-		if (FightMonitor.cs.fight.fightType == 2)
+		if (FightMonitor.cs.fight.fightType == EFightType.PVP)
 		{
 			btnBall.gameObject.SetActive(false);
 			btnChat.gameObject.SetActive(true);
@@ -352,7 +352,7 @@ public class UIFight : MonitorBase
 			DlgMsg.Show(StrInfo.GetFormatVal("录像播放中，无法执行该操作"), 3, null);
 			return;
 		}
-		if (WorldProxy.instance.curFight.fightType != 0)
+		if (WorldProxy.instance.curFight.fightType != EFightType.Normal)
 		{
 			// PVP/PVE can not catch!
 			DlgFightMsg.Show(StrInfo.GetFormatVal("不可以捕捉其他训练师的精灵"), 2);
@@ -396,7 +396,7 @@ public class UIFight : MonitorBase
 			DlgMsg.Show(StrInfo.GetFormatVal("录像播放中，无法执行该操作"), 3, null);
 			return;
 		}
-		if (WorldProxy.instance.curFight.fightType == 2)
+		if (WorldProxy.instance.curFight.fightType == EFightType.PVP)
 		{
 			//pvp禁止使用药剂
 			DlgFightMsg.Show(StrInfo.GetFormatVal("在玩家对战中禁止使用物品"), 1);
@@ -413,7 +413,7 @@ public class UIFight : MonitorBase
 			DlgMsg.Show(StrInfo.GetFormatVal("录像播放中，无法执行该操作"), 3, null);
 			return;
 		}
-		if (WorldProxy.instance.curFight.fightType == 2)
+		if (WorldProxy.instance.curFight.fightType == EFightType.PVP)
 		{
 			//pvp禁止使用药剂
 			DlgFightMsg.Show(StrInfo.GetFormatVal("在玩家对战中禁止使用物品"), 1);
