@@ -194,7 +194,7 @@ public class MapMonitor : MonitorBase {
 
 	void OnConfirmPetLearnSkill(object param, int resp) {
 		JsonData jd = param as JsonData;
-		if (resp == 0) {
+		if (resp == (int)EnumConfirmResponse.Yes) {
 			int sk = (int)jd["sk"];
 			PetData pet = WorldProxy.instance.mainRole.petMgr.Find((string)jd["pet"]);
 			if(pet == null) {

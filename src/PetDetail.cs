@@ -198,7 +198,7 @@ public class PetDetail : MonoBehaviour
 	void OnConfirmRemovePetItem(object param, int resp)
 	{
 		// Response 0 means the removal was confirmed.
-		if(resp == 0)
+		if(resp == (int)EnumConfirmResponse.Yes)
 		{
 			WorldProxy.instance.mainRole.SetPetItem(curPet, 0);
 

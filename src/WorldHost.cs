@@ -231,7 +231,7 @@ public class WorldHost : LuaBehaviour
 	{
 		// Response 0 reconnects only when a channel service is known; any other case shows the
 		// login dialog.
-		if (resp == 0 && !string.IsNullOrEmpty(UserBaseInfo.instance.channelService))
+		if (resp == (int)EnumConfirmResponse.Yes && !string.IsNullOrEmpty(UserBaseInfo.instance.channelService))
 		{
 			GameStart.cs.ConnectGameChannel();
 		}
