@@ -54,15 +54,15 @@ namespace PokeMon
             {
                 MD5 md = MD5.Create();
                 byte[] buffer = md.ComputeHash(Encoding.Default.GetBytes(key));
-                byte[] inArray = md.ComputeHash(Encoding.Default.GetBytes(iv));
+                byte[] ivHash = md.ComputeHash(Encoding.Default.GetBytes(iv));
                 managed.Key = buffer;
-                managed.IV = inArray;
+                managed.IV = ivHash;
                 ICryptoTransform transform = managed.CreateEncryptor(managed.Key, managed.IV);
                 using (MemoryStream stream = new MemoryStream())
                 {
-                    using (CryptoStream stream2 = new CryptoStream(stream, transform, CryptoStreamMode.Write))
+                    using (CryptoStream cryptoStream = new CryptoStream(stream, transform, CryptoStreamMode.Write))
                     {
-                        using (StreamWriter writer = new StreamWriter(stream2))
+                        using (StreamWriter writer = new StreamWriter(cryptoStream))
                         {
                             writer.Write(s);
                         }
@@ -83,27 +83,27 @@ namespace PokeMon
                     string str = s.Substring(2 * i, 2);
                     buffer[i] = (byte)Convert.ToInt32(str, 0x10);
                 }
-                string str2 = null;
+                string plainText = null;
                 using (RijndaelManaged managed = new RijndaelManaged())
                 {
                     MD5 md = MD5.Create();
-                    byte[] buffer2 = md.ComputeHash(Encoding.Default.GetBytes(key));
-                    byte[] inArray = md.ComputeHash(Encoding.Default.GetBytes(iv));
-                    managed.Key = buffer2;
-                    managed.IV = inArray;
+                    byte[] keyHash = md.ComputeHash(Encoding.Default.GetBytes(key));
+                    byte[] ivHash = md.ComputeHash(Encoding.Default.GetBytes(iv));
+                    managed.Key = keyHash;
+                    managed.IV = ivHash;
                     ICryptoTransform transform = managed.CreateDecryptor(managed.Key, managed.IV);
                     using (MemoryStream stream = new MemoryStream(buffer))
                     {
-                        using (CryptoStream stream2 = new CryptoStream(stream, transform, CryptoStreamMode.Read))
+                        using (CryptoStream cryptoStream = new CryptoStream(stream, transform, CryptoStreamMode.Read))
                         {
-                            using (StreamReader reader = new StreamReader(stream2))
+                            using (StreamReader reader = new StreamReader(cryptoStream))
                             {
-                                str2 = reader.ReadToEnd();
+                                plainText = reader.ReadToEnd();
                             }
                         }
                     }
                 }
-                return str2;
+                return plainText;
             }
             catch (Exception exception)
             {

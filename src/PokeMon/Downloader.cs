@@ -83,9 +83,9 @@ namespace PokeMon
                     this.doneTasks.Add(userState);
                 }
             }
-            catch (Exception exception2)
+            catch (Exception ex)
             {
-                Console.WriteLine(exception2.Message);
+                Console.WriteLine(ex.Message);
             }
         }
 
@@ -129,9 +129,9 @@ namespace PokeMon
                     this.doneTasks.Add(info);
                 }
             }
-            catch (Exception exception2)
+            catch (Exception ex)
             {
-                Console.WriteLine("callback exception {0}\n{1}", info.url, exception2.Message);
+                Console.WriteLine("callback exception {0}\n{1}", info.url, ex.Message);
             }
         }
     }
