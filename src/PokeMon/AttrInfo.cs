@@ -19,15 +19,15 @@ namespace PokeMon
 			// Both names are resolved before the null check. An unknown source or target type
 			// gives a neutral rate of 1.
 			AttrInfo ai = InfoMgr<AttrInfo>.GetInfo(sourceAttr);
-			var ai2 = InfoMgr<AttrInfo>.Name2Id(destAttr);
+			var destId = InfoMgr<AttrInfo>.Name2Id(destAttr);
 			if (ai == null)
 			{
 				return 1;
 			}
-			if (ai2 == 0){
+			if (destId == 0){
 				return 1;
 			}
-			return ai.v[ai2-1];
+			return ai.v[destId-1];
 		}
 		public static double GetRate(int sourceAttr, int destAttr)
 		{

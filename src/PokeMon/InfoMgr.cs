@@ -52,15 +52,15 @@ namespace PokeMon
         /// </summary>
         public static T GetRandomOne()
         {
-            int num = MyRandom.Rand(InfoMgr<T>.table.Count);
-            int num2 = 0;
+            int pickIndex = MyRandom.Rand(InfoMgr<T>.table.Count);
+            int index = 0;
             foreach (KeyValuePair<int, T> keyValuePair in InfoMgr<T>.table)
             {
-                if (num2 == num)
+                if (index == pickIndex)
                 {
                     return keyValuePair.Value;
                 }
-                num2++;
+                index++;
             }
             return default(T);
         }
@@ -127,9 +127,9 @@ namespace PokeMon
 
         public static void BuildNameIdMap()
         {
-            InfoMgr<T>.Traversal(delegate(T sil)
+            InfoMgr<T>.Traversal(delegate(T info)
             {
-                InfoMgr<T>.name0id[sil.name[0]] = sil.id;
+                InfoMgr<T>.name0id[info.name[0]] = info.id;
             });
         }
 

@@ -165,44 +165,44 @@ namespace PokeMon
             }
             // When the loader gives nothing, the map keeps no grid data and later grid lookups can
             // fail.
-            string text = loader(this.id + "_md.txt");
-            if (string.IsNullOrEmpty(text))
+            string mapText = loader(this.id + "_md.txt");
+            if (string.IsNullOrEmpty(mapText))
             {
                 return;
             }
-            JsonData jsonData = JsonMapper.ToObject(text);
+            JsonData jsonData = JsonMapper.ToObject(mapText);
             this.width = (int)jsonData["w"];
             this.height = (int)jsonData["h"];
             this.max_obj_id = (int)jsonData["next_obj_id"];
             this.zdData = new int[this.width * this.height];
             this.ydData = new int[this.width * this.height];
             this.pickData = new int[this.width * this.height];
-            JsonData jsonData2 = jsonData["zd"];
-            for (int i = 0; i < jsonData2.Count; i++)
+            JsonData jZd = jsonData["zd"];
+            for (int i = 0; i < jZd.Count; i++)
             {
-                this.zdData[i] = (int)jsonData2[i];
+                this.zdData[i] = (int)jZd[i];
             }
-            JsonData jsonData3 = jsonData["yd"];
-            for (int i = 0; i < jsonData3.Count; i++)
+            JsonData jYd = jsonData["yd"];
+            for (int i = 0; i < jYd.Count; i++)
             {
-                this.ydData[i] = (int)jsonData3[i];
+                this.ydData[i] = (int)jYd[i];
             }
             this.plantInit.Clear();
-            JsonData jsonData4 = jsonData["objects"];
-            for (int i = 0; i < jsonData4.Count; i++)
+            JsonData jObjects = jsonData["objects"];
+            for (int i = 0; i < jObjects.Count; i++)
             {
-                string text2 = (string)jsonData4[i]["t"];
+                string objType = (string)jObjects[i]["t"];
                 ObjectInMap objectInMap = null;
                 // Any type that contains "_area", such as "plant_area", is built as an AreaInMap.
-                if (text2 == "area" || text2.Contains("_area"))
+                if (objType == "area" || objType.Contains("_area"))
                 {
                     objectInMap = new AreaInMap();
                 }
-                else if (text2 == "path")
+                else if (objType == "path")
                 {
                     objectInMap = new PathInMap();
                 }
-                else if (text2 == "npc")
+                else if (objType == "npc")
                 {
                     objectInMap = new NpcInMap();
                 }
@@ -210,10 +210,10 @@ namespace PokeMon
                 {
                     objectInMap = new ObjectInMap();
                 }
-                objectInMap.FromJsonData(jsonData4[i]);
+                objectInMap.FromJsonData(jObjects[i]);
                 // Add throws on a duplicate obj_id.
                 this.objectsInMap.Add(objectInMap.obj_id, objectInMap);
-                if (text2 == "plant_area")
+                if (objType == "plant_area")
                 {
                     AreaInMap curArea = objectInMap as AreaInMap;
                     // Every cell of a plant area starts with the area's init_berry value (0 when

@@ -68,12 +68,12 @@ namespace PokeMon
         public override void Init()
         {
             base.Init();
-            foreach (int num in this.pet)
+            foreach (int petId in this.pet)
             {
                 // Only logs a missing pet; the id stays in the list.
-                if (num > 0 && NpcPetInfo.GetInfo(num) == null)
+                if (petId > 0 && NpcPetInfo.GetInfo(petId) == null)
                 {
-                    Console.WriteLine("Npc {0} 携带精灵 {1} 不存在", this.id, num);
+                    Console.WriteLine("Npc {0} 携带精灵 {1} 不存在", this.id, petId);
                 }
             }
         }

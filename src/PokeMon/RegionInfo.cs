@@ -63,16 +63,16 @@ namespace PokeMon
 
         public int CountHandbookInAttr(int attrId)
         {
-            int num = 0;
+            int count = 0;
             foreach (PetInfo petInfo in this.handbook)
             {
                 // Reads attr_i[0] and attr_i[1], so attr_i needs at least two entries.
                 if (petInfo.attr_i[0] == attrId || petInfo.attr_i[1] == attrId)
                 {
-                    num++;
+                    count++;
                 }
             }
-            return num;
+            return count;
         }
     }
 }

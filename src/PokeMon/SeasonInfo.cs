@@ -39,9 +39,9 @@ namespace PokeMon
 			// The text is split on both '-' and ':', so a range like "5:00-8:59" gives
 			// ["5","00","8","59"]. Index 0 is the start hour and index 2 is the end hour. Fewer
 			// than three parts throws here during load.
-			String[] idxComma = morning.Split(new char[] { '-', ':' });
-			hour_begin_morning = Convert.ToInt32(idxComma[0]);
-			hour_end_morning = Convert.ToInt32(idxComma[2]);
+			String[] idxMorning = morning.Split(new char[] { '-', ':' });
+			hour_begin_morning = Convert.ToInt32(idxMorning[0]);
+			hour_end_morning = Convert.ToInt32(idxMorning[2]);
 
 			String[] idxDay = day.Split(new char[] { '-', ':' });
 			hour_begin_day = Convert.ToInt32(idxDay[0]);
@@ -70,16 +70,16 @@ namespace PokeMon
 			// Both ends of each range are inclusive, by hour. Ranges are tested in order morning,
 			// day, evening, so an hour that falls in two ranges goes to the earlier one. Any hour
 			// matching none of them is night.
-			int curTimeOfHalfDay = DateTime.Now.Hour;
-			if ((curTimeOfHalfDay >= curSeason.hour_begin_morning) && (curTimeOfHalfDay <= curSeason.hour_end_morning))
+			int curHour = DateTime.Now.Hour;
+			if ((curHour >= curSeason.hour_begin_morning) && (curHour <= curSeason.hour_end_morning))
 			{
 				return "清晨";
 			}
-			else if ((curTimeOfHalfDay >= curSeason.hour_begin_day) && (curTimeOfHalfDay <= curSeason.hour_end_day))
+			else if ((curHour >= curSeason.hour_begin_day) && (curHour <= curSeason.hour_end_day))
 			{
 				return "白天";
 			}
-			else if ((curTimeOfHalfDay >= curSeason.hour_begin_evening) && (curTimeOfHalfDay <= curSeason.hour_end_evening))
+			else if ((curHour >= curSeason.hour_begin_evening) && (curHour <= curSeason.hour_end_evening))
 			{
 				return "傍晚";
 			}

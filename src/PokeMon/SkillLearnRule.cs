@@ -37,16 +37,16 @@ namespace PokeMon
                 // comma-separated integers; on a parse error the message is logged, and any field
                 // not yet set keeps its earlier value.
                 this.skillId = Convert.ToInt32(this.T2.Substring(1));
-                string[] array = this.val.Split(new char[]
+                string[] parts = this.val.Split(new char[]
                 {
                     ','
                 });
-                int num = 0;
-                this.initGet = Convert.ToInt32(array[num++]);
-                this.levelLearn = Convert.ToInt32(array[num++]);
-                this.bookLearn = Convert.ToInt32(array[num++]);
-                this.npcTeach = Convert.ToInt32(array[num++]);
-                this.eggGet = Convert.ToInt32(array[num++]);
+                int idx = 0;
+                this.initGet = Convert.ToInt32(parts[idx++]);
+                this.levelLearn = Convert.ToInt32(parts[idx++]);
+                this.bookLearn = Convert.ToInt32(parts[idx++]);
+                this.npcTeach = Convert.ToInt32(parts[idx++]);
+                this.eggGet = Convert.ToInt32(parts[idx++]);
             }
             catch (Exception ex)
             {
