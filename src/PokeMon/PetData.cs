@@ -558,7 +558,7 @@ namespace PokeMon
         {
              // Each eligible skill gets a weighted share. Example: rates 30 and 70 give a roll of
              // 0..99, where below 30 picks the first skill.
-             var skills4 = new Dictionary<int, int>();
+             var skillRates = new Dictionary<int, int>();
             
             int sumRate = 0;
             for(int i=0; i< npi.skills.Length; i++)
@@ -569,7 +569,7 @@ namespace PokeMon
                     if (idx >=0 && ppRemain[idx] > 0)
                     {
                         // Dictionary.Add throws if npi.skills lists the same id twice.
-                        skills4.Add(npi.skills[i], npi.rate[i]);
+                        skillRates.Add(npi.skills[i], npi.rate[i]);
                         sumRate += npi.rate[i];
                     }
                 }
@@ -577,7 +577,7 @@ namespace PokeMon
             // The result is 0 when no listed skill has PP left; sumRate is then 0 and this depends
             // on MyRandom.Rand(0).
             int randNum = MyRandom.Rand(sumRate);
-            foreach (var kv in skills4)
+            foreach (var kv in skillRates)
             {
                 if (randNum < kv.Value)
                 {

@@ -19,15 +19,15 @@ namespace PokeMon
         {
             get
             {
-                int num = 0;
+                int count = 0;
                 foreach (Pet_History history in this.table.Values)
                 {
                     if (history.listData.Count > 0)
                     {
-                        num++;
+                        count++;
                     }
                 }
-                return num;
+                return count;
             }
         }
 
@@ -35,51 +35,51 @@ namespace PokeMon
         {
             get
             {
-                int num = 0;
+                int count = 0;
                 foreach (Pet_History history in this.table.Values)
                 {
                     foreach (PetHistorySub sub in history.listData)
                     {
                         if (sub.shiny > 0)
                         {
-                            num++;
+                            count++;
                             break;
                         }
                     }
                 }
-                return num;
+                return count;
             }
         }
 
         public int CountMeetInRegion(RegionInfo region)
         {
-            int num = 0;
+            int count = 0;
             foreach (PetInfo info in region.handbook)
             {
                 if (this.table.ContainsKey(info.id))
                 {
-                    num++;
+                    count++;
                 }
             }
-            return num;
+            return count;
         }
 
         public int CountGetInRegion(RegionInfo region)
         {
-            int num = 0;
+            int count = 0;
             foreach (PetInfo info in region.handbook)
             {
                 if (this.table.ContainsKey(info.id) && (this.table[info.id].listData.Count > 0))
                 {
-                    num++;
+                    count++;
                 }
             }
-            return num;
+            return count;
         }
 
         public int CountGetShinyInRegion(RegionInfo region)
         {
-            int num = 0;
+            int count = 0;
             foreach (PetInfo info in region.handbook)
             {
                 if (this.table.ContainsKey(info.id))
@@ -88,31 +88,31 @@ namespace PokeMon
                     {
                         if (sub.shiny > 0)
                         {
-                            num++;
+                            count++;
                             break;
                         }
                     }
                 }
             }
-            return num;
+            return count;
         }
 
         public int CountGetInRegionByAttr(RegionInfo region, int attrId)
         {
-            int num = 0;
+            int count = 0;
             foreach (PetInfo info in region.handbook)
             {
                 if (((info.attr_i[0] == attrId) || (info.attr_i[1] == attrId)) && (this.table.ContainsKey(info.id) && (this.table[info.id].listData.Count > 0)))
                 {
-                    num++;
+                    count++;
                 }
             }
-            return num;
+            return count;
         }
 
         public int CountGetInReginByAttrAndShiny(RegionInfo region, int attrId)
         {
-            int num = 0;
+            int count = 0;
             foreach (PetInfo info in region.handbook)
             {
                 if (((info.attr_i[0] == attrId) || (info.attr_i[1] == attrId)) && this.table.ContainsKey(info.id))
@@ -123,14 +123,14 @@ namespace PokeMon
                         {
                             if (enumerator.Current.shiny > 0)
                             {
-                                num++;
+                                count++;
                                 break;
                             }
                         }
                     }
                 }
             }
-            return num;
+            return count;
         }
 
         public void SumGetInRegionByAttr(RegionInfo region, ref Dictionary<int, int> attr2cnt, ref Dictionary<int, int> attr2shiny_cnt)
@@ -234,26 +234,26 @@ namespace PokeMon
                 history = new Pet_History();
                 history.id = pet.id;
                 history.dt = Timer.TimestampNow();
-                PetHistorySub item = new PetHistorySub();
-                item.idex = pet.info.idex;
-                item.sex = pet.sex;
-                item.shiny = pet.sg;
+                PetHistorySub sub = new PetHistorySub();
+                sub.idex = pet.info.idex;
+                sub.sex = pet.sex;
+                sub.shiny = pet.sg;
                 if ((this.GetOwner() != null) && (pet.cx == this.GetOwner().GetUID()))
                 {
-                    item.map_id = mapId;
+                    sub.map_id = mapId;
                 }
-                item.get_time = Timer.TimestampNow();
-                history.listData.Add(item);
+                sub.get_time = Timer.TimestampNow();
+                history.listData.Add(sub);
                 this.AddData(history);
             }
             else
             {
-                bool flag = false;
+                bool changed = false;
                 PetHistorySub sub = history.GetSub(pet.idex, pet.sg, pet.sex);
                 if (sub == null)
                 {
                     sub = new PetHistorySub();
-                    flag = true;
+                    changed = true;
                     sub.idex = pet.idex;
                     sub.sex = pet.sex;
                     sub.shiny = pet.sg;
@@ -268,14 +268,14 @@ namespace PokeMon
                 else if ((sub.map_id == 0) && ((this.GetOwner() != null) && (pet.cx == this.GetOwner().GetUID())))
                 {
                     sub.map_id = mapId;
-                    flag = true;
+                    changed = true;
                 }
                 else if (history.dt == 0)
                 {
                     history.dt = Timer.TimestampNow();
-                    flag = true;
+                    changed = true;
                 }
-                if (flag)
+                if (changed)
                 {
                     this.UpdateData(history);
                 }

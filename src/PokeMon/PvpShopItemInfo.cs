@@ -52,31 +52,31 @@ public class PvpShopItemInfo : StaticInfo
         // KeyNotFoundException.
         for (int i = 1; i <= col_max; i++)
         {
-            PvpShopItemInfo Info = null;
+            PvpShopItemInfo picked = null;
             // The roll covers the whole column, including rows above lv, so a column can end up
             // with no item. Example: rates 30 and 70 with the first row too high level give an
             // empty column 30% of the time.
-            int dict = rand.Next(colTotalRate[i]);
-            foreach(PvpShopItemInfo tmpInfo in col2items[i])
+            int roll = rand.Next(colTotalRate[i]);
+            foreach(PvpShopItemInfo row in col2items[i])
             {
                 // 等级满足且骰子落在本项rate内则选中, 否则扣除本项rate继续
-                if (tmpInfo.lv <= lv 
-                    && dict < tmpInfo.rate)
+                if (row.lv <= lv 
+                    && roll < row.rate)
                 {
-                    Info = tmpInfo;
+                    picked = row;
                     break;
                 }
                 else
-                    dict -= tmpInfo.rate;
+                    roll -= row.rate;
             }
 
-            if (Info != null)
+            if (picked != null)
             {
                 PvpShopItem pvpItem = new PvpShopItem();
-                pvpItem.item_id = Info.item;
-                pvpItem.item_cnt = Info.cnt;
-                pvpItem.price = Info.price;
-                pvpItem.t = Info.t;
+                pvpItem.item_id = picked.item;
+                pvpItem.item_cnt = picked.cnt;
+                pvpItem.price = picked.price;
+                pvpItem.t = picked.t;
                 shop.items.Add(pvpItem);
             }
         }

@@ -376,21 +376,21 @@ namespace PokeMon
                 // Same running-subtraction pick as the skill pick, but over the rates for this
                 // time slot.
                 int r = MyRandom.Rand(totalRate);
-                foreach (WildPetInfo info2 in listInfo)
+                foreach (WildPetInfo info in listInfo)
                 {
-                    if (r < info2.rate[curTimeIdx])
+                    if (r < info.rate[curTimeIdx])
                     {
                         return new MeetWildPetData
                         {
-                            pet_id = info2.pet_id,
-                            pet_idex = info2.pet_idex,
-                            level = MyRandom.Rand(info2.level_min, info2.level_max + 1),
-                            field = info2.field,
-                            platform = info2.platform,
-                            ydType = info2.area_type_i
+                            pet_id = info.pet_id,
+                            pet_idex = info.pet_idex,
+                            level = MyRandom.Rand(info.level_min, info.level_max + 1),
+                            field = info.field,
+                            platform = info.platform,
+                            ydType = info.area_type_i
                         };
                     }
-                    r -= info2.rate[curTimeIdx];
+                    r -= info.rate[curTimeIdx];
                 }
             }
             return null;

@@ -241,17 +241,17 @@ namespace PokeMon
         {
             RuleTable<T1, T2, T3>.rules.Clear();
             RuleItemPool<T3> ruleItemPool = LitJson.JsonMapper.ToObject<RuleItemPool<T3>>(tabContent);
-            foreach (T3 t3 in ruleItemPool.pool)
+            foreach (T3 rule in ruleItemPool.pool)
             {
-                t3.Init();
-                T1 t4 = t3.GetKey1();
-                T2 t5 = t3.GetKey2();
-                if (!RuleTable<T1, T2, T3>.rules.ContainsKey(t4))
+                rule.Init();
+                T1 key1 = rule.GetKey1();
+                T2 key2 = rule.GetKey2();
+                if (!RuleTable<T1, T2, T3>.rules.ContainsKey(key1))
                 {
-                    RuleTable<T1, T2, T3>.rules[t4] = new Dictionary<T2, T3>();
+                    RuleTable<T1, T2, T3>.rules[key1] = new Dictionary<T2, T3>();
                 }
                 // When two rows share both keys, the later row wins.
-                RuleTable<T1, T2, T3>.rules[t4][t5] = t3;
+                RuleTable<T1, T2, T3>.rules[key1][key2] = rule;
             }
             // Returns false when the table is empty, so an empty json file counts as a failed
             // load.
@@ -451,8 +451,8 @@ namespace PokeMon
         }
         public static bool BeValid(int id, int idex, int skill)
         {
-            SkillGetRule bookRule = RuleTable<int, int, SkillEggRule>.GetRule(id * 100 + idex, skill);
-            return bookRule != null && bookRule.valid > 0;
+            SkillGetRule eggRule = RuleTable<int, int, SkillEggRule>.GetRule(id * 100 + idex, skill);
+            return eggRule != null && eggRule.valid > 0;
         }
     }
     [SLua.CustomLuaClass]
