@@ -431,11 +431,11 @@ public class RoleProxy: EntityProxy, IRole, ISqlDataOwner {
 		}
 		// Looks up to three grids ahead and skips only tiles whose zd value is 1, so an NPC can be
 		// reached across such tiles. Any other empty tile ends the search.
-		for (int callerLayer = 1; callerLayer <= 3; callerLayer++) {
-			GridPos caller = pos.grid.GetPosAt (move.faceDir, callerLayer);
-			NpcProxy npc = curMap.npcMgr.FindByPos (caller);
+		for (int distance = 1; distance <= 3; distance++) {
+			GridPos grid = pos.grid.GetPosAt (move.faceDir, distance);
+			NpcProxy npc = curMap.npcMgr.FindByPos (grid);
 			if (npc == null) {
-				if (curMap.info.GetZdAt (caller) == 1) {
+				if (curMap.info.GetZdAt (grid) == 1) {
 					continue;
 				}
 				return null;
@@ -647,9 +647,9 @@ public class RoleProxy: EntityProxy, IRole, ISqlDataOwner {
 			rolename = rc.id.name;
 		}
 		if (string.IsNullOrEmpty(rolename)) {
-			RoleProxy rld = WorldProxy.instance.curMap.roleMgr.Find(roleId);
-			if (rld != null) {
-				rolename = rld.id.name;
+			RoleProxy mapRole = WorldProxy.instance.curMap.roleMgr.Find(roleId);
+			if (mapRole != null) {
+				rolename = mapRole.id.name;
 			}
 		}
 		if (string.IsNullOrEmpty(rolename)) {

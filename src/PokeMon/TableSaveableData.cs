@@ -27,12 +27,12 @@ namespace PokeMon
 
         public JsonData ToJsonData()
         {
-            JsonData a = new JsonData();
-            a["si"] = item_id;
-            a["sc"] = item_cnt;
-            a["pc"] = price;
-            a["tp"] = t;
-            return a;
+            JsonData json = new JsonData();
+            json["si"] = item_id;
+            json["sc"] = item_cnt;
+            json["pc"] = price;
+            json["tp"] = t;
+            return json;
         }
     }
 
@@ -57,9 +57,9 @@ namespace PokeMon
             tRefresh = (int)json["tRefresh"];
             for (int i = 0; i < json["items"].Count; i++)
             {
-                PvpShopItem a = new PvpShopItem();
-                a.FromJsonData(json["items"][i]);
-                items.Add(a);
+                PvpShopItem item = new PvpShopItem();
+                item.FromJsonData(json["items"][i]);
+                items.Add(item);
             }
         }
 
@@ -71,9 +71,9 @@ namespace PokeMon
             // rather than as an unset value.
             json["items"] = new JsonData();
             json["items"].SetJsonType(JsonType.Array);
-            foreach (PvpShopItem a in items)
+            foreach (PvpShopItem item in items)
             {
-                json["items"].Add(a.ToJsonData());
+                json["items"].Add(item.ToJsonData());
             }
             return json;
         }

@@ -235,8 +235,8 @@ namespace PokeMon
         {
             DoEach(delegate(Team tm){
                 // The loop runs over a copy because tm.pets is edited inside it.
-                List<String> copty_pets=new List<String>(tm.pets);
-                foreach (String gid in copty_pets)
+                List<String> petsCopy=new List<String>(tm.pets);
+                foreach (String gid in petsCopy)
                 {
                     if (this.petMgr.Find(gid)==null)
                     {
