@@ -97,14 +97,14 @@ namespace PokeMon
 		}
 
 		/// <summary>
-		/// Each frame drains the received packets through CommHander, then runs at most one
+		/// Each frame drains the received packets through CommHandler, then runs at most one
 		/// heartbeat. If a frame's deltaTime covers several intervals, the leftover stays in
 		/// totalDeltaTime, so missed heartbeats are caught up one per frame rather than dropped.
 		/// </summary>
 		public void Update(float deltaTime)
 		{
 			if( tcpConn != null ) {
-				tcpConn.ProcessReceivedPackets (this.CommHander);
+				tcpConn.ProcessReceivedPackets (this.CommHandler);
 			}
 			totalDeltaTime += deltaTime;
 			if ( totalDeltaTime >= heartbeat_interval) {
@@ -162,7 +162,7 @@ namespace PokeMon
 
 		/// <summary>
 		/// A null handler registers a protocol name without doing anything for it. Every message
-		/// still reaches the event queue through CommHander.
+		/// still reaches the event queue through CommHandler.
 		/// </summary>
 		public void RegisterProtocols()
 		{
@@ -1056,7 +1056,7 @@ namespace PokeMon
 		/// calls none of the On* handlers here. Any exception, such as a message without a string
 		/// "proto", is logged together with the raw JSON, so one bad packet never stops the loop.
 		/// </summary>
-		void CommHander(JsonData json)
+		void CommHandler(JsonData json)
 		{
 			try{
 				string proto = (string)json ["proto"];
