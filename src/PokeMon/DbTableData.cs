@@ -150,7 +150,7 @@ namespace PokeMon
             jsonData.SetJsonType(JsonType.Array);
             foreach (T t in containers[(int)ct])
             {
-                jsonData.Add(t.ToJsonData() as JsonData);
+                jsonData.Add(t.ToJsonData());
             }
             return jsonData;
         }
@@ -183,7 +183,7 @@ namespace PokeMon
             jsonData.SetJsonType(JsonType.Array);
             foreach (T t in table.Values)
             {
-                jsonData.Add(t.ToJsonData() as JsonData);
+                jsonData.Add(t.ToJsonData());
             }
             return jsonData;
         }

@@ -46,13 +46,13 @@ namespace PokeMon
         {
             int time_i = this.GetFighterAt(side).secFight;
             // Seconds shown as mm:ss, for example 125 gives "02:05".
-            return ((int)(time_i / 60)).ToString("D2") + ":" + ((int)(time_i % 60)).ToString("D2");
+            return (time_i / 60).ToString("D2") + ":" + (time_i % 60).ToString("D2");
         }
 
         public string GetSideRoundTimeStr(int side)
         {
             int time_i = this.GetFighterAt(side).secRound;
-            return ((int)(time_i / 60)).ToString("D2") + ":" + ((int)(time_i % 60)).ToString("D2");
+            return (time_i / 60).ToString("D2") + ":" + (time_i % 60).ToString("D2");
         }
 
         /// <summary>

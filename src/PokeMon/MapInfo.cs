@@ -102,7 +102,7 @@ namespace PokeMon
         {
             if (x >= 0 && y >= 0 && x < this.width && y < this.height)
             {
-                return Convert.ToInt32(this.zdData[x + y * this.width]);
+                return this.zdData[x + y * this.width];
             }
             // Cells outside the map report 1, while the other lookups report 0.
             return 1;
@@ -117,7 +117,7 @@ namespace PokeMon
         {
             if (pos.x >= 0 && pos.y >= 0 && pos.x < this.width && pos.y < this.height)
             {
-                return Convert.ToInt32(this.ydData[pos.x + pos.y * this.width]);
+                return this.ydData[pos.x + pos.y * this.width];
             }
             return 0;
         }

@@ -85,7 +85,7 @@ namespace PokeMon
             // The blocking key depends on the side the role approaches from, so the same object
             // can be passable from one direction and blocked from another.
             int dir = GridPos.CalcFaceDir(role.pos.grid, this.pos.grid);
-            string key = "zd" + ((int)dir).ToString();
+            string key = "zd" + dir.ToString();
             if (propMgr.GetPropInt(key) > 0)
             {
                 Debug.LogWarning("obj " + this.id.serial + " " + key);

@@ -65,7 +65,7 @@ namespace PokeMon
 		/// </summary>
 		public JsonData ToJsonData(){
 			JsonData json=new JsonData();
-			json["season"]=(int)season;
+			json["season"]=season;
 			json["list"]=new JsonData();
 			json["list"].SetJsonType(JsonType.Array);
 			foreach (var role in roles){
