@@ -274,8 +274,7 @@ namespace MMONetworkFrame
             jsonBytes = GZipCompress(jsonBytes);
             byte[] lenBytes = System.BitConverter.GetBytes(jsonBytes.Length);
 
-            byte[] buff = System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Concat(lenBytes, jsonBytes));
-            return buff;
+            return System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Concat(lenBytes, jsonBytes));
         }
 
         public static byte[] GZipCompress(byte[] rawData)
@@ -297,8 +296,7 @@ namespace MMONetworkFrame
             {
                 outBuffer.Write(data, 0, block);
             }
-            byte[] res = outBuffer.ToArray();
-            return res;
+            return outBuffer.ToArray();
         }
 
         public void SendJson(JsonData json)

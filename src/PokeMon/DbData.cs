@@ -375,8 +375,7 @@ namespace PokeMon
             // Mails count down for seven days (604800 seconds) from dt; a negative span means the
             // time has passed.
             DateTime dtto = Timer.ToDateTime(dt + 604800);
-            TimeSpan ts = dtto - DateTime.Now;
-            return ts;
+            return dtto - DateTime.Now;
         }
 
         public override void FromJsonData(JsonData json)

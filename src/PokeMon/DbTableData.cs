@@ -140,8 +140,7 @@ namespace PokeMon
         public override string ToString()
         {
             JsonData jsonData = ToJsonData();
-            string text = jsonData.ToJson();
-            return text;
+            return jsonData.ToJson();
         }
 
         public JsonData PackAllInContainer(EContainerType ct)

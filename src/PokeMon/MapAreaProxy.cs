@@ -39,8 +39,7 @@ namespace PokeMon
         {
             Vector3 p1 = EntityProxy.GetPixelPos(this.pos.grid);
             Vector3 p2 = EntityProxy.GetPixelPos(new GridPos(this.pos.grid.x + this.width - 1, this.pos.grid.y + this.height - 1));
-            Vector3 center = (p1 + p2) / 2;
-            return center;
+            return (p1 + p2) / 2;
         }
 
         public override Vector3 GetPixelPos()

@@ -859,16 +859,14 @@ namespace PokeMon
             }
 
             // Example: pv 31, fv 45, up 252, level 50 gives (31+90+63)*50/100+10+50 = 152.
-            int val = (GetPv(0) + 2 * info.fv[0] + up[0] / 4) * lvIn / 100 + 10 + lvIn;//基础血量值公式
-            return val;
+            return (GetPv(0) + 2 * info.fv[0] + up[0] / 4) * lvIn / 100 + 10 + lvIn;//基础血量值公式
         }
         ///
         public int GetExpLevelUp() //本身等级升级需要的点数
         {
             // exp_type holds a character code, and subtracting 65 ('A') turns it into a 0-based
             // curve index.
-            int ret = ExpInfo.GetLevelUpExp(lv, info.exp_type[0] - 65);
-            return ret;
+            return ExpInfo.GetLevelUpExp(lv, info.exp_type[0] - 65);
         }
         public void LevelUp() //升级
         {

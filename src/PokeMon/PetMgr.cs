@@ -49,8 +49,7 @@ namespace PokeMon
 		public override string ToString()
 		{
 			JsonData jd = ToJsonData();
-			string json = jd.ToJson();
-			return json;
+			return jd.ToJson();
 		}
 
 		public JsonData ToJsonDataForFight()
@@ -445,7 +444,7 @@ namespace PokeMon
 
 		public PetData FindPet(int petId, int petIdEx, int level)
 		{
-			PetData pd = Find(delegate(PetData p)
+			return Find(delegate(PetData p)
 		                  {
 							  if(p.id == petId && p.idex == petIdEx)
 							  {
@@ -455,7 +454,6 @@ namespace PokeMon
 							  }
 						      return false;
 		                  });
-			return pd;
 		}
 
 		public bool PetInBagHasSkill(int skillId)

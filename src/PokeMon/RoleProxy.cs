@@ -466,15 +466,13 @@ public class RoleProxy: EntityProxy, IRole, ISqlDataOwner {
 			return null;
 		}
 		GridPos facedGrid = pos.grid.GetPosAt (move.faceDir, 1);
-		MapObjProxy obj = curMap.objMgr.FindByPos (facedGrid);
-		return obj;
+		return curMap.objMgr.FindByPos (facedGrid);
 	}
 	public int GetMapPickFaced() {
 		if (curMap == null) {
 			return 0;
 		}
-		int pickId = curMap.info.GetPickAt (GetGridFaced ());
-		return pickId;
+		return curMap.info.GetPickAt (GetGridFaced ());
 	}
 	public int GetValidPickFaced() {
 		int pickId = GetMapPickFaced ();
@@ -552,8 +550,7 @@ public class RoleProxy: EntityProxy, IRole, ISqlDataOwner {
 		if (plantMgr == null) {
 			return null;
 		}
-		MapPlantData plant = plantMgr.GetPlantAt (pos.mapId, GetGridFaced ());
-		return plant;
+		return plantMgr.GetPlantAt (pos.mapId, GetGridFaced ());
 	}
 	public void RenamePet(string petGuid, string newName, int useItem) {
 		JsonData json = new JsonData ();

@@ -85,8 +85,7 @@ namespace PokeMon
 		{
 			lock (this.thisLock) {
 				if (this.eventQueue.Count > 0) {
-					WorldEvent e = eventQueue.Dequeue ();
-					return e;
+					return eventQueue.Dequeue ();
 				}
 				return null;
 			}//end lock
