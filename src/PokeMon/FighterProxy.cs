@@ -200,7 +200,7 @@ namespace PokeMon
             this.RefreshTempData(jsonData["temp"]);
             // Only fightType 2 sends the sf/sr countdowns; in other fights they keep their
             // previous values.
-            if (myFight.fightType == 2)
+            if (myFight.fightType == EFightType.PVP)
             {
                 secFight = (int)jsonData["sf"];
                 secRound = (int)jsonData["sr"];
