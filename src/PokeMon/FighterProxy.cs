@@ -134,7 +134,7 @@ namespace PokeMon
         /// </summary>
         public bool HasBuff1_6()
         {
-            for (int i = 1; i <= 6; i++)
+            for (int i = 1; i <= (int)BuffState.BUFF_END; i++)
             {
                 if (this.HasBuff(i))
                     return true;
@@ -244,7 +244,7 @@ namespace PokeMon
             for (int i = 0; i < myFight.buffTable.Count; i++)
             {
                 BuffData bf = myFight.buffTable[i];
-                 if (        bf.buffId > 6 
+                 if (        bf.buffId > (int)BuffState.BUFF_END 
                          &&  BuffValid(bf)
                          &&  BuffInfo.GetInfo(bf.buffId).visible > 0)
                 {
