@@ -198,19 +198,19 @@ namespace PokeMon
 
             switch(dir)
             {
-                case 0:
+                case (int)EDir.Up:
                     gridTarget.x = move.gridNext.x;
                     gridTarget.y = move.gridNext.y - 1;
                     break;
-                case 1:
+                case (int)EDir.Right:
                     gridTarget.x = move.gridNext.x + 1;
                     gridTarget.y = move.gridNext.y;
                     break;
-                case 2:
+                case (int)EDir.Down:
                     gridTarget.x = move.gridNext.x;
                     gridTarget.y = move.gridNext.y + 1;
                     break;
-                case 3:
+                case (int)EDir.Left:
                     gridTarget.x = move.gridNext.x - 1;
                     gridTarget.y = move.gridNext.y;
                     break;

@@ -137,18 +137,18 @@ namespace PokeMon
             if (Math.Abs(from.x - to.x) <= Math.Abs(from.y - to.y))
             {
                 if (from.y < to.y)
-                    return 2;
+                    return (int)EDir.Down;
                 else if (from.y > to.y)
-                    return 0;
+                    return (int)EDir.Up;
             }
             else
             {
                 if (from.x > to.x)
-                    return 3;
+                    return (int)EDir.Left;
                 else if (from.x < to.x)
-                    return 1;
+                    return (int)EDir.Right;
             }
-            return 2;
+            return (int)EDir.Down;
         }
         public GridPos GetPosAt(int dir , int distance)
         {

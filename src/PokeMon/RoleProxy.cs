@@ -249,25 +249,25 @@ public class RoleProxy: EntityProxy, IRole, ISqlDataOwner {
 					//search primary axis
 					if (Math.Abs(pos.grid.y - tapMoveTarget.y) < Math.Abs(pos.grid.x - tapMoveTarget.x)) {
 						if(pos.grid.y < tapMoveTarget.y) {
-							dirToMove = 2;
+							dirToMove = (int)EDir.Down;
 						}else if(pos.grid.y > tapMoveTarget.y) {
-							dirToMove = 0;
+							dirToMove = (int)EDir.Up;
 						}
 						if(pos.grid.x < tapMoveTarget.x) {
-							dirToMove = 1;
+							dirToMove = (int)EDir.Right;
 						} else if(pos.grid.x > tapMoveTarget.x) {
-							dirToMove = 3;
+							dirToMove = (int)EDir.Left;
 						}
 					}else {
 						if(pos.grid.x < tapMoveTarget.x) {
-							dirToMove = 1;
+							dirToMove = (int)EDir.Right;
 						}else if(pos.grid.x > tapMoveTarget.x) {
-							dirToMove = 3;
+							dirToMove = (int)EDir.Left;
 						}
 						if(pos.grid.y < tapMoveTarget.y) {
-							dirToMove = 2;
+							dirToMove = (int)EDir.Down;
 						} else if(pos.grid.y > tapMoveTarget.y) {
-							dirToMove = 0;
+							dirToMove = (int)EDir.Up;
 						}
 					}
 					
@@ -285,16 +285,16 @@ public class RoleProxy: EntityProxy, IRole, ISqlDataOwner {
 							if(dirToMove%2 == 1) {
 								dirToMove = -1;//dirToMove%2 == 1
 								if(pos.grid.y < tapMoveTarget.y) {
-									dirToMove = 2;
+									dirToMove = (int)EDir.Down;
 								}else if(pos.grid.y > tapMoveTarget.y) {
-									dirToMove = 0;
+									dirToMove = (int)EDir.Up;
 								}
 							}else {
 								dirToMove = -1;//dirToMove%2 == 0
 								if(pos.grid.x < tapMoveTarget.x) {
-									dirToMove = 1;
+									dirToMove = (int)EDir.Right;
 								} else if(pos.grid.x > tapMoveTarget.x) {
-									dirToMove = 3;
+									dirToMove = (int)EDir.Left;
 								}
 							}
 							Debug.Log ("fix move dir "+dirToMove);
