@@ -105,7 +105,7 @@ namespace PokeMon
                 return this.zdData[x + y * this.width];
             }
             // Cells outside the map report 1, while the other lookups report 0.
-            return 1;
+            return (int)EWalkable.V1;
         }
 
         public int GetZdAt(GridPos pos)
@@ -142,7 +142,7 @@ namespace PokeMon
                 {
                     for (int j = 0; j < this.height; j++)
                     {
-                        if (this.zdData[i + j * this.width] == 3)
+                        if (this.zdData[i + j * this.width] == (int)EWalkable.V3)
                         {
                             this.reachableGrid.Add(new GridPos(i, j));
                         }

@@ -435,7 +435,7 @@ public class RoleProxy: EntityProxy, IRole, ISqlDataOwner {
 			GridPos grid = pos.grid.GetPosAt (move.faceDir, distance);
 			NpcProxy npc = curMap.npcMgr.FindByPos (grid);
 			if (npc == null) {
-				if (curMap.info.GetZdAt (grid) == 1) {
+				if (curMap.info.GetZdAt (grid) == (int)EWalkable.V1) {
 					continue;
 				}
 				return null;
