@@ -9,7 +9,7 @@ namespace PokeMon
 public class ShopData: JsonableData
 {
     /// <summary>
-    /// Currency code for the whole shop: 1 and 2 are the two currencies named in the existing note.
+    /// Currency code for the whole shop: 1 is 奥利弗 and 2 is JPC.
     /// </summary>
     public int currency;    // 商店使用的货币种类, 1 奥利弗， 2 JPC
     public List<ShopItemData> shopItems = new List<ShopItemData>();
