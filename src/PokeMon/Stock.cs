@@ -30,7 +30,7 @@ namespace PokeMon
         }
         #endregion
 
-        #region JsonSqlable 接口
+        #region ISqlData 接口
         //数据库相关操作
         public override string GetSqlInsert()
         {

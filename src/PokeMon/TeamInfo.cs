@@ -52,7 +52,7 @@ namespace PokeMon
             }
         }
 
-        #region JsonSqlable 接口
+        #region ISqlData 接口
         //数据库相关操作
         public override string GetSqlInsert()
         {
