@@ -220,8 +220,7 @@ public class GameStart : MonoBehaviour {
 				Debug.Log(w.error);
 				Debug.Log("Try again");
 				if(retry == 2) {
-					DlgBusy.Hide();
-					DlgMsg.Show(StrInfo.GetFormatVal("登录失败"), 10f, DlgLogin.Show);
+					ShowLoginFail(StrInfo.GetFormatVal("登录失败"));
 				}
 			} else {
 				if(Application.isEditor) {
@@ -237,16 +236,23 @@ public class GameStart : MonoBehaviour {
 						PlayerPrefs.SetString("pt", pt);
 						PlayerPrefs.Save();
 					} else {
-						DlgBusy.Hide();
-						DlgMsg.Show(ret.res, 10f, DlgLogin.Show);
+						ShowLoginFail(ret.res);
 					}
 				} catch(Exception e) {
-					DlgBusy.Hide();
-					DlgMsg.Show(StrInfo.GetFormatVal("登录失败"), 10f, DlgLogin.Show);
+					ShowLoginFail(StrInfo.GetFormatVal("登录失败"));
 				}
 				break;
 			}
 		}
+	}
+
+	/// <summary>
+	/// Takes the busy dialog down and shows why the login stopped; the message leads back to the
+	/// login screen.
+	/// </summary>
+	void ShowLoginFail(string msg) {
+		DlgBusy.Hide();
+		DlgMsg.Show(msg, 10f, DlgLogin.Show);
 	}
 
 	void CheckLogin(string token, string uid) {
@@ -267,15 +273,13 @@ public class GameStart : MonoBehaviour {
 
 		if(!string.IsNullOrEmpty(w.error)) {
 			Debug.Log(w.error);
-			DlgBusy.Hide();
-			DlgMsg.Show(StrInfo.GetFormatVal("登录失败"), 10f, DlgLogin.Show);
+			ShowLoginFail(StrInfo.GetFormatVal("登录失败"));
 		} else {
 			UserBaseInfo.instance = JsonMapper.ToObject<UserBaseInfo>(w.text);
 			if(UserBaseInfo.instance.res == "OK") {
 				StartCoroutine(DoGetServerList(UserBaseInfo.instance));
 			} else {
-				DlgBusy.Hide();
-				DlgMsg.Show(UserBaseInfo.instance.res, 10f, DlgLogin.Show);
+				ShowLoginFail(UserBaseInfo.instance.res);
 			}
 		}
 	}
@@ -291,8 +295,7 @@ public class GameStart : MonoBehaviour {
 		yield return w;
 		if(!string.IsNullOrEmpty(w.error)) {
 			Debug.Log(w.error);
-			DlgBusy.Hide();
-			DlgMsg.Show(StrInfo.GetFormatVal("登录失败"), 10f, DlgLogin.Show);
+			ShowLoginFail(StrInfo.GetFormatVal("登录失败"));
 		}else {
 			if(Application.isEditor) {
 				Debug.Log(w.text);
