@@ -50,7 +50,8 @@ public class DlgLogin : MonoBehaviour
             btnSelPt.gameObject.SetActive(false);
         }
 
-        // Fills in the saved account and password only when a saved account exists.
+        // Fills in the saved account only when one exists. The password is not saved, so its
+        // field is left empty.
         if (!string.IsNullOrEmpty(PlayerPrefs.GetString("acc")))
         {
             inputName.value = PlayerPrefs.GetString("acc");

@@ -61,7 +61,7 @@ public class ServerListMgr {
 }
 
 public class GameStart : MonoBehaviour {
-	public static string baseUrl = "http://acc.example";
+	public static string baseUrl = "https://acc.example";
 
 	public static GameStart cs;
 	public static string pt = "afk3";
@@ -230,9 +230,9 @@ public class GameStart : MonoBehaviour {
 					LoginReturnData ret = LitJson.JsonMapper.ToObject<LoginReturnData>(w.text);
 					if(ret.res == "OK") {
 						CheckLogin(ret.data, ret.uid);
-						// save login info for next login
+						// save login info for next login; the password is not kept on the device
 						PlayerPrefs.SetString("acc", acc);
-						PlayerPrefs.SetString("pwd", pwd);
+						PlayerPrefs.DeleteKey("pwd");
 						PlayerPrefs.SetString("pt", pt);
 						PlayerPrefs.Save();
 					} else {

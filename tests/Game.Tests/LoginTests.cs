@@ -62,6 +62,9 @@ namespace Game.Tests
 				Program.Start(new[] { "--server", game.server.BaseUrl, "--data", Path.Combine(game.dataDir, "client") });
 				screen = game.See("inputName  input \"player1\"");
 				Assert.Contains("inputName  input \"player1\"", screen);
+				Assert.Contains("inputPass  input \"\"", screen);
+				Assert.DoesNotContain("secret1", File.ReadAllText(Path.Combine(game.dataDir, "client", "PlayerPrefs.txt")));
+				game.Do("type Dlg/DlgLogin/inputPass secret1");
 				game.Do("click Dlg/DlgLogin/btnLogin");
 				WaitPastVersionCheck(game);
 			}

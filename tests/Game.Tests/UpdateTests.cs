@@ -14,12 +14,16 @@ namespace Game.Tests
 			return Path.Combine(game.dataDir, "client", file);
 		}
 
-		/// <summary>Starts the program again on the same data folder and logs in with the saved account.</summary>
+		/// <summary>
+		/// Starts the program again on the same data folder and logs in with the saved account and
+		/// its password typed again.
+		/// </summary>
 		static void Restart(GameSession game)
 		{
 			GameLoop.Reset();
 			Program.Start(new[] { "--server", game.server.BaseUrl, "--data", Path.Combine(game.dataDir, "client") });
 			game.WaitFor("inputName  input \"player1\"");
+			game.Do("type Dlg/DlgLogin/inputPass secret1");
 			game.Do("click Dlg/DlgLogin/btnLogin");
 		}
 
