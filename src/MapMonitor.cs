@@ -753,12 +753,16 @@ public class MapMonitor : MonitorBase {
 	GameObject CreateViewForObj(MapObjProxy obj) {
 		string visual_name = obj.id.serial.ToString();
 		GameObject go = FindVisualObj(visual_name);
-		// An object already placed in the scene under its serial is reused and only gets the
-		// monitors; otherwise it is built from map_obj resources when a resource name exists.
+		// An object already placed in the scene under its serial is reused and gets the monitors
+		// once; later data for it points them at the new object. Otherwise it is built from
+		// map_obj resources when a resource name exists.
 		if(go != null) {
-			
-			go.AddComponent<MapObjMonitor>().SetEntity(obj);
-			go.AddComponent<EntityMoveMonitor>().SetEntity(obj);
+			if(go.GetComponent<MapObjMonitor>() == null) {
+				go.AddComponent<MapObjMonitor>();
+				go.AddComponent<EntityMoveMonitor>();
+			}
+			go.GetComponent<MapObjMonitor>().SetEntity(obj);
+			go.GetComponent<EntityMoveMonitor>().SetEntity(obj);
 		}
 		else {
 			if(!string.IsNullOrEmpty(obj.res)) {

@@ -232,9 +232,9 @@ public class RoleAni : MonoBehaviour
     // Update is called once per frame
     void Update()
     {
-        AdjustRenderOrder();
         if (owner == null)
             return;
+        AdjustRenderOrder();
 
 		if (rideState != owner.move.ride) {
 			StartCoroutine (CreateRoleParts ());

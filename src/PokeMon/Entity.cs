@@ -470,11 +470,11 @@ namespace PokeMon
                     case EWalkable.V2: // water, onto water
                         if (pos.h == (int)zdNext && myMap.CanEntityLeaveGrid(pos.grid, this) && myMap.GridReachableForEntity(gridTarget, this))
                         {
+                            SetGridNextToTarget();
                             if (move.ride/1000 != 562)
                             {
                                 ChangeRide(562001);
                             }
-                            SetGridNextToTarget();
                         }
                         break;
                     case EWalkable.V3: // land

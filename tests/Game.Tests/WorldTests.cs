@@ -117,6 +117,25 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void MapObjectDataAgainKeepsOneMonitorPairOnItsView()
+		{
+			using (GameSession game = new GameSession())
+			{
+				game.EnterWorld("小智");
+				GameObject box = new GameObject("9001"); // an object the map scene places under its serial
+				string data = "{\"proto\":\"MapObjData\",\"id\":{\"s\":9001,\"t\":4,\"n\":\"箱子\"},\"pos\":{\"m\":10201,\"i\":1,\"x\":5,\"y\":7,\"h\":3},\"move\":{\"x\":5,\"y\":7,\"a\":0,\"sp\":100,\"rd\":0,\"fc\":0},\"prop\":{\"state\":\"0\"}}";
+				game.server.SendJson(data);
+				GameSession.WaitUntil(() => box.GetComponent<EntityMoveMonitor>() != null);
+				MapObjProxy first = (MapObjProxy)WorldProxy.instance.curMap.objMgr.Find(9001);
+				game.server.SendJson(data.Replace("\"state\":\"0\"", "\"state\":\"1\""));
+				GameSession.WaitUntil(() => Array.Exists(box.GetComponents<EntityMoveMonitor>(), m => m.ownerEntity != first));
+				Assert.Single(box.GetComponents<EntityMoveMonitor>());
+				Assert.Single(box.GetComponents<MapObjMonitor>());
+				Assert.Equal(1, ((MapObjProxy)box.GetComponent<EntityMoveMonitor>().ownerEntity).state);
+			}
+		}
+
+		[Fact]
 		public void LostLinkAsksAndYesEntersAgain()
 		{
 			using (GameSession game = new GameSession())
@@ -288,6 +307,24 @@ namespace Game.Tests
 			walker.pos.h = 3;
 			Map walled = GridMap("1,1,1,1,1, 1,3,1,3,1, 1,3,1,3,1, 1,3,1,3,1, 1,1,1,1,1");
 			Assert.Null(walled.FindPathFor(walker, 1, 1, 3, 1));
+		}
+
+		[Fact]
+		public void SteppingIntoWaterFromASideTileTakesTheWaterRide()
+		{
+			using (new GameSession())
+			{
+				// a role that left the water onto a side tile (height stays 2) and got off its ride
+				RoleProxy walker = new RoleProxy();
+				walker.myMap = GridMap("1,1,1,1,1, 1,4,2,1,1, 1,1,1,1,1, 1,1,1,1,1, 1,1,1,1,1");
+				walker.pos.grid = new GridPos(1, 1);
+				walker.move.gridNext = new GridPos(1, 1);
+				walker.pos.h = 2;
+				walker.gridTarget = new GridPos(2, 1);
+				walker.TestMoveStateChange();
+				Assert.Equal(new GridPos(2, 1), walker.move.gridNext);
+				Assert.Equal(562001, walker.move.ride);
+			}
 		}
 	}
 }
